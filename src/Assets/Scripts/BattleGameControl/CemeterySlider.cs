@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CemeterySlider : MonoBehaviour {
+    public SpriteRenderer cemeteryCardImage;
+    public SpriteRenderer cemeterySliderFrame;
+}

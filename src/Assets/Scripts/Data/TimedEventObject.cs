@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TimedEventObject : ScriptableObject
+{
+	public TimedEventMainData offlineEvent;
+}

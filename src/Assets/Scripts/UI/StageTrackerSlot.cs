@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StageTrackerSlot : MonoBehaviour
+{
+	public SpriteRenderer stageSprite, stageStatusSprite;
+}

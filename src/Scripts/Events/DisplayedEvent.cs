@@ -1,0 +1,5 @@
+public class DisplayedEvent
+{
+    public PlayerTimedEventData eventPlayerData;
+    public TimedEventMainData eventMainData;
+}

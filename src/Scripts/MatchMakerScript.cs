@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Handles a matchmaking for the player
+/// </summary>
+public class MatchMakerScript : MonoBehaviour {
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class QuestCompleteXEvents : BasicQuestScript
+{
+    public override bool CanBeStarted(PlayerDataManager playerData)
+    {
+        return true;
+    }
+
+    public override int GetCurrentRawValue(PlayerDataManager playerData)
+    {
+        return playerData.GetCompletedEventsCount();
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class QuestOpenXBoosters : BasicQuestScript
+{
+
+    public override bool CanBeStarted(PlayerDataManager playerData)
+    {
+        return true;
+    }
+
+    public override int GetCurrentRawValue(PlayerDataManager playerData)
+    {
+        return playerData.openedBoostersCount;
+    }
+}

@@ -1,0 +1,391 @@
+// Stand-in for UnityEngine (engine core): Debug, PlayerPrefs, Application, Resources, JsonUtility, SceneManagement.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return true; } }
+
+        static void Write(LogType type, string text)
+        {
+            string prefix = type == LogType.Log ? "" : type + ": ";
+            Console.WriteLine(prefix + text);
+            Application.RaiseLog(text, type == LogType.Exception || type == LogType.Error ? Environment.StackTrace : "", type);
+        }
+
+        static string Str(object message) { return message == null ? "Null" : message.ToString(); }
+
+        public static void Log(object message) { Write(LogType.Log, Str(message)); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogFormat(Object context, string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, Str(message)); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, Str(message)); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message)); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
+        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
+        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
+        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void Break() { }
+        public static void ClearDeveloperConsole() { }
+    }
+
+    public static class PlayerPrefs
+    {
+        class Store
+        {
+            public Dictionary<string, int> ints = new Dictionary<string, int>();
+            public Dictionary<string, float> floats = new Dictionary<string, float>();
+            public Dictionary<string, string> strings = new Dictionary<string, string>();
+        }
+
+        static Store store;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        static Store Data
+        {
+            get
+            {
+                if (store != null) return store;
+                store = new Store();
+                try { if (File.Exists(FilePath)) store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(FilePath)) ?? new Store(); }
+                catch (Exception e) { Debug.LogWarning("PlayerPrefs could not be read: " + e.Message); }
+                return store;
+            }
+        }
+
+        internal static void ClearCache() { store = null; }
+
+        static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
+
+        public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
+        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
+        public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value ?? ""; Save(); }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { int v; return Data.ints.TryGetValue(key, out v) ? v : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { float v; return Data.floats.TryGetValue(key, out v) ? v : defaultValue; }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { string v; return Data.strings.TryGetValue(key, out v) ? v : defaultValue; }
+        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
+        public static void DeleteKey(string key) { Remove(key); Save(); }
+        public static void DeleteAll() { store = new Store(); Save(); }
+        public static void Save()
+        {
+            try
+            {
+                Directory.CreateDirectory(Application.persistentDataPath);
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
+            }
+            catch (Exception e) { Debug.LogWarning("PlayerPrefs could not be saved: " + e.Message); }
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+        WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17,
+        WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32
+    }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
+    }
+
+    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+
+    public static class Application
+    {
+        static string persistent;
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+        public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
+        public static void RegisterLogCallbackThreaded(LogCallback handler) { logMessageReceivedThreaded += handler; }
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            var h = logMessageReceived;
+            if (h != null) { try { h(condition, stackTrace, type); } catch { } }
+            var ht = logMessageReceivedThreaded;
+            if (ht != null) { try { ht(condition, stackTrace, type); } catch { } }
+        }
+
+        public static readonly List<string> OpenedUrls = new List<string>();
+        public static bool QuitRequested { get; private set; }
+        public static event Action quitting;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (persistent == null)
+                {
+                    var env = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DIR");
+                    persistent = !string.IsNullOrEmpty(env) ? env
+                        : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "FunFungusCards");
+                }
+                try { Directory.CreateDirectory(persistent); } catch { }
+                return persistent;
+            }
+        }
+        public static void SetPersistentDataPath(string path) { persistent = path; PlayerPrefs.ClearCache(); }
+
+        public static string dataPath { get { return Engine.DataPath; } }
+        public static string streamingAssetsPath { get { return Engine.DataPath; } }
+        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static bool isConsolePlatform { get { return false; } }
+        public static bool isWebPlayer { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isFocused { get { return true; } }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string version { get; set; } = "1.0";
+        public static string identifier { get { return "com.funfungus.cards"; } }
+        public static string bundleIdentifier { get { return identifier; } }
+        public static string companyName { get { return "FunFungus"; } }
+        public static string productName { get { return "Fun Fungus Cards"; } }
+        public static string unityVersion { get { return "2019.4.0f1"; } }
+        public static string installerName { get { return "stand-in"; } }
+        public static string cloudProjectId { get { return ""; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static ThreadPriority backgroundLoadingPriority { get; set; }
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
+        public static void Quit() { Quit(0); }
+        public static void Quit(int exitCode)
+        {
+            QuitRequested = true;
+            if (quitting != null) quitting();
+        }
+        public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename, int superSize) { }
+        public static bool CanStreamedLevelBeLoaded(string levelName) { return UnityEngine.SceneManagement.SceneManager.HasBuilder(levelName); }
+        public static void ExternalCall(string functionName, params object[] args) { }
+        internal static void ResetQuit() { QuitRequested = false; }
+    }
+
+    public static class Resources
+    {
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static Object Load(string path, Type type)
+        {
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) return Engine.LoadScriptable(type);
+            if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsAbstract || type == typeof(Object)) return null;
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = Path.GetFileName(path);
+            return blank;
+        }
+        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
+        public static Object[] LoadAll(string path) { return new Object[0]; }
+        public static Object[] LoadAll(string path, Type type) { return new Object[0]; }
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var r = new ResourceRequest { asset = Load(path, type) };
+            r.Complete();
+            return r;
+        }
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+    }
+
+    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+
+    public static class JsonUtility
+    {
+        class UnityResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var list = new List<MemberInfo>();
+                for (var t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                        if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) list.Add(f);
+                    }
+                return list;
+            }
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = true; p.Writable = true;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType)) p.Ignored = true;
+                return p;
+            }
+        }
+
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new UnityResolver(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Error = (s, e) => { e.ErrorContext.Handled = true; }
+        };
+
+        public static string ToJson(object obj) { return ToJson(obj, false); }
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+        }
+        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
+        public static object FromJson(string json, Type type)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+            return JsonConvert.DeserializeObject(json, type, settings);
+        }
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) { Populate(json, objectToOverwrite); }
+        internal static void Populate(string json, object target)
+        {
+            if (string.IsNullOrEmpty(json) || target == null) return;
+            JsonConvert.PopulateObject(json, target, settings);
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public struct Scene
+    {
+        internal string sceneName;
+        internal int index;
+        internal bool valid;
+        public string name { get { return sceneName; } }
+        public int buildIndex { get { return index; } }
+        public string path { get { return valid ? "Assets/Scenes/" + sceneName + ".unity" : ""; } }
+        public bool isLoaded { get { return valid; } }
+        public int rootCount { get { int n = 0; foreach (var g in Engine.AllRoots) n++; return n; } }
+        public bool IsValid() { return valid; }
+        public GameObject[] GetRootGameObjects() { return new List<GameObject>(Engine.AllRoots).ToArray(); }
+        public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName && a.index == b.index && a.valid == b.valid; }
+        public static bool operator !=(Scene a, Scene b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
+        public override int GetHashCode() { return (sceneName ?? "").GetHashCode() ^ index; }
+    }
+
+    public static class SceneManager
+    {
+        internal class PendingLoad { public string name; public LoadSceneMode mode; public AsyncOperation op; }
+
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static readonly List<string> order = new List<string>();
+        static Scene active;
+        internal static PendingLoad pendingLoad;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        public static void RegisterBuilder(string name, Action build)
+        {
+            if (!builders.ContainsKey(name)) order.Add(name);
+            builders[name] = build;
+        }
+        internal static bool HasBuilder(string name) { return builders.ContainsKey(name); }
+
+        public static int sceneCount { get { return active.valid ? 1 : 0; } }
+        public static int sceneCountInBuildSettings { get { return order.Count; } }
+        public static Scene GetActiveScene() { return active; }
+        public static bool SetActiveScene(Scene scene) { return scene == active; }
+        public static Scene GetSceneAt(int index) { return active; }
+        public static Scene GetSceneByName(string name) { return active.sceneName == name ? active : new Scene(); }
+        public static Scene GetSceneByBuildIndex(int buildIndex) { return active.index == buildIndex ? active : new Scene(); }
+
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, mode); }
+        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
+
+        static string NameOf(int index) { return index >= 0 && index < order.Count ? order[index] : "#" + index; }
+
+        static AsyncOperation Queue(string name, LoadSceneMode mode)
+        {
+            if (name == null || !builders.ContainsKey(name))
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                return null;
+            }
+            var op = new AsyncOperation();
+            pendingLoad = new PendingLoad { name = name, mode = mode, op = op };
+            return op;
+        }
+
+        internal static void DoPendingLoad()
+        {
+            var load = pendingLoad;
+            if (load == null) return;
+            pendingLoad = null;
+            var old = active;
+            if (load.mode == LoadSceneMode.Single)
+            {
+                foreach (var g in new List<GameObject>(Engine.AllRoots)) if (!g.dontDestroy) Engine.DestroyNow(g);
+                if (old.valid && sceneUnloaded != null) sceneUnloaded(old);
+                active = new Scene { sceneName = load.name, index = order.IndexOf(load.name), valid = true };
+            }
+            var before = new HashSet<GameObject>(Engine.AllRoots);
+            Engine.BeginDefer();
+            try
+            {
+                try { builders[load.name](); }
+                catch (Exception e) { Engine.Report(e); }
+                foreach (var g in new List<GameObject>(Engine.AllRoots)) if (!before.Contains(g)) Engine.FillSerializedReferences(g);
+            }
+            finally { Engine.EndDefer(); }
+            Time.LevelLoaded();
+            load.op.Complete();
+            var scene = new Scene { sceneName = load.name, index = order.IndexOf(load.name), valid = true };
+            if (load.mode == LoadSceneMode.Single && activeSceneChanged != null) activeSceneChanged(old, active);
+            if (sceneLoaded != null) sceneLoaded(scene, load.mode);
+        }
+
+        internal static void ResetState() { active = new Scene(); pendingLoad = null; }
+    }
+}

@@ -106,6 +106,18 @@ namespace UnityEngine
             SceneManager.ResetState();
         }
 
+        internal static int IndexOfRef<T>(List<T> list, T item) where T : class
+        {
+            for (int i = 0; i < list.Count; i++) if (ReferenceEquals(list[i], item)) return i;
+            return -1;
+        }
+
+        internal static void RemoveRef<T>(List<T> list, T item) where T : class
+        {
+            int i = IndexOfRef(list, item);
+            if (i >= 0) list.RemoveAt(i);
+        }
+
         static void Guard(Action a)
         {
             try { a(); }
@@ -286,8 +298,8 @@ namespace UnityEngine
                     foreach (var c in x.components) { c.destroyed = true; if (c is MonoBehaviour) Forget((MonoBehaviour)c); }
                 }
                 var p = g.transformComponent.parentTransform;
-                if (p != null) p.children.Remove(g.transformComponent);
-                else roots.Remove(g);
+                if (p != null) RemoveRef(p.children, g.transformComponent);
+                else RemoveRef(roots, g);
                 Input.Forget(g);
                 return;
             }
@@ -303,7 +315,7 @@ namespace UnityEngine
                     Forget(mb);
                 }
                 comp.destroyed = true;
-                if (comp.go != null) comp.go.components.Remove(comp);
+                if (!ReferenceEquals(comp.go, null)) RemoveRef(comp.go.components, comp);
                 return;
             }
             CallLifecycle(obj, "OnDisable");

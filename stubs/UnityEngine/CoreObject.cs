@@ -41,9 +41,8 @@ namespace UnityEngine
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other)
         {
-            var o = other as Object;
-            if (other != null && o == null) return false;
-            return this == o;
+            if (other != null && !(other is Object)) return false;
+            return this == (Object)other;
         }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }

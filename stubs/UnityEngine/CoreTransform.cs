@@ -25,7 +25,7 @@ namespace UnityEngine
             foreach (var c in children) c.parentTransform = t;
             if (parentTransform != null)
             {
-                int i = parentTransform.children.IndexOf(this);
+                int i = Engine.IndexOfRef(parentTransform.children, this);
                 if (i >= 0) parentTransform.children[i] = t;
             }
             children = new List<Transform>();
@@ -119,8 +119,8 @@ namespace UnityEngine
             if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot parent a transform to its own child"); return; }
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             bool was = go.activeInHierarchy;
-            if (parentTransform != null) parentTransform.children.Remove(this);
-            else Engine.roots.Remove(go);
+            if (parentTransform != null) Engine.RemoveRef(parentTransform.children, this);
+            else Engine.RemoveRef(Engine.roots, go);
             bool wasDdol = root.go.dontDestroy;
             parentTransform = p;
             if (p != null) p.children.Add(this);
@@ -136,8 +136,8 @@ namespace UnityEngine
         }
         internal void SetParentRaw(Transform p)
         {
-            if (parentTransform != null) parentTransform.children.Remove(this);
-            else Engine.roots.Remove(go);
+            if (parentTransform != null) Engine.RemoveRef(parentTransform.children, this);
+            else Engine.RemoveRef(Engine.roots, go);
             parentTransform = p;
             if (p != null) p.children.Add(this);
             else Engine.roots.Add(go);
@@ -182,19 +182,19 @@ namespace UnityEngine
         public int GetSiblingIndex()
         {
             var s = Siblings();
-            if (s != null) return s.IndexOf(this);
-            return Engine.roots.IndexOf(go);
+            if (s != null) return Engine.IndexOfRef(s, this);
+            return Engine.IndexOfRef(Engine.roots, go);
         }
         public void SetSiblingIndex(int index)
         {
             var s = Siblings();
             if (s == null)
             {
-                Engine.roots.Remove(go);
+                Engine.RemoveRef(Engine.roots, go);
                 Engine.roots.Insert(Mathf.Clamp(index, 0, Engine.roots.Count), go);
                 return;
             }
-            s.Remove(this);
+            Engine.RemoveRef(s, this);
             s.Insert(Mathf.Clamp(index, 0, s.Count), this);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }

@@ -369,7 +369,10 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
-        public string text = "";
+        [SerializeField] string m_Text = "";
+
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+
         public Color color = Color.white;
         public int fontSize;
         public float characterSize = 1f;

@@ -226,6 +226,7 @@ namespace UnityEngine.UI
         public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
@@ -837,6 +838,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
@@ -945,6 +947,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour
     {
         public bool showMaskGraphic = true;
@@ -956,6 +959,7 @@ namespace UnityEngine.UI
         public virtual bool MaskEnabled() { return IsActive() && graphic != null; }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour
     {
         public Vector4 padding;
@@ -1032,6 +1036,7 @@ namespace UnityEngine.UI
 
     public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
     {
         [SerializeField] bool m_IgnoreLayout;
@@ -1093,6 +1098,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
@@ -1325,6 +1331,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
     {
         public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
@@ -1347,6 +1354,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class AspectRatioFitter : UIBehaviour
     {
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }

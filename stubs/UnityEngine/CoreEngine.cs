@@ -676,50 +676,73 @@ namespace UnityEngine
         }
 
         // ---- scene references ----
+        static List<Component> shared;
+
         public static void FillSerializedReferences(GameObject root)
         {
             if (root == null) return;
             BeginDefer();
-            try { FillTree(root, 0); }
-            finally { EndDefer(); }
+            var outer = shared;
+            try
+            {
+                if (outer == null)
+                {
+                    shared = new List<Component>();
+                    foreach (var g in AllObjects(true))
+                        if (!InPrefab(g)) foreach (var c in g.components) if (Shareable(c.GetType())) shared.Add(c);
+                }
+                FillTree(root, 0, InPrefab(root));
+            }
+            finally { shared = outer; EndDefer(); }
         }
 
-        static void FillTree(GameObject root, int depth)
+        static bool Shareable(Type t) { return typeof(MonoBehaviour).IsAssignableFrom(t) && !IsStubType(t) || t == typeof(Camera); }
+
+        static bool InPrefab(GameObject g)
+        {
+            for (var t = g.transformComponent; t != null; t = t.parentTransform) if (t.go.fillPrefab) return true;
+            return false;
+        }
+
+        static void FillTree(GameObject root, int depth, bool inPrefab)
         {
             foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-                if (!IsStubType(mb.GetType())) FillFields(mb, mb.go, depth, 0);
+                if (!IsStubType(mb.GetType())) FillFields(mb, mb.go, depth, 0, inPrefab);
         }
 
-        static void FillFields(object target, GameObject owner, int depth, int plainDepth)
+        static void FillFields(object target, GameObject owner, int depth, int plainDepth, bool inPrefab)
         {
+            var used = new List<object> { target };
             foreach (var f in SerializedFields(target.GetType()))
             {
                 if (IsStubType(f.DeclaringType)) continue;
                 object v = f.GetValue(target);
-                if (v != null) continue;
-                object made = MakeValue(f.FieldType, f.Name, owner, depth, plainDepth);
-                if (made != null) f.SetValue(target, made);
+                if (v != null) { used.Add(v); continue; }
+                object made = MakeValue(f.FieldType, f.Name, owner, depth, plainDepth, inPrefab, used);
+                if (made != null) { f.SetValue(target, made); used.Add(made); }
             }
         }
 
-        static object MakeValue(Type ft, string fieldName, GameObject owner, int depth, int plainDepth)
+        static object MakeValue(Type ft, string fieldName, GameObject owner, int depth, int plainDepth, bool inPrefab, List<object> used)
         {
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (ft == typeof(GameObject))
-            {
-                if (owner == null) return null;
-                var child = NewChild(owner, fieldName, prefab);
-                return child;
-            }
+            if (ft == typeof(GameObject)) return owner == null ? null : NewChild(owner, fieldName, prefab);
             if (typeof(Component).IsAssignableFrom(ft))
             {
-                if (owner == null || ft.IsAbstract || coreTypes.Contains(ft) || ft == typeof(Component)) return ft == typeof(Transform) && owner != null ? NewChild(owner, fieldName, prefab).transform : null;
+                if (owner == null) return null;
+                if (ft == typeof(Transform)) return NewChild(owner, fieldName, prefab).transform;
+                if (ft.IsAbstract || coreTypes.Contains(ft)) return null;
+                if (!prefab && shared != null && Shareable(ft))
+                    foreach (var c in shared)
+                        if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0) return inPrefab ? null : c;
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);
-                if (depth + 1 <= 2) FillTree(child, depth + 1);
+                bool childInPrefab = inPrefab || prefab;
+                if (!childInPrefab && shared != null && Shareable(ft)) shared.Add(comp);
+                if (depth + 1 <= 2) FillTree(child, depth + 1, childInPrefab);
                 return comp;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) return ft.IsAbstract ? null : LoadScriptable(ft);
@@ -733,16 +756,16 @@ namespace UnityEngine
             if (ft.IsClass && !ft.IsAbstract && plainDepth < 5 && IsSerializableType(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
             {
                 var inst = Activator.CreateInstance(ft);
-                FillFields(inst, owner, depth, plainDepth + 1);
+                FillFields(inst, owner, depth, plainDepth + 1, inPrefab);
                 return inst;
             }
             return null;
         }
 
-        static GameObject NewChild(GameObject owner, string name, bool inactive)
+        static GameObject NewChild(GameObject owner, string name, bool prefab)
         {
             var child = new GameObject(name);
-            if (inactive) child.active = false;
+            if (prefab) { child.active = false; child.fillPrefab = true; }
             child.transformComponent.SetParentRaw(owner.transformComponent);
             return child;
         }
@@ -760,7 +783,7 @@ namespace UnityEngine
                 try { JsonUtility.Populate(File.ReadAllText(file), so); }
                 catch (Exception e) { Debug.LogError("Could not read " + file + ": " + e.Message); }
             }
-            FillFields(so, null, 2, 0);
+            FillFields(so, null, 2, 0, false);
             return so;
         }
     }

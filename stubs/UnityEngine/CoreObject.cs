@@ -115,6 +115,7 @@ namespace UnityEngine
         internal Transform transformComponent;
         internal bool active = true;
         internal bool dontDestroy;
+        internal bool fillPrefab;
         public string tag = "Untagged";
         public int layer;
 

@@ -132,12 +132,12 @@ namespace UnityEngine
         }
 
         // ---- reflection calls ----
-        static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
         const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + args;
+            var key = (type, name, args);
             MethodInfo m;
             if (methodCache.TryGetValue(key, out m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
@@ -583,7 +583,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
             var g = new GameObject(src.objectName);
-            g.active = src.active;
+            g.active = src.active || (parent == null && src.fillPrefab);
             g.tag = src.tag; g.layer = src.layer; g.hideFlags = src.hideFlags;
             if (parent != null) g.transformComponent.SetParentRaw(parent);
             map[src] = g;
@@ -681,6 +681,11 @@ namespace UnityEngine
         public static void FillSerializedReferences(GameObject root)
         {
             if (root == null) return;
+            FillRoots(new List<GameObject> { root });
+        }
+
+        internal static void FillRoots(List<GameObject> newRoots)
+        {
             BeginDefer();
             var outer = shared;
             try
@@ -691,9 +696,16 @@ namespace UnityEngine
                     foreach (var g in AllObjects(true))
                         if (!InPrefab(g)) foreach (var c in g.components) if (Shareable(c.GetType())) shared.Add(c);
                 }
-                FillTree(root, 0, InPrefab(root));
+                foreach (var root in newRoots) if (!root.destroyed) FillTree(root, 0, InPrefab(root));
             }
             finally { shared = outer; EndDefer(); }
+        }
+
+        public static void MarkPrefab(GameObject template)
+        {
+            if (template == null) return;
+            template.SetActive(false);
+            template.fillPrefab = true;
         }
 
         static bool Shareable(Type t) { return typeof(MonoBehaviour).IsAssignableFrom(t) && !IsStubType(t) || t == typeof(Camera); }
@@ -741,7 +753,6 @@ namespace UnityEngine
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);
                 bool childInPrefab = inPrefab || prefab;
-                if (!childInPrefab && shared != null && Shareable(ft)) shared.Add(comp);
                 if (depth + 1 <= 2) FillTree(child, depth + 1, childInPrefab);
                 return comp;
             }

@@ -376,7 +376,7 @@ namespace UnityEngine.SceneManagement
             {
                 try { builders[load.name](); }
                 catch (Exception e) { Engine.Report(e); }
-                foreach (var g in new List<GameObject>(Engine.AllRoots)) if (!before.Contains(g)) Engine.FillSerializedReferences(g);
+                Engine.FillRoots(new List<GameObject>(Engine.AllRoots).FindAll(g => !before.Contains(g)));
             }
             finally { Engine.EndDefer(); }
             Time.LevelLoaded();

@@ -1,0 +1,744 @@
+// Stand-in for DOTween (DG.Tweening core): Tween, Tweener, Sequence, DOTween, Ease, LoopType; tweens run on the simulated clock (Engine.Tick).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public enum Ease
+    {
+        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
+        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc,
+        InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce,
+        Flash, InFlash, OutFlash, InOutFlash, INTERNAL_Zero, INTERNAL_Custom
+    }
+
+    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum PathType { Linear, CatmullRom, CubicBezier }
+    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum TweenType { Tweener, Sequence, Callback }
+    public enum AutoPlay { None, AutoPlaySequences, AutoPlayTweeners, All }
+
+    public delegate void TweenCallback();
+    public delegate void TweenCallback<in T>(T value);
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T pNewValue);
+    public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
+
+    public interface IDOTweenInit
+    {
+        IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity);
+    }
+
+    public abstract class Tween
+    {
+        public float timeScale = 1f;
+        public bool isBackwards;
+        public object id;
+        public string stringId;
+        public int intId = -1;
+        public object target;
+        public TweenCallback onPlay, onPause, onRewind, onUpdate, onStepComplete, onComplete, onKill, onStart;
+        public TweenCallback<int> onWaypointChange;
+
+        internal float delay;
+        internal float duration;
+        internal int loops = 1;
+        internal LoopType loopType = LoopType.Restart;
+        internal Ease easeType = DOTween.defaultEaseType;
+        internal AnimationCurveEase customEase;
+        internal float easeOvershootOrAmplitude = DOTween.defaultEaseOvershootOrAmplitude;
+        internal float easePeriod = DOTween.defaultEasePeriod;
+        internal bool isRelative;
+        internal bool autoKill = DOTween.defaultAutoKill;
+        internal bool isIndependentUpdate;
+        internal UpdateType updateType = UpdateType.Normal;
+        internal bool isSpeedBased;
+
+        internal bool active = true;
+        internal bool isPlaying = true;
+        internal bool isComplete;
+        internal bool started;
+        internal bool playedOnce;
+        internal float elapsed;
+        internal int completedLoops;
+        internal Sequence sequenceParent;
+        internal UnityEngine.Object owner;
+
+        internal float FullDuration { get { return loops < 0 ? float.PositiveInfinity : delay + duration * loops; } }
+
+        internal abstract void Startup();
+        internal abstract void Apply(int loopIndex, float easedT, float rawT);
+
+        internal bool Update(float dt)
+        {
+            if (!active || !isPlaying) return false;
+            if (!playedOnce)
+            {
+                playedOnce = true;
+                Fire(onPlay);
+                if (!active) return false;
+            }
+            Goto(elapsed + dt * timeScale, false);
+            return true;
+        }
+
+        internal void Goto(float newElapsed, bool fromParent)
+        {
+            if (!active) return;
+            if (newElapsed < 0f) newElapsed = 0f;
+            elapsed = newElapsed;
+            if (elapsed < delay)
+            {
+                if (started) ApplyAt(0, 0f);
+                return;
+            }
+            if (!started)
+            {
+                started = true;
+                Startup();
+                Fire(onStart);
+                if (!active) return;
+            }
+            float t = Math.Max(0f, elapsed - delay);
+            if (loops >= 0 && (duration <= 0f || t >= duration * loops))
+            {
+                if (!isComplete) FinishAllLoops();
+                return;
+            }
+            if (duration <= 0f)
+            {
+                ApplyAt(0, 1f);
+                Fire(onUpdate);
+                Fire(onStepComplete);
+                return;
+            }
+            int loopIndex = (int)(t / duration);
+            float pos = t - loopIndex * duration;
+            isComplete = false;
+            while (completedLoops < loopIndex && active)
+            {
+                ApplyAt(completedLoops, 1f);
+                completedLoops++;
+                Fire(onStepComplete);
+                if (this is Sequence) ((Sequence)this).OnLoopRestart();
+            }
+            if (completedLoops > loopIndex) completedLoops = loopIndex;
+            if (!active) return;
+            ApplyAt(loopIndex, pos / duration);
+            Fire(onUpdate);
+        }
+
+        private void FinishAllLoops()
+        {
+            int last = Math.Max(0, loops - 1);
+            while (completedLoops < last && active)
+            {
+                ApplyAt(completedLoops, 1f);
+                completedLoops++;
+                Fire(onStepComplete);
+                if (this is Sequence) ((Sequence)this).OnLoopRestart();
+            }
+            if (!active) return;
+            ApplyAt(last, 1f);
+            completedLoops = Math.Max(loops, 1);
+            isComplete = true;
+            Fire(onUpdate);
+            if (!active) return;
+            Fire(onStepComplete);
+            if (!active) return;
+            Fire(onComplete);
+            if (sequenceParent == null && autoKill && active) DOTween.KillTween(this, false);
+        }
+
+        internal void ApplyAt(int loopIndex, float rawT)
+        {
+            float t = rawT;
+            if (loopType == LoopType.Yoyo && (loopIndex % 2) == 1) t = 1f - t;
+            float e = EaseManager.Evaluate(this, t);
+            Apply(loopType == LoopType.Incremental ? loopIndex : 0, e, t);
+        }
+
+        internal void Fire(TweenCallback cb)
+        {
+            if (cb == null) return;
+            try { cb(); }
+            catch (Exception e)
+            {
+                Engine.Errors.Add(e);
+                Debug.LogException(e);
+            }
+        }
+
+        internal void CompleteNow(bool withCallbacks)
+        {
+            if (!active || loops < 0 || isComplete) return;
+            if (!started)
+            {
+                started = true;
+                Startup();
+                Fire(onStart);
+                if (!active) return;
+            }
+            elapsed = FullDuration;
+            FinishAllLoops();
+        }
+
+        internal virtual void ResetToStart()
+        {
+            elapsed = 0f;
+            completedLoops = 0;
+            isComplete = false;
+            if (started) ApplyAt(0, 0f);
+        }
+
+        internal bool IsOwnerGone()
+        {
+            if (!ReferenceEquals(owner, null) && owner == null) return true;
+            UnityEngine.Object o = target as UnityEngine.Object;
+            return !ReferenceEquals(o, null) && o == null;
+        }
+    }
+
+    public abstract class Tweener : Tween
+    {
+        internal abstract bool ChangeEnd(object newEnd, bool snapStartValue);
+    }
+
+    public class TweenerCore<T> : Tweener
+    {
+        public DOGetter<T> getter;
+        public DOSetter<T> setter;
+        public T startValue;
+        public T endValue;
+        public T changeValue;
+        internal Func<T, T, T> add;
+        internal Func<T, T, T> sub;
+        internal Func<T, float, T> scale;
+        internal Func<T, T, int, float, T> custom;
+        internal Action<TweenerCore<T>> onStartup;
+        internal bool hasStartValue;
+
+        internal override void Startup()
+        {
+            if (!hasStartValue) startValue = getter();
+            if (onStartup != null) onStartup(this);
+            if (isRelative && add != null) endValue = add(startValue, endValue);
+            if (sub != null) changeValue = sub(endValue, startValue);
+        }
+
+        internal override void Apply(int loopIndex, float easedT, float rawT)
+        {
+            T value;
+            if (custom != null) value = custom(startValue, endValue, loopIndex, easedT);
+            else
+            {
+                T baseValue = loopIndex > 0 ? add(startValue, scale(changeValue, loopIndex)) : startValue;
+                value = add(baseValue, scale(changeValue, easedT));
+            }
+            if (DOTween.useSafeMode)
+            {
+                try { setter(value); }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("DOTween: target or field is missing/null, tween killed: " + e.Message);
+                    DOTween.KillTween(this, false);
+                }
+            }
+            else setter(value);
+        }
+
+        internal override bool ChangeEnd(object newEnd, bool snapStartValue)
+        {
+            if (!(newEnd is T)) return false;
+            endValue = (T)newEnd;
+            if (started)
+            {
+                if (snapStartValue) startValue = getter();
+                if (sub != null) changeValue = sub(endValue, startValue);
+            }
+            return true;
+        }
+
+        public TweenerCore<T> ChangeEndValue(T newEndValue, bool snapStartValue = false) { ChangeEnd(newEndValue, snapStartValue); return this; }
+        public TweenerCore<T> ChangeStartValue(T newStartValue) { startValue = newStartValue; hasStartValue = true; if (started && sub != null) changeValue = sub(endValue, startValue); return this; }
+    }
+
+    public sealed class Sequence : Tween
+    {
+        private class Item
+        {
+            public float at;
+            public Tween tween;
+            public TweenCallback callback;
+            public bool fired;
+        }
+
+        private readonly List<Item> items = new List<Item>();
+        private float lastTweenInsertTime;
+        private float lastPos;
+
+        internal Sequence() { easeType = Ease.Linear; }
+
+        private void Recalc()
+        {
+            float d = 0f;
+            foreach (Item it in items)
+            {
+                float end = it.tween != null ? it.at + it.tween.FullDuration : it.at;
+                if (end > d) d = end;
+            }
+            duration = Math.Max(duration, d);
+        }
+
+        private bool CanAdd(Tween t)
+        {
+            if (started) { Debug.LogError("DOTween: a Sequence can't be changed after it has started"); return false; }
+            if (t == null || !t.active || t.sequenceParent != null || t.loops < 0)
+            {
+                Debug.LogError("DOTween: the tween can't be added to a Sequence (null, killed, nested already or infinitely looped)");
+                return false;
+            }
+            return true;
+        }
+
+        internal void Add(float at, Tween t)
+        {
+            if (!CanAdd(t)) return;
+            DOTween.Detach(t);
+            t.sequenceParent = this;
+            t.isPlaying = true;
+            t.autoKill = false;
+            items.Add(new Item { at = at, tween = t });
+            lastTweenInsertTime = at;
+            Recalc();
+        }
+
+        internal void AddCallback(float at, TweenCallback cb)
+        {
+            if (started) return;
+            items.Add(new Item { at = at, callback = cb });
+            Recalc();
+        }
+
+        internal void ShiftAll(float amount)
+        {
+            foreach (Item it in items) it.at += amount;
+            duration += amount;
+            lastTweenInsertTime += amount;
+        }
+
+        internal float Duration_ { get { return duration; } set { duration = value; } }
+        internal float LastInsert { get { return lastTweenInsertTime; } }
+
+        internal override void Startup() { lastPos = -1f; }
+
+        internal void OnLoopRestart()
+        {
+            for (int i = items.Count - 1; i >= 0; i--)
+            {
+                Item it = items[i];
+                it.fired = false;
+                if (it.tween != null && it.tween.started) it.tween.ResetToStart();
+            }
+            lastPos = -1f;
+        }
+
+        internal override void Apply(int loopIndex, float easedT, float rawT)
+        {
+            float pos = easedT * duration;
+            if (pos < lastPos)
+            {
+                for (int i = items.Count - 1; i >= 0; i--)
+                {
+                    Item it = items[i];
+                    if (it.at > pos) it.fired = false;
+                    if (it.tween != null && it.tween.started && it.at + it.tween.FullDuration > pos)
+                        it.tween.Goto(Math.Max(0f, pos - it.at), true);
+                }
+                lastPos = pos;
+                return;
+            }
+            foreach (Item it in items.OrderBy(x => x.at))
+            {
+                if (!active) return;
+                if (it.callback != null)
+                {
+                    if (!it.fired && pos >= it.at) { it.fired = true; Fire(it.callback); }
+                    continue;
+                }
+                if (pos >= it.at && it.tween.active)
+                {
+                    if (it.tween.isComplete && pos - it.at >= it.tween.FullDuration) continue;
+                    if (!it.tween.playedOnce) { it.tween.playedOnce = true; it.tween.Fire(it.tween.onPlay); }
+                    it.tween.Goto(pos - it.at, true);
+                }
+            }
+            lastPos = pos;
+        }
+
+        internal override void ResetToStart()
+        {
+            base.ResetToStart();
+            OnLoopRestart();
+        }
+
+        internal void KillChildren()
+        {
+            foreach (Item it in items)
+            {
+                if (it.tween != null && it.tween.active)
+                {
+                    it.tween.active = false;
+                    it.tween.Fire(it.tween.onKill);
+                }
+            }
+        }
+
+        internal IEnumerable<Tween> Children { get { return items.Where(i => i.tween != null).Select(i => i.tween); } }
+    }
+
+    internal class AnimationCurveEase
+    {
+        public Func<float, float> evaluate;
+    }
+
+    internal class DOTweenInitResult : IDOTweenInit
+    {
+        public IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity)
+        {
+            DOTween.tweenersCapacity = tweenersCapacity;
+            DOTween.sequencesCapacity = sequencesCapacity;
+            return this;
+        }
+    }
+
+    public class DOTween
+    {
+        public static readonly string Version = "1.2.000-standin";
+        public static bool useSafeMode = true;
+        public static bool showUnityEditorReport;
+        public static float timeScale = 1f;
+        public static bool useSmoothDeltaTime;
+        public static LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly;
+        public static bool drawGizmos = true;
+        public static UpdateType defaultUpdateType = UpdateType.Normal;
+        public static bool defaultTimeScaleIndependent;
+        public static AutoPlay defaultAutoPlay = AutoPlay.All;
+        public static bool defaultAutoKill = true;
+        public static LoopType defaultLoopType = LoopType.Restart;
+        public static bool defaultRecyclable;
+        public static Ease defaultEaseType = Ease.OutQuad;
+        public static float defaultEaseOvershootOrAmplitude = 1.70158f;
+        public static float defaultEasePeriod;
+        internal static int tweenersCapacity = 200;
+        internal static int sequencesCapacity = 50;
+        internal static bool initialized;
+
+        private static readonly List<Tween> tweens = new List<Tween>();
+        private static readonly Func<bool> busyCheck = IsBusy;
+
+        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+        {
+            initialized = true;
+            if (recycleAllByDefault.HasValue) defaultRecyclable = recycleAllByDefault.Value;
+            if (useSafeMode.HasValue) DOTween.useSafeMode = useSafeMode.Value;
+            if (logBehaviour.HasValue) DOTween.logBehaviour = logBehaviour.Value;
+            Hook();
+            return new DOTweenInitResult();
+        }
+
+        public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
+        {
+            DOTween.tweenersCapacity = tweenersCapacity;
+            DOTween.sequencesCapacity = sequencesCapacity;
+        }
+
+        private static void Hook()
+        {
+            Engine.Tick -= OnTick;
+            Engine.Tick += OnTick;
+            if (!Engine.BusyChecks.Contains(busyCheck)) Engine.BusyChecks.Add(busyCheck);
+        }
+
+        internal static T Register<T>(T t) where T : Tween
+        {
+            initialized = true;
+            Hook();
+            if (defaultTimeScaleIndependent) t.isIndependentUpdate = true;
+            t.loopType = defaultLoopType;
+            if (defaultAutoPlay == AutoPlay.None || (defaultAutoPlay == AutoPlay.AutoPlaySequences && !(t is Sequence)) || (defaultAutoPlay == AutoPlay.AutoPlayTweeners && t is Sequence))
+                t.isPlaying = false;
+            tweens.Add(t);
+            return t;
+        }
+
+        internal static void Detach(Tween t) { tweens.Remove(t); }
+
+        private static bool IsBusy()
+        {
+            foreach (Tween t in tweens)
+            {
+                if (t.active && t.isPlaying && t.loops >= 0 && !t.isComplete && !t.IsOwnerGone()) return true;
+            }
+            return false;
+        }
+
+        private static void OnTick()
+        {
+            if (tweens.Count == 0) return;
+            float dt = Time.deltaTime * timeScale;
+            float udt = Time.unscaledDeltaTime * timeScale;
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (!t.active) { tweens.Remove(t); continue; }
+                if (t.IsOwnerGone()) { KillTween(t, false); continue; }
+                if (t.updateType == UpdateType.Manual) continue;
+                t.Update(t.isIndependentUpdate ? udt : dt);
+            }
+            tweens.RemoveAll(x => !x.active);
+        }
+
+        internal static void KillTween(Tween t, bool complete)
+        {
+            if (t == null || !t.active) return;
+            if (t.sequenceParent != null) return;
+            if (complete) t.CompleteNow(true);
+            if (!t.active) return;
+            t.active = false;
+            t.isPlaying = false;
+            tweens.Remove(t);
+            Sequence s = t as Sequence;
+            if (s != null) s.KillChildren();
+            t.Fire(t.onKill);
+        }
+
+        private static bool Matches(Tween t, object targetOrId)
+        {
+            if (targetOrId == null) return false;
+            if (t.target != null && (ReferenceEquals(t.target, targetOrId) || t.target.Equals(targetOrId))) return true;
+            if (t.id != null && (ReferenceEquals(t.id, targetOrId) || t.id.Equals(targetOrId))) return true;
+            if (t.stringId != null && targetOrId is string && t.stringId == (string)targetOrId) return true;
+            if (t.intId != -1 && targetOrId is int && t.intId == (int)targetOrId) return true;
+            return false;
+        }
+
+        private static List<Tween> Filter(object targetOrId)
+        {
+            return tweens.Where(t => t.active && Matches(t, targetOrId)).ToList();
+        }
+
+        public static Sequence Sequence() { return Register(new Sequence()); }
+
+        public static Sequence Sequence(object target) { Sequence s = Sequence(); s.target = target; return s; }
+
+        public static TweenerCore<float> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+        {
+            return TweenFactory.Float(getter, setter, endValue, duration);
+        }
+
+        public static TweenerCore<int> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
+        {
+            TweenerCore<int> t = new TweenerCore<int>();
+            t.getter = getter; t.setter = setter; t.endValue = endValue; t.duration = duration;
+            t.add = (a, b) => a + b; t.sub = (a, b) => a - b; t.scale = (a, f) => (int)Math.Round(a * f);
+            t.owner = setter.Target as UnityEngine.Object;
+            return Register(t);
+        }
+
+        public static TweenerCore<Vector2> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
+        {
+            TweenerCore<Vector2> t = new TweenerCore<Vector2>();
+            t.getter = getter; t.setter = setter; t.endValue = endValue; t.duration = duration;
+            t.add = (a, b) => a + b; t.sub = (a, b) => a - b; t.scale = (a, f) => a * f;
+            t.owner = setter.Target as UnityEngine.Object;
+            return Register(t);
+        }
+
+        public static TweenerCore<Vector3> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
+        {
+            return TweenFactory.Vector(getter, setter, endValue, duration);
+        }
+
+        public static TweenerCore<Color> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
+        {
+            return TweenFactory.Colour(getter, setter, endValue, duration);
+        }
+
+        public static TweenerCore<float> To(DOSetter<float> setter, float startValue, float endValue, float duration)
+        {
+            float v = startValue;
+            TweenerCore<float> t = TweenFactory.Float(() => v, x => { v = x; setter(x); }, endValue, duration);
+            t.owner = setter.Target as UnityEngine.Object;
+            return t;
+        }
+
+        public static TweenerCore<float> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
+        {
+            return TweenFactory.Alpha(getter, setter, endValue, duration);
+        }
+
+        public static Tweener Punch(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 direction, float duration, int vibrato = 10, float elasticity = 1f)
+        {
+            return TweenFactory.Punch(getter, setter, direction, duration, vibrato, elasticity);
+        }
+
+        public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
+        {
+            return TweenFactory.Shake(getter, setter, duration, strength, vibrato, randomness, fadeOut);
+        }
+
+        public static int Kill(object targetOrId, bool complete = false)
+        {
+            List<Tween> found = Filter(targetOrId);
+            foreach (Tween t in found) KillTween(t, complete);
+            return found.Count;
+        }
+
+        public static int KillAll(bool complete = false)
+        {
+            List<Tween> all = tweens.Where(t => t.active).ToList();
+            foreach (Tween t in all) KillTween(t, complete);
+            return all.Count;
+        }
+
+        public static int KillAll(bool complete, params object[] idsOrTargetsToExclude)
+        {
+            List<Tween> all = tweens.Where(t => t.active && !(idsOrTargetsToExclude ?? new object[0]).Any(x => Matches(t, x))).ToList();
+            foreach (Tween t in all) KillTween(t, complete);
+            return all.Count;
+        }
+
+        public static int Complete(object targetOrId, bool withCallbacks = false)
+        {
+            List<Tween> found = Filter(targetOrId);
+            foreach (Tween t in found) t.CompleteNow(withCallbacks);
+            return found.Count;
+        }
+
+        public static int CompleteAll(bool withCallbacks = false)
+        {
+            List<Tween> all = tweens.Where(t => t.active).ToList();
+            foreach (Tween t in all) t.CompleteNow(withCallbacks);
+            return all.Count;
+        }
+
+        public static int Play(object targetOrId)
+        {
+            List<Tween> found = Filter(targetOrId).Where(t => !t.isPlaying && !t.isComplete).ToList();
+            foreach (Tween t in found) t.isPlaying = true;
+            return found.Count;
+        }
+
+        public static int PlayAll()
+        {
+            List<Tween> found = tweens.Where(t => t.active && !t.isPlaying && !t.isComplete).ToList();
+            foreach (Tween t in found) t.isPlaying = true;
+            return found.Count;
+        }
+
+        public static int Pause(object targetOrId)
+        {
+            List<Tween> found = Filter(targetOrId).Where(t => t.isPlaying).ToList();
+            foreach (Tween t in found) { t.isPlaying = false; t.Fire(t.onPause); }
+            return found.Count;
+        }
+
+        public static int PauseAll()
+        {
+            List<Tween> found = tweens.Where(t => t.active && t.isPlaying).ToList();
+            foreach (Tween t in found) { t.isPlaying = false; t.Fire(t.onPause); }
+            return found.Count;
+        }
+
+        public static int TogglePause(object targetOrId)
+        {
+            List<Tween> found = Filter(targetOrId);
+            foreach (Tween t in found) t.isPlaying = !t.isPlaying;
+            return found.Count;
+        }
+
+        public static int Restart(object targetOrId, bool includeDelay = true, float changeDelayTo = -1f)
+        {
+            List<Tween> found = Filter(targetOrId);
+            foreach (Tween t in found)
+            {
+                if (changeDelayTo >= 0f) t.delay = changeDelayTo;
+                TweenExtensions.RestartTween(t, includeDelay);
+            }
+            return found.Count;
+        }
+
+        public static int RestartAll(bool includeDelay = true)
+        {
+            List<Tween> all = tweens.Where(t => t.active).ToList();
+            foreach (Tween t in all) TweenExtensions.RestartTween(t, includeDelay);
+            return all.Count;
+        }
+
+        public static int Rewind(object targetOrId, bool includeDelay = true)
+        {
+            List<Tween> found = Filter(targetOrId);
+            foreach (Tween t in found) TweenExtensions.RewindTween(t, includeDelay);
+            return found.Count;
+        }
+
+        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
+        {
+            return Filter(targetOrId).Any(t => !t.isComplete && (!alsoCheckIfIsPlaying || t.isPlaying));
+        }
+
+        public static int TotalPlayingTweens() { return tweens.Count(t => t.active && t.isPlaying); }
+
+        public static List<Tween> PlayingTweens() { List<Tween> l = tweens.Where(t => t.active && t.isPlaying).ToList(); return l.Count > 0 ? l : null; }
+
+        public static List<Tween> PausedTweens() { List<Tween> l = tweens.Where(t => t.active && !t.isPlaying).ToList(); return l.Count > 0 ? l : null; }
+
+        public static List<Tween> TweensById(object id, bool playingOnly = false)
+        {
+            List<Tween> l = tweens.Where(t => t.active && t.id != null && t.id.Equals(id) && (!playingOnly || t.isPlaying)).ToList();
+            return l.Count > 0 ? l : null;
+        }
+
+        public static List<Tween> TweensByTarget(object target, bool playingOnly = false)
+        {
+            List<Tween> l = tweens.Where(t => t.active && t.target != null && t.target.Equals(target) && (!playingOnly || t.isPlaying)).ToList();
+            return l.Count > 0 ? l : null;
+        }
+
+        public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
+        {
+            foreach (Tween t in tweens.ToArray())
+            {
+                if (t.active && t.updateType == UpdateType.Manual) t.Update(t.isIndependentUpdate ? unscaledDeltaTime : deltaTime);
+            }
+            tweens.RemoveAll(x => !x.active);
+        }
+
+        public static void Clear(bool destroy = false)
+        {
+            foreach (Tween t in tweens.ToArray())
+            {
+                t.active = false;
+                t.isPlaying = false;
+            }
+            tweens.Clear();
+            if (destroy)
+            {
+                initialized = false;
+                Engine.Tick -= OnTick;
+                Engine.BusyChecks.Remove(busyCheck);
+            }
+        }
+
+        public static void ClearCachedTweens() { }
+
+        public static int Validate() { return tweens.RemoveAll(t => !t.active || t.IsOwnerGone()); }
+    }
+}

@@ -366,6 +366,44 @@ public static class PhotonNetwork
         });
     }
 
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data = null)
+    {
+        if (!connectedAndReady && !offlineMode)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + state);
+            return null;
+        }
+        GameObject prefab = Resources.Load<GameObject>(prefabName);
+        if (prefab == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
+            return null;
+        }
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        foreach (PhotonView view in go.GetComponentsInChildren<PhotonView>(true))
+        {
+            view.viewID = 0;
+            view.ownerId = localPlayer.ID;
+            view.instantiationData = data;
+        }
+        return go;
+    }
+
+    public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
+    {
+        return Instantiate(prefabName, position, rotation, group, data);
+    }
+
+    public static void Destroy(GameObject targetGo)
+    {
+        if (targetGo != null) UnityEngine.Object.Destroy(targetGo);
+    }
+
+    public static void Destroy(PhotonView targetView)
+    {
+        if (targetView != null) UnityEngine.Object.Destroy(targetView.gameObject);
+    }
+
     public static RoomInfo[] GetRoomList()
     {
         return serverRooms.Values.Where(r => r.visible && r.players.Count > 0).Cast<RoomInfo>().ToArray();

@@ -100,6 +100,9 @@ namespace UnityEngine
             lock (posted) posted.Clear();
             deferDepth = 0;
             hover = null; pressed = null;
+            shared = null;
+            Application.OpenedUrls.Clear();
+            Application.ResetQuit();
             Time.ResetClock();
             Input.ResetState();
             PlayerPrefs.ClearCache();
@@ -552,6 +555,7 @@ namespace UnityEngine
                 CopyFields(original, copy, map, 0);
                 copy.objectName = original.objectName + "(Clone)";
                 copy.hideFlags = original.hideFlags;
+                if (copy is ScriptableObject) { CallLifecycle(copy, "Awake"); CallLifecycle(copy, "OnEnable"); }
                 return copy;
             }
             BeginDefer();

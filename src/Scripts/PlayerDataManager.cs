@@ -396,7 +396,7 @@ public partial class PlayerDataManager : MonoBehaviour
                             break;
                         case EventPrizeType.IndividualCard:
                             string cardId = result[i].prizeValue.Remove(result[i].prizeValue.Length - 1, 1).Remove(0, 1);
-                            Card card = cardCollection.GetCard(cardId);
+                            RawCardScript card = cardCollection.GetCard(cardId);
                             
                             ownedCardsCollection.AddCard(card, true);
                             break;
@@ -552,44 +552,6 @@ public partial class PlayerDataManager : MonoBehaviour
             updatedData.Add("CurrentPlayingEvent", currentlySelectedEvent.eventMainData.UniqueId);
             UpdateOnlineUserData(updatedData, null);
         }
-    }
-
-    private IEnumerator UpdateOnlineUserDataQueue(Dictionary<string, string> values, List<string> keysToRemove)
-    {
-        while (uploadingDataFlag)
-        {
-            yield return new WaitForSeconds(0.2f);
-        }
-
-        uploadingDataFlag = true;
-
-        UpdateUserDataRequest request = new UpdateUserDataRequest();
-        request.Data = values;
-
-        PlayFabClientAPI.UpdateUserData(request, response =>
-        {
-            if (keysToRemove == null)
-            {
-                uploadingDataFlag = false;
-            }
-            else
-            {
-                request = new UpdateUserDataRequest();
-                Debug.LogWarning("UpdateOnlineUserDataQueue removing keys. 0: " + keysToRemove[0]);
-                request.KeysToRemove = keysToRemove;
-
-                PlayFabClientAPI.UpdateUserData(request, secondResponse =>
-                {
-                    uploadingDataFlag = false;
-                }, error =>
-                {
-                    uploadingDataFlag = false;
-                });
-            }
-        }, error =>
-        {
-            uploadingDataFlag = false;
-        });
     }
 
     public void AddIngameNotification(IngameNotification notification)

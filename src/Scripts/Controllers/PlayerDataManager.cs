@@ -647,6 +647,7 @@ public partial class PlayerDataManager : MonoBehaviour
 			PlayFabClientAPI.UpdateUserData(request,
 				result =>
 				{
+					if (fullUserInfo == null || fullUserInfo.InfoResultPayload == null || fullUserInfo.InfoResultPayload.UserData == null) return;
 					foreach (var key in values.Keys)
 					{
 						if (!fullUserInfo.InfoResultPayload.UserData.ContainsKey(key))

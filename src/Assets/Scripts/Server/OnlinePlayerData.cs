@@ -206,9 +206,11 @@ public class OnlineMineData
 public class InAppPurchaseData
 {
 	public string productId { get; set; }
-	public int purchaseState { get; set; }
+	public EPurchaseState purchaseState { get; set; }
 	public string platform { get; set; }
 	public string transactionIdentifier { get; set; }
+
+	public enum EPurchaseState { Processing = 0, Purchased = 1, ValidationSuccessful = 2, Consumed = 4 }
 
 	public enum PurchaseState 
 	{

@@ -739,7 +739,6 @@ public partial class PlayerDataManager : MonoBehaviour
             Debug.LogError("SavePlayerData method not implemented for WebPlayer");
             return;
         }
-        BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Open(Application.persistentDataPath + "/PlayerDecks" + dataVersion + ".dat", FileMode.Create);
         List<CustomDeckData> savedDecks = new List<CustomDeckData>();
         if (customDecks != null)
@@ -837,14 +836,13 @@ public partial class PlayerDataManager : MonoBehaviour
         data.tutorialCompletedFlag = tutorialCompletedFlag;
         data.tutorialStageIndex = tutorialStageIndex;
 
-        bf.Serialize(file, data);
+        WriteJsonFile(file, data);
         file.Close();
         SaveAdditionalData();
     }
 
     void SaveAdditionalData()
     {
-        BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Open(Application.persistentDataPath + "/PlayerAdditionalData" + dataVersion + ".dat", FileMode.Create);
         PlayerAdditionalData data = new PlayerAdditionalData();
         data.mainMenuTipSeenFlag = mainMenuTipSeenFlag; //bool
@@ -858,7 +856,7 @@ public partial class PlayerDataManager : MonoBehaviour
         data.isGuestAccount = isGuestAccount;
         data.ratedGameFlag = ratedGameFlag;
 
-        bf.Serialize(file, data);
+        WriteJsonFile(file, data);
         file.Close();
     }
 }

@@ -9,11 +9,6 @@ public class RebalancedCardDisplay : BasicCardScript
     public TextMeshPro changesText;
     public List<BalanceChangeType> displayedChanges = new List<BalanceChangeType>();
 
-    public void SetRawCardData(RawCardScript card, CardSprites cardSprites)
-    {
-        SetRawCardData(card, cardSprites, 0);
-    }
-
     public void DisplayChanges(List<BalanceChangeType> changes)
     {
         displayedChanges = changes == null ? new List<BalanceChangeType>() : new List<BalanceChangeType>(changes);

@@ -16,7 +16,7 @@ public class IngameNotification {
 	public EType notificationType{ get; private set; }
 	public object 	data{ get; private set; }
 	public int		userData { get; private set; }
-	public IngameNotification (EType type, object notificationData, int notificationUserData = 0) {
+	public IngameNotification (EType type, object notificationData = null, int notificationUserData = 0) {
 		notificationType = type;
 		data = notificationData;
 		userData = notificationUserData;

@@ -9,7 +9,7 @@ public class Shade : MonoBehaviour
 
     private Tweener currentTween;
 
-    public void SwitchShade(bool switchOn, bool useAnim)
+    public void SwitchShade(bool switchOn = false, bool useAnim = true)
     {
         SwitchShade(switchOn, useAnim, defaultTimeToSwitch);
     }
@@ -30,7 +30,7 @@ public class Shade : MonoBehaviour
         SwitchShade(true, false, 0, 1.0f);
     }
 
-    public void SwitchBlackAnim(bool switchOn)
+    public void SwitchBlackAnim(bool switchOn = true)
     {
         SwitchShade(switchOn, true, defaultTimeToSwitch, 1.0f);
     }

@@ -13,7 +13,7 @@ public class BuyButtonScript : ClickButtonNavigationSwitchable
         SupportMethods.SetSpriteAlpha(blinkLight, 0);
     }
 
-    public void SetPriceText(string moneyPrice, bool showGemIcon)
+    public void SetPriceText(string moneyPrice, bool showGemIcon = false)
     {
         priceText.text = moneyPrice;
         gemIcon.SetActive(showGemIcon);

@@ -602,10 +602,7 @@ public partial class PlayerDataManager : MonoBehaviour
 
     private IEnumerator AddHeroList(List<CardArmy> missingWarlords, BlockingOverlay overlay)
     {
-        overlay.StartSpinning(clickThroughOnFinish: true,
-                              targetShowWithAnimation: true,
-                              matchTargetGameObject: true,
-                              message: null);
+        overlay.StartSpinning(true, true, false);
 
 
         int index = 0;

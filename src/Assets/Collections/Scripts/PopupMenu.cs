@@ -33,7 +33,7 @@ public class PopupMenu : MonoBehaviour
         }
     }
 
-	public IEnumerator OpenPopup(float timeToOpen, bool specialPrizeSound = false)
+	public IEnumerator OpenPopup(float timeToOpen = 0.3f, bool specialPrizeSound = false)
     {
         this.gameObject.SetActive(true);
         this.lastOrderWasOpen = true;
@@ -137,7 +137,7 @@ public class PopupMenu : MonoBehaviour
         }
     }
     
-	public IEnumerator ClosePopup(float timeToClose)
+	public IEnumerator ClosePopup(float timeToClose = 0.3f)
     {
         this.lastOrderWasOpen = false;
         this._isOpen = false;

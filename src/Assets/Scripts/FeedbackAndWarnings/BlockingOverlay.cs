@@ -49,7 +49,7 @@ public class BlockingOverlay : MonoBehaviour
         spinningIcon.transform.localScale = spinningIcon.transform.localScale * (1f + 0.15f * GameStaticData.aspectAdjustNorm);
     }
 
-    public void StartSpinning (bool blockScreen, bool showShade, bool autoStopTimer, Action onTimeout = null)
+    public void StartSpinning (bool blockScreen = true, bool showShade = false, bool autoStopTimer = false, Action onTimeout = null, bool instant = false)
     {
         timeoutCallback = onTimeout;
         spinningIcon.transform.rotation = Quaternion.identity; // fix for bug of aligning incorrect axis at destroy

@@ -381,7 +381,7 @@ public class FullOwnedCardCollection
 		this.ownedCards = cards;
 	}
 	
-	public void AddCard(RawCardScript card, bool newCard)
+	public void AddCard(RawCardScript card, bool newCard = false)
 	{
 		if(card == null)
 		{

@@ -19,7 +19,7 @@ public class StartDungeonButton : ClickButtonNavigationSwitchable
 		setupDone = true;
 	}
 
-	public void SetPriceText (string priceString, bool tournamentReentry) {
+	public void SetPriceText (string priceString, bool tournamentReentry = false) {
 		if (!setupDone) {
 			BasicSetup ();
 		}
@@ -43,7 +43,7 @@ public class StartDungeonButton : ClickButtonNavigationSwitchable
 		}
 	}
 
-	public override void SetElementAlpha (float targetAlpha, float fadeTime) {
+	public override void SetElementAlpha (float targetAlpha, float fadeTime = 0f) {
 		if (inactiveSprite != null) {
 			if (fadeTime > 0f) {
 				inactiveSprite.DOFade (targetAlpha, fadeTime);

@@ -475,7 +475,7 @@ public partial class PlayerDataManager : MonoBehaviour
 	public List<String> pendingFriendRequests = new List<String>();
 	private List<String> pendingFriendResponses = new List<String>();
 	private List<String> friendsRequestsSent = new List<string>();
-	public List<FriendInfo> friends = new List<FriendInfo>();
+	public List<PlayFab.ClientModels.FriendInfo> friends = new List<PlayFab.ClientModels.FriendInfo>();
 	private Dictionary<string, UserAccountInfo> pendingFriendRequestsUserInfos = new Dictionary<string, UserAccountInfo>();
 
 	// Use this for initialization

@@ -370,7 +370,7 @@ public partial class PlayerDataManager : MonoBehaviour {
     }
 
     //Dirty, but allows us to avoid an useless request
-    FriendInfo friendInfo = friends.Find(x => x.Username.ToLower() == user.ToLower());
+    PlayFab.ClientModels.FriendInfo friendInfo = friends.Find(x => x.Username.ToLower() == user.ToLower());
     if (friendInfo != null) {
       callback(PlayFabErrorCode.UsersAlreadyFriends);
       return;
@@ -484,7 +484,7 @@ public partial class PlayerDataManager : MonoBehaviour {
     }, null);
   }
 
-  public void GetFriends(Action<List<FriendInfo>> callback) {
+  public void GetFriends(Action<List<PlayFab.ClientModels.FriendInfo>> callback) {
     var request = new GetFriendsListRequest();
     PlayFabClientAPI.GetFriendsList(request, result => {
       friends = result.Friends;

@@ -507,7 +507,16 @@ namespace UnityEngine
         {
             var cam = Camera.main;
             Vector3 world = cam != null ? cam.ScreenToWorldPoint(Input.mousePosition) : Input.mousePosition;
-            Collider2D hit = Physics2D.TopmostAt(world);
+            Collider2D hit;
+            var target = Input.pointerTarget;
+            if (!ReferenceEquals(target, null))
+            {
+                hit = null;
+                if (!target.destroyed && target.activeInHierarchy)
+                    foreach (var c in target.components)
+                        if (c is Collider2D && ((Collider2D)c).enabledFlag) { hit = (Collider2D)c; break; }
+            }
+            else hit = Physics2D.TopmostAt(world);
             if (hit != hover)
             {
                 if (hover != null) SendMouse(hover, "OnMouseExit");
@@ -751,11 +760,19 @@ namespace UnityEngine
                 if (owner == null) return null;
                 if (ft == typeof(Transform)) return NewChild(owner, fieldName, prefab).transform;
                 if (ft.IsAbstract || coreTypes.Contains(ft)) return null;
+                if (typeof(Collider2D).IsAssignableFrom(ft) && !prefab)
+                {
+                    var own = owner.GetComponent(ft);
+                    if (own != null && used.IndexOf(own) < 0) return own;
+                    if (owner.GetComponent<Collider2D>() == null)
+                        foreach (var c in owner.components) if (c is MonoBehaviour && HasMouseHandler(c.GetType())) return owner.AddComponent(ft);
+                }
                 if (!prefab && shared != null && Shareable(ft))
                     foreach (var c in shared)
                         if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0) return inPrefab ? null : c;
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);
+                if (child.GetComponent<Collider2D>() == null && HasMouseHandler(ft)) child.AddComponent<BoxCollider2D>();
                 bool childInPrefab = inPrefab || prefab;
                 if (depth + 1 <= 2) FillTree(child, depth + 1, childInPrefab);
                 return comp;
@@ -775,6 +792,13 @@ namespace UnityEngine
                 return inst;
             }
             return null;
+        }
+
+        static bool HasMouseHandler(Type t)
+        {
+            foreach (var n in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton", "OnMouseDrag", "OnMouseEnter", "OnMouseExit", "OnMouseOver" })
+                if (FindMethod(t, n, 0) != null) return true;
+            return false;
         }
 
         static GameObject NewChild(GameObject owner, string name, bool prefab)

@@ -95,6 +95,8 @@ namespace UnityEngine
             }
         }
 
+        public static GameObject pointerTarget { get; private set; }
+        public static void SetPointerTarget(GameObject target) { pointerTarget = target; }
         public static void SetMousePosition(Vector3 position) { mouse = position; }
         public static void PressMouse(int button) { if (button >= 0 && button < 3) pendingDown[button] = true; }
         public static void ReleaseMouse(int button) { if (button >= 0 && button < 3) pendingUp[button] = true; }
@@ -130,6 +132,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             mouse = Vector3.zero;
+            pointerTarget = null;
             for (int b = 0; b < 3; b++) { held[b] = down[b] = up[b] = pendingDown[b] = pendingUp[b] = false; }
             keysPending.Clear(); keysDown.Clear(); keysUp.Clear();
         }

@@ -124,6 +124,21 @@ public class BattleAction{
 	public int turnHappened;
 
 	public bool killedByPoisonFlag;
+
+	public int actionValue;
+	public AnimInfo animInfo;
+	public CardEffect cardEffect;
+	public DamageInfo damageInfo;
+	public HealInfo healInfo;
+	public HandEffect handEffect;
+	public ManaBuff manaBuff;
+	public System.Collections.Generic.List<CardScript> multiTargetCard;
+	public RawCardScript newCardData;
+	public PlayerAction playerAction;
+	public Transform startParent;
+	public Transform endParent;
+	public Vector2 startPosition;
+	public bool waitForAnim;
 }
 
 

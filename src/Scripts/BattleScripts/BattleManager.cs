@@ -12,49 +12,6 @@ using UnityEngine.UI;
 
 public partial class BattleManager : MonoBehaviour
 {
-	public ScenarioVariables scenarioVariables { get; }
-	public bool playerGoesFirst { get; set; }
-	public bool firstPlayerInPvProom { get; set; }
-
-	public VarsGlobal globalVars;
-	public CameraShake camShake;
-	public FadingAudioSource bgAudioSource; 
-	public Shade shade;
-	public PlayerManager playerManager;
-	public PlayerManager enemyManager;
-	public PlayerHand playerHand;
-	public PlayerHand enemyHand;
-	public MinionManager playerMinionManager;
-	public MinionManager enemyMinionManager;
-	public BattleCardDisplay cardToDisplay;
-	public SpriteRenderer battleBg;
-	public TextMeshPro mulliganButton;
-	public TextMeshPro mulliganText;
-	public GameObject playerPrebattle;
-	public EnemyPrebattleScript enemyPrebattle;
-	public GameObject rightHUD;
-	public GameObject leftHUD;
-	public PopupMenu disconnectPopup;
-	public TextMeshPro disconnectText;
-	public TextMeshPro disconnectTimerText;
-	public GameObject cardPrefab;
-	
-	private BattleNetworkManager battleNetworkManager;
-	
-	private UIstateOptions UIstate;
-	private UIstateOptions savedUIState;
-
-	private bool waitingForEnemyMulligan;
-	private bool waitingForMulliganAck;
-
-	private List<CardScript> playerShuffledDeck;
-	private List<CardScript> enemyShuffledDeck;
-
-	private int unitInPlayCounter;
-	private int cardUniqueIDCounter;
-	private int totalSentActionCounter;
-
-	
 	private void FinishPrebattle()
 	{
 		switch(matchType) {

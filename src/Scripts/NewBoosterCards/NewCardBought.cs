@@ -8,6 +8,8 @@ public class NewCardBought : BasicCardScript
     public SpriteRenderer cardBackLight;
     public SpriteRenderer cardTouchedLight;
     public BoxCollider2D boxCollider;
+    public GameObject newText;
+    public bool newCardLabelVisible = true;
     private NewCardsManager manager;
     private bool clickableFlag;
     private bool displayingBigFlag;

@@ -33,6 +33,7 @@ public class EntityScript : MonoBehaviour
     public CardArmy cardArmy { get { return rawCardData.cardArmy; } }
     public SpellType spellType { get { return rawCardData.spellType; } }
     public DamageType attackDamageType { get { return rawCardData.attackDamageType; } }
+    public bool targeted { get { return rawCardData.targeted; } }
 
     public CardRace cardRace
     {

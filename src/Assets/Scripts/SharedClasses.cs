@@ -5,19 +5,19 @@ using System;
 public enum AbilityType{battlecry, deathrattle, other}
 public enum CardType {Minion, Spell}
 public enum MinionType {bullfrog, crocodile, spider, scorpion, Null}
-public enum SpellType {Arcane, Black}
+public enum SpellType {None, normal, Arcane, Black}
 
 //For battle logic in BattleManager
-public enum BattleStage{TopDeck, Mulligan, Battle, BattleOver, PostBattle}
-public enum BattleActionType{ attack, playCardFromHand, drawCard, dropCard, discardCard, endTurn, heroPower, death, opponentQuit, externalSpellEffect, delayChecksBySeconds, resetDropHandLayout, handSizeChanged, turnStart, mulliganCardsDone, getManaCost, playActiveAbility, playTriggerSpell, playTriggerSpellInQueue, optionToDrawCard, declineDraw, willAbilityKillMinion}
+public enum BattleStage{Nothing, ChooseMode, SearchingOpponent, LoadingOpponent, TopDeck, Mulligan, MatchProper, Battle, BattleOver, PostBattle}
+public enum BattleActionType{ Nothing, undefined, attack, playCardFromHand, drawCard, dropCard, discardCard, endTurn, heroPower, death, opponentQuit, externalSpellEffect, delayChecksBySeconds, resetDropHandLayout, handSizeChanged, turnStart, mulliganCardsDone, getManaCost, playActiveAbility, playTriggerSpell, playTriggerSpellInQueue, optionToDrawCard, declineDraw, willAbilityKillMinion, startPvPTurn, remotePlayerAction, heal, doDamage, doMultiDamage, changeAttack, changeHealth, addEffect, removeEffect, addHandEffect, recallToHand, discardFromHand, stealFromHand, stealMinion, exchangeMinion, summonUnit, createHandCard, copyUnitInCemetery, transformUnit, replaceHeroPower, disenchantUnit, manaBuff, refillMana, ensnare, playAnim, abilityIconAnim, playActiveAbilityAnim, backLash, minionDeath, reorderMinionsInPlay}
 public enum LevelBattleEndGetType{win,loss,draw}
 public enum ManaCostMode{Actual, DecreaseOnly, IncreaseOnly}
 
-public enum UIstateOptions{pregame, none, filledHand, minionSelected, targetedAbility, targetedHeroPower, playerActionsBlocked, mulligan, targetedActiveAbility}
+public enum UIstateOptions{inactive, pregame, none, filledHand, minionSelected, targetedAbility, targetedHeroPower, playerActionsBlocked, mulligan, targetedActiveAbility, waitingForMulligan, mulliganFinished, showHeroesPhase, waitForOpponent, normalBattle, movingHandCard, playingMinion, playingNonTargetSpell, playingTargetedSpell, choosingUnitTarget, minionAttacking, showingDeckOrCemetery, showingEnemyHandSize, postBattle}
 public enum HandStateOptions{closed, open}
 public enum PlayZoneOptions{myPlayZone, oppPlayZone}
 public enum InPlayState{inPlay, inGraveyard, inHand, inDeck, inDiscardPile, activeAbility}
-public enum CardStateOptions{inHand, inHandShowing, inPlay}
+public enum CardStateOptions{inDeck, inMulliganSelected, inMulliganDiscarded, inHandJustCreated, inHand, inHandShowing, inHandMoving, inHandPlaying, waitingToBePlayed, inPlay, inPlayAttacking, inPlayAttackingIntermediate, waitingToDie, inCemetery, removedFromGame}
 public enum DeckState{inDeck, vanished}
 public enum AbilityTargetType{Warlord, Minion, Dummy, Environment, Environment2, Other, All}
 public enum SpecialAbilityTypes{Guard, Stealth, Charge, Magnetic, Poison, Miasma, Buff, Quick, Immortal, Barrier, Volatile, Armored, Fuse, AttackRunUsed, Reversal, TurnStasis, LifeSpark, Teamwork, Retaliate, BuffCopy}
@@ -56,7 +56,7 @@ public enum BattnetFriendStatus{Offline, Online, Away}
 public enum PhotonState{updated, friendUnavailable, watchedNotFriend, error, waiting}
 public enum BattleMode{localTwoPlayer, localVsAi, onlinePvp, fiveRoundsVsAi, campaignDark, campaignRainforest, campaignEarth, campaignSpace}
 public enum MatchResult{win, lose, draw, quitWhileWinning, quitWhileLosing, surrender}
-public enum MatchType{ranked, casual, ai, mission}
+public enum MatchType{ranked, casual, ai, mission, Ranked, RankedBot, Tournament, TournamentBot, ClosedDeck, ClosedDeckBot, EventAI, Practice, PracticeBot, PracticeOffline, DirectDuel, Tutorial}
 
 //For TargetAbilitySelection
 public enum AbilityEffect{death, damage, burn, upkeepBurn, heal, stat, draw, draft, mill, shuffleIn, vanish, ward, bonusMana, forceEndTurn, flood, dropRow, returnHand, cardReplicator, elementalTurn, sporeCarpet, steal, forbiddenKnowledge, rewindTime, drawHand, zombify, sporeStorm, summonRandom, randomBuff, blockCard, guardReveal, weatherBehaviorTint, weatherScareImmuneToken, fibrosis, destabilizeLeg, fiendTransformPresetMinions, scurvy, adrenalineDamage, bewitch, destroyAndDraw, kidnappingDamage, coldFusion, spreadPoison, equalize, draftFromPid, consume, endTurn, serpentLuckToken, sporeDamage, sporeWarlordHeal, prismaticPoisonTransform, rewindTimeMyDrawPile, mirrorFriend, freeMimicSummon, mimicOpponent, cocoonTransformation, spreadRandomSpore, transformThenMindControl, mindControl, transformToCopy, removeStatBuff, healOrSelfBuff, teleport, wardOpponentWarlord, damageMyArmyByStat, fixedSettings, fortune, voidTearAndSummon, valkyrTransform, copyOrTransformThenMindControl, pidThenLastMinion, pidIfOpponentWklHealthChanged, gus, desaturatedShowGuard, coldFusionFlood, nothing}
@@ -92,8 +92,8 @@ public enum Background{stars, earth}
 public enum SoundType{Music, Sfx}
 
 //scaled animations
-public enum PositionOption{Warlord, PlayerHand, EnemyHand, PlayerMinion, EnemyMinion, PlayerPid, EnemyPid, TextPopup, Fixed }
-public enum MoveMode{MoveTo, MoveIn, DropDown}
+public enum PositionOption{Warlord, PlayerHand, EnemyHand, PlayerMinion, EnemyMinion, PlayerPid, EnemyPid, TextPopup, Fixed, WARLORD_POS, WARLORD_TARGET, self, abilityTarget, cardTarget, friendlyHero, enemyHero, friendlyPower, friendlyMana, enemyMana, boardCenter, cemetery, nextToCemetery, nextToClock, nextFriendlyMinionSpot, secondFriendlyMinionSpot, thirdFriendlyMinionSpot, nextEnemyMinionSpot }
+public enum MoveMode{MoveTo, MoveIn, DropDown, projectile, volley}
 
 
 //For BattleActions

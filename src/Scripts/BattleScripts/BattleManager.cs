@@ -402,7 +402,7 @@ public partial class BattleManager : MonoBehaviour
 		return battleAction;
 	}
 
-	private void RemoteSendBattleAction(BattleAction battleAction, bool addToLog)
+	private void RemoteSendBattleAction(BattleAction battleAction, bool addToLog = true)
 	{
 		commsManager.RemoteSendPlayerAction(ParsePlayerAction(battleAction), addToLog);
 	}

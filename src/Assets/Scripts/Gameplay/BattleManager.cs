@@ -781,7 +781,7 @@ public partial class BattleManager : MonoBehaviour
     }
 
 	// check if dragging the hand card beyond given height is valid;
-	public bool CanPlayCard(CardScript card, bool showTips, bool initiateAction, bool actionAlreadyStarted)
+	public bool CanPlayCard(CardScript card, bool showTips = false, bool initiateAction = false, bool actionAlreadyStarted = false)
 	{
 		if (initiateAction && (actionQueue.Count > 0))
 		{

@@ -789,7 +789,7 @@ public class CardScript : EntityScript
         cardState = CardStateOptions.inHand;
     }
 
-    public void SetStateAsMulligan(bool toBeDiscarded)
+    public void SetStateAsMulligan(bool toBeDiscarded = false)
     {
         cardState = toBeDiscarded ? CardStateOptions.inMulliganDiscarded : CardStateOptions.inMulliganSelected;
         SetColliderNotInHand();

@@ -538,7 +538,7 @@ public partial class BattleManager : MonoBehaviour
                     {
                         if (mousePos.y > globalVars.minHeightToPlayCard && mousePos.y > pointerCursorStart.y + globalVars.minMovementToPlayCard)
                         {
-                            if (CanPlayCard(cardTracked, checkResource: true, controlMana: true, playingInTutorial: false))
+                            if (CanPlayCard(cardTracked, true, true, false))
                             {
                                 cardTracked.MoveIntoFieldFromHand();
 

@@ -207,7 +207,7 @@ public partial class BattleManager : MonoBehaviour
 
 
 	public void ResendMatchResult () {
-		blockingOverlay.StartSpinning (instant:true);
+		blockingOverlay.StartSpinning (true);
 		var matchScore = (_battleWinner == BattleWinner.Player) ? 1f : ((_battleWinner == BattleWinner.Enemy) ? 0f : 0.5f);
 		playerData.SaveMatchResult (matchType, matchScore, opponentPlayfabID, _battleResult, globalVars, (success, error, result) => {
 			blockingOverlay.StopSpinning ();

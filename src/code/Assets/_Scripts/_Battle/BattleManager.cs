@@ -267,7 +267,7 @@ public partial class BattleManager : MonoBehaviour {
         StartCoroutine(FlipCoinPhase());
     }
 
-    bool CheckIfPlayerActionPermittedInTutorial(BattleActionType actionType, CardScript actingUnit, CardScript targetUnit) {
+    bool CheckIfPlayerActionPermittedInTutorial(BattleActionType actionType, CardScript actingUnit = null, CardScript targetUnit = null) {
         Debug.Log("CheckIfPlayerActionPermittedInTutorial " + actionType + "; turnCounter " + turnCounter + ", actionCounter " + aiScriptedmanager.GetActionCounter());
         if (turnCounter <= 0) {
             return false;

@@ -298,7 +298,7 @@ public class PlayerHand : MonoBehaviour
 
         for (int i = 0; i < currentHand.Count; i++)
         {
-            if (handEffect.cardEffect.enchantingCard.rawCardData.CheckIfMeetsCriteria(handEffect.cardEffect.enchantingCard, currentHand[i], currentHand[i], enchantTargetCriteria: handEffect.targetCriteria))
+            if (handEffect.cardEffect.enchantingCard.rawCardData.CheckIfMeetsCriteria(handEffect.cardEffect.enchantingCard, currentHand[i], currentHand[i], targetCriteria: handEffect.targetCriteria))
             {
                 StartCoroutine(currentHand[i].AddEffect(handEffect.cardEffect));
             }
@@ -309,7 +309,7 @@ public class PlayerHand : MonoBehaviour
     {
         for (int i = 0; i < activeEffects.Count; i++)
         {
-            if (activeEffects[i].cardEffect.enchantingCard.rawCardData.CheckIfMeetsCriteria(activeEffects[i].cardEffect.enchantingCard, card, card, enchantTargetCriteria: activeEffects[i].targetCriteria))
+            if (activeEffects[i].cardEffect.enchantingCard.rawCardData.CheckIfMeetsCriteria(activeEffects[i].cardEffect.enchantingCard, card, card, targetCriteria: activeEffects[i].targetCriteria))
             {
                 StartCoroutine(card.AddEffect(activeEffects[i].cardEffect));
             }

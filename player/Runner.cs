@@ -20,7 +20,7 @@ public class Runner
     public void Start()
     {
         Scenes.RegisterAll();
-        Scenes.Boot();
+        Scenes.Start();
         RunUntilIdle(MaxSecondsPerCommand);
     }
 
@@ -145,39 +145,36 @@ public class Runner
         }
     }
 
+    // A tap on the object: the engine sends the OnMouse messages to it, as to the collider under the pointer.
     void Click(GameObject go)
     {
+        Input.SetPointerTarget(go);
         Input.SetMousePosition(go.transform.position);
         Input.PressMouse(0);
-        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Engine.RunFrame();
         Input.ReleaseMouse(0);
+        Engine.RunFrame();
+        Input.SetPointerTarget(null);
         if (go != null)
-        {
-            go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-            go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
             InvokeEvent(go, "onClick");
-        }
     }
 
     void Drag(GameObject go, float x, float y)
     {
         Vector3 start = go.transform.position;
+        Input.SetPointerTarget(go);
         Input.SetMousePosition(start);
         Input.PressMouse(0);
-        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Engine.RunFrame();
         const int steps = 10;
         for (int i = 1; i <= steps; i++)
         {
             Input.SetMousePosition(Vector3.Lerp(start, new Vector3(x, y, start.z), i / (float)steps));
-            if (go != null)
-                go.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
             Engine.RunFrame();
         }
         Input.ReleaseMouse(0);
-        if (go != null)
-            go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        Engine.RunFrame();
+        Input.SetPointerTarget(null);
     }
 
     // Fills the first component of the object that has a text and an onEndEdit event (InputField, TMP_InputField).

@@ -107,6 +107,7 @@ namespace UnityEngine
             Input.ResetState();
             PlayerPrefs.ClearCache();
             SceneManager.ResetState();
+            StandInAssets.Reset();
         }
 
         internal static int IndexOfRef<T>(List<T> list, T item) where T : class
@@ -732,7 +733,7 @@ namespace UnityEngine
         static void FillTree(GameObject root, int depth, bool inPrefab)
         {
             foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-                if (!IsStubType(mb.GetType())) FillFields(mb, mb.go, depth, 0, inPrefab);
+                if (!IsStubType(mb.GetType())) { StandInAssets.ApplySceneValues(mb); FillFields(mb, mb.go, depth, 0, inPrefab); }
         }
 
         static void FillFields(object target, GameObject owner, int depth, int plainDepth, bool inPrefab)
@@ -809,10 +810,14 @@ namespace UnityEngine
             return child;
         }
 
+        internal static void FillDefaults(object target) { FillFields(target, null, 2, 0, false); }
+
         internal static ScriptableObject LoadScriptable(Type type)
         {
             ScriptableObject so;
             if (scriptables.TryGetValue(type, out so) && !so.destroyed) return so;
+            so = StandInAssets.Get<ScriptableObject>(type.Name);
+            if (so != null && type.IsInstanceOfType(so)) return scriptables[type] = so;
             so = ScriptableObject.CreateInstance(type);
             so.objectName = type.Name;
             scriptables[type] = so;

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +19,7 @@ public sealed class Game : IDisposable
     public Game(string persistentFolder = null)
     {
         folder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
-        Engine.Reset();
+        Reset();
         Application.SetPersistentDataPath(folder);
         Console.SetOut(Output);
         Runner = new Runner(Output);
@@ -44,6 +47,27 @@ public sealed class Game : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        Reset();
+    }
+
+    // A new start of the program: the engine, the stand-ins and the game's static fields as they were at first.
+    static Dictionary<FieldInfo, object> statics;
+
+    static void Reset()
+    {
         Engine.Reset();
+        PlayFab.PlayFabStandIn.Reset();
+        PhotonNetwork.TestReset();
+        I2.Loc.LocalizationManager.TestReset();
+        DG.Tweening.DOTween.Clear();
+        OnePF.OpenIAB.TestReset();
+        OpenIABEventManager.TestClearSubscribers();
+        var fields = typeof(PlayerDataManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly);
+        if (statics == null)
+            statics = fields.ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var entry in statics)
+            entry.Key.SetValue(null, entry.Value);
     }
 }

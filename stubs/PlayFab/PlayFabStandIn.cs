@@ -248,11 +248,12 @@ namespace PlayFab
             titleData = new Dictionary<string, string>();
             catalog = new List<CatalogItem>();
             stores = new Dictionary<string, List<StoreItem>>();
-            var path = DataFile("titledata.json");
-            if (path != null)
-                foreach (var p in JObject.Parse(File.ReadAllText(path)))
-                    titleData[p.Key] = p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None);
-            path = DataFile("catalog.json");
+            var folder = Path.Combine(dir, "titledata");
+            if (Directory.Exists(folder))
+                foreach (var file in Directory.GetFiles(folder, "*.json"))
+                    foreach (var p in JObject.Parse(File.ReadAllText(file)))
+                        titleData[p.Key] = p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None);
+            var path = DataFile("catalog.json");
             if (path != null)
             {
                 var token = JsonWrapper.Parse(File.ReadAllText(path));

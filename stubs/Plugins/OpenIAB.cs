@@ -1,21 +1,8 @@
-// Stand-in for OpenIAB (OnePF billing, OpenIABEventManager, BillingResult): billing answers unpaid (purchase cancelled) unless a test hook says otherwise.
+// Stand-in for OpenIAB (OnePF billing, OpenIABEventManager; failures carry the store's response codes): billing answers unpaid (purchase cancelled) unless a test hook says otherwise.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-public enum BillingResult
-{
-    BILLING_RESPONSE_RESULT_OK = 0,
-    BILLING_RESPONSE_RESULT_USER_CANCELED = 1,
-    BILLING_RESPONSE_RESULT_SERVICE_UNAVAILABLE = 2,
-    BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE = 3,
-    BILLING_RESPONSE_RESULT_ITEM_UNAVAILABLE = 4,
-    BILLING_RESPONSE_RESULT_DEVELOPER_ERROR = 5,
-    BILLING_RESPONSE_RESULT_ERROR = 6,
-    BILLING_RESPONSE_RESULT_ITEM_ALREADY_OWNED = 7,
-    BILLING_RESPONSE_RESULT_ITEM_NOT_OWNED = 8
-}
 
 namespace OpenIABEvents
 {
@@ -205,17 +192,17 @@ namespace OnePF
             {
                 if (!initialized)
                 {
-                    OpenIABEventManager.RaisePurchaseFailed((int)BillingResult.BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE, "Billing service is not initialized");
+                    OpenIABEventManager.RaisePurchaseFailed(3, "Billing service is not initialized");
                     return;
                 }
                 if (!succeed)
                 {
-                    OpenIABEventManager.RaisePurchaseFailed((int)BillingResult.BILLING_RESPONSE_RESULT_USER_CANCELED, "User canceled");
+                    OpenIABEventManager.RaisePurchaseFailed(1, "User canceled");
                     return;
                 }
                 if (owned.Any(p => p.Sku == sku))
                 {
-                    OpenIABEventManager.RaisePurchaseFailed((int)BillingResult.BILLING_RESPONSE_RESULT_ITEM_ALREADY_OWNED, "Item already owned");
+                    OpenIABEventManager.RaisePurchaseFailed(7, "Item already owned");
                     return;
                 }
                 Purchase purchase = new Purchase(sku, developerPayload);

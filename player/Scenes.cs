@@ -46,7 +46,30 @@ public static class Scenes
     static void LoginMenu()
     {
         Common();
-        Root("LoginMenuManager", "LoginMenuManager");
+        GameObject manager = Root("LoginMenuManager", "LoginMenuManager");
+        GameObject selector = Child(manager, "warlordSelector", "WarlordSelector");
+        Button(selector, "nextButton", selector, "NextHero");
+        Button(selector, "previousButton", selector, "PreviousHero");
+        Button(manager, "playButton", manager, "ClickPlay");
+        Child(manager, "playButtonText", "TMPro.TextMeshPro", "I2.Loc.Localize");
+        Child(manager, "loginButtonGroup", "TMPro.TextMeshPro", "I2.Loc.Localize");
+        Button(manager, "loginButton", manager, "ClickLogin", "ClickButtonSwitchable");
+        Button(manager, "resetPasswordButton", manager, "ClickResetPassword", "ClickButtonSwitchable");
+        Button(manager, "settingsButton", manager, "ClickSettings");
+        GameObject settings = Child(manager, "settingsGroup");
+        Button(settings, "musicButton", manager, "ClickMusic", "ClickButtonNavigation");
+        Button(settings, "soundFxButton", manager, "ClickSoundFx", "ClickButtonNavigation");
+        Button(settings, "languageButton", manager, "ClickChangeLanguage");
+        GameObject languages = Child(manager, "langPopupPrefab", "LanguagesPopup");
+        var langButtons = languages.GetComponent<LanguagesPopup>().langButtons = new List<ClickButtonNavigationSwitchableInt>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject b = Button(languages, "language" + i, languages, "ClickChangeLanguage", "ClickButtonNavigationSwitchableInt");
+            b.GetComponent<ClickButtonNavigationSwitchableInt>().param = i;
+            langButtons.Add(b.GetComponent<ClickButtonNavigationSwitchableInt>());
+        }
+        Button(languages, "closeButton", languages, "ClickClosePopup");
+        MessagePopup(manager);
     }
 
     static void GameMenu()
@@ -101,6 +124,51 @@ public static class Scenes
         camera.tag = "MainCamera";
         Shared("PlayerDataManager", "PlayerDataManager");
         Shared("BlockingOverlay", "BlockingOverlay");
+    }
+
+    // The game's message popup, as a child set into the owner's messagePopup field, with its OK button.
+    static GameObject MessagePopup(GameObject owner)
+    {
+        GameObject popup = Child(owner, "messagePopup", "MessagePopup");
+        Button(popup, "okButton", popup, "OnOkClick");
+        popup.SetActive(false);
+        return popup;
+    }
+
+    // A child object carrying the named components, set into the field of that name on the nearest component up from
+    // the owner that has one (the object itself or its component of the field's type), as the scene would set it; a
+    // "...Prefab" child is a prefab.
+    static GameObject Child(GameObject owner, string field, params string[] components)
+    {
+        GameObject child = Root(field, components);
+        child.transform.SetParent(owner.transform, false);
+        bool set = false;
+        for (Transform t = owner.transform; t != null && !set; t = t.parent)
+            foreach (Component c in t.GetComponents<MonoBehaviour>())
+            {
+                FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null)
+                    continue;
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? child : (object)child.GetComponent(f.FieldType));
+                set = true;
+            }
+        if (field.EndsWith("Prefab"))
+            Engine.MarkPrefab(child);
+        return child;
+    }
+
+    // A button of the ClickButton family (set into the owner's field of that name, if any): a tap sends the message
+    // to the target; its text carries a Localize.
+    static GameObject Button(GameObject owner, string name, GameObject target, string message, string type = "ClickButton")
+    {
+        GameObject button = Child(owner, name, type, "BoxCollider2D");
+        Component click = button.GetComponent(type);
+        click.GetType().GetField("target").SetValue(click, target);
+        click.GetType().GetField("message").SetValue(click, message);
+        FieldInfo text = click.GetType().GetField("buttonText");
+        if (text != null)
+            Child(button, "buttonText", "TMPro.TextMeshPro", "I2.Loc.Localize");
+        return button;
     }
 
     static GameObject Shared(string name, params string[] components)

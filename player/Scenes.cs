@@ -76,7 +76,11 @@ public static class Scenes
     {
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
-        Root("GameMenuManager", "GameMenuManager", "PhotonView");
+        GameObject manager = Root("GameMenuManager", "GameMenuManager", "PhotonView");
+        Shade(manager, "shade");
+        Shade(manager, "shadeSupreme");
+        MessagePopup(manager);
+        Unset(Child(manager, "smirkilTip", "SmirkilTipScript").GetComponent<SmirkilTipScript>(), "battleManager");
     }
 
     static void Battle()
@@ -124,6 +128,25 @@ public static class Scenes
         camera.tag = "MainCamera";
         Shared("PlayerDataManager", "PlayerDataManager");
         Shared("BlockingOverlay", "BlockingOverlay");
+    }
+
+    // A Shade with its sprite, set into the owner's field; the popups of the scene share the first one.
+    static GameObject Shade(GameObject owner, string field)
+    {
+        GameObject shade = Child(owner, field, "Shade");
+        Child(shade, "shade", "SpriteRenderer");
+        return shade;
+    }
+
+    // A reference that the scene leaves unset: the engine fills only null fields, so the field gets a destroyed
+    // object of its type, which the game sees as null.
+    static void Unset(Component owner, string field)
+    {
+        FieldInfo f = owner.GetType().GetField(field);
+        var holder = new GameObject(field);
+        holder.SetActive(false);
+        f.SetValue(owner, holder.AddComponent(f.FieldType));
+        UnityEngine.Object.DestroyImmediate(holder);
     }
 
     // The game's message popup, as a child set into the owner's messagePopup field, with its OK button.

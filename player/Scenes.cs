@@ -60,15 +60,7 @@ public static class Scenes
         Button(settings, "musicButton", manager, "ClickMusic", "ClickButtonNavigation");
         Button(settings, "soundFxButton", manager, "ClickSoundFx", "ClickButtonNavigation");
         Button(settings, "languageButton", manager, "ClickChangeLanguage");
-        GameObject languages = Child(manager, "langPopupPrefab", "LanguagesPopup");
-        var langButtons = languages.GetComponent<LanguagesPopup>().langButtons = new List<ClickButtonNavigationSwitchableInt>();
-        for (int i = 0; i < 2; i++)
-        {
-            GameObject b = Button(languages, "language" + i, languages, "ClickChangeLanguage", "ClickButtonNavigationSwitchableInt");
-            b.GetComponent<ClickButtonNavigationSwitchableInt>().param = i;
-            langButtons.Add(b.GetComponent<ClickButtonNavigationSwitchableInt>());
-        }
-        Button(languages, "closeButton", languages, "ClickClosePopup");
+        LanguagesPopup(manager);
         MessagePopup(manager);
     }
 
@@ -81,6 +73,29 @@ public static class Scenes
         Shade(manager, "shadeSupreme");
         MessagePopup(manager);
         Unset(Child(manager, "smirkilTip", "SmirkilTipScript").GetComponent<SmirkilTipScript>(), "battleManager");
+        Button(manager, "registerButton", manager, "ClickRegistration", "ClickButtonNavigation");
+        GameObject namePopup = Child(manager, "chooseNamePopup", "PopupMenu");
+        Child(namePopup, "chooseNameInstructionsText", "TMPro.TextMeshPro");
+        Child(namePopup, "inputFieldUsername", "UnityEngine.UI.InputField");
+        Child(namePopup, "usernameText", "TMPro.TextMeshPro");
+        Button(namePopup, "okButton", manager, "ClickChooseName");
+        Button(namePopup, "closeButton", manager, "ClickCloseNamePopup");
+        GameObject registerPopup = Child(manager, "registerPopup", "PopupMenu");
+        Child(registerPopup, "registerPopupPromoText", "TMPro.TextMeshPro", "I2.Loc.Localize");
+        foreach (string field in new[] { "inputFieldPassword", "inputFieldEmail" })
+            Child(registerPopup, field, "UnityEngine.UI.InputField");
+        foreach (string field in new[] { "passwordText", "emailText" })
+            Child(registerPopup, field, "TMPro.TextMeshPro");
+        Button(registerPopup, "okButton", manager, "ClickRegister");
+        Button(registerPopup, "closeButton", manager, "ClickCloseRegisterPopup");
+        Button(manager, "settingsButton", manager, "ClickSettings");
+        GameObject settings = Child(Child(manager, "settingsPopup", "SettingsPopup"), "SettingsGroup");
+        Button(settings, "musicButton", manager, "ClickMusic", "ClickButtonNavigation");
+        Button(settings, "soundFxButton", manager, "ClickSoundFx", "ClickButtonNavigation");
+        Button(settings, "languageButton", manager, "ClickChangeLanguage");
+        Button(settings, "switchAccountButton", manager, "ClickRestart");
+        LanguagesPopup(manager);
+        Button(settings, "closeButton", manager, "ClickCloseSettingsPopup");
     }
 
     static void Battle()
@@ -147,6 +162,21 @@ public static class Scenes
         holder.SetActive(false);
         f.SetValue(owner, holder.AddComponent(f.FieldType));
         UnityEngine.Object.DestroyImmediate(holder);
+    }
+
+    // The language popup prefab of the owner (langPopupPrefab): a button for each language and a close button.
+    static GameObject LanguagesPopup(GameObject owner)
+    {
+        GameObject languages = Child(owner, "langPopupPrefab", "LanguagesPopup");
+        var langButtons = languages.GetComponent<LanguagesPopup>().langButtons = new List<ClickButtonNavigationSwitchableInt>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject b = Button(languages, "language" + i, languages, "ClickChangeLanguage", "ClickButtonNavigationSwitchableInt");
+            b.GetComponent<ClickButtonNavigationSwitchableInt>().param = i;
+            langButtons.Add(b.GetComponent<ClickButtonNavigationSwitchableInt>());
+        }
+        Button(languages, "closeButton", languages, "ClickClosePopup");
+        return languages;
     }
 
     // The game's message popup, as a child set into the owner's messagePopup field, with its OK button.

@@ -1,0 +1,38 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// From the start to the main menu: the intro's account, the login menu (warlord, log in, reset password, settings,
+// language) and the main menu.
+public class LoginTests
+{
+    [Fact]
+    public void NewPlayerChoosesAWarlordAndPlaysIntoTheTutorial()
+    {
+        using (var game = new Game())
+        {
+            Assert.Equal("LoginMenu", game.Scene);
+            Assert.Contains("warlordSelector/playerNameText: Aelwyn, Elf Queen", game.Screen());
+            game.Do("click nextButton");
+            Assert.Contains("warlordSelector/playerNameText: Grukk, Orc Chief", game.Screen());
+            game.Do("click playButton", "wait 5");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Matches("\"currentHero\": {\\s*\"Value\": \"hero_orcs\"", File.ReadAllText(Path.Combine(game.Folder, "playfab-standin.json")));
+        }
+    }
+
+    [Fact]
+    public void ChangingTheLanguageChangesTheShownTexts()
+    {
+        using (var game = new Game())
+        {
+            Assert.Contains("playButtonText: Play", game.Screen());
+            game.Do("click settingsButton", "click languageButton", "click language1", "click closeButton", "click settingsButton");
+            string screen = game.Screen();
+            Assert.Contains("playButtonText: Jugar", screen);
+            Assert.Contains("playerNameText: Aelwyn, reina elfa", screen);
+        }
+    }
+}

@@ -16,10 +16,11 @@ public sealed class Game : IDisposable
     readonly TextWriter console = Console.Out;
     readonly string folder;
 
-    public Game(string persistentFolder = null)
+    public Game(string persistentFolder = null, bool serverUnreachable = false)
     {
         folder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
         Reset();
+        PlayFab.PlayFabStandIn.Offline = serverUnreachable;
         Application.SetPersistentDataPath(folder);
         Console.SetOut(Output);
         Runner = new Runner(Output);

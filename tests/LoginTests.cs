@@ -24,6 +24,26 @@ public class LoginTests
     }
 
     [Fact]
+    public void WithoutTheServerTheNewPlayerPlaysOfflineAndTheAccountIsMadeAtTheNextStart()
+    {
+        string folder;
+        using (var game = new Game(serverUnreachable: true))
+        {
+            folder = game.Folder;
+            Assert.Equal("LoginMenu", game.Scene);
+            game.Do("click playButton", "wait 5");
+            Assert.Equal("Battle", game.Scene);
+            Assert.False(File.Exists(Path.Combine(folder, "playfab-standin.json")));
+        }
+        using (var game = new Game(folder))
+        {
+            Assert.Contains("FinishCreatingOfflineAccount", game.Output.ToString());
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("\"currentHero\"", File.ReadAllText(Path.Combine(folder, "playfab-standin.json")));
+        }
+    }
+
+    [Fact]
     public void ChangingTheLanguageChangesTheShownTexts()
     {
         using (var game = new Game())

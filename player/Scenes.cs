@@ -60,7 +60,57 @@ public static class Scenes
     {
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
-        Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
+        GameObject root = Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
+        var manager = root.GetComponent<BattleManager>();
+        // The card prefab: a card with its renderers, texts and collider.
+        var card = new GameObject("cardPrefab");
+        card.transform.SetParent(root.transform);
+        Engine.MarkPrefab(card);
+        card.AddComponent<CardScript>();
+        card.AddComponent<BoxCollider2D>();
+        manager.cardPrefab = card;
+        // The animations' prefabs that BattleAnims names.
+        var anims = ScriptableObject.CreateInstance<BattleAnims>();
+        foreach (FieldInfo f in typeof(BattleAnims).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+        {
+            var prefab = new GameObject(f.Name);
+            prefab.transform.SetParent(root.transform);
+            Engine.MarkPrefab(prefab);
+            if (f.FieldType != typeof(GameObject))
+                f.SetValue(anims, prefab.AddComponent(f.FieldType));
+            else
+                f.SetValue(anims, prefab);
+        }
+        manager.battleAnims = anims;
+        // The scene's objects at every depth, and its slot arrays (mana gems, cemetery slots...) filled.
+        var done = new HashSet<object>();
+        for (int pass = 0; pass < 4; pass++)
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true).ToList())
+            {
+                if (done.Add(t))
+                    Engine.FillSerializedReferences(t.gameObject);
+                foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+                    foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    {
+                        if (!f.FieldType.IsArray || !(f.GetValue(mb) is Array a) || a.Length > 0)
+                            continue;
+                        Type e = f.FieldType.GetElementType();
+                        if (!typeof(Component).IsAssignableFrom(e) || e.IsAbstract)
+                            continue;
+                        int count = f.Name == "manaSlots" ? 10 : 5;
+                        Array slots = Array.CreateInstance(e, count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            var slot = new GameObject(f.Name + i);
+                            slot.transform.SetParent(t);
+                            slot.transform.localPosition = new Vector3(0, -i, 0);
+                            slots.SetValue(e == typeof(Transform) ? slot.transform : slot.AddComponent(e), i);
+                        }
+                        f.SetValue(mb, slots);
+                    }
+            }
+        }
     }
 
     static void CardsMenu()

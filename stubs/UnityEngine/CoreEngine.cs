@@ -742,6 +742,7 @@ namespace UnityEngine
             foreach (var f in SerializedFields(target.GetType()))
             {
                 if (IsStubType(f.DeclaringType)) continue;
+                if (target is ScriptableObject && f.FieldType.IsInstanceOfType(target)) continue; // an asset's optional link to another of its kind
                 object v = f.GetValue(target);
                 if (v != null) { used.Add(v); continue; }
                 object made = MakeValue(f.FieldType, f.Name, owner, depth, plainDepth, inPrefab, used);

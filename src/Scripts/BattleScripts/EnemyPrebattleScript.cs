@@ -1,4 +1,4 @@
-// The opponent's half of the pre-battle doors: search state, practice opponent choice, opponent found, and the post-battle result with rank and XP.
+// The opponent's half of the pre-battle doors: search state, opponent found, and the post-battle result with rank and XP.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,8 +13,6 @@ public class EnemyPrebattleScript : MonoBehaviour
     public RankDisplay enemyRank;
     public GameObject tipCantLoseRank;
     public GameObject searchingAnim;
-    public GameObject practiceChoice;
-    public TextMeshPro practiceDeckName;
     public GameObject flares;
     public GameObject victoryBanner;
     public GameObject defeatBanner;
@@ -25,8 +23,6 @@ public class EnemyPrebattleScript : MonoBehaviour
     public float xpStepTime = 0.5f;
 
     private BattleManager manager;
-    private List<PrebuiltDeck> practiceDecks = new List<PrebuiltDeck>();
-    private int practiceDeckIndex;
 
     public void SetManager(BattleManager manager)
     {
@@ -38,7 +34,6 @@ public class EnemyPrebattleScript : MonoBehaviour
         victoryBanner.SetActive(false);
         defeatBanner.SetActive(false);
         xpGroup.SetActive(false);
-        practiceChoice.SetActive(false);
         searchingAnim.SetActive(false);
     }
 
@@ -65,49 +60,11 @@ public class EnemyPrebattleScript : MonoBehaviour
         searchingAnim.SetActive(false);
         enemyNamePreBattle.text = string.Empty;
         statusText.text = ScriptLocalization.Get("Battle/PreBattle/ChoosePracticeOpponent");
-        practiceDecks = new List<PrebuiltDeck>();
-        if (manager.playerData.practiceDecks != null && manager.playerData.practiceDecks.deckCollection != null)
-        {
-            practiceDecks.AddRange(manager.playerData.practiceDecks.deckCollection.FindAll(deck => deck != null && deck.deckHero != null));
-        }
-        practiceDeckIndex = 0;
-        practiceChoice.SetActive(practiceDecks.Count > 0);
-        ShowPracticeDeck();
-    }
-
-    public void NextPracticeDeck()
-    {
-        if (practiceDecks.Count == 0) return;
-        practiceDeckIndex = (practiceDeckIndex + 1) % practiceDecks.Count;
-        ShowPracticeDeck();
-    }
-
-    public void PreviousPracticeDeck()
-    {
-        if (practiceDecks.Count == 0) return;
-        practiceDeckIndex = (practiceDeckIndex + practiceDecks.Count - 1) % practiceDecks.Count;
-        ShowPracticeDeck();
-    }
-
-    public void ChoosePracticeDeck(int index)
-    {
-        if (index < 0 || index >= practiceDecks.Count) return;
-        practiceDeckIndex = index;
-        StartPractice();
-    }
-
-    public void StartPractice()
-    {
-        if (practiceDecks.Count == 0 || !practiceChoice.activeSelf) return;
-        practiceChoice.SetActive(false);
-        manager.SetEnemyPrebuiltDeckData(practiceDecks[practiceDeckIndex]);
-        manager.StartCoroutine(manager.LoadAIOpponent());
     }
 
     public IEnumerator RankedOpponentFound()
     {
         searchingAnim.SetActive(false);
-        practiceChoice.SetActive(false);
         manager.PlaySound(BattleSounds.FoundOpponent);
         if (manager.enemyRawBattleData != null)
         {
@@ -130,7 +87,6 @@ public class EnemyPrebattleScript : MonoBehaviour
     public void PostbattleSetup(int startingXP, bool playerLost, bool enemyLost, bool showXpBar)
     {
         searchingAnim.SetActive(false);
-        practiceChoice.SetActive(false);
         victoryBanner.SetActive(false);
         defeatBanner.SetActive(false);
         tipCantLoseRank.SetActive(false);
@@ -175,14 +131,8 @@ public class EnemyPrebattleScript : MonoBehaviour
 
     private void ShowSearching(string term)
     {
-        practiceChoice.SetActive(false);
         searchingAnim.SetActive(true);
         enemyNamePreBattle.text = string.Empty;
         statusText.text = ScriptLocalization.Get(term);
-    }
-
-    private void ShowPracticeDeck()
-    {
-        practiceDeckName.text = practiceDecks.Count > 0 ? practiceDecks[practiceDeckIndex].deckHero.GetLocalizedCardName() : string.Empty;
     }
 }

@@ -21,7 +21,7 @@ public static class SpellTypeOptions
 
 public enum CardRarity { basic, common, rare, epic, legend }
 
-public enum CardTypeOptions { minion, nonTargetSpell, targetedSpell, hero, heroPower, heroTrait, defenseBonus, mercenaryBonus, building, unit }
+public enum CardTypeOptions { minion, nonTargetSpell, targetedSpell, hero, heroPower, heroTrait, defenseBonus, mercenaryBonus, building, unit = minion }
 
 public enum CardExpansionType { Default, Expansion1, BlackSky, Kruhh1, Kruhh2, Kruhh3, Kruhh4 }
 

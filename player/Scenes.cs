@@ -63,10 +63,49 @@ public static class Scenes
         Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
     }
 
+    // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,
+    // where album cards are dropped), army tabs; list items are made from their prefabs.
     static void CardsMenu()
     {
         Common();
-        Root("CardsMenuManager", "CardsMenuManager", "CardAlbumManager");
+        GameObject root = Root("CardsMenuManager", "CardsMenuManager", "CardAlbumManager");
+        T Child<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            var go = new GameObject(name);
+            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(T) == typeof(ClickButtonNavigation))
+                go.AddComponent<BoxCollider2D>();
+            go.transform.SetParent(parent.transform);
+            go.transform.localPosition = new Vector3(x, y, 0);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+        var album = root.GetComponent<CardAlbumManager>();
+        album.cardSlots = Enumerable.Range(0, 8).Select(i => Child<AlbumCard>(root, "albumCard" + i, -6 + 2 * (i % 4), 2 - 3 * (i / 4))).ToArray();
+        root.GetComponent<CardsMenuManager>().bigCardDisplay = Child<BasicCardScript>(root, "bigCardDisplay", 0, 0);
+        var holder = Child<CardListHolder>(root, "cardListHolder", 6, 3);
+        holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
+        foreach (string prefabName in new[] { "cardListItemPrefab", "cardListItemDeckPrefab" })
+        {
+            var item = Child<CardListItemScript>(holder.gameObject, prefabName, 0, 0);
+            item.yMinThreshold = -100;
+            item.yMaxThreshold = 100;
+            Engine.MarkPrefab(item.gameObject);
+            typeof(CardListHolder).GetField(prefabName).SetValue(holder, item.gameObject);
+        }
+        holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
+        holder.deckInfoMgr.deleteDeckButton = Child<ClickButtonNavigation>(holder.deckInfoMgr.gameObject, "deleteDeckButton", 0, -2);
+        holder.deckInfoMgr.deleteDeckButton.target = root;
+        holder.deckInfoMgr.deleteDeckButton.message = "ClickDeleteDeck";
+        holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
+        var decks = Child<DeckListManager>(root, "deckListManager", 6, 0);
+        decks.deckSlots = Enumerable.Range(0, 4).Select(i => Child<DeckHeaderScript>(decks.gameObject, "deckSlot" + i, 0, -i)).ToArray();
+        var armies = Child<ArmyListManager>(root, "armyListManager", -6, 4);
+        armies.armySlots = Enumerable.Range(0, 4).Select(i => Child<ArmyListItem>(armies.gameObject, "army" + i, i, 0)).ToArray();
+        foreach (var army in armies.armySlots)
+        {
+            army.target = armies.gameObject;
+            army.message = "ClickArmy";
+            army.param = Array.IndexOf(armies.armySlots, army);
+        }
     }
 
     static void DeckCreation()

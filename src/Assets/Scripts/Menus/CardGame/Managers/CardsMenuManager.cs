@@ -61,13 +61,13 @@ public class CardsMenuManager : MonoBehaviour
         CardDeck currentDeck = playerData.currentPlayerDeck;
         deckListManager.gameObject.SetActive(currentDeck != null);
         cardListHolder.gameObject.SetActive(currentDeck != null);
+        CardArmy army = playerData.currentHero != null ? playerData.currentHero.cardScript.cardArmy : CardArmy.Neutral;
+        albumManager.DisplayCollection(army, cardSprites);
         if (currentDeck != null)
         {
             deckListManager.DisplayDeckCollection();
             cardListHolder.DisplayDeckInfo(currentDeck, null);
         }
-        CardArmy army = playerData.currentHero != null ? playerData.currentHero.cardScript.cardArmy : CardArmy.Neutral;
-        albumManager.DisplayCollection(army, cardSprites);
         albumManager.UpdateCardsInDeck(false, currentDeck);
         armyListManager.DisplayArmyList(albumManager.availableArmies);
     }
@@ -139,6 +139,18 @@ public class CardsMenuManager : MonoBehaviour
             }
         }
         ShowDeckList();
+    }
+
+    // The deck view's delete button (DeckInfoManager.deleteDeckButton) sends this.
+    public void ClickDeleteDeck()
+    {
+        CardDeck deck = editedDeck ?? playerData.currentPlayerDeck;
+        playerData.DeleteDeck(deck, success =>
+        {
+            playerData.currentPlayerDeck = playerData.customDecks.Find(x => x.deckHero == deck.deckHero);
+            playerData.SavePlayerData();
+            ShowDeckList();
+        });
     }
 
     public void ClickBack()

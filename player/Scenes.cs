@@ -114,10 +114,30 @@ public static class Scenes
         Root("MenuDeckCreation", "MenuDeckCreation");
     }
 
+    // The three offered sealed decks (their warlord cards), the card list of the chosen one from its prefab, the
+    // deck view's mana counters.
     static void ClosedDeckMenu()
     {
         Common();
-        Root("ClosedDeckManager", "ClosedDeckManager");
+        GameObject root = Root("ClosedDeckManager", "ClosedDeckManager", "ClosedDeckAlbumManager");
+        T Child<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            go.transform.localPosition = new Vector3(x, y, 0);
+            if (typeof(T) == typeof(CardListItemScript))
+                go.AddComponent<BoxCollider2D>();
+            return go.AddComponent<T>();
+        }
+        var holder = Child<ClosedDeckListHolder>(root, "listHolder", 6, 3);
+        holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
+        var item = Child<CardListItemScript>(holder.gameObject, "cardListItemPrefab", 0, 0);
+        item.yMinThreshold = -100;
+        item.yMaxThreshold = 100;
+        Engine.MarkPrefab(item.gameObject);
+        holder.cardListItemPrefab = item.gameObject;
+        holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
+        holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
     }
 
     static void ShopMenu()

@@ -12,6 +12,27 @@ public class DeckTests
     public DeckTests(ITestOutputHelper log) { this.log = log; }
 
     [Fact]
+    public void Scratch2()
+    {
+        using (var game = new Game())
+        {
+            var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
+            pd.GrantWarlord(pd.heroCollection.cardLibrary[0], true, (ok, err) => { Console.WriteLine("GRANT " + ok + " " + err?.ErrorMessage); });
+            game.Do("wait 3");
+            SceneManager.LoadScene("ClosedDeckMenu");
+            game.Do("wait 1");
+            int mark = game.Output.ToString().Length;
+            try {
+            game.Do("screen", "send ClosedDeckManager ClickDeck2", "screen", "send ClosedDeckManager ClickRefresh", "screen", "send ClosedDeckManager/confirmRefreshDecksPopup OnOkClick", "screen",
+               "send ClosedDeckManager ClickDeck1", "send ClosedDeckManager ClickChooseDeck", "screen");
+            } finally {
+            log.WriteLine(game.Output.ToString().Substring(mark));
+            foreach (var e in Engine.Errors) log.WriteLine("ERR " + e);
+            }
+        }
+    }
+
+    [Fact]
     public void Scratch()
     {
         using (var game = new Game())

@@ -157,6 +157,8 @@ public class Runner
         Input.SetPointerTarget(null);
         if (go != null)
             InvokeEvent(go, "onClick");
+        if (go != null && go.GetComponent<UnityEngine.UI.Toggle>() != null)
+            UnityEngine.EventSystems.ExecuteEvents.Execute(go, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
     }
 
     void Drag(GameObject go, float x, float y)

@@ -108,10 +108,36 @@ public static class Scenes
         }
     }
 
+    // The editor's deck maker: card and deck lists of toggles (from their prefabs), dropdowns and input fields wired
+    // to the manager as the scene's events were.
     static void DeckCreation()
     {
         Common();
-        Root("MenuDeckCreation", "MenuDeckCreation");
+        GameObject root = Root("MenuDeckCreation", "MenuDeckCreation");
+        var manager = root.GetComponent<MenuDeckCreation>();
+        T Field<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform);
+            var c = go.AddComponent<T>();
+            typeof(MenuDeckCreation).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, c);
+            return c;
+        }
+        var cardGroup = Field<UnityEngine.UI.ToggleGroup>("cardListToggleGroup");
+        var deckGroup = Field<UnityEngine.UI.ToggleGroup>("deckToggleGroup");
+        Engine.MarkPrefab(Field<DeckCreationCardItem>("cardListItemPrefab").gameObject);
+        Engine.MarkPrefab(Field<DeckCreationDeckItem>("deckItemPrefab").gameObject);
+        root.transform.Find("cardListItemPrefab").gameObject.AddComponent<UnityEngine.UI.Toggle>().group = cardGroup;
+        root.transform.Find("deckItemPrefab").gameObject.AddComponent<UnityEngine.UI.Toggle>().group = deckGroup;
+        Field<UnityEngine.UI.Dropdown>("armyFilter").options.Add(new UnityEngine.UI.Dropdown.OptionData("All"));
+        root.transform.Find("armyFilter").GetComponent<UnityEngine.UI.Dropdown>().onValueChanged.AddListener(manager.OnArmyFilteredChanged);
+        Field<UnityEngine.UI.Dropdown>("existingDecks").onValueChanged.AddListener(manager.OnExistingDeckSelected);
+        Field<UnityEngine.UI.Dropdown>("abilities").onValueChanged.AddListener(manager.OnAbilitySelected);
+        Field<UnityEngine.UI.InputField>("cardNameFilter").onEndEdit.AddListener(text => manager.FilterCards());
+        Field<UnityEngine.UI.InputField>("renameDeckInputField").onEndEdit.AddListener(text => manager.RenameCurrentDeck());
+        Field<UnityEngine.UI.InputField>("heroAttackField").onEndEdit.AddListener(text => manager.ChangeHeroAttack());
+        Field<UnityEngine.UI.InputField>("heroLifeField").onEndEdit.AddListener(text => manager.ChangeHeroLife());
+        Field<UnityEngine.UI.InputField>("heroManaField").onEndEdit.AddListener(text => manager.ChangeHeroMana());
     }
 
     // The three offered sealed decks (their warlord cards), the card list of the chosen one from its prefab, the

@@ -1,63 +1,187 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// The card album and the decks: "CardsMenu", "ClosedDeckMenu", "DeckCreation".
 public class DeckTests
 {
-    readonly ITestOutputHelper log;
-    public DeckTests(ITestOutputHelper log) { this.log = log; }
+    const string Album = "CardsMenuManager/", List = "CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone)";
+
+    // A new player with the Elves warlord and its starter deck, at the main menu.
+    static Game AtMainMenu()
+    {
+        var game = new Game();
+        var playerData = PlayerData();
+        playerData.GrantWarlord(playerData.heroCollection.cardLibrary[0], true, (ok, error) => { });
+        game.Do("wait 3");
+        SceneManager.LoadScene("GameMenu");
+        game.Do("wait 1");
+        return game;
+    }
+
+    static Game AtCardsMenu()
+    {
+        Game game = AtMainMenu().Do("send GameMenuManager ClickCards");
+        Assert.Equal("CardsMenu", game.Scene);
+        Engine.Errors.Clear();
+        return game;
+    }
+
+    static PlayerDataManager PlayerData() { return GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>(); }
+
+    static string Saved(Game game, string prefix)
+    {
+        return File.ReadAllText(Directory.GetFiles(game.Folder, prefix + "*").Single());
+    }
 
     [Fact]
-    public void Scratch2()
+    public void AlbumPagesArmiesFiltersAndTheBigCard()
     {
-        using (var game = new Game())
+        using (Game game = AtCardsMenu())
         {
-            var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-            pd.GrantWarlord(pd.heroCollection.cardLibrary[0], true, (ok, err) => { Console.WriteLine("GRANT " + ok + " " + err?.ErrorMessage); });
-            game.Do("wait 3");
-            SceneManager.LoadScene("ClosedDeckMenu");
-            game.Do("wait 1");
-            int mark = game.Output.ToString().Length;
-            try {
-            game.Do("screen", "send ClosedDeckManager ClickDeck2", "screen", "send ClosedDeckManager ClickRefresh", "screen", "send ClosedDeckManager/confirmRefreshDecksPopup OnOkClick", "screen",
-               "send ClosedDeckManager ClickDeck1", "send ClosedDeckManager ClickChooseDeck", "screen");
-            } finally {
-            log.WriteLine(game.Output.ToString().Substring(mark));
-            foreach (var e in Engine.Errors) log.WriteLine("ERR " + e);
-            }
+            Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
+            Assert.Contains("albumCard0/nameText: Card_Name/e_scout", game.Screen());
+            game.Do("send CardsMenuManager ClickPreviousPage");
+            Assert.Contains(Album + "pageNumber: 1/2", game.Screen());
+            Assert.Contains("albumCard0/nameText: Card_Name/n_squire", game.Screen());
+            game.Do("click CardsMenuManager/armyListManager/army0");
+            Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
+            game.Do("send CardsMenuManager/manaPicker ClickedManaItem 4");
+            Assert.Contains("albumCard0/nameText: Card_Name/e_rider", game.Screen());
+            Assert.DoesNotContain("albumCard1/", game.Screen());
+            game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "send CardsMenuManager ClickOpenFilters", "send CardsMenuManager/albumFilterPopup ClickRanged");
+            Assert.Contains("albumCard0/nameText: Card_Name/e_ranger", game.Screen());
+            Assert.DoesNotContain("albumCard1/", game.Screen());
+            game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard1");
+            Assert.Contains("bigCardDisplay/nameText: Card_Name/e_ranger", game.Screen());
+            game.Do("send CardsMenuManager ClickCloseBigCard");
+            Assert.DoesNotContain("bigCardDisplay", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 
     [Fact]
-    public void Scratch()
+    public void CreateFillRenameAndSaveADeck()
+    {
+        using (Game game = AtCardsMenu())
+        {
+            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
+                "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
+                "drag " + List + " 0 0",
+                "send CardsMenuManager/cardListHolder ClickDeckFullView", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
+                "send CardsMenuManager ClickDoneEditing");
+            string screen = game.Screen();
+            Assert.Contains("deckSlot1/deckNameText: Forest Raid", screen);
+            Assert.Contains("deckInfoMgr/minionCounter: 2 minions", screen);
+            Assert.Contains("\"deckName\":\"Forest Raid\"", Saved(game, "PlayerDecks"));
+            Assert.Contains("Forest Raid", Saved(game, "playfab-standin"));
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChooseTheDeckToBattleWithAndDeleteADeck()
+    {
+        using (Game game = AtCardsMenu())
+        {
+            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "drag CardsMenuManager/albumCard0 6 0",
+                "send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 0");
+            Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
+            Assert.Contains("\"lastUsedDeck\":0", Saved(game, "PlayerDecks"));
+            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "send CardsMenuManager/cardListHolder ClickDeckFullView",
+                "click CardsMenuManager/cardListHolder/deckInfoMgr/deleteDeckButton");
+            Assert.Contains("deckSlot1/deckNameText: New deck", game.Screen());
+            Assert.Single(PlayerData().customDecks);
+            Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
+            Assert.Empty(Engine.Errors);
+            game.Do("click CardsMenuManager/cardListHolder/deckInfoMgr/deleteDeckButton");
+            Assert.Single(PlayerData().customDecks);
+        }
+    }
+
+    [Fact]
+    public void DeckSizeCopiesAndOwnershipHold()
+    {
+        using (Game game = AtCardsMenu())
+        {
+            var owned = PlayerData().ownedCardsCollection.ownedCards;
+            owned.Find(c => c.cardScript.uniqueId == "trait_elves").numberOfCopies = 1;
+            owned.Find(c => c.cardScript.uniqueId == "e_scout").numberOfCopies = 3;
+            owned.Find(c => c.cardScript.uniqueId == "e_ranger").numberOfCopies = 0;
+            game.Do("send CardsMenuManager ClickEditDeck", "drag CardsMenuManager/albumCard0 6 0");
+            Assert.Equal(30, PlayerData().currentPlayerDeck.CardCount());
+            game.Do("send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
+                "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
+                "drag CardsMenuManager/albumCard1 6 0", "send CardsMenuManager ToggleOwnedCards");
+            Assert.Contains("albumCard2/nameText: Card_Name/e_ranger", game.Screen());
+            game.Do("drag CardsMenuManager/albumCard2 6 0", "drag " + List + " 6 0");
+            CardDeck deck = PlayerData().customDecks[1];
+            Assert.Equal(new[] { "e_scout", "e_scout", "trait_elves" }, deck.cardLibrary.Select(c => c.uniqueId).OrderBy(id => id));
+            Assert.Contains("albumCard1/inDeckText: 2", game.Screen());
+        }
+    }
+
+    [Fact]
+    public void PickASealedDeckAndPlayIt()
+    {
+        using (Game game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickSelectClosedDeck");
+            Assert.Equal("ClosedDeckMenu", game.Scene);
+            Engine.Errors.Clear();
+            game.Do("send ClosedDeckManager ClickDeck2");
+            string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
+            Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());
+            Assert.Empty(Engine.Errors);
+            game.Do("send ClosedDeckManager ClickChooseDeck");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Equal(offered, PlayerData().GetPlayerClosedDeck().deckName);
+            Assert.Contains("\"[\\\"" + offered + "\\\"]\"", Saved(game, "playfab-standin"));
+        }
+    }
+
+    [Fact]
+    public void RefreshingTheOfferedDecksAsksFirstAndNeedsGems()
+    {
+        using (Game game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickSelectClosedDeck");
+            var offered = PlayerData().GetClosedDecksToChooseFrom().Select(d => d.deckName).ToList();
+            game.Do("send ClosedDeckManager ClickRefresh");
+            Assert.Contains("confirmRefreshDecksPopup/messageText: Get a new choice of decks?", game.Screen());
+            game.Do("send ClosedDeckManager/confirmRefreshDecksPopup OnOkClick");
+            Assert.Contains("only 20 available", game.Output.ToString());
+            Assert.Contains("gemCounterText: 20", game.Screen());
+            Assert.Equal(offered, PlayerData().GetClosedDecksToChooseFrom().Select(d => d.deckName));
+        }
+    }
+
+    [Fact]
+    public void DeckCreationMakesSavesLoadsAndPlaysADeck()
     {
         using (var game = new Game())
         {
-            var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-            pd.GrantWarlord(pd.heroCollection.cardLibrary[0], true, (ok, err) => { Console.WriteLine("GRANT " + ok + " " + err?.ErrorMessage); });
-            game.Do("wait 3");
-            SceneManager.LoadScene("CardsMenu");
-            game.Do("wait 1");
-            int mark = game.Output.ToString().Length;
-            try {
-            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "screen");
-            game.Do("drag CardsMenuManager/albumCard0 6 0", "screen", "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard0 6 0",
-                "drag CardsMenuManager/albumCard1 6 0",
-                "drag CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone) 0 0",
-                "send CardsMenuManager/cardListHolder ClickDeckFullView",
-                "type CardsMenuManager/cardListHolder/deckNameInputField My Deck",
-                "send CardsMenuManager ClickDoneEditing");
-            game.Screen();
-            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "screen");
-            } finally {
-            log.WriteLine(game.Output.ToString().Substring(mark));
-            foreach (var f in Directory.GetFiles(game.Folder)) log.WriteLine(f + "\n" + File.ReadAllText(f).Substring(0, Math.Min(3000, File.ReadAllText(f).Length)));
-            foreach (var e in Engine.Errors) log.WriteLine("ERR " + e);
-            }
+            SceneManager.LoadScene("DeckCreation");
+            Engine.Errors.Clear();
+            game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
+                "send MenuDeckCreation/armyFilter set_value 3", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
+                "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation SetHero",
+                "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/newDeckInputField Spare", "send MenuDeckCreation CreateDeck",
+                "send MenuDeckCreation SaveDecks", "send MenuDeckCreation Back");
+            Assert.Equal("CardsMenu", game.Scene);
+            Assert.Contains("\"deckName\":\"Bandits\"", File.ReadAllText(Path.Combine(game.Folder, "customDecks.json")));
+            SceneManager.LoadScene("DeckCreation");
+            game.Do("wait 1", "send MenuDeckCreation/existingDecks set_value 1", "send MenuDeckCreation/existingDecks set_value 0");
+            string screen = game.Screen();
+            Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 2", screen);
+            Assert.Contains("heroLifeField: 25", screen);
+            Assert.Contains("renameDeckInputField: Bandits", screen);
+            Assert.Empty(Engine.Errors);
+            game.Do("send MenuDeckCreation PlayCurrentDeck");
+            Assert.Contains("Starting battleManager", game.Output.ToString());
+            Assert.Equal("Bandits", PlayerData().customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex].deckName);
         }
     }
 }

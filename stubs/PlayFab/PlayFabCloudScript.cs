@@ -52,6 +52,7 @@ namespace PlayFab
             { "markEventSeen", MarkEventSeen },
             { "payEventEntrance", PayEventEntrance },
             { "openBooster", OpenBooster },
+            { "createNewBox", CreateNewBox },
             { "updateEndSeason", UpdateEndSeason },
             { "updateEndTournament", UpdateEndTournament },
             { "updateEndClosedDeck", UpdateEndClosedDeck },
@@ -146,7 +147,7 @@ namespace PlayFab
             {
                 { "Data", new Dictionary<string, string>() },
                 { "Events", S.TitleJson<JArray>("Events", new JArray()) },
-                { "PackBoxes", new JArray() },
+                { "PackBoxes", PackBoxes(me) },
                 { "NewRating", me.Statistics[statName] },
                 { "VersionValid", versionValid },
                 { "ActiveExpansions", S.TitleJson("ActiveExpansions", 0) },
@@ -693,7 +694,27 @@ namespace PlayFab
             var item = me.Inventory.FirstOrDefault(i => i.ItemInstanceId == instanceId);
             if (item == null) Fail("Booster " + instanceId + " not found in inventory");
             if ((item.RemainingUses ?? 1) < 1) Fail("Booster " + instanceId + " has no packs left");
+            var boxes = PackBoxes(me);
+            var box = boxes.FirstOrDefault(b => (string)b["itemID"] == Str(args, "boxId"));
+            if (box != null) { box["emptySlots"][Int(args, "packIndex")] = true; SetRO(me, "PackBoxes", boxes); }
             return item.ItemId;
+        }
+
+        // The boxes of ten packs that the shop shows (title data "PackBoxes"), with the slots opened so far.
+        static JArray PackBoxes(Acc me)
+        {
+            return JsonWrapper.Parse(RO(me, "PackBoxes") ?? Text(S.TitleJson<JArray>("PackBoxes", new JArray()))) as JArray;
+        }
+
+        static object CreateNewBox(Acc me, JToken args)
+        {
+            var boxes = PackBoxes(me);
+            var box = boxes.FirstOrDefault(b => (string)b["itemID"] == Str(args, "packBoxId"));
+            if (box == null) Fail("No box " + Str(args, "packBoxId"));
+            box["emptySlots"] = new JArray(((JArray)box["emptySlots"]).Select(x => false));
+            box["legendaryFound"] = false;
+            SetRO(me, "PackBoxes", boxes);
+            return true;
         }
     }
 }

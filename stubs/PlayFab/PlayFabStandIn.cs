@@ -104,6 +104,7 @@ namespace PlayFab
         static Dictionary<string, string> titleData;
         static List<CatalogItem> catalog;
         static Dictionary<string, List<StoreItem>> stores;
+        static Dictionary<string, JArray> dropTables;
         static string dataLoadedFrom;
         public static readonly List<WrittenEvent> Events = new List<WrittenEvent>();
 
@@ -149,6 +150,7 @@ namespace PlayFab
             titleData = null;
             catalog = null;
             stores = null;
+            dropTables = null;
             dataLoadedFrom = null;
             Events.Clear();
             Offline = false;
@@ -248,6 +250,7 @@ namespace PlayFab
             titleData = new Dictionary<string, string>();
             catalog = new List<CatalogItem>();
             stores = new Dictionary<string, List<StoreItem>>();
+            dropTables = new Dictionary<string, JArray>();
             var folder = Path.Combine(dir, "titledata");
             if (Directory.Exists(folder))
                 foreach (var file in Directory.GetFiles(folder, "*.json"))
@@ -257,6 +260,8 @@ namespace PlayFab
             if (path != null)
             {
                 var token = JsonWrapper.Parse(File.ReadAllText(path));
+                if (token is JObject && token["DropTables"] != null)
+                    foreach (JObject t in token["DropTables"]) dropTables[(string)t["TableId"]] = (JArray)t["Nodes"];
                 if (token is JObject && token["Catalog"] != null) token = token["Catalog"];
                 catalog = token.ToObject<List<CatalogItem>>();
             }
@@ -446,6 +451,8 @@ namespace PlayFab
             ConsumeItem(acc, container, 1);
             if (cat.Container.ItemContents != null)
                 foreach (var id in cat.Container.ItemContents) result.GrantedItems.AddRange(GrantItem(acc, id, 1, null, "Unlocked " + cat.ItemId));
+            if (cat.Container.ResultTableContents != null)
+                foreach (var table in cat.Container.ResultTableContents) result.GrantedItems.AddRange(GrantItem(acc, DropTableRoll(table), 1, null, "Unlocked " + cat.ItemId));
             if (cat.Container.VirtualCurrencyContents != null)
                 foreach (var vc in cat.Container.VirtualCurrencyContents)
                 {
@@ -453,6 +460,21 @@ namespace PlayFab
                     result.VirtualCurrency[vc.Key] = vc.Value;
                 }
             return result;
+        }
+
+        // A random result table: one weighted node, a nested table rolled again.
+        public static string DropTableRoll(string tableId)
+        {
+            LoadData();
+            JArray nodes;
+            if (!dropTables.TryGetValue(tableId, out nodes) || nodes.Count == 0) throw new PlayFabException(PlayFabErrorCode.InvalidItemIdInTable, "No drop table " + tableId);
+            int roll = UnityEngine.Random.Range(0, nodes.Sum(n => (int)n["Weight"]));
+            foreach (var n in nodes)
+            {
+                roll -= (int)n["Weight"];
+                if (roll < 0) return (string)n["ResultItemType"] == "TableId" ? DropTableRoll((string)n["ResultItem"]) : (string)n["ResultItem"];
+            }
+            return null;
         }
 
         // Views

@@ -16,7 +16,7 @@ public class ShopTests
     {
         var game = new Game();
         SceneManager.LoadScene("ShopMenu");
-        game.Do("wait 1");
+        game.Do("wait 1", "click ShopCounterManager/boosterCategoryButton");
         Engine.Errors.Clear();
         Assert.Equal("ShopMenu", game.Scene);
         return game;

@@ -771,11 +771,12 @@ namespace UnityEngine
                 if (!prefab && shared != null && Shareable(ft))
                     foreach (var c in shared)
                         if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0) return inPrefab ? null : c;
+                if (depth > 2 && !IsStubType(ft)) return null;  // past depth 2 only engine parts (a shade's sprite)
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);
                 if (child.GetComponent<Collider2D>() == null && HasMouseHandler(ft)) child.AddComponent<BoxCollider2D>();
                 bool childInPrefab = inPrefab || prefab;
-                if (depth + 1 <= 2) FillTree(child, depth + 1, childInPrefab);
+                FillTree(child, depth + 1, childInPrefab);
                 return comp;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) return ft.IsAbstract ? null : LoadScriptable(ft);

@@ -54,6 +54,7 @@ public static class Scenes
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
         Root("GameMenuManager", "GameMenuManager", "PhotonView");
+        EventsScenery.Build(GameObject.Find("GameMenuManager"));
     }
 
     static void Battle()

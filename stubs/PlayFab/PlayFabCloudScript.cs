@@ -51,6 +51,9 @@ namespace PlayFab
             { "onCardPurchased", OnCardPurchased },
             { "markEventSeen", MarkEventSeen },
             { "payEventEntrance", PayEventEntrance },
+            { "onEventStageCompleted", OnEventStageCompleted },
+            { "onBattleEventStageFinished", OnBattleEventStageFinished },
+            { "collectTournamentReward", CollectTournamentReward },
             { "openBooster", OpenBooster },
             { "updateEndSeason", UpdateEndSeason },
             { "updateEndTournament", UpdateEndTournament },
@@ -635,19 +638,152 @@ namespace PlayFab
             rec["CurrentStage"] = 0;
             rec["AttemptsLeft"] = Field(def, "initialChances") != null ? (int)Field(def, "initialChances") : 1;
             rec["StagesLost"] = new JArray();
-            rec["EventVersion"] = Field(def, "eventVersion") != null ? (int)Field(def, "eventVersion") : 0;
+            rec["EventVersion"] = Field(def, "currentEventVersion") != null ? (int)Field(def, "currentEventVersion") : 0;
             rec["AmountPaid"] = cost;
             SetUD(me, "ActiveEvents", events);
             return rec;
+        }
+
+        // The record of an event the player has entered, with the definition of its stages.
+        static JObject EnteredEvent(Dictionary<string, JObject> events, string eventId, out JObject def)
+        {
+            def = EventDef(eventId);
+            JObject rec;
+            if (!events.TryGetValue(eventId ?? string.Empty, out rec) || (int)rec["AttemptsLeft"] <= 0)
+                Fail("Event " + eventId + " has not been entered");
+            return rec;
+        }
+
+        // The stage is passed: the next one, or the event completed (as the client's MoveToNextStage).
+        static void NextStage(JObject def, JObject rec)
+        {
+            int count = ((JArray)Field(def, "stageData")).Count;
+            string type = (string)Field(def, "eventType");
+            if (!(type == "Tournament" && (int)rec["CurrentStage"] >= count)) rec["CurrentStage"] = (int)rec["CurrentStage"] + 1;
+            if ((int)rec["CurrentStage"] >= count && type != "ClosedDeck")
+            {
+                rec["EventCompletedFlag"] = true;
+                rec["EventCompletedOnceFlag"] = true;
+                if (type != "Tournament") { rec["CurrentStage"] = 0; rec["AttemptsLeft"] = 0; }
+            }
+        }
+
+        static object OnEventStageCompleted(Acc me, JToken args)
+        {
+            var eventId = Str(args, "Item1");
+            int stage = Int(args, "Item2");
+            var events = ActiveEvents(me);
+            JObject def;
+            var rec = EnteredEvent(events, eventId, out def);
+            if ((int)rec["CurrentStage"] != stage) Fail("Event " + eventId + " is at stage " + rec["CurrentStage"] + ", not " + stage);
+            var prize = Field((JObject)((JArray)Field(def, "stageData"))[stage], "prizeData") as JObject;
+            if (prize == null) Fail("Stage " + stage + " of " + eventId + " has no prize");
+            int quantity = Field(prize, "prizeQuantity") != null ? (int)Field(prize, "prizeQuantity") : 1;
+            var item = (string)Field(prize, "catalogItem");
+            object result = null;
+            switch ((string)Field(prize, "prizeType"))
+            {
+                case "Gems": S.AddCurrency(me, "C1", quantity); result = quantity; break;
+                case "Gold": S.AddCurrency(me, "C2", quantity); result = quantity; break;
+                case "IndividualCard": S.GrantItem(me, item, quantity, "Card", "Event " + eventId); result = item; break;
+                case "MineUnlock": result = S.GrantItem(me, item, 1, "Mine", "Event " + eventId)[0]; break;
+                case "WarlordUnlock": result = (string)Field(prize, "boosterArmy"); break;
+                default: Fail("Prize " + Field(prize, "prizeType") + " is not served"); break;
+            }
+            NextStage(def, rec);
+            SetUD(me, "ActiveEvents", events);
+            return new { PrizeResult = result };
+        }
+
+        static object OnBattleEventStageFinished(Acc me, JToken args)
+        {
+            var eventId = Str(args, "Item1");
+            bool win = Bool(args, "Item2");
+            bool restartFromBeginning = Bool(args, "Item4"), tournament = Bool(args, "Item5");
+            var events = ActiveEvents(me);
+            JObject def;
+            var rec = EnteredEvent(events, eventId, out def);
+            var hero = me.Characters.FirstOrDefault(c => S.GetRecord(c.ReadOnlyData, "CardId") == UD(me, "currentHero"));
+            int xp = 0;
+            if (hero != null)
+            {
+                int.TryParse(S.GetRecord(hero.ReadOnlyData, "XP"), out xp);
+                xp += Int(args, "Item3");
+                S.SetRecord(hero.ReadOnlyData, "XP", xp.ToString());
+            }
+            var lost = rec["StagesLost"] as JArray ?? new JArray();
+            int total, best, current;
+            int.TryParse(UD(me, "CurrentTournamentTotalVictories"), out total);
+            int.TryParse(UD(me, "BestTournamentVictories"), out best);
+            int.TryParse(UD(me, "CurrentTournamentVictories"), out current);
+            if (!win)
+            {
+                lost.Add((int)rec["CurrentStage"]);
+                rec["StagesLost"] = lost;
+                if (!tournament) rec["AttemptsLeft"] = Math.Max(0, (int)rec["AttemptsLeft"] - 1);
+            }
+            if (tournament)
+            {
+                if (win) { total++; current++; best = Math.Max(best, current); }
+                SetUD(me, "CurrentTournamentTotalVictories", total.ToString());
+                SetUD(me, "BestTournamentVictories", best.ToString());
+                SetUD(me, "CurrentTournamentVictories", current.ToString());
+                var stat = (string)Field(def, "eventStatName");
+                if (!string.IsNullOrEmpty(stat)) me.Statistics[stat] = Math.Max(me.Statistics.ContainsKey(stat) ? me.Statistics[stat] : 0, (best + 1) * 10000);
+            }
+            if (tournament || win && (int)rec["AttemptsLeft"] > 0) NextStage(def, rec);
+            else if ((int)rec["AttemptsLeft"] == 0 && restartFromBeginning && (string)Field(def, "eventType") != "ClosedDeck") rec["CurrentStage"] = 0;
+            SetUD(me, "ActiveEvents", events);
+            return new { attempts = (int)rec["AttemptsLeft"], XP = xp, TournamentTotalVictories = total, CurrentTournamentVictories = current, BestTournamentVictories = best, TournamentRank = 0, StagesLost = lost };
+        }
+
+        static object CollectTournamentReward(Acc me, JToken args)
+        {
+            var pending = JsonWrapper.DeserializeObject<List<JObject>>(UD(me, "PendingRewards") ?? "[]") ?? new List<JObject>();
+            var reward = pending.FirstOrDefault(r => (string)r["tournamentDataId"] == Str(args, "tournamentDataId") && (string)r["eventId"] == Str(args, "eventId"));
+            if (reward == null) Fail("No pending reward of " + Str(args, "eventId"));
+            var results = new List<object>();
+            foreach (JObject prize in (JArray)reward["prizes"])
+            {
+                int quantity = Field(prize, "prizeQuantity") != null ? (int)Field(prize, "prizeQuantity") : 1;
+                var type = (string)Field(prize, "prizeType");
+                var item = (string)Field(prize, "catalogItem");
+                switch (type)
+                {
+                    case "Gems": S.AddCurrency(me, "C1", quantity); results.Add(new { prizeType = type, prizeValue = quantity.ToString() }); break;
+                    case "Gold": S.AddCurrency(me, "C2", quantity); results.Add(new { prizeType = type, prizeValue = quantity.ToString() }); break;
+                    case "IndividualCard": S.GrantItem(me, item, quantity, "Card", "Tournament"); results.Add(new { prizeType = type, prizeValue = JsonConvert.SerializeObject(item) }); break;
+                    default: Fail("Prize " + type + " is not served"); break;
+                }
+            }
+            pending.Remove(reward);
+            SetUD(me, "PendingRewards", pending);
+            return results;
         }
 
         static object UpdateEndTournament(Acc me, JToken args)
         {
             var eventId = Text(args);
             var events = ActiveEvents(me);
-            if (!events.Remove(eventId ?? string.Empty)) Fail("Event " + eventId + " is not active");
+            JObject rec;
+            if (!events.TryGetValue(eventId ?? string.Empty, out rec)) Fail("Event " + eventId + " is not active");
+            events.Remove(eventId);
             SetUD(me, "ActiveEvents", events);
-            return new List<object>();
+            // The prizes of the player's place in the tournament's statistic (title data "TournamentRewards").
+            var def = EventDef(eventId);
+            var table = S.TitleJson<Dictionary<string, JObject>>("TournamentRewards", new Dictionary<string, JObject>());
+            var stat = (string)Field(def, "eventStatName");
+            var rewards = new List<object>();
+            JObject data;
+            if (stat != null && me.Statistics.ContainsKey(stat) && table.TryGetValue(eventId, out data))
+            {
+                int position = S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId);
+                var range = ((JArray)data["rewards"]).FirstOrDefault(r => (int)r["startRank"] <= position && position <= (int)r["endRank"]);
+                if (range != null)
+                    rewards.Add(new { tournamentDataId = (string)data["tournamentDataId"], eventId = eventId, prizes = range["prizes"], position = position, startDate = Field(def, "startDate"), endDate = Field(def, "endDate"), eventVersion = (int)rec["EventVersion"], tier = 0 });
+            }
+            SetUD(me, "PendingRewards", rewards);
+            return rewards;
         }
 
         static object UpdateEndClosedDeck(Acc me, JToken args)

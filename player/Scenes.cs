@@ -96,6 +96,7 @@ public static class Scenes
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
         Button(settings, "closeButton", manager, "ClickCloseSettingsPopup");
+        EventsScenery.Build(manager);
     }
 
     static void Battle()

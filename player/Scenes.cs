@@ -53,7 +53,20 @@ public static class Scenes
     {
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
-        Root("GameMenuManager", "GameMenuManager", "PhotonView");
+        GameMenuManager menu = Root("GameMenuManager", "GameMenuManager", "PhotonView").GetComponent<GameMenuManager>();
+        menu.photonView = menu.GetComponent<PhotonView>();
+        var offline = new GameObject("offlinePopup");
+        offline.transform.SetParent(menu.transform);
+        menu.offlinePopup = offline.AddComponent<OfflinePopup>();
+        foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
+        {
+            var text = new GameObject(label);
+            text.transform.SetParent(offline.transform);
+            text.AddComponent<TMPro.TextMeshPro>();
+            typeof(OfflinePopup).GetField(label, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu.offlinePopup, text.AddComponent<I2.Loc.Localize>());
+        }
+        Engine.FillSerializedReferences(menu.gameObject);
+        UnityEngine.Object.DestroyImmediate(menu.smirkilTip.battleManager.gameObject); // the menu has no battle
     }
 
     static void Battle()
@@ -61,6 +74,8 @@ public static class Scenes
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
         Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
+        BattleCommsManager comms = GameObject.Find("BattleManager").GetComponent<BattleCommsManager>();
+        comms.photonView = comms.GetComponent<PhotonView>();
     }
 
     static void CardsMenu()

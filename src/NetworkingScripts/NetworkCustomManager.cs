@@ -37,6 +37,7 @@ public class NetworkCustomManager : MonoBehaviour
         else
         {
             singletonManager = this;
+            DontDestroyOnLoad(gameObject);
         }
     }
 

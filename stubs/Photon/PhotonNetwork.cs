@@ -104,9 +104,17 @@ public static class PhotonNetwork
         gameVersion = version;
         if (AuthValues != null && !string.IsNullOrEmpty(AuthValues.UserId)) localPlayer.UserId = AuthValues.UserId;
         state = ClientState.ConnectingToMasterserver;
+        Engine.Tick -= WatchConnection;
+        Engine.Tick += WatchConnection;
         Engine.Post(() =>
         {
             if (state != ClientState.ConnectingToMasterserver) return;
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                state = ClientState.Disconnected;
+                SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
+                return;
+            }
             state = ClientState.ConnectedToMaster;
             if (AuthValues == null) AuthValues = new AuthenticationValues();
             if (string.IsNullOrEmpty(AuthValues.UserId)) AuthValues.UserId = Guid.NewGuid().ToString();
@@ -115,6 +123,17 @@ public static class PhotonNetwork
             ArrivedOnMaster();
         });
         return true;
+    }
+
+    // The network is gone while connected: the connection times out and drops.
+    private static void WatchConnection()
+    {
+        if (!connected || Application.internetReachability != NetworkReachability.NotReachable) return;
+        insideLobbyFlag = false;
+        state = ClientState.Disconnected;
+        LeftRoomCleanup();
+        SendMonoMessage("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
+        SendMonoMessage("OnDisconnectedFromPhoton");
     }
 
     public static bool Reconnect()

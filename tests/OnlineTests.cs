@@ -1,60 +1,94 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
+// Online play on the Photon stand-in: ranked search ending with the bot, a lost connection, the RPC path.
 public class OnlineTests
 {
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
     static Game AtMainMenu()
     {
         var game = new Game();
         var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
         pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
         game.Runner.RunUntilIdle(5);
-        pd.RegisterToPlayFab("tester", "secret1", "t@x.io", (ok, err) => { });
+        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
         game.Runner.RunUntilIdle(5);
         typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
+        Engine.Errors.Clear();
         return game;
     }
 
-    static void Dump(Game game, string file)
-    {
-        System.IO.File.WriteAllText("/tmp/on/" + file, game.Output.ToString() + "\nERRORS\n" + string.Join("\n", Engine.Errors));
-    }
-
     [Fact]
-    public void ScratchRanked()
+    public void PlayRankedFindsNoOpponentAndPlaysTheRankedBot()
     {
         using (var game = AtMainMenu())
         {
-            game.Output.WriteLine("@@@ CLICK");
-            game.Do("send GameMenuManager ClickPlayRanked", "wait 10");
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            while (sw.Elapsed.TotalSeconds < 5) game.Do("wait 1");
-            game.Screen();
-            Dump(game, "ranked.txt");
+            Assert.True(PhotonNetwork.inRoom);
+            game.Do("send GameMenuManager ClickPlayRanked");
+            // The game waits for a human on the wall clock before it takes the bot.
+            for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
+                game.Do("wait 0.1");
+            game.Do("wait 3");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("EventRandomJoinFailed", game.Output.ToString());
+            Assert.Contains("No human opponent was found", game.Output.ToString());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: ", game.Screen());
+            Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
+            Assert.False(PhotonNetwork.room.visible);
+            Assert.Empty(Engine.Errors);
         }
     }
 
     [Fact]
-    public void ScratchOffline()
+    public void LostConnectionShowsTheOfflineMessageAndTryAgainReconnects()
     {
         using (var game = AtMainMenu())
         {
             try
             {
-                game.Output.WriteLine("@@@ DROP");
                 Application.internetReachability = NetworkReachability.NotReachable;
                 PlayFab.PlayFabStandIn.Offline = true;
-                game.Do("wait 1", "screen");
-                game.Output.WriteLine("@@@ CLICK");
-                game.Do("send GameMenuManager ClickPlayRanked", "screen");
-                Dump(game, "offline.txt");
+                game.Do("wait 1", "send GameMenuManager ClickPlayRanked");
+                Assert.False(PhotonNetwork.connected);
+                Assert.Equal("GameMenu", game.Scene);
+                Assert.Contains("offlinePopup/contentLabelLocalizeComponent: You are not online. Check your connection and try again.", game.Screen());
+
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                PlayFab.PlayFabStandIn.Offline = false;
+                game.Do("send GameMenuManager ClickTryConnect");
+                Assert.True(PhotonNetwork.inRoom);
+                Assert.DoesNotContain("offlinePopup", game.Screen());
+                Assert.Empty(Engine.Errors);
             }
-            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
+    }
+
+    // The player accepts a challenge (here from itself, nobody else being there): the RPCs reach its own [PunRPC]
+    // methods with their arguments and sender, a duel starts, and the start-battle RPCs (to All) load the opponent.
+    [Fact]
+    public void RpcsReachTheLocalPlayerWithTheirSender()
+    {
+        using (var game = AtMainMenu())
+        {
+            string me = PhotonNetwork.player.name;
+            GameMenuManager.challenger = PhotonNetwork.player;
+            game.Do("send GameMenuManager ClickAcceptChallenge", "wait 3");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("Ack Challenge by " + me, game.Output.ToString());
+            Assert.StartsWith("Guest" + me, PhotonNetwork.room.name);
+            Assert.Contains("enemyPrebattle/statusText: Battle/PreBattle/WaitingFriend", game.Screen());
+
+            game.Do("send BattleManager SendStartBattle " + me, "wait 3");
+            Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: Guest", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 }

@@ -21,17 +21,22 @@ public class OnlineTests
         return game;
     }
 
+    static void PlayRankedUntilTheBot(Game game)
+    {
+        game.Do("send GameMenuManager ClickPlayRanked");
+        // The game waits for a human on the wall clock before it takes the bot.
+        for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
+            game.Do("wait 0.1");
+        game.Do("wait 3");
+    }
+
     [Fact]
     public void PlayRankedFindsNoOpponentAndPlaysTheRankedBot()
     {
         using (var game = AtMainMenu())
         {
             Assert.True(PhotonNetwork.inRoom);
-            game.Do("send GameMenuManager ClickPlayRanked");
-            // The game waits for a human on the wall clock before it takes the bot.
-            for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
-                game.Do("wait 0.1");
-            game.Do("wait 3");
+            PlayRankedUntilTheBot(game);
             Assert.Equal("Battle", game.Scene);
             Assert.Contains("EventRandomJoinFailed", game.Output.ToString());
             Assert.Contains("No human opponent was found", game.Output.ToString());
@@ -89,6 +94,34 @@ public class OnlineTests
             Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());
             Assert.Contains("BattleManager/enemyManager/nameInBattle: Guest", game.Screen());
             Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void LostConnectionInBattleShowsReconnectingAndRejoinsTheBotRoom()
+    {
+        using (var game = AtMainMenu())
+        {
+            try
+            {
+                PlayRankedUntilTheBot(game);
+                Application.internetReachability = NetworkReachability.NotReachable;
+                game.Do("wait 1");
+                Assert.False(PhotonNetwork.connected);
+                Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
+                Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
+
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                game.Do("wait 5");
+                Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
+                Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
+                Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));
+                Assert.Empty(Engine.Errors);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
         }
     }
 }

@@ -96,37 +96,276 @@ public static class Scenes
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
         Button(settings, "closeButton", manager, "ClickCloseSettingsPopup");
+        var menu = manager.GetComponent<GameMenuManager>();
+        menu.photonView = menu.GetComponent<PhotonView>();
+        var offline = new GameObject("offlinePopup");
+        offline.transform.SetParent(menu.transform);
+        menu.offlinePopup = offline.AddComponent<OfflinePopup>();
+        foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
+        {
+            var text = new GameObject(label);
+            text.transform.SetParent(offline.transform);
+            text.AddComponent<TMPro.TextMeshPro>();
+            typeof(OfflinePopup).GetField(label, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu.offlinePopup, text.AddComponent<I2.Loc.Localize>());
+        }
+        EventsScenery.Build(manager);
     }
 
     static void Battle()
     {
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
-        Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
+        GameObject root = Root("BattleManager", "BattleManager", "BattleNetworkManager", "BattleCommsManager", "PhotonView");
+        var manager = root.GetComponent<BattleManager>();
+        // The card prefab: a card with its renderers, texts and collider.
+        var card = new GameObject("cardPrefab");
+        card.transform.SetParent(root.transform);
+        Engine.MarkPrefab(card);
+        card.AddComponent<CardScript>();
+        card.AddComponent<BoxCollider2D>();
+        manager.cardPrefab = card;
+        // The animations' prefabs that BattleAnims names.
+        var anims = ScriptableObject.CreateInstance<BattleAnims>();
+        foreach (FieldInfo f in typeof(BattleAnims).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+        {
+            var prefab = new GameObject(f.Name);
+            prefab.transform.SetParent(root.transform);
+            Engine.MarkPrefab(prefab);
+            if (f.FieldType != typeof(GameObject))
+                f.SetValue(anims, prefab.AddComponent(f.FieldType));
+            else
+                f.SetValue(anims, prefab);
+        }
+        manager.battleAnims = anims;
+        // The scene's objects at every depth, and its slot arrays (mana gems, cemetery slots...) filled.
+        var done = new HashSet<object>();
+        for (int pass = 0; pass < 4; pass++)
+        {
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true).ToList())
+            {
+                if (done.Add(t))
+                    Engine.FillSerializedReferences(t.gameObject);
+                foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+                    foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    {
+                        if (!f.FieldType.IsArray || !(f.GetValue(mb) is Array a) || a.Length > 0)
+                            continue;
+                        Type e = f.FieldType.GetElementType();
+                        if (!typeof(Component).IsAssignableFrom(e) || e.IsAbstract)
+                            continue;
+                        int count = f.Name == "manaSlots" ? 10 : 5;
+                        Array slots = Array.CreateInstance(e, count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            var slot = new GameObject(f.Name + i);
+                            slot.transform.SetParent(t);
+                            slot.transform.localPosition = new Vector3(0, -i, 0);
+                            slots.SetValue(e == typeof(Transform) ? slot.transform : slot.AddComponent(e), i);
+                        }
+                        f.SetValue(mb, slots);
+                    }
+            }
+        }
+        BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
+        comms.photonView = comms.GetComponent<PhotonView>();
     }
 
+    // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,
+    // where album cards are dropped), army tabs; list items are made from their prefabs.
     static void CardsMenu()
     {
         Common();
-        Root("CardsMenuManager", "CardsMenuManager", "CardAlbumManager");
+        GameObject root = Root("CardsMenuManager", "CardsMenuManager", "CardAlbumManager");
+        T Child<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            var go = new GameObject(name);
+            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(T) == typeof(ClickButtonNavigation))
+                go.AddComponent<BoxCollider2D>();
+            go.transform.SetParent(parent.transform);
+            go.transform.localPosition = new Vector3(x, y, 0);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+        var album = root.GetComponent<CardAlbumManager>();
+        album.cardSlots = Enumerable.Range(0, 8).Select(i => Child<AlbumCard>(root, "albumCard" + i, -6 + 2 * (i % 4), 2 - 3 * (i / 4))).ToArray();
+        root.GetComponent<CardsMenuManager>().bigCardDisplay = Child<BasicCardScript>(root, "bigCardDisplay", 0, 0);
+        var holder = Child<CardListHolder>(root, "cardListHolder", 6, 3);
+        holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
+        foreach (string prefabName in new[] { "cardListItemPrefab", "cardListItemDeckPrefab" })
+        {
+            var item = Child<CardListItemScript>(holder.gameObject, prefabName, 0, 0);
+            item.yMinThreshold = -100;
+            item.yMaxThreshold = 100;
+            Engine.MarkPrefab(item.gameObject);
+            typeof(CardListHolder).GetField(prefabName).SetValue(holder, item.gameObject);
+        }
+        holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
+        holder.deckInfoMgr.deleteDeckButton = Child<ClickButtonNavigation>(holder.deckInfoMgr.gameObject, "deleteDeckButton", 0, -2);
+        holder.deckInfoMgr.deleteDeckButton.target = root;
+        holder.deckInfoMgr.deleteDeckButton.message = "ClickDeleteDeck";
+        holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
+        var decks = Child<DeckListManager>(root, "deckListManager", 6, 0);
+        decks.deckSlots = Enumerable.Range(0, 4).Select(i => Child<DeckHeaderScript>(decks.gameObject, "deckSlot" + i, 0, -i)).ToArray();
+        var armies = Child<ArmyListManager>(root, "armyListManager", -6, 4);
+        armies.armySlots = Enumerable.Range(0, 4).Select(i => Child<ArmyListItem>(armies.gameObject, "army" + i, i, 0)).ToArray();
+        foreach (var army in armies.armySlots)
+        {
+            army.target = armies.gameObject;
+            army.message = "ClickArmy";
+            army.param = Array.IndexOf(armies.armySlots, army);
+        }
     }
 
+    // The editor's deck maker: card and deck lists of toggles (from their prefabs), dropdowns and input fields wired
+    // to the manager as the scene's events were.
     static void DeckCreation()
     {
         Common();
-        Root("MenuDeckCreation", "MenuDeckCreation");
+        GameObject root = Root("MenuDeckCreation", "MenuDeckCreation");
+        var manager = root.GetComponent<MenuDeckCreation>();
+        T Field<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(root.transform);
+            var c = go.AddComponent<T>();
+            typeof(MenuDeckCreation).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, c);
+            return c;
+        }
+        var cardGroup = Field<UnityEngine.UI.ToggleGroup>("cardListToggleGroup");
+        var deckGroup = Field<UnityEngine.UI.ToggleGroup>("deckToggleGroup");
+        Engine.MarkPrefab(Field<DeckCreationCardItem>("cardListItemPrefab").gameObject);
+        Engine.MarkPrefab(Field<DeckCreationDeckItem>("deckItemPrefab").gameObject);
+        root.transform.Find("cardListItemPrefab").gameObject.AddComponent<UnityEngine.UI.Toggle>().group = cardGroup;
+        root.transform.Find("deckItemPrefab").gameObject.AddComponent<UnityEngine.UI.Toggle>().group = deckGroup;
+        Field<UnityEngine.UI.Dropdown>("armyFilter").options.Add(new UnityEngine.UI.Dropdown.OptionData("All"));
+        root.transform.Find("armyFilter").GetComponent<UnityEngine.UI.Dropdown>().onValueChanged.AddListener(manager.OnArmyFilteredChanged);
+        Field<UnityEngine.UI.Dropdown>("existingDecks").onValueChanged.AddListener(manager.OnExistingDeckSelected);
+        Field<UnityEngine.UI.Dropdown>("abilities").onValueChanged.AddListener(manager.OnAbilitySelected);
+        Field<UnityEngine.UI.InputField>("cardNameFilter").onEndEdit.AddListener(text => manager.FilterCards());
+        Field<UnityEngine.UI.InputField>("renameDeckInputField").onEndEdit.AddListener(text => manager.RenameCurrentDeck());
+        Field<UnityEngine.UI.InputField>("heroAttackField").onEndEdit.AddListener(text => manager.ChangeHeroAttack());
+        Field<UnityEngine.UI.InputField>("heroLifeField").onEndEdit.AddListener(text => manager.ChangeHeroLife());
+        Field<UnityEngine.UI.InputField>("heroManaField").onEndEdit.AddListener(text => manager.ChangeHeroMana());
     }
 
+    // The three offered sealed decks (their warlord cards), the card list of the chosen one from its prefab, the
+    // deck view's mana counters.
     static void ClosedDeckMenu()
     {
         Common();
-        Root("ClosedDeckManager", "ClosedDeckManager");
+        GameObject root = Root("ClosedDeckManager", "ClosedDeckManager", "ClosedDeckAlbumManager");
+        T Child<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            go.transform.localPosition = new Vector3(x, y, 0);
+            if (typeof(T) == typeof(CardListItemScript))
+                go.AddComponent<BoxCollider2D>();
+            return go.AddComponent<T>();
+        }
+        var holder = Child<ClosedDeckListHolder>(root, "listHolder", 6, 3);
+        holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
+        var item = Child<CardListItemScript>(holder.gameObject, "cardListItemPrefab", 0, 0);
+        item.yMinThreshold = -100;
+        item.yMaxThreshold = 100;
+        Engine.MarkPrefab(item.gameObject);
+        holder.cardListItemPrefab = item.gameObject;
+        holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
+        holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
     }
 
     static void ShopMenu()
     {
         Common();
-        Root("ShopManager", "ShopManager");
+        GameObject shopObject = Root("ShopManager", "ShopManager");
+        var shop = shopObject.GetComponent<ShopManager>();
+        GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            go.transform.position = new Vector3(x, y, 0);
+            return go;
+        }
+        T Popup<T>(GameObject parent, string name) where T : ConfirmationPopup
+        {
+            GameObject go = Child(parent, name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+        T Tappable<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            GameObject go = Child(parent, name, x, y);
+            go.AddComponent<BoxCollider2D>();
+            return go.AddComponent<T>();
+        }
+        T Button<T>(GameObject parent, string name, GameObject target, string message) where T : ClickButton
+        {
+            var b = Child(parent, name).AddComponent<T>();
+            b.gameObject.AddComponent<BoxCollider2D>();
+            b.pressedSpriteLight = Child(b.gameObject, "pressedSpriteLight");
+            b.pressedSpriteLight.AddComponent<SpriteRenderer>();
+            b.target = target;
+            b.message = message;
+            return b;
+        }
+        T NavButton<T>(GameObject parent, string name, GameObject target, string message) where T : ClickButtonNavigation
+        {
+            var b = Child(parent, name).AddComponent<T>();
+            b.gameObject.AddComponent<BoxCollider2D>();
+            b.target = target;
+            b.message = message;
+            return b;
+        }
+        Button<ClickButton>(shopObject, "backButton", shopObject, "ClickBack");
+        Button<ClickButton>(shopObject, "boxInfoButton", shopObject, "ClickBoxInfo");
+        shop.arrowRight = Button<ClickButtonFlashing>(shopObject, "arrowRight", shopObject, "ClickArrowRight");
+        shop.arrowLeft = Button<ClickButtonFlashing>(shopObject, "arrowLeft", shopObject, "ClickArrowLeft");
+        shop.newBox = NavButton<NewBoxScript>(shopObject, "newBox", shopObject, "ClickNewBox");
+        shop.shareButton = NavButton<ClickButtonNavigation>(shopObject, "shareButton", shopObject, "ShareBoosterCards");
+        shop.errorPopup = Popup<ErrorPopup>(shopObject, "errorPopup");
+
+        GameObject counterObject = Root("ShopCounterManager", "ShopCounterManager");
+        var counter = counterObject.GetComponent<ShopCounterManager>();
+        counter.gemsCategoryButton = Button<ClickButton>(counterObject, "gemsCategoryButton", counterObject, "ClickGemsCategory");
+        counter.boosterCategoryButton = Button<ClickButton>(counterObject, "boosterCategoryButton", counterObject, "ClickBoosterCategory");
+        counter.dailyDealButton = Button<ClickButton>(counterObject, "dailyDealButton", counterObject, "ClickDailyCategory");
+        counter.promoCodesButton = Button<ClickButton>(counterObject, "promoCodesButton", counterObject, "ClickPromoCodes");
+        counter.specialDeal1Button = NavButton<ClickButtonNavigationSwitchable>(counterObject, "specialDeal1Button", counterObject, "ClickSpecial1Category");
+        counter.specialDeal2Button = NavButton<ClickButtonNavigationSwitchable>(counterObject, "specialDeal2Button", counterObject, "ClickSpecial2Category");
+        counter.purchaseConfirmationPopup = Popup<ConfirmationPopup>(counterObject, "purchaseConfirmationPopup");
+        counter.cardReceivedPopup = Popup<ConfirmationPopup>(counterObject, "cardReceivedPopup");
+        counter.cardReceived = Child(counterObject, "cardReceived").AddComponent<AlbumCard>();
+        GameObject noAlbum = Child(counterObject, "noAlbum");
+        noAlbum.SetActive(false);
+        counter.cardReceived.manager = noAlbum.AddComponent<CardsMenuManager>();
+        var slots = new ShopItemButton[3];
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i] = Tappable<ShopItemButton>(counterObject, "shopItemSlot" + (i + 1), 3 * i - 3, -2);
+            GameObject slot = slots[i].gameObject;
+            slots[i].buyButton = NavButton<BuyButtonScript>(slot, "buyButton", slot, "ClickBuy");
+            slots[i].individualCardDisplay = Child(slot, "individualCardDisplay").AddComponent<BasicCardScript>();
+        }
+        counter.shopItemSlot1 = slots[0];
+        counter.shopItemSlot2 = slots[1];
+        counter.shopItemSlot3 = slots[2];
+
+        var boxes = Root("BoxSelectorManager", "BoxSelectorManager").GetComponent<BoxSelectorManager>();
+        boxes.boxSelectorSlots = new BoxSelector[2];
+        for (int i = 0; i < boxes.boxSelectorSlots.Length; i++)
+        {
+            boxes.boxSelectorSlots[i] = NavButton<BoxSelector>(boxes.gameObject, "box" + i, shopObject, "ClickBoxSelect");
+            boxes.boxSelectorSlots[i].param = i;
+        }
+
+        var packs = Root("PackToOpenManager", "PackToOpenManager").GetComponent<PackToOpenManager>();
+        packs.packToOpenSlots = new PackToOpen[GameStaticData.packBoxSize];
+        for (int i = 0; i < packs.packToOpenSlots.Length; i++)
+            packs.packToOpenSlots[i] = Tappable<PackToOpen>(packs.gameObject, "pack" + i, i - 5, -3);
+
+        var newCards = Root("NewCardsManager", "NewCardsManager").GetComponent<NewCardsManager>();
+        newCards.newCardSlots = new NewCardBought[5];
+        for (int i = 0; i < newCards.newCardSlots.Length; i++)
+            newCards.newCardSlots[i] = Tappable<NewCardBought>(newCards.gameObject, "newCard" + i, 2 * i - 4, 0);
     }
 
     static void PostTutorial()

@@ -1,0 +1,127 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Online play on the Photon stand-in: ranked search ending with the bot, a lost connection, the RPC path.
+public class OnlineTests
+{
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
+    static Game AtMainMenu()
+    {
+        var game = new Game();
+        var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
+        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
+        game.Runner.RunUntilIdle(5);
+        Engine.Errors.Clear();
+        return game;
+    }
+
+    static void PlayRankedUntilTheBot(Game game)
+    {
+        game.Do("send GameMenuManager ClickPlayRanked");
+        // The game waits for a human on the wall clock before it takes the bot.
+        for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
+            game.Do("wait 0.1");
+        game.Do("wait 3");
+    }
+
+    [Fact]
+    public void PlayRankedFindsNoOpponentAndPlaysTheRankedBot()
+    {
+        using (var game = AtMainMenu())
+        {
+            Assert.True(PhotonNetwork.inRoom);
+            PlayRankedUntilTheBot(game);
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("EventRandomJoinFailed", game.Output.ToString());
+            Assert.Contains("No human opponent was found", game.Output.ToString());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: ", game.Screen());
+            Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
+            Assert.False(PhotonNetwork.room.visible);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void LostConnectionShowsTheOfflineMessageAndTryAgainReconnects()
+    {
+        using (var game = AtMainMenu())
+        {
+            try
+            {
+                Application.internetReachability = NetworkReachability.NotReachable;
+                PlayFab.PlayFabStandIn.Offline = true;
+                game.Do("wait 1", "send GameMenuManager ClickPlayRanked");
+                Assert.False(PhotonNetwork.connected);
+                Assert.Equal("GameMenu", game.Scene);
+                Assert.Contains("offlinePopup/contentLabelLocalizeComponent: You are not online. Check your connection and try again.", game.Screen());
+
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                PlayFab.PlayFabStandIn.Offline = false;
+                game.Do("send GameMenuManager ClickTryConnect");
+                Assert.True(PhotonNetwork.inRoom);
+                Assert.DoesNotContain("offlinePopup", game.Screen());
+                Assert.Empty(Engine.Errors);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
+    }
+
+    // The player accepts a challenge (here from itself, nobody else being there): the RPCs reach its own [PunRPC]
+    // methods with their arguments and sender, a duel starts, and the start-battle RPCs (to All) load the opponent.
+    [Fact]
+    public void RpcsReachTheLocalPlayerWithTheirSender()
+    {
+        using (var game = AtMainMenu())
+        {
+            string me = PhotonNetwork.player.name;
+            GameMenuManager.challenger = PhotonNetwork.player;
+            game.Do("send GameMenuManager ClickAcceptChallenge", "wait 3");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("Ack Challenge by " + me, game.Output.ToString());
+            Assert.StartsWith("Guest" + me, PhotonNetwork.room.name);
+            Assert.Contains("enemyPrebattle/statusText: Battle/PreBattle/WaitingFriend", game.Screen());
+
+            game.Do("send BattleManager SendStartBattle " + me, "wait 3");
+            Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: Guest", game.Screen());
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void LostConnectionInBattleShowsReconnectingAndRejoinsTheBotRoom()
+    {
+        using (var game = AtMainMenu())
+        {
+            try
+            {
+                PlayRankedUntilTheBot(game);
+                Application.internetReachability = NetworkReachability.NotReachable;
+                game.Do("wait 1");
+                Assert.False(PhotonNetwork.connected);
+                Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
+                Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
+
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+                game.Do("wait 5");
+                Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
+                Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
+                Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));
+                Assert.Empty(Engine.Errors);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
+    }
+}

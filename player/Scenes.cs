@@ -39,8 +39,7 @@ public static class Scenes
     static void Intro()
     {
         Common();
-        Root("LoginManager", "LoginManager");
-        Root("MessagePopup", "MessagePopup");
+        MessagePopup(Root("LoginManager", "LoginManager"));
     }
 
     static void LoginMenu()
@@ -378,8 +377,10 @@ public static class Scenes
     // or finds by name, made only where none is left from an earlier scene.
     static void Common()
     {
-        GameObject camera = Root("Main Camera", "Camera", "AudioListener");
+        Root("ResolutionManager", "ResolutionManager");
+        GameObject camera = Root("Main Camera", "Camera", "AudioListener", "CamResAdapter");
         camera.tag = "MainCamera";
+        camera.GetComponent<CamResAdapter>().sceneCams = new[] { camera.GetComponent<Camera>() };
         Shared("PlayerDataManager", "PlayerDataManager");
         Shared("BlockingOverlay", "BlockingOverlay");
     }

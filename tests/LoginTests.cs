@@ -44,6 +44,26 @@ public class LoginTests
     }
 
     [Fact]
+    public void MusicAndSoundEffectsSwitchedOffStayOffAtTheNextStart()
+    {
+        string folder;
+        using (var game = new Game())
+        {
+            folder = game.Folder;
+            game.Do("click settingsButton", "click musicButton", "click soundFxButton");
+            string screen = game.Screen();
+            Assert.Contains("musicButton/buttonText: Off", screen);
+            Assert.Contains("soundFxButton/buttonText: Off", screen);
+            game.Do("click settingsButton", "click playButton", "wait 20", "send BattleManager ClickSkip", "wait 15");
+        }
+        using (var game = new Game(folder))
+        {
+            Assert.False(GameStaticData.musicOn);
+            Assert.False(GameStaticData.soundFxOn);
+        }
+    }
+
+    [Fact]
     public void ChangingTheLanguageChangesTheShownTexts()
     {
         using (var game = new Game())

@@ -54,6 +54,12 @@ public static class Scenes
         Common();
         Shared("NetworkManager", "NetworkCustomManager");
         Root("GameMenuManager", "GameMenuManager", "PhotonView");
+        // menu: the quest popup's three slots and the finished quest's display, as the scene holds them
+        var menu = GameObject.Find("GameMenuManager"); Engine.FillSerializedReferences(menu); var m = menu.GetComponent<GameMenuManager>();
+        m.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => { var slot = Root("questSlot" + i, "QuestSlot"); slot.transform.SetParent(m.questPopup.transform); return slot.GetComponent<QuestSlot>(); }).ToArray();
+        m.finishedQuestPopup.gameObject.AddComponent<QuestCompleted>(); Engine.FillSerializedReferences(m.finishedQuestPopup.gameObject);
+        foreach (var popup in menu.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);  // every popup starts closed
+        UnityEngine.Object.DestroyImmediate(m.smirkilTip.battleManager.gameObject);  // no battle in the menu: the tip finds none
     }
 
     static void Battle()

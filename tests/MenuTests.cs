@@ -24,13 +24,13 @@ public class MenuTests
 
     static Game Named(string name)
     {
-        return AtMainMenu().Do("type " + Menu + "/inputFieldUsername " + name, "send " + Menu + " ClickChooseName");
+        return AtMainMenu().Do("type " + Menu + "/chooseNamePopup/inputFieldUsername " + name, "click " + Menu + "/chooseNamePopup/okButton");
     }
 
     static Game Registered(string name)
     {
-        return Named(name).Do("send " + Menu + " ClickRegistration", "type " + Menu + "/inputFieldPassword secret123",
-            "type " + Menu + "/inputFieldEmail " + name + "@example.com", "send " + Menu + " ClickRegister");
+        return Named(name).Do("click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
+            "type " + Menu + "/registerPopup/inputFieldEmail " + name + "@example.com", "click " + Menu + "/registerPopup/okButton");
     }
 
     static PlayerDataManager Data { get { return GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>(); } }
@@ -41,11 +41,11 @@ public class MenuTests
         using (var game = AtMainMenu())
         {
             Assert.Contains("Please choose a name.", game.Screen());
-            game.Do("send " + Menu + " ClickChooseName");
+            game.Do("click " + Menu + "/chooseNamePopup/okButton");
             Assert.Contains("chooseNameInstructionsText: That name is not valid.", game.Screen());
-            game.Do("type " + Menu + "/inputFieldUsername Bobby", "send " + Menu + " ClickChooseName",
-                "send " + Menu + " ClickRegistration", "type " + Menu + "/inputFieldPassword secret123",
-                "type " + Menu + "/inputFieldEmail bob@example.com", "send " + Menu + " ClickRegister");
+            game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Bobby", "click " + Menu + "/chooseNamePopup/okButton",
+                "click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
+                "type " + Menu + "/registerPopup/inputFieldEmail bob@example.com", "click " + Menu + "/registerPopup/okButton");
             string screen = game.Screen();
             Assert.Contains(Menu + "/playerNameText: Bobby", screen);
             Assert.DoesNotContain("Register to get a rating", screen);
@@ -95,7 +95,7 @@ public class MenuTests
         {
             game.Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/friendInputField Nobody",
                 "send " + Menu + "/friendsPopup InviteFriend");
-            Assert.Contains("friendsPopup/messagePopup/messageText: Account not found.", game.Screen());
+            Assert.Contains("messagePopup/messageText: Account not found.", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }
@@ -105,8 +105,8 @@ public class MenuTests
     {
         using (var game = Named("Dave"))
         {
-            game.Do("send " + Menu + " ClickSettings",
-                "send " + Menu + " ClickMusic", "send " + Menu + " ClickSoundFx", "send " + Menu + " ClickNotifications");
+            game.Do("click " + Menu + "/settingsButton",
+                "click " + Menu + "/settingsPopup/SettingsGroup/musicButton", "click " + Menu + "/settingsPopup/SettingsGroup/soundFxButton", "send " + Menu + " ClickNotifications");
             Assert.False(GameStaticData.musicOn || GameStaticData.soundFxOn || GameStaticData.notificationsOn);
             var settings = GameObject.Find(Menu).GetComponent<GameMenuManager>().settingsPopup.gameObject;
             Assert.True(settings.activeSelf);

@@ -30,15 +30,16 @@ public sealed class Game : IDisposable
     public string Folder { get { return folder; } }
 
     // A new player taken from the start to the main menu as a user goes: play with the first warlord, which starts
-    // the tutorial; skip its first stage (the skip button's message), win the last one (play the card, end the turn,
-    // attack the enemy warlord), and go on through the post-tutorial scene to "GameMenu".
+    // the tutorial; skip its first stage (the skip button's message), win the last one (the card to the board, end
+    // the turn, the unit onto the enemy warlord), and go on through the post-tutorial scene to "GameMenu".
     public static Game NewPlayerAtMainMenu()
     {
         var game = new Game();
-        game.Do("click playButton", "wait 20", "send BattleManager ClickSkip", "wait 15",
-            "send BattleManager ClickPlayNextTutorial", "wait 20",
-            "drag BattleManager/playerHand/cardPrefab(Clone) 0 1", "wait 3", "send BattleManager EndTurnClick", "wait 15",
-            "drag BattleManager/playerMinionManager/cardPrefab(Clone) 0 4.2", "wait 15", "click BattleManager", "wait 15");
+        game.Do("click LoginMenuManager/playButton", "wait 20", "send BattleManager ClickSkip", "wait 15",
+            "click BattleManager/tutorialLesson/playButton", "wait 20",
+            "drag BattleManager/playerHand/cardPrefab(Clone) 0 -1.7", "wait 3", "send BattleManager EndTurnClick", "wait 15",
+            "drag BattleManager/playerMinionManager/cardPrefab(Clone) onto BattleManager/enemyManager/cardPrefab(Clone)", "wait 15",
+            "click BattleManager/playerManager/cardPrefab(Clone)", "wait 15");
         if (game.Scene != "GameMenu")
             throw new InvalidOperationException("the new player did not reach the main menu but " + game.Scene + ":\n" + game.Output);
         return game;

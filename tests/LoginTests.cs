@@ -14,9 +14,9 @@ public class LoginTests
         using (var game = new Game())
         {
             Assert.Equal("LoginMenu", game.Scene);
-            Assert.Contains("warlordSelector/playerNameText: Aelwyn, Elf Queen", game.Screen());
+            Assert.Contains("warlordSelector/descriptionText: The forest answers her call.", game.Screen());
             game.Do("click nextButton");
-            Assert.Contains("warlordSelector/playerNameText: Grukk, Orc Chief", game.Screen());
+            Assert.Contains("warlordSelector/descriptionText: His warband fears nothing but hunger.", game.Screen());
             game.Do("click playButton", "wait 5");
             Assert.Equal("Battle", game.Scene);
             Assert.Matches("\"currentHero\": {\\s*\"Value\": \"hero_orcs\"", File.ReadAllText(Path.Combine(game.Folder, "playfab-standin.json")));
@@ -72,7 +72,7 @@ public class LoginTests
             game.Do("click settingsButton", "click languageButton", "click language1", "click closeButton", "click settingsButton");
             string screen = game.Screen();
             Assert.Contains("playButtonText: Jugar", screen);
-            Assert.Contains("playerNameText: Aelwyn, reina elfa", screen);
+            Assert.Contains("descriptionText: El bosque responde a su llamada.", screen);
         }
     }
 }

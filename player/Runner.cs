@@ -65,11 +65,20 @@ public class Runner
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
                 break;
             case "click":
-                Click(Require(words));
+                Click(Require(new[] { "click", line.Trim().Substring(6).Trim() }));
                 break;
             case "drag":
-                string[] xy = words[2].Split(' ');
-                Drag(Require(words), float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                // drag NAME X Y, or drag NAME onto TARGET (the target object's position)
+                string dragged = line.Trim().Substring(5).Trim();
+                int onto = dragged.IndexOf(" onto ");
+                if (onto > 0)
+                {
+                    Vector3 to = Require(new[] { "drag", dragged.Substring(onto + 6).Trim() }).transform.position;
+                    Drag(Require(new[] { "drag", dragged.Substring(0, onto) }), to.x, to.y);
+                    break;
+                }
+                string[] xy = dragged.Split(' ');
+                Drag(Require(new[] { "drag", string.Join(" ", xy.Take(xy.Length - 2)) }), float.Parse(xy[xy.Length - 2], CultureInfo.InvariantCulture), float.Parse(xy[xy.Length - 1], CultureInfo.InvariantCulture));
                 break;
             case "send":
                 string[] rest = words.Length > 2 ? words[2].Split(' ', 2) : new string[0];
@@ -109,12 +118,22 @@ public class Runner
     }
 
     // Finds an active object by name or by a path of names (Parent/Child), searching the whole scene.
+    // The last name may end in [TEXT]: the object of that name that shows TEXT (itself or a child), e.g. one card of many.
     public static GameObject FindObject(string path)
     {
         string[] parts = path.Split('/');
+        string shown = null;
+        int open = parts[parts.Length - 1].IndexOf('[');
+        if (open > 0 && parts[parts.Length - 1].EndsWith("]"))
+        {
+            shown = parts[parts.Length - 1].Substring(open + 1).TrimEnd(']');
+            parts[parts.Length - 1] = parts[parts.Length - 1].Substring(0, open);
+        }
         foreach (Transform t in AllActive())
         {
             if (t.name != parts[parts.Length - 1])
+                continue;
+            if (shown != null && !t.GetComponentsInChildren<Transform>().Any(c => ShownTexts(c.gameObject).Contains(shown)))
                 continue;
             Transform p = t;
             bool match = true;

@@ -111,6 +111,18 @@ public static class Scenes
                     }
             }
         }
+        // Each side's own objects: the player's below, the opponent's above.
+        manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
+        manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
+        manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
+        manager.playerDeck.transform.position = new Vector3(8, -3, 0);
+        manager.enemyDeck.transform.position = new Vector3(8, 3, 0);
+        foreach (var side in new[] { manager.playerMinionManager, manager.enemyMinionManager })
+        {
+            float y = side == manager.playerMinionManager ? -1.7f : 1.7f;
+            side.rightSlotPos = new[] { new Vector2(2.2f, y), new Vector2(4.4f, y), new Vector2(6.6f, y) };
+            side.leftSlotPos = new[] { new Vector2(-2.2f, y), new Vector2(-4.4f, y), new Vector2(-6.6f, y) };
+        }
     }
 
     static void CardsMenu()

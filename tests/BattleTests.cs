@@ -13,6 +13,7 @@ public class BattleTests
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
         game.Do("send GameMenuManager ClickPlayPractice", "wait 3");
+        Engine.Errors.Clear();
         var bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
         bm.SetEnemyPrebuiltDeckData(pd.practiceDecks.deckCollection[1]);
         bm.StartCoroutine(bm.LoadAIOpponent());
@@ -26,7 +27,9 @@ public class BattleTests
         using (var game = AtBattle())
         {
             int start = game.Output.ToString().IndexOf("Starting battleManager");
-            game.Do("screen", "wait 5", "screen");
+            game.Do("wait 5", "wait 5", "click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone", "wait 5", "screen");
+            foreach (var c in Object.FindObjectsOfType<CardScript>(true))
+                game.Output.WriteLine("CARD " + Runner.Path(c.transform) + " active=" + c.gameObject.activeInHierarchy + " state=" + c.cardState + " name=" + c.nameText.text + "/" + c.nameText.gameObject.activeSelf + " pos=" + c.transform.position + " frame=" + c.cardFrame.gameObject.activeSelf + " back=" + c.cardBack.gameObject.activeSelf + " rot=" + c.transform.eulerAngles);
             System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString().Substring(start) + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
         }
     }

@@ -121,14 +121,14 @@ public class Runner
     // The last name may end in [TEXT]: the object of that name that shows TEXT (itself or a child), e.g. one card of many.
     public static GameObject FindObject(string path)
     {
-        string[] parts = path.Split('/');
         string shown = null;
-        int open = parts[parts.Length - 1].IndexOf('[');
-        if (open > 0 && parts[parts.Length - 1].EndsWith("]"))
+        int open = path.IndexOf('[');
+        if (open > 0 && path.EndsWith("]"))
         {
-            shown = parts[parts.Length - 1].Substring(open + 1).TrimEnd(']');
-            parts[parts.Length - 1] = parts[parts.Length - 1].Substring(0, open);
+            shown = path.Substring(open + 1, path.Length - open - 2);
+            path = path.Substring(0, open);
         }
+        string[] parts = path.Split('/');
         foreach (Transform t in AllActive())
         {
             if (t.name != parts[parts.Length - 1])

@@ -69,19 +69,6 @@ public static class Scenes
         card.AddComponent<CardScript>();
         card.AddComponent<BoxCollider2D>();
         manager.cardPrefab = card;
-        // The animations' prefabs that BattleAnims names.
-        var anims = ScriptableObject.CreateInstance<BattleAnims>();
-        foreach (FieldInfo f in typeof(BattleAnims).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-        {
-            var prefab = new GameObject(f.Name);
-            prefab.transform.SetParent(root.transform);
-            Engine.MarkPrefab(prefab);
-            if (f.FieldType != typeof(GameObject))
-                f.SetValue(anims, prefab.AddComponent(f.FieldType));
-            else
-                f.SetValue(anims, prefab);
-        }
-        manager.battleAnims = anims;
         // The scene's objects at every depth, and its slot arrays (mana gems, cemetery slots...) filled.
         var done = new HashSet<object>();
         for (int pass = 0; pass < 4; pass++)
@@ -111,6 +98,17 @@ public static class Scenes
                     }
             }
         }
+        // The prefabs that the battle's assets name (animations, particles), made afresh with each scene.
+        foreach (ScriptableObject asset in new ScriptableObject[] { manager.battleAnims, manager.cardSprites })
+            foreach (FieldInfo f in asset.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (!typeof(GameObject).IsAssignableFrom(f.FieldType) && !typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(asset) as UnityEngine.Object)
+                    continue;
+                var prefab = new GameObject(f.Name);
+                prefab.transform.SetParent(root.transform);
+                Engine.MarkPrefab(prefab);
+                f.SetValue(asset, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.AddComponent(f.FieldType));
+            }
         // Each side's own objects: the player's below, the opponent's above.
         manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);

@@ -12,6 +12,7 @@ public class BattleTests
         pd.currentPlayerDeck = new CardDeck(pd.prebuiltDeckCollection.deckCollection[0]);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
+        UnityEngine.Random.InitState(1);
         game.Do("send GameMenuManager ClickPlayPractice", "wait 3");
         Engine.Errors.Clear();
         var bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
@@ -28,6 +29,7 @@ public class BattleTests
         {
             int start = game.Output.ToString().IndexOf("Starting battleManager");
             game.Do("wait 5", "wait 5", "click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone", "wait 5", "screen");
+            game.Do(System.IO.File.ReadAllLines("/tmp/cmds.txt"));
             foreach (var c in Object.FindObjectsOfType<CardScript>(true))
                 game.Output.WriteLine("CARD " + Runner.Path(c.transform) + " active=" + c.gameObject.activeInHierarchy + " state=" + c.cardState + " name=" + c.nameText.text + "/" + c.nameText.gameObject.activeSelf + " pos=" + c.transform.position + " frame=" + c.cardFrame.gameObject.activeSelf + " back=" + c.cardBack.gameObject.activeSelf + " rot=" + c.transform.eulerAngles);
             System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString().Substring(start) + string.Join("\n", Engine.Errors.Select(e => e.ToString())));

@@ -30,6 +30,12 @@ public class BattleTests
             int start = game.Output.ToString().IndexOf("Starting battleManager");
             game.Do("wait 5", "wait 5", "click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone", "wait 5", "screen");
             game.Do(System.IO.File.ReadAllLines("/tmp/cmds.txt"));
+            var rs = (System.Collections.IList)typeof(Engine).GetField("routines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (var r in rs)
+            {
+                var st = (System.Collections.IEnumerable)r.GetType().GetField("stack").GetValue(r);
+                game.Output.WriteLine("ROUTINE " + r.GetType().GetField("owner").GetValue(r) + " done=" + r.GetType().GetField("done").GetValue(r) + " " + string.Join(" > ", st.Cast<object>().Select(x => x.GetType().Name)));
+            }
             foreach (var c in Object.FindObjectsOfType<CardScript>(true))
                 game.Output.WriteLine("CARD " + Runner.Path(c.transform) + " active=" + c.gameObject.activeInHierarchy + " state=" + c.cardState + " name=" + c.nameText.text + "/" + c.nameText.gameObject.activeSelf + " pos=" + c.transform.position + " frame=" + c.cardFrame.gameObject.activeSelf + " back=" + c.cardBack.gameObject.activeSelf + " rot=" + c.transform.eulerAngles);
             System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString().Substring(start) + string.Join("\n", Engine.Errors.Select(e => e.ToString())));

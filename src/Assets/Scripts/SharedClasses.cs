@@ -17,7 +17,7 @@ public enum UIstateOptions{inactive, pregame, none, filledHand, minionSelected, 
 public enum HandStateOptions{closed, open}
 public enum PlayZoneOptions{myPlayZone, oppPlayZone}
 public enum InPlayState{inPlay, inGraveyard, inHand, inDeck, inDiscardPile, activeAbility}
-public enum CardStateOptions{inDeck, inMulliganSelected, inMulliganDiscarded, inHandJustCreated, inHand, inHandShowing, inHandMoving, inHandPlaying, waitingToBePlayed, inPlay, inPlayAttacking, inPlayAttackingIntermediate, waitingToDie, inCemetery, removedFromGame}
+public enum CardStateOptions{inDeck, inMulliganSelected, inMulliganDiscarded, inHandJustCreated, inHand, inHandShowing, inHandMoving, inHandPlaying, waitingToBePlayed, inPlay, inPlayAttacking, inPlayAttackingIntermediate = inPlayAttacking, waitingToDie, inCemetery, removedFromGame}
 public enum DeckState{inDeck, vanished}
 public enum AbilityTargetType{Warlord, Minion, Dummy, Environment, Environment2, Other, All}
 public enum SpecialAbilityTypes{Guard, Stealth, Charge, Magnetic, Poison, Miasma, Buff, Quick, Immortal, Barrier, Volatile, Armored, Fuse, AttackRunUsed, Reversal, TurnStasis, LifeSpark, Teamwork, Retaliate, BuffCopy}

@@ -2334,7 +2334,7 @@ public class CardScript : EntityScript
         abilityIcon.gameObject.SetActive(true);
         animFlag = true;
 
-        if (currentRanged || showCustomAbility || currentBloodLink || backlash || currentCoward)
+        if (currentBodyguard || currentRanged || showCustomAbility || currentBloodLink || backlash || currentCoward)
         {
             abilityIcon.DOFade(1, manager.globalVars.timeDisplayAbility).OnComplete(FinishedAnim);
         }

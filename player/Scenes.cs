@@ -111,6 +111,7 @@ public static class Scenes
             }
         // Each side's own objects: the player's below, the opponent's above.
         manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
+        manager.reconnectPopup.gameObject.SetActive(false);
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
         manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
         manager.playerDeck.transform.position = new Vector3(8, -3, 0);

@@ -168,11 +168,28 @@ public static class Scenes
                 var prefab = new GameObject(f.Name);
                 prefab.transform.SetParent(root.transform);
                 Engine.MarkPrefab(prefab);
+                if (f.FieldType == typeof(GameObject))
+                {
+                    prefab.AddComponent<SpriteRenderer>(); // what the battle reads of an effect: its sprite or its particles
+                    prefab.AddComponent<ParticleSystemRenderer>();
+                }
                 f.SetValue(asset, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.AddComponent(f.FieldType));
             }
+        // No card is in the scene before the battle makes its own (a card field is set when the battle starts).
+        foreach (CardScript unset in root.GetComponentsInChildren<CardScript>(true))
+            if (unset.gameObject != card)
+                unset.gameObject.SetActive(false);
         // Each side's own objects: the player's below, the opponent's above.
         manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
         manager.reconnectPopup.gameObject.SetActive(false);
+        // The settings popup holds its buttons (those of a battle and those of the tutorial), the chat popup its mute.
+        manager.settingsNormalButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.settingsTutorialButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.musicButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        manager.soundFXButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
+            button.transform.SetParent(manager.settingsTutorialButtons.transform);
+        manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
         manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
         manager.playerDeck.transform.position = new Vector3(8, -3, 0);

@@ -1,44 +1,131 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// A battle against the AI: from the main menu to the result, the player's moves, the AI's turn, and the rules beneath.
 public class BattleTests
 {
-    static Game AtBattle()
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
+    static Game AtMainMenu()
     {
         var game = new Game();
         var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-        pd.GrantOfflineWarlord(pd.heroCollection.cardLibrary[0]);
-        pd.currentPlayerDeck = new CardDeck(pd.prebuiltDeckCollection.deckCollection[0]);
+        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
-        UnityEngine.Random.InitState(1);
-        game.Do("send GameMenuManager ClickPlayPractice", "wait 3");
+        game.Do("send GameMenuManager ClickCloseNamePopup");
         Engine.Errors.Clear();
-        var bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
-        bm.SetEnemyPrebuiltDeckData(pd.practiceDecks.deckCollection[1]);
-        bm.StartCoroutine(bm.LoadAIOpponent());
-        game.Runner.RunUntilIdle(5);
         return game;
     }
 
-    [Fact]
-    public void Explore()
+    static BattleManager Battle { get { return GameObject.Find("BattleManager").GetComponent<BattleManager>(); } }
+
+    // Practice from the main menu: no opponent turns up, so the bot plays; the player replaces one card at the mulligan.
+    static Game AtFirstTurn(int seed)
     {
-        using (var game = AtBattle())
+        var game = AtMainMenu();
+        UnityEngine.Random.InitState(seed);
+        game.Do("send GameMenuManager ClickPlayPractice", "wait 2", "send BattleManager SetupPracticeBattleRoom");
+        for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+            game.Do("wait 0.5");
+        Assert.Contains("mulliganText: Choose the cards you want to replace.", game.Screen());
+        game.Do("click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone");
+        UntilPlayerTurn(game);
+        return game;
+    }
+
+    static void UntilPlayerTurn(Game game)
+    {
+        for (int i = 0; i < 200 && Engine.Errors.Count == 0 && game.Scene == "Battle" && !Battle.battleFinishedFlag && !(Battle.IsPlayerTurn() && Battle.allowPlayerActionsFlag); i++)
+            game.Do("wait 0.5");
+    }
+
+    static CardScript[] Cards(string side)
+    {
+        return Runner.AllActive().Where(t => Runner.Path(t).StartsWith("BattleManager/" + side + "/") && t.GetComponent<CardScript>() != null)
+            .Select(t => t.GetComponent<CardScript>()).ToArray();
+    }
+
+    static string Shown(string path)
+    {
+        return string.Join(" | ", Runner.ShownTexts(Runner.FindObject(path)));
+    }
+
+    // A turn as a player plays it: the minions that the mana pays for onto the board, spells and the warlord's ability
+    // at the enemy warlord, then every minion at the enemy warlord (or, when a bodyguard stands in the way, at a minion).
+    static void PlayTurn(Game game)
+    {
+        Func<int> mana = () => int.Parse(Shown("BattleManager/playerManager/manaManager/manaText"));
+        const string enemyWarlord = "enemyManager/cardPrefab(Clone)";
+        foreach (CardScript card in Cards("playerHand").OrderByDescending(c => int.Parse(c.costText.text)))
         {
-            int start = game.Output.ToString().IndexOf("Starting battleManager");
-            game.Do("wait 5", "wait 5", "click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone", "wait 5", "screen");
-            game.Do(System.IO.File.ReadAllLines("/tmp/cmds.txt"));
-            var rs = (System.Collections.IList)typeof(Engine).GetField("routines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            foreach (var r in rs)
-            {
-                var st = (System.Collections.IEnumerable)r.GetType().GetField("stack").GetValue(r);
-                game.Output.WriteLine("ROUTINE " + r.GetType().GetField("owner").GetValue(r) + " done=" + r.GetType().GetField("done").GetValue(r) + " " + string.Join(" > ", st.Cast<object>().Select(x => x.GetType().Name)));
-            }
-            foreach (var c in Object.FindObjectsOfType<CardScript>(true))
-                game.Output.WriteLine("CARD " + Runner.Path(c.transform) + " active=" + c.gameObject.activeInHierarchy + " state=" + c.cardState + " name=" + c.nameText.text + "/" + c.nameText.gameObject.activeSelf + " pos=" + c.transform.position + " frame=" + c.cardFrame.gameObject.activeSelf + " back=" + c.cardBack.gameObject.activeSelf + " rot=" + c.transform.eulerAngles);
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString().Substring(start) + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
+            if (Battle.battleFinishedFlag || int.Parse(card.costText.text) > mana())
+                continue;
+            string name = "playerHand/cardPrefab(Clone)[" + card.nameText.text + "]";
+            if (card.cardType == CardTypeOptions.targetedSpell)
+                game.Do("drag " + name + " onto " + enemyWarlord);
+            else if (Cards("playerMinionManager").Length < 6)
+                game.Do("drag " + name + " 0 -1.7");
+        }
+        if (mana() >= 2 && !Battle.battleFinishedFlag)
+            game.Do("click playerManager/cardPrefab(Clone)", "drag activeSkillDesc onto " + enemyWarlord);
+        foreach (CardScript minion in Cards("playerMinionManager"))
+        {
+            string name = "playerMinionManager/cardPrefab(Clone)[" + minion.placeholderArt.text + "]";
+            if (!Battle.battleFinishedFlag)
+                game.Do("drag " + name + " onto " + enemyWarlord);
+            CardScript guard = Cards("enemyMinionManager").FirstOrDefault(c => c.currentBodyguard);
+            if (guard != null && minion.attacksThisTurn == 0 && !Battle.battleFinishedFlag)
+                game.Do("drag " + name + " onto enemyMinionManager/cardPrefab(Clone)[" + guard.placeholderArt.text + "]");
+        }
+        if (!Battle.battleFinishedFlag)
+            game.Do("send clockManager EndTurnClick");
+        UntilPlayerTurn(game);
+    }
+
+    [Fact]
+    public void PracticeMatchFromTheMainMenuToVictoryAndBack()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
+                PlayTurn(game);
+            game.Do("wait 15");
+            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", game.Screen());
+            Assert.Contains("\"practiceMatchesPlayed\":1,\"practiceMatchesWon\":1", game.Output.ToString());
+            Assert.Empty(Engine.Errors);
+            game.Do("key Escape");
+            Assert.Equal("GameMenu", game.Scene);
+        }
+    
+    }
+
+    // Ranked from the main menu: no opponent, so the ranked bot; Escape and the settings' exit forfeit the match.
+    [Fact]
+    public void RankedForfeitWithEscapeIsADefeatWithItsRatingAndXp()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickPlayRanked");
+            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+                game.Do("wait 0.5");
+            game.Do("send BattleManager ClickMulliganDone");
+            UntilPlayerTurn(game);
+            game.Do("key Escape");
+            Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
+            game.Do("send BattleManager ClickExitBattle", "wait 15");
+            string result = game.Screen();
+            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString() + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
+            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
+            Assert.Contains("xpGainedText: +70 XP", result);
+            Assert.Empty(Engine.Errors);
+            game.Do("key Escape");
+            Assert.Equal("GameMenu", game.Scene);
         }
     }
 }

@@ -128,4 +128,58 @@ public class BattleTests
             Assert.Equal("GameMenu", game.Scene);
         }
     }
+
+    static string Health(string side) { return Shown("BattleManager/" + side + "/cardPrefab(Clone)/healthText"); }
+    static string Mana() { return Shown("BattleManager/playerManager/manaManager/manaText"); }
+    static string HandNames() { return string.Join(",", Cards("playerHand").Select(c => c.nameText.text)); }
+
+    [Fact]
+    public void TurnsOfMovesDrawManaAndTheAiTurn()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            // Turn 1: one mana; a card too dear stays in hand, a minion dragged onto the board takes the mana.
+            Assert.Equal("1", Mana());
+            Assert.Equal("Elf Scout,Stag Rider,Ogre Brute,Grey Wolf", HandNames());
+            game.Do("drag playerHand/cardPrefab(Clone)[Ogre Brute] 0 -1.7");
+            Assert.Contains("Ogre Brute", HandNames());
+            Assert.Equal("1", Mana());
+            game.Do("drag playerHand/cardPrefab(Clone)[Elf Scout] 0 -1.7");
+            Assert.Equal("Elf Scout", Shown("BattleManager/playerMinionManager/cardPrefab(Clone)/placeholderArt"));
+            Assert.Equal("0", Mana());
+            // The AI's turn: it plays its minion; then the player draws and has two mana.
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("Squire", Shown("BattleManager/enemyMinionManager/cardPrefab(Clone)/placeholderArt"));
+            Assert.Equal("Stag Rider,Ogre Brute,Grey Wolf,Arrow Volley", HandNames());
+            Assert.Equal("2", Mana());
+            // A spell dragged onto the enemy warlord: three damage.
+            game.Do("drag playerHand/cardPrefab(Clone)[Arrow Volley] onto enemyManager/cardPrefab(Clone)");
+            Assert.Equal("27", Health("enemyManager"));
+            Assert.Equal("0", Mana());
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            // The warlord's ability (two mana) from its skill box dragged onto the enemy warlord: one damage.
+            Assert.Equal("3", Mana());
+            game.Do("click playerManager/cardPrefab(Clone)", "drag activeSkillDesc onto enemyManager/cardPrefab(Clone)");
+            Assert.Equal("26", Health("enemyManager"));
+            Assert.Equal("1", Mana());
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void Explore()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            for (int t = 0; t < 6; t++)
+            {
+                game.Output.WriteLine("TURN mana=" + Shown("BattleManager/playerManager/manaManager/manaText") + " hand=" + string.Join(",", Cards("playerHand").Select(c => c.nameText.text + ":" + c.costText.text)) + " enemyBoard=" + string.Join(",", Cards("enemyMinionManager").Select(c => c.placeholderArt.text)) + " hp=" + Shown("BattleManager/playerManager/cardPrefab(Clone)/healthText") + "/" + Shown("BattleManager/enemyManager/cardPrefab(Clone)/healthText"));
+                game.Do("send clockManager EndTurnClick");
+                UntilPlayerTurn(game);
+            }
+            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString());
+        }
+    }
 }

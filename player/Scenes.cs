@@ -129,19 +129,6 @@ public static class Scenes
         card.AddComponent<CardScript>();
         card.AddComponent<BoxCollider2D>();
         manager.cardPrefab = card;
-        // The animations' prefabs that BattleAnims names.
-        var anims = ScriptableObject.CreateInstance<BattleAnims>();
-        foreach (FieldInfo f in typeof(BattleAnims).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-        {
-            var prefab = new GameObject(f.Name);
-            prefab.transform.SetParent(root.transform);
-            Engine.MarkPrefab(prefab);
-            if (f.FieldType != typeof(GameObject))
-                f.SetValue(anims, prefab.AddComponent(f.FieldType));
-            else
-                f.SetValue(anims, prefab);
-        }
-        manager.battleAnims = anims;
         // The scene's objects at every depth, and its slot arrays (mana gems, cemetery slots...) filled.
         var done = new HashSet<object>();
         for (int pass = 0; pass < 4; pass++)
@@ -170,6 +157,47 @@ public static class Scenes
                         f.SetValue(mb, slots);
                     }
             }
+        }
+        // The prefabs that the battle's assets name (animations, particles), made afresh with each scene.
+        foreach (ScriptableObject asset in new ScriptableObject[] { manager.battleAnims, manager.cardSprites })
+            foreach (FieldInfo f in asset.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (!typeof(GameObject).IsAssignableFrom(f.FieldType) && !typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(asset) as UnityEngine.Object)
+                    continue;
+                var prefab = new GameObject(f.Name);
+                prefab.transform.SetParent(root.transform);
+                Engine.MarkPrefab(prefab);
+                if (f.FieldType == typeof(GameObject))
+                {
+                    prefab.AddComponent<SpriteRenderer>(); // what the battle reads of an effect: its sprite or its particles
+                    prefab.AddComponent<ParticleSystemRenderer>();
+                }
+                f.SetValue(asset, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.AddComponent(f.FieldType));
+            }
+        // No card is in the scene before the battle makes its own (a card field is set when the battle starts).
+        foreach (CardScript unset in root.GetComponentsInChildren<CardScript>(true))
+            if (unset.gameObject != card)
+                unset.gameObject.SetActive(false);
+        // Each side's own objects: the player's below, the opponent's above.
+        manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
+        manager.reconnectPopup.gameObject.SetActive(false);
+        // The settings popup holds its buttons (those of a battle and those of the tutorial), the chat popup its mute.
+        manager.settingsNormalButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.settingsTutorialButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.musicButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        manager.soundFXButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
+            button.transform.SetParent(manager.settingsTutorialButtons.transform);
+        manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
+        manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
+        manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
+        manager.playerDeck.transform.position = new Vector3(8, -3, 0);
+        manager.enemyDeck.transform.position = new Vector3(8, 3, 0);
+        foreach (var side in new[] { manager.playerMinionManager, manager.enemyMinionManager })
+        {
+            float y = side == manager.playerMinionManager ? -1.7f : 1.7f;
+            side.rightSlotPos = new[] { new Vector2(2.2f, y), new Vector2(4.4f, y), new Vector2(6.6f, y) };
+            side.leftSlotPos = new[] { new Vector2(-2.2f, y), new Vector2(-4.4f, y), new Vector2(-6.6f, y) };
         }
         BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
         comms.photonView = comms.GetComponent<PhotonView>();

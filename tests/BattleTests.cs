@@ -1,33 +1,185 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// A battle against the AI: from the main menu to the result, the player's moves, the AI's turn, and the rules beneath.
 public class BattleTests
 {
-    static Game AtBattle()
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
+    static Game AtMainMenu()
     {
         var game = new Game();
         var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-        pd.GrantOfflineWarlord(pd.heroCollection.cardLibrary[0]);
-        pd.currentPlayerDeck = new CardDeck(pd.prebuiltDeckCollection.deckCollection[0]);
+        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
+        game.Runner.RunUntilIdle(5);
+        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
-        game.Do("send GameMenuManager ClickPlayPractice", "wait 3");
-        var bm = GameObject.Find("BattleManager").GetComponent<BattleManager>();
-        bm.SetEnemyPrebuiltDeckData(pd.practiceDecks.deckCollection[1]);
-        bm.StartCoroutine(bm.LoadAIOpponent());
-        game.Runner.RunUntilIdle(5);
+        game.Do("send GameMenuManager ClickCloseNamePopup");
+        Engine.Errors.Clear();
         return game;
+    }
+
+    static BattleManager Battle { get { return GameObject.Find("BattleManager").GetComponent<BattleManager>(); } }
+
+    // Practice from the main menu: no opponent turns up, so the bot plays; the player replaces one card at the mulligan.
+    static Game AtFirstTurn(int seed)
+    {
+        var game = AtMainMenu();
+        UnityEngine.Random.InitState(seed);
+        game.Do("send GameMenuManager ClickPlayPractice", "wait 2", "send BattleManager SetupPracticeBattleRoom");
+        for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+            game.Do("wait 0.5");
+        Assert.Contains("mulliganText: Choose the cards you want to replace.", game.Screen());
+        game.Do("click playerHand/cardPrefab(Clone)", "send BattleManager ClickMulliganDone");
+        UntilPlayerTurn(game);
+        return game;
+    }
+
+    static void UntilPlayerTurn(Game game)
+    {
+        for (int i = 0; i < 200 && Engine.Errors.Count == 0 && game.Scene == "Battle" && !Battle.battleFinishedFlag && !(Battle.IsPlayerTurn() && Battle.allowPlayerActionsFlag); i++)
+            game.Do("wait 0.5");
+    }
+
+    static CardScript[] Cards(string side)
+    {
+        return Runner.AllActive().Where(t => Runner.Path(t).StartsWith("BattleManager/" + side + "/") && t.GetComponent<CardScript>() != null)
+            .Select(t => t.GetComponent<CardScript>()).ToArray();
+    }
+
+    static string Shown(string path)
+    {
+        return string.Join(" | ", Runner.ShownTexts(Runner.FindObject(path)));
+    }
+
+    // A turn as a player plays it: the minions that the mana pays for onto the board, spells and the warlord's ability
+    // at the enemy warlord, then every minion at the enemy warlord (or, when a bodyguard stands in the way, at a minion).
+    static void PlayTurn(Game game)
+    {
+        Func<int> mana = () => int.Parse(Shown("BattleManager/playerManager/manaManager/manaText"));
+        const string enemyWarlord = "enemyManager/cardPrefab(Clone)";
+        foreach (CardScript card in Cards("playerHand").OrderByDescending(c => int.Parse(c.costText.text)))
+        {
+            if (Battle.battleFinishedFlag || int.Parse(card.costText.text) > mana())
+                continue;
+            string name = "playerHand/cardPrefab(Clone)[" + card.nameText.text + "]";
+            if (card.cardType == CardTypeOptions.targetedSpell)
+                game.Do("drag " + name + " onto " + enemyWarlord);
+            else if (Cards("playerMinionManager").Length < 6)
+                game.Do("drag " + name + " 0 -1.7");
+        }
+        if (mana() >= 2 && !Battle.battleFinishedFlag)
+            game.Do("click playerManager/cardPrefab(Clone)", "drag activeSkillDesc onto " + enemyWarlord);
+        foreach (CardScript minion in Cards("playerMinionManager"))
+        {
+            string name = "playerMinionManager/cardPrefab(Clone)[" + minion.placeholderArt.text + "]";
+            if (!Battle.battleFinishedFlag)
+                game.Do("drag " + name + " onto " + enemyWarlord);
+            CardScript guard = Cards("enemyMinionManager").FirstOrDefault(c => c.currentBodyguard);
+            if (guard != null && minion.attacksThisTurn == 0 && !Battle.battleFinishedFlag)
+                game.Do("drag " + name + " onto enemyMinionManager/cardPrefab(Clone)[" + guard.placeholderArt.text + "]");
+        }
+        if (!Battle.battleFinishedFlag)
+            game.Do("send clockManager EndTurnClick");
+        UntilPlayerTurn(game);
+    }
+
+    [Fact]
+    public void PracticeMatchFromTheMainMenuToVictoryAndBack()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
+                PlayTurn(game);
+            game.Do("wait 15");
+            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", game.Screen());
+            Assert.Contains("\"practiceMatchesPlayed\":1,\"practiceMatchesWon\":1", game.Output.ToString());
+            Assert.Empty(Engine.Errors);
+            game.Do("key Escape");
+            Assert.Equal("GameMenu", game.Scene);
+        }
+    
+    }
+
+    // Ranked from the main menu: no opponent, so the ranked bot; Escape and the settings' exit forfeit the match.
+    [Fact]
+    public void RankedForfeitWithEscapeIsADefeatWithItsRatingAndXp()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickPlayRanked");
+            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+                game.Do("wait 0.5");
+            game.Do("send BattleManager ClickMulliganDone");
+            UntilPlayerTurn(game);
+            game.Do("key Escape");
+            Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
+            game.Do("send BattleManager ClickExitBattle", "wait 15");
+            string result = game.Screen();
+            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString() + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
+            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
+            Assert.Contains("xpGainedText: +70 XP", result);
+            Assert.Empty(Engine.Errors);
+            game.Do("key Escape");
+            Assert.Equal("GameMenu", game.Scene);
+        }
+    }
+
+    static string Health(string side) { return Shown("BattleManager/" + side + "/cardPrefab(Clone)/healthText"); }
+    static string Mana() { return Shown("BattleManager/playerManager/manaManager/manaText"); }
+    static string HandNames() { return string.Join(",", Cards("playerHand").Select(c => c.nameText.text)); }
+
+    [Fact]
+    public void TurnsOfMovesDrawManaAndTheAiTurn()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            // Turn 1: one mana; a card too dear stays in hand, a minion dragged onto the board takes the mana.
+            Assert.Equal("1", Mana());
+            Assert.Equal("Elf Scout,Stag Rider,Ogre Brute,Grey Wolf", HandNames());
+            game.Do("drag playerHand/cardPrefab(Clone)[Ogre Brute] 0 -1.7");
+            Assert.Contains("Ogre Brute", HandNames());
+            Assert.Equal("1", Mana());
+            game.Do("drag playerHand/cardPrefab(Clone)[Elf Scout] 0 -1.7");
+            Assert.Equal("Elf Scout", Shown("BattleManager/playerMinionManager/cardPrefab(Clone)/placeholderArt"));
+            Assert.Equal("0", Mana());
+            // The AI's turn: it plays its minion; then the player draws and has two mana.
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("Squire", Shown("BattleManager/enemyMinionManager/cardPrefab(Clone)/placeholderArt"));
+            Assert.Equal("Stag Rider,Ogre Brute,Grey Wolf,Arrow Volley", HandNames());
+            Assert.Equal("2", Mana());
+            // A spell dragged onto the enemy warlord: three damage.
+            game.Do("drag playerHand/cardPrefab(Clone)[Arrow Volley] onto enemyManager/cardPrefab(Clone)");
+            Assert.Equal("27", Health("enemyManager"));
+            Assert.Equal("0", Mana());
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            // The warlord's ability (two mana) from its skill box dragged onto the enemy warlord: one damage.
+            Assert.Equal("3", Mana());
+            game.Do("click playerManager/cardPrefab(Clone)", "drag activeSkillDesc onto enemyManager/cardPrefab(Clone)");
+            Assert.Equal("26", Health("enemyManager"));
+            Assert.Equal("1", Mana());
+            Assert.Empty(Engine.Errors);
+        }
     }
 
     [Fact]
     public void Explore()
     {
-        using (var game = AtBattle())
+        using (var game = AtFirstTurn(4))
         {
-            int start = game.Output.ToString().IndexOf("Starting battleManager");
-            game.Do("screen", "wait 5", "screen");
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString().Substring(start) + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
+            for (int t = 0; t < 6; t++)
+            {
+                game.Output.WriteLine("TURN mana=" + Shown("BattleManager/playerManager/manaManager/manaText") + " hand=" + string.Join(",", Cards("playerHand").Select(c => c.nameText.text + ":" + c.costText.text)) + " enemyBoard=" + string.Join(",", Cards("enemyMinionManager").Select(c => c.placeholderArt.text)) + " hp=" + Shown("BattleManager/playerManager/cardPrefab(Clone)/healthText") + "/" + Shown("BattleManager/enemyManager/cardPrefab(Clone)/healthText"));
+                game.Do("send clockManager EndTurnClick");
+                UntilPlayerTurn(game);
+            }
+            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString());
         }
     }
 }

@@ -90,9 +90,12 @@ public class DeckTests
                 "send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 0");
             Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
             Assert.Contains("\"lastUsedDeck\":0", Saved(game, "PlayerDecks"));
+            CardDeck deleted = PlayerData().customDecks[1];
+            Assert.Contains(deleted.deckId, Saved(game, "playfab-standin"));
             game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "send CardsMenuManager/cardListHolder ClickDeckFullView",
                 "click CardsMenuManager/cardListHolder/deckInfoMgr/deleteDeckButton");
             Assert.Contains("deckSlot1/deckNameText: New deck", game.Screen());
+            Assert.DoesNotContain(deleted.deckId, Saved(game, "playfab-standin"));
             Assert.Single(PlayerData().customDecks);
             Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
             Assert.Empty(Engine.Errors);
@@ -139,6 +142,12 @@ public class DeckTests
             Assert.Equal("Battle", game.Scene);
             Assert.Equal(offered, PlayerData().GetPlayerClosedDeck().deckName);
             Assert.Contains("\"[\\\"" + offered + "\\\"]\"", Saved(game, "playfab-standin"));
+            SceneManager.LoadScene("GameMenu"); // back from the battle
+            game.Do("wait 1", "send GameMenuManager ClickReviewDeck");
+            Assert.Contains("chooseDeckInstructions: " + I2.Loc.ScriptLocalization.Get("MenuDeck/SealedDeckName/" + offered), game.Screen());
+            game.Do("send ClosedDeckManager ClickPlay");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Equal(PlayModes.ClosedDeck, GameMenuManager.playMode);
         }
     }
 

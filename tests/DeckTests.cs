@@ -9,13 +9,18 @@ public class DeckTests
 {
     const string Album = "CardsMenuManager/", List = "CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone)";
 
-    // A new player with the Elves warlord and its starter deck, at the main menu.
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the Elves warlord and its starter deck, past
+    // the tutorial and the first main menu tips, at the main menu.
     static Game AtMainMenu()
     {
         var game = new Game();
         var playerData = PlayerData();
         playerData.GrantWarlord(playerData.heroCollection.cardLibrary[0], true, (ok, error) => { });
         game.Do("wait 3");
+        playerData.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, error) => { });
+        game.Do("wait 3");
+        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(playerData, true);
+        playerData.mainMenuTipSeenFlag = true;
         SceneManager.LoadScene("GameMenu");
         game.Do("wait 1");
         return game;

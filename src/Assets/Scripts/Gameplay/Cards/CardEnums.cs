@@ -1,6 +1,6 @@
 // Card enums of the game: armies, races, rarities, card types, expansions, damage/heal/buff kinds, target filters.
 
-public enum CardArmy { None, Neutral, Elves, Orcs, Vampires, Undead, Knight, Watcher }
+public enum CardArmy { None, Neutral = None, Elves = 2, Orcs, Vampires, Undead, Knight, Watcher }
 
 public enum CardRace { None, none = None, Human, Elf, Orc, Vampire, Undead, Beast, Dragon }
 

@@ -109,6 +109,12 @@ public static class Scenes
             typeof(OfflinePopup).GetField(label, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu.offlinePopup, text.AddComponent<I2.Loc.Localize>());
         }
         EventsScenery.Build(manager);
+        // menu: the quest popup's three slots and the finished quest's display, as the scene holds them; every popup starts closed
+        GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
+        Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
+        Engine.FillSerializedReferences(manager);
+        menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
+        foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
     }
 
     static void Battle()

@@ -182,6 +182,12 @@ public class Runner
     // Fills the first component of the object that has a text and an onEndEdit event (InputField, TMP_InputField).
     void Type(GameObject go, string text)
     {
+        var dropdown = go.GetComponent<UnityEngine.UI.Dropdown>();
+        if (dropdown != null)
+        {
+            dropdown.value = dropdown.options.FindIndex(o => o.text == text);
+            return;
+        }
         foreach (Component c in go.GetComponents<Component>())
         {
             PropertyInfo prop = c.GetType().GetProperty("text");

@@ -180,14 +180,14 @@ public class DeckTests
             SceneManager.LoadScene("DeckCreation");
             Engine.Errors.Clear();
             game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
-                "send MenuDeckCreation/armyFilter set_value 3", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
+                "type MenuDeckCreation/armyFilter Elves", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
                 "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation SetHero",
                 "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/newDeckInputField Spare", "send MenuDeckCreation CreateDeck",
                 "send MenuDeckCreation SaveDecks", "send MenuDeckCreation Back");
             Assert.Equal("CardsMenu", game.Scene);
             Assert.Contains("\"deckName\":\"Bandits\"", File.ReadAllText(Path.Combine(game.Folder, "customDecks.json")));
             SceneManager.LoadScene("DeckCreation");
-            game.Do("wait 1", "send MenuDeckCreation/existingDecks set_value 1", "send MenuDeckCreation/existingDecks set_value 0");
+            game.Do("wait 1", "type MenuDeckCreation/existingDecks Spare", "type MenuDeckCreation/existingDecks Bandits");
             string screen = game.Screen();
             Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 2", screen);
             Assert.Contains("heroLifeField: 25", screen);

@@ -277,6 +277,18 @@ public static class Scenes
         holder.cardListItemPrefab = item.gameObject;
         holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
+        // The warlord cards show the decks; no album here (their manager stays an inactive stand-in).
+        var manager = root.GetComponent<ClosedDeckManager>();
+        var noAlbum = new GameObject("noAlbum");
+        noAlbum.transform.SetParent(root.transform);
+        noAlbum.SetActive(false);
+        var albumManager = noAlbum.AddComponent<CardsMenuManager>();
+        foreach (string name in new[] { "deckWarlordCard1", "deckWarlordCard2", "deckWarlordCard3", "deckWarlordReview" })
+        {
+            var card = Child<AlbumCard>(root, name, 0, 0);
+            card.manager = albumManager;
+            typeof(ClosedDeckManager).GetField(name).SetValue(manager, card);
+        }
     }
 
     static void ShopMenu()

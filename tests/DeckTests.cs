@@ -23,6 +23,7 @@ public class DeckTests
         playerData.mainMenuTipSeenFlag = true;
         SceneManager.LoadScene("GameMenu");
         game.Do("wait 1");
+        Engine.Errors.Clear();
         return game;
     }
 
@@ -30,7 +31,6 @@ public class DeckTests
     {
         Game game = AtMainMenu().Do("send GameMenuManager ClickCards");
         Assert.Equal("CardsMenu", game.Scene);
-        Engine.Errors.Clear();
         return game;
     }
 
@@ -138,7 +138,6 @@ public class DeckTests
         {
             game.Do("send GameMenuManager ClickSelectClosedDeck");
             Assert.Equal("ClosedDeckMenu", game.Scene);
-            Engine.Errors.Clear();
             game.Do("send ClosedDeckManager ClickDeck2");
             string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
             Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());

@@ -64,6 +64,8 @@ public class DeckTests
             game.Do("send CardsMenuManager ClickCloseBigCard");
             Assert.DoesNotContain("bigCardDisplay", game.Screen());
             Assert.Empty(Engine.Errors);
+            game.Do("send CardsMenuManager ClickBack");
+            Assert.Equal("GameMenu", game.Scene);
         }
     }
 

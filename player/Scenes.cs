@@ -185,7 +185,7 @@ public static class Scenes
         T Child<T>(GameObject parent, string name, float x, float y) where T : Component
         {
             var go = new GameObject(name);
-            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(T) == typeof(ClickButtonNavigation))
+            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)) || typeof(T) == typeof(ClickButton))
                 go.AddComponent<BoxCollider2D>();
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
@@ -211,6 +211,23 @@ public static class Scenes
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
         var decks = Child<DeckListManager>(root, "deckListManager", 6, 0);
         decks.deckSlots = Enumerable.Range(0, 4).Select(i => Child<DeckHeaderScript>(decks.gameObject, "deckSlot" + i, 0, -i)).ToArray();
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            return button;
+        }
+        foreach (string name in new[] { "nextButton", "previousButton" })
+        {
+            var button = Child<ClickButton>(root, name, 0, -4);
+            button.target = root;
+            button.message = name == "nextButton" ? "ClickNextPage" : "ClickPreviousPage";
+            typeof(CardAlbumManager).GetField(name).SetValue(album, button.gameObject);
+        }
+        album.filterButton = Button<ClickButtonSwitchable>(root, "filterButton", root, "ClickOpenFilters");
+        album.seeAllCardsButton = Button<ClickToggleNavigation>(root, "seeAllCardsButton", root, "ToggleOwnedCards");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(holder.gameObject, "deckFullViewButton", holder.gameObject, "ClickDeckFullView");
         var armies = Child<ArmyListManager>(root, "armyListManager", -6, 4);
         armies.armySlots = Enumerable.Range(0, 4).Select(i => Child<ArmyListItem>(armies.gameObject, "army" + i, i, 0)).ToArray();
         foreach (var army in armies.armySlots)
@@ -264,11 +281,23 @@ public static class Scenes
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
-            if (typeof(T) == typeof(CardListItemScript))
+            if (typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)))
                 go.AddComponent<BoxCollider2D>();
             return go.AddComponent<T>();
         }
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            typeof(ClosedDeckManager).GetField(name).SetValue(root.GetComponent<ClosedDeckManager>(), button);
+            return button;
+        }
         var holder = Child<ClosedDeckListHolder>(root, "listHolder", 6, 3);
+        for (int i = 1; i <= 3; i++)
+            Button<ClickButtonNavigation>(root, "closedDeck" + i, root, "ClickDeck" + i);
+        Button<ClickButtonNavigation>(root, "chooseDeckButton", root, "ClickChooseDeck");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(root, "seeDeckButton", holder.gameObject, "ClickDeckInfo");
         holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
         var item = Child<CardListItemScript>(holder.gameObject, "cardListItemPrefab", 0, 0);
         item.yMinThreshold = -100;

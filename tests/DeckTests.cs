@@ -48,7 +48,7 @@ public class DeckTests
         {
             Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
             Assert.Contains("albumCard0/nameText: Card_Name/e_scout", game.Screen());
-            game.Do("send CardsMenuManager ClickPreviousPage");
+            game.Do("click CardsMenuManager/previousButton");
             Assert.Contains(Album + "pageNumber: 1/2", game.Screen());
             Assert.Contains("albumCard0/nameText: Card_Name/n_squire", game.Screen());
             game.Do("click CardsMenuManager/armyListManager/army0");
@@ -56,7 +56,7 @@ public class DeckTests
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem 4");
             Assert.Contains("albumCard0/nameText: Card_Name/e_rider", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
-            game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "send CardsMenuManager ClickOpenFilters", "send CardsMenuManager/albumFilterPopup ClickRanged");
+            game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "click CardsMenuManager/filterButton", "send CardsMenuManager/albumFilterPopup ClickRanged");
             Assert.Contains("albumCard0/nameText: Card_Name/e_ranger", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
             game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard1");
@@ -77,7 +77,7 @@ public class DeckTests
             game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
                 "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
                 "drag " + List + " 0 0",
-                "send CardsMenuManager/cardListHolder ClickDeckFullView", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
+                "click CardsMenuManager/cardListHolder/deckFullViewButton", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
                 "send CardsMenuManager ClickDoneEditing");
             string screen = game.Screen();
             Assert.Contains("deckSlot1/deckNameText: Forest Raid", screen);
@@ -99,7 +99,7 @@ public class DeckTests
             Assert.Contains("\"lastUsedDeck\":0", Saved(game, "PlayerDecks"));
             CardDeck deleted = PlayerData().customDecks[1];
             Assert.Contains(deleted.deckId, Saved(game, "playfab-standin"));
-            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "send CardsMenuManager/cardListHolder ClickDeckFullView",
+            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "click CardsMenuManager/cardListHolder/deckFullViewButton",
                 "click CardsMenuManager/cardListHolder/deckInfoMgr/deleteDeckButton");
             Assert.Contains("deckSlot1/deckNameText: New deck", game.Screen());
             Assert.DoesNotContain(deleted.deckId, Saved(game, "playfab-standin"));
@@ -124,7 +124,7 @@ public class DeckTests
             Assert.Equal(30, PlayerData().currentPlayerDeck.CardCount());
             game.Do("send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
                 "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
-                "drag CardsMenuManager/albumCard1 6 0", "send CardsMenuManager ToggleOwnedCards");
+                "drag CardsMenuManager/albumCard1 6 0", "click CardsMenuManager/seeAllCardsButton");
             Assert.Contains("albumCard2/nameText: Card_Name/e_ranger", game.Screen());
             game.Do("drag CardsMenuManager/albumCard2 6 0", "drag " + List + " 6 0");
             CardDeck deck = PlayerData().customDecks[1];
@@ -140,11 +140,11 @@ public class DeckTests
         {
             game.Do("send GameMenuManager ClickSelectClosedDeck");
             Assert.Equal("ClosedDeckMenu", game.Scene);
-            game.Do("send ClosedDeckManager ClickDeck2");
+            game.Do("click ClosedDeckManager/closedDeck2");
             string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
             Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());
             Assert.Empty(Engine.Errors);
-            game.Do("send ClosedDeckManager ClickChooseDeck");
+            game.Do("click ClosedDeckManager/chooseDeckButton");
             Assert.Equal("Battle", game.Scene);
             Assert.Equal(offered, PlayerData().GetPlayerClosedDeck().deckName);
             Assert.Contains("\"[\\\"" + offered + "\\\"]\"", Saved(game, "playfab-standin"));

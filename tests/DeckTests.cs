@@ -143,6 +143,8 @@ public class DeckTests
             game.Do("click ClosedDeckManager/closedDeck2");
             string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
             Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());
+            game.Do("click ClosedDeckManager/seeDeckButton");
+            Assert.Contains("listHolder/deckInfoMgr/minionCounter: 30 minions", game.Screen());
             Assert.Empty(Engine.Errors);
             game.Do("click ClosedDeckManager/chooseDeckButton");
             Assert.Equal("Battle", game.Scene);

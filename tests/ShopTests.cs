@@ -12,13 +12,19 @@ public class ShopTests
 {
     const string Slot = "ShopCounterManager/shopItemSlot";   // boosters: 1 = 1 pack (10 gems), 2 = 5 packs (45), 3 = 1 Elves pack (12)
 
-    static Game AtShop()
+    // A new player at the main menu (warlord granted, name chosen) who opens the shop, at its booster counter.
+    static Game AtShop(bool boosterCounter = true)
     {
         var game = new Game();
-        SceneManager.LoadScene("ShopMenu");
-        game.Do("wait 1", "click ShopCounterManager/boosterCategoryButton");
-        Engine.Errors.Clear();
+        var player = PlayerDataManager.singletonManager;
+        player.GrantWarlord(player.heroCollection.cardLibrary[0], true, (ok, error) => { });
+        game.Do("wait 3");
+        SceneManager.LoadScene("GameMenu");
+        game.Do("wait 1", "type inputFieldUsername Alice", "click chooseNamePopup/okButton", "send GameMenuManager ClickShop");
         Assert.Equal("ShopMenu", game.Scene);
+        Engine.Errors.Clear();
+        if (boosterCounter)
+            game.Do("click ShopCounterManager/boosterCategoryButton");
         return game;
     }
 
@@ -99,17 +105,21 @@ public class ShopTests
         }
     }
 
+    // The main menu starts the introductory offer on the first visit; the shop opens on it. It costs real money.
     [Fact]
     public void ARealMoneyItemGoesToBillingWhichAnswersUnpaid()
     {
-        using (var game = AtShop())
+        using (var game = AtShop(false))
         {
-            game.Do("click ShopCounterManager/gemsCategoryButton", "click " + Slot + "2/buyButton");
-            Assert.Equal(new[] { "gems_100" }, OnePF.OpenIAB.PurchaseRequests);
+            string screen = game.Screen();
+            Assert.Contains("ShopCounterManager/timeLeftText: 24h left", screen);
+            Assert.Contains("ShopCounterManager/shopItemSlot2/itemCounterText: 5", screen);
+            game.Do("click " + Slot + "2/buyButton");
+            Assert.Equal(new[] { "intro_bundle" }, OnePF.OpenIAB.PurchaseRequests);
             Assert.Contains("ShopManager/errorPopup/errorMsgText: Purchase cancelled.", game.Screen());
             Assert.Equal(20, Gems);
+            Assert.DoesNotContain(Account.Inventory, i => i.ItemClass == "Booster");
             Assert.Equal("[]", PlayFabStandIn.GetRecord(Account.Data, "PendingInAppPurchase"));
-            Assert.Contains("ShopManager/gemCounter/gemCounterText: 20", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }
@@ -121,8 +131,9 @@ public class ShopTests
         {
             game.Do("click " + Slot + "1/buyButton", "key Escape", "click ShopManager/backButton");
             Assert.Equal("GameMenu", game.Scene);
-            Assert.Equal(10, PlayerDataManager.singletonManager.playerGems);
-            Assert.Equal(1, PlayerDataManager.singletonManager.GetTotalUnopenedPacks());
+            string screen = game.Screen();
+            Assert.Contains("GameMenuManager/gemCounter/gemCounterText: 10", screen);
+            Assert.Contains("GameMenuManager/unopenedPacksCounter: 1", screen);
         }
     }
 }

@@ -96,6 +96,19 @@ public static class Scenes
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
         Button(settings, "closeButton", manager, "ClickCloseSettingsPopup");
+        var menu = manager.GetComponent<GameMenuManager>();
+        menu.photonView = menu.GetComponent<PhotonView>();
+        var offline = new GameObject("offlinePopup");
+        offline.transform.SetParent(menu.transform);
+        menu.offlinePopup = offline.AddComponent<OfflinePopup>();
+        foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
+        {
+            var text = new GameObject(label);
+            text.transform.SetParent(offline.transform);
+            text.AddComponent<TMPro.TextMeshPro>();
+            typeof(OfflinePopup).GetField(label, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu.offlinePopup, text.AddComponent<I2.Loc.Localize>());
+        }
+        EventsScenery.Build(manager);
     }
 
     static void Battle()
@@ -153,6 +166,8 @@ public static class Scenes
                     }
             }
         }
+        BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
+        comms.photonView = comms.GetComponent<PhotonView>();
     }
 
     // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,

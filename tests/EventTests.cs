@@ -10,7 +10,7 @@ public class EventTests
     static Game AtMainMenu()
     {
         var game = new Game();
-        var pdm = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
+        var pdm = Player;
         pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
         game.Runner.RunUntilIdle(5);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
@@ -20,13 +20,141 @@ public class EventTests
 
     static PlayerDataManager Player { get { return GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>(); } }
 
+    static PlayerTimedEventData Record(string eventId) { return Player.availableEventsList.Find(e => e.eventMainData.UniqueId == eventId).eventPlayerData; }
+
+    // Opens the dungeons map, picks the event at that map location and pays its entrance.
+    static Game Enter(Game game, string location)
+    {
+        game.Do("send GameMenuManager ClickDungeons", "send " + Events + "/slot" + location + " ClickDungeonItem 0",
+            "send " + Events + " ClickStartEventWithGems");
+        if (Runner.FindObject(Events + "/purchaseConfirmationPopup") != null)
+            game.Do("send " + Events + "/purchaseConfirmationPopup ClosePopup");
+        return game.Do("wait 4");
+    }
+
     [Fact]
-    public void Scratch()
+    public void DungeonsShowTimeLeftAndEnteringOnePaysItsEntranceAndStartsItsStageBattle()
     {
         using (var game = AtMainMenu())
         {
-            game.Do("send GameMenuManager ClickDungeons", "screen", "send " + Events + " ClickStartEventWithGems", "screen", "send " + Events + " ClickPlay", "wait 5", "screen");
-            System.IO.File.WriteAllText("/tmp/ev-out.txt", game.Output.ToString() + string.Join("\n", Engine.Errors));
+            game.Do("send GameMenuManager ClickDungeons");
+            string map = game.Screen();
+            Assert.Contains(Events + "/slotMountains/timeLeftText: 999d left", map);
+            Assert.Contains(Events + "/slotSwamp/blockLevelText: 3", map);
+            Assert.DoesNotContain("slotCity", map);
+
+            Enter(game, "Mountains");
+            string entered = game.Screen();
+            Assert.Contains("gemCounterText: 10", entered);
+            Assert.Contains(Events + "/playDungeonButton/buttonText: Play", entered);
+            Assert.Contains(Events + "/attemptsLeftText: 2", entered);
+            Assert.Equal(2, Record("dungeon_dragon_lair").AttemptsLeft);
+
+            game.Do("send " + Events + " ClickPlay", "wait 2");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Equal(PlayModes.Dungeon, GameMenuManager.playMode);
+            Assert.Equal("Practice Orcs", GameMenuManager.eventStageData.EnemyDeckID);
+        }
+    }
+
+    [Fact]
+    public void EntranceIsRefusedUnderTheEventLevelOrWithoutTheGems()
+    {
+        using (var game = AtMainMenu())
+        {
+            Enter(game, "Swamp");
+            Assert.Equal(0, Record("dungeon_swamp_witch").AttemptsLeft);
+            Enter(game, "Arena");
+            Enter(game, "Arena");
+            Assert.Equal(0, Record("tournament_arena").AttemptsLeft);
+            Assert.Contains("gemCounterText: 20", game.Screen());
+            Assert.Equal(20, Player.playerGems);
+        }
+    }
+
+    [Fact]
+    public void StageBattleWonOrLostMovesTheTrackerAndAPrizeStageGrantsItsPrize()
+    {
+        using (var game = AtMainMenu())
+        {
+            Enter(game, "Forest");
+            var record = Record("campaign_orc_raiders");
+            Player.SaveMatchResult(MatchType.EventAI, 0f, null, BattleResult.Forfeit, Player.globalVars, (ok, error, result) => { });
+            game.Do("wait 1");
+            Assert.Equal(0, record.CurrentStage);
+            Assert.Equal(2, record.AttemptsLeft);
+
+            Player.SaveMatchResult(MatchType.EventAI, 1f, null, BattleResult.BattleVictory, Player.globalVars, (ok, error, result) => { });
+            game.Do("wait 1");
+            Assert.Equal(1, record.CurrentStage);
+            Assert.Equal(60, Player.currentHero.expPoints);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
+            game.Do("wait 6");
+            Assert.Contains(Events + "/playDungeonButton/buttonText: Collect", game.Screen());
+
+            int gold = Player.playerGold;
+            game.Do("send " + Events + " ClickPlay", "wait 3");
+            Assert.Equal(gold + 50, Player.playerGold);
+            Assert.Equal(2, record.CurrentStage);
+        }
+    }
+
+    [Fact]
+    public void MineUnlockedByAnEventIsDugWaitedOnAndCollected()
+    {
+        using (var game = AtMainMenu())
+        {
+            Enter(game, "Mines");
+            game.Do("send " + Events + " ClickPlay", "wait 3", "send " + Events + " ClickFinishCollectPrize", "send GameMenuManager ClickCloseEventsPopup", "wait 1");
+            Assert.Single(Player.availableMines);
+
+            Assert.Contains("GameMenuManager/mineManager/mine0/timeText: 0m", game.Screen());
+            game.Do("send GameMenuManager/mineManager/mine0 OnPointerClick", "send GameMenuManager/mineManager DigMine", "wait 2");
+            Assert.NotNull(Runner.FindObject("GameMenuManager/mineManager/collectButton"));
+            game.Do("send GameMenuManager/mineManager CollectMineReward");
+            Assert.Equal(25, Player.playerGems);
+            Assert.Single(VoxelBusters.NativePlugins.NPBinding.NotificationService.ScheduledNotifications);
+        }
+    }
+
+    [Fact]
+    public void SkillsShowTheWarlordLevelFromItsXPAndLevelUpRaisesIt()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickHeroSkills", "wait 2");
+            Assert.Contains("heroSkillsManager/levelText: 1", game.Screen());
+            game.Do("send GameMenuManager/heroSkillsManager ClickCloseSkills", "wait 3", "send GameMenuManager ClickLevelUp",
+                "send GameMenuManager ClickHeroSkills", "wait 2");
+            Assert.Contains("heroSkillsManager/levelText: 11", game.Screen());
+            game.Do("send GameMenuManager/heroSkillsManager ClickCloseSkills", "wait 3", "send GameMenuManager ClickChangeHero", "wait 2");
+            Assert.Contains("chooseHeroManager/levelText: 11", game.Screen());
+        }
+    }
+
+    [Fact]
+    public void TournamentEndRewardIsShownAndCollected()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickRegistration", "type GameMenuManager/inputFieldUsername arenafan", "send GameMenuManager ClickChooseName", "wait 3",
+                "type GameMenuManager/inputFieldPassword secret123",
+                "type GameMenuManager/inputFieldEmail arena@fan.test", "send GameMenuManager ClickRegister", "wait 3");
+            Enter(game, "Arena");
+            System.IO.File.WriteAllText("/tmp/ev-t.txt", game.Output.ToString() + game.Screen());
+            Assert.Equal(0, Player.playerGems);
+            game.Do("send " + Events + " ClickPlay", "wait 2");
+            Assert.Equal(PlayModes.Tournament, GameMenuManager.playMode);
+            Player.SaveMatchResult(MatchType.TournamentBot, 1f, null, BattleResult.BattleVictory, Player.globalVars, (ok, error, result) => { });
+            game.Do("wait 1");
+            Assert.Equal(1, Player.tournamentCurrentVictories);
+
+            Player.availableTimedEvents.Find(e => e.UniqueId == "tournament_arena").CurrentEventVersion = 2;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
+            game.Do("wait 6");
+            Assert.Contains("tournamentResultPopup/rankLabel", game.Screen());
+            game.Do("send GameMenuManager/tournamentResultPopup CollectTournamentReward", "wait 2");
+            Assert.Equal(30, Player.playerGems);
         }
     }
 }

@@ -18,6 +18,16 @@ public class EventTests
         return game;
     }
 
+    // No exception was thrown in the code of events, mines, skills, warlords or tournaments (the menu around them has its own).
+    static void AssertEventCodeClean()
+    {
+        string[] ours = { "MenuTimedEvents", "EventButtonSlot", "StageTracker", "StartDungeonButton", "MineManager", "MineSlot", "BasicMineDisplay",
+            "SkillsManager", "SkillsMenuManager", "SkillSlot", "ChooseHeroManager", "TournamentResult", "TournamentRewardElement", "PlayFabCloudScript",
+            "PayEventEntrance", "GrantEventStagePrize", "UpdateEventProgress", "RefreshTimedEvents", "StartDigMine", "CollectMineReward" };
+        var ourErrors = Engine.Errors.Where(e => ours.Any(name => (e.StackTrace ?? "").Split('\n')[0].Contains(name))).Select(e => e.ToString()).ToList();
+        Assert.True(ourErrors.Count == 0, string.Join("\n", ourErrors));
+    }
+
     static PlayerDataManager Player { get { return GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>(); } }
 
     static PlayerTimedEventData Record(string eventId) { return Player.availableEventsList.Find(e => e.eventMainData.UniqueId == eventId).eventPlayerData; }
@@ -39,6 +49,7 @@ public class EventTests
         {
             game.Do("send GameMenuManager ClickDungeons");
             string map = game.Screen();
+            Assert.Contains(Events + "/dungeonTitleText: Orc Raiders", map);
             Assert.Contains(Events + "/slotMountains/timeLeftText: 999d left", map);
             Assert.Contains(Events + "/slotSwamp/blockLevelText: 3", map);
             Assert.DoesNotContain("slotCity", map);
@@ -46,6 +57,7 @@ public class EventTests
             Enter(game, "Mountains");
             string entered = game.Screen();
             Assert.Contains("gemCounterText: 10", entered);
+            Assert.Contains(Events + "/dungeonDifficultyText: The Guards", entered);
             Assert.Contains(Events + "/playDungeonButton/buttonText: Play", entered);
             Assert.Contains(Events + "/attemptsLeftText: 2", entered);
             Assert.Equal(2, Record("dungeon_dragon_lair").AttemptsLeft);
@@ -54,6 +66,7 @@ public class EventTests
             Assert.Equal("Battle", game.Scene);
             Assert.Equal(PlayModes.Dungeon, GameMenuManager.playMode);
             Assert.Equal("Practice Orcs", GameMenuManager.eventStageData.EnemyDeckID);
+            AssertEventCodeClean();
         }
     }
 
@@ -69,6 +82,7 @@ public class EventTests
             Assert.Equal(0, Record("tournament_arena").AttemptsLeft);
             Assert.Contains("gemCounterText: 20", game.Screen());
             Assert.Equal(20, Player.playerGems);
+            AssertEventCodeClean();
         }
     }
 
@@ -90,12 +104,15 @@ public class EventTests
             Assert.Equal(60, Player.currentHero.expPoints);
             UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
             game.Do("wait 6");
-            Assert.Contains(Events + "/playDungeonButton/buttonText: Collect", game.Screen());
+            string next = game.Screen();
+            Assert.Contains(Events + "/dungeonDifficultyText: The Loot", next);
+            Assert.Contains(Events + "/playDungeonButton/buttonText: Collect", next);
 
             int gold = Player.playerGold;
             game.Do("send " + Events + " ClickPlay", "wait 3");
             Assert.Equal(gold + 50, Player.playerGold);
             Assert.Equal(2, record.CurrentStage);
+            AssertEventCodeClean();
         }
     }
 
@@ -114,6 +131,7 @@ public class EventTests
             game.Do("send GameMenuManager/mineManager CollectMineReward");
             Assert.Equal(25, Player.playerGems);
             Assert.Single(VoxelBusters.NativePlugins.NPBinding.NotificationService.ScheduledNotifications);
+            AssertEventCodeClean();
         }
     }
 
@@ -129,6 +147,7 @@ public class EventTests
             Assert.Contains("heroSkillsManager/levelText: 11", game.Screen());
             game.Do("send GameMenuManager/heroSkillsManager ClickCloseSkills", "wait 3", "send GameMenuManager ClickChangeHero", "wait 2");
             Assert.Contains("chooseHeroManager/levelText: 11", game.Screen());
+            AssertEventCodeClean();
         }
     }
 
@@ -155,6 +174,7 @@ public class EventTests
             Assert.Contains("tournamentResultPopup/rankLabel", game.Screen());
             game.Do("send GameMenuManager/tournamentResultPopup CollectTournamentReward", "wait 2");
             Assert.Equal(30, Player.playerGems);
+            AssertEventCodeClean();
         }
     }
 }

@@ -742,6 +742,7 @@ namespace UnityEngine
             foreach (var f in SerializedFields(target.GetType()))
             {
                 if (IsStubType(f.DeclaringType)) continue;
+                if (target is ScriptableObject && f.FieldType.IsInstanceOfType(target)) continue; // an asset's optional link to another of its kind
                 object v = f.GetValue(target);
                 if (v != null) { used.Add(v); continue; }
                 object made = MakeValue(f.FieldType, f.Name, owner, depth, plainDepth, inPrefab, used);
@@ -771,11 +772,12 @@ namespace UnityEngine
                 if (!prefab && shared != null && Shareable(ft))
                     foreach (var c in shared)
                         if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0) return inPrefab ? null : c;
+                if (depth > 2 && !IsStubType(ft)) return null;  // past depth 2 only engine parts (a shade's sprite)
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);
                 if (child.GetComponent<Collider2D>() == null && HasMouseHandler(ft)) child.AddComponent<BoxCollider2D>();
                 bool childInPrefab = inPrefab || prefab;
-                if (depth + 1 <= 2) FillTree(child, depth + 1, childInPrefab);
+                FillTree(child, depth + 1, childInPrefab);
                 return comp;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) return ft.IsAbstract ? null : LoadScriptable(ft);

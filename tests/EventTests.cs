@@ -15,7 +15,7 @@ public class EventTests
         game.Runner.RunUntilIdle(5);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
-        return game;
+        return game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Evan", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
     }
 
     // No exception was thrown in the code of events, mines, skills, warlords or tournaments (the menu around them has its own).
@@ -156,9 +156,8 @@ public class EventTests
     {
         using (var game = AtMainMenu())
         {
-            game.Do("send GameMenuManager ClickRegistration", "type GameMenuManager/inputFieldUsername arenafan", "send GameMenuManager ClickChooseName", "wait 3",
-                "type GameMenuManager/inputFieldPassword secret123",
-                "type GameMenuManager/inputFieldEmail arena@fan.test", "send GameMenuManager ClickRegister", "wait 3");
+            game.Do("click GameMenuManager/registerButton", "wait 2", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+                "type GameMenuManager/registerPopup/inputFieldEmail arena@fan.test", "click GameMenuManager/registerPopup/okButton", "wait 3");
             Enter(game, "Arena");
             System.IO.File.WriteAllText("/tmp/ev-t.txt", game.Output.ToString() + game.Screen());
             Assert.Equal(0, Player.playerGems);

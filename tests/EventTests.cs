@@ -6,7 +6,7 @@ public class EventTests
 {
     const string Events = "GameMenuManager/eventsPopup";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a new account given its first warlord, in "GameMenu".
+    // Until Game.NewPlayerAtMainMenu() lands: a new account given its first warlord, in "GameMenu", named.
     static Game AtMainMenu()
     {
         var game = new Game();
@@ -159,7 +159,6 @@ public class EventTests
             game.Do("click GameMenuManager/registerButton", "wait 2", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
                 "type GameMenuManager/registerPopup/inputFieldEmail arena@fan.test", "click GameMenuManager/registerPopup/okButton", "wait 3");
             Enter(game, "Arena");
-            System.IO.File.WriteAllText("/tmp/ev-t.txt", game.Output.ToString() + game.Screen());
             Assert.Equal(0, Player.playerGems);
             game.Do("send " + Events + " ClickPlay", "wait 2");
             Assert.Equal(PlayModes.Tournament, GameMenuManager.playMode);
@@ -170,7 +169,10 @@ public class EventTests
             Player.availableTimedEvents.Find(e => e.UniqueId == "tournament_arena").CurrentEventVersion = 2;
             UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
             game.Do("wait 6");
-            Assert.Contains("tournamentResultPopup/rankLabel", game.Screen());
+            string result = game.Screen();
+            Assert.Contains("tournamentResultPopup/tournamentTitle: Tournament results", result);
+            Assert.Contains("tournamentResultPopup/rankLabel: Position: 1", result);
+            Assert.Contains("tournamentResultPopup/reward0/individualCardQuantity: 30", result);
             game.Do("send GameMenuManager/tournamentResultPopup CollectTournamentReward", "wait 2");
             Assert.Equal(30, Player.playerGems);
             AssertEventCodeClean();

@@ -76,11 +76,16 @@ public class EventTests
         using (var game = AtMainMenu())
         {
             Enter(game, "Swamp");
+            Assert.Contains(Events + "/dungeonDescText: Unlocks at warlord level 3", game.Screen());
             Assert.Equal(0, Record("dungeon_swamp_witch").AttemptsLeft);
-            Enter(game, "Arena");
-            Enter(game, "Arena");
-            Assert.Equal(0, Record("tournament_arena").AttemptsLeft);
-            Assert.Contains("gemCounterText: 20", game.Screen());
+
+            game.Do("send GameMenuManager ClickCloseEventsPopup", "wait 2", "send GameMenuManager ClickLevelUp");
+            Enter(game, "Swamp");
+            string screen = game.Screen();
+            Assert.Contains(Events + "/gemStartButton/priceText: 30", screen);
+            Assert.True(Runner.FindObject(Events + "/gemStartButton").GetComponent<StartDungeonButton>().inactiveState);
+            Assert.Equal(0, Record("dungeon_swamp_witch").AttemptsLeft);
+            Assert.Contains("gemCounterText: 20", screen);
             Assert.Equal(20, Player.playerGems);
             AssertEventCodeClean();
         }
@@ -136,17 +141,29 @@ public class EventTests
     }
 
     [Fact]
-    public void SkillsShowTheWarlordLevelFromItsXPAndLevelUpRaisesIt()
+    public void SkillsShowTheWarlordLevelLevelUpRaisesItAndAnUnlockedWarlordIsChosen()
     {
         using (var game = AtMainMenu())
         {
             game.Do("send GameMenuManager ClickHeroSkills", "wait 2");
-            Assert.Contains("heroSkillsManager/levelText: 1", game.Screen());
+            Assert.Contains("heroSkillsManager/levelText: 1\n", game.Screen());
             game.Do("send GameMenuManager/heroSkillsManager ClickCloseSkills", "wait 3", "send GameMenuManager ClickLevelUp",
                 "send GameMenuManager ClickHeroSkills", "wait 2");
             Assert.Contains("heroSkillsManager/levelText: 11", game.Screen());
             game.Do("send GameMenuManager/heroSkillsManager ClickCloseSkills", "wait 3", "send GameMenuManager ClickChangeHero", "wait 2");
             Assert.Contains("chooseHeroManager/levelText: 11", game.Screen());
+            game.Do("send GameMenuManager/chooseHeroManager ClickChosenHero", "wait 2");
+
+            // A second warlord, the prize of an event: closing the events opens the warlords, and the player changes to it.
+            Enter(game, "City");
+            game.Do("send " + Events + " ClickPlay", "wait 3", "send " + Events + " ClickFinishCollectPrize", "send GameMenuManager ClickCloseEventsPopup", "wait 3");
+            Assert.Contains("chooseHeroManager/nameText: Aelwyn, Elf Queen", game.Screen());
+            game.Do("send GameMenuManager/chooseHeroManager ClickNextHero", "wait 1");
+            string orc = game.Screen();
+            Assert.Contains("chooseHeroManager/nameText: Grukk, Orc Chief", orc);
+            Assert.Contains("chooseHeroManager/levelText: 1\n", orc);
+            game.Do("send GameMenuManager/chooseHeroManager ClickChosenHero", "wait 2");
+            Assert.Equal(CardArmy.Orcs, Player.currentHero.cardScript.cardArmy);
             AssertEventCodeClean();
         }
     }

@@ -32,6 +32,8 @@ public class EventTests
 
     static PlayerTimedEventData Record(string eventId) { return Player.availableEventsList.Find(e => e.eventMainData.UniqueId == eventId).eventPlayerData; }
 
+    static string StageStatus(int slot) { return Runner.FindObject(Events + "/stageTracker/stage" + slot + "/stageStatusSprite").GetComponent<SpriteRenderer>().sprite.name; }
+
     // Opens the dungeons map, picks the event at that map location and pays its entrance.
     static Game Enter(Game game, string location)
     {
@@ -65,7 +67,7 @@ public class EventTests
             game.Do("send " + Events + " ClickPlay", "wait 2");
             Assert.Equal("Battle", game.Scene);
             Assert.Equal(PlayModes.Dungeon, GameMenuManager.playMode);
-            Assert.Equal("Practice Orcs", GameMenuManager.eventStageData.EnemyDeckID);
+            Assert.Equal("deck_Practice_Orcs", Player.GetEnemyAIDeck(GameMenuManager.eventStageData.EnemyDeckID).name);
             AssertEventCodeClean();
         }
     }
@@ -112,6 +114,8 @@ public class EventTests
             string next = game.Screen();
             Assert.Contains(Events + "/dungeonDifficultyText: The Loot", next);
             Assert.Contains(Events + "/playDungeonButton/buttonText: Collect", next);
+            Assert.Equal("stageFinishedSprite", StageStatus(0));
+            Assert.Equal("stageCurrentSprite", StageStatus(1));
 
             int gold = Player.playerGold;
             game.Do("send " + Events + " ClickPlay", "wait 3");
@@ -181,7 +185,11 @@ public class EventTests
             Assert.Equal(PlayModes.Tournament, GameMenuManager.playMode);
             Player.SaveMatchResult(MatchType.TournamentBot, 1f, null, BattleResult.BattleVictory, Player.globalVars, (ok, error, result) => { });
             game.Do("wait 1");
+            Player.SaveMatchResult(MatchType.TournamentBot, 0f, null, BattleResult.Forfeit, Player.globalVars, (ok, error, result) => { });
+            game.Do("wait 1");
             Assert.Equal(1, Player.tournamentCurrentVictories);
+            Assert.Equal(new[] { 1 }, Record("tournament_arena").StagesLost);
+            Assert.Equal(2, Record("tournament_arena").CurrentStage);
 
             Player.availableTimedEvents.Find(e => e.UniqueId == "tournament_arena").CurrentEventVersion = 2;
             UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");

@@ -717,12 +717,12 @@ namespace PlayFab
             int.TryParse(UD(me, "CurrentTournamentTotalVictories"), out total);
             int.TryParse(UD(me, "BestTournamentVictories"), out best);
             int.TryParse(UD(me, "CurrentTournamentVictories"), out current);
-            if (!win)
+            if (!win && tournament)
             {
                 lost.Add((int)rec["CurrentStage"]);
                 rec["StagesLost"] = lost;
-                if (!tournament) rec["AttemptsLeft"] = Math.Max(0, (int)rec["AttemptsLeft"] - 1);
             }
+            else if (!win) rec["AttemptsLeft"] = Math.Max(0, (int)rec["AttemptsLeft"] - 1);
             if (tournament)
             {
                 if (win) { total++; current++; best = Math.Max(best, current); }

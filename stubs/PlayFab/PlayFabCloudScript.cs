@@ -770,11 +770,11 @@ namespace PlayFab
             if (!events.TryGetValue(eventId ?? string.Empty, out rec)) Fail("Event " + eventId + " is not active");
             events.Remove(eventId);
             SetUD(me, "ActiveEvents", events);
-            // The prizes of the player's place in the tournament's statistic (title data "TournamentRewards").
+            // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards").
             var def = EventDef(eventId);
             var table = S.TitleJson<Dictionary<string, JObject>>("TournamentRewards", new Dictionary<string, JObject>());
             var stat = (string)Field(def, "eventStatName");
-            var rewards = new List<object>();
+            var rewards = JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards") ?? "[]") ?? new List<object>();
             JObject data;
             if (stat != null && me.Statistics.ContainsKey(stat) && table.TryGetValue(eventId, out data))
             {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 // The parts of the "GameMenu" scene that a Unity scene holds as lists of objects (the map's event slots, the stage
 // tracker's slots, the skill slots, the mine slots, the tournament reward elements). The GameMenu builder calls it
-// last: it fills the menu's references, then adds the listed objects and fills theirs.
+// last: it fills the menu's references, gives those popups their own buttons, then adds the listed objects and fills theirs.
 public static class EventsScenery
 {
     public static void Build(GameObject menu)

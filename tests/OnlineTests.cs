@@ -17,6 +17,7 @@ public class OnlineTests
         typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
+        game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername tester", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
         Engine.Errors.Clear();
         return game;
     }
@@ -87,12 +88,12 @@ public class OnlineTests
             game.Do("send GameMenuManager ClickAcceptChallenge", "wait 3");
             Assert.Equal("Battle", game.Scene);
             Assert.Contains("Ack Challenge by " + me, game.Output.ToString());
-            Assert.StartsWith("Guest" + me, PhotonNetwork.room.name);
+            Assert.StartsWith("tester" + me, PhotonNetwork.room.name);
             Assert.Contains("enemyPrebattle/statusText: Battle/PreBattle/WaitingFriend", game.Screen());
 
             game.Do("send BattleManager SendStartBattle " + me, "wait 3");
             Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());
-            Assert.Contains("BattleManager/enemyManager/nameInBattle: Guest", game.Screen());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: tester", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }

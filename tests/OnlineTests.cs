@@ -26,7 +26,8 @@ public class OnlineTests
     {
         game.Do("send GameMenuManager ClickPlayRanked");
         // The game waits for a human on the wall clock before it takes the bot.
-        for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!game.Output.ToString().Contains("Set matchType to RankedBot") && clock.Elapsed.TotalSeconds < 30)
             game.Do("wait 0.1");
         game.Do("wait 3");
     }

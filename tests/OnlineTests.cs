@@ -126,4 +126,27 @@ public class OnlineTests
             }
         }
     }
+
+    // A friend who is not on the match server: offline in the friend search, and challenging him fails (no room of
+    // his to join), the player going back to its personal room.
+    [Fact]
+    public void AbsentFriendIsOfflineAndCannotBeChallenged()
+    {
+        using (var game = AtMainMenu())
+        {
+            string me = PhotonNetwork.AuthValues.UserId;
+            System.Collections.Generic.List<FriendInfo> found = null;
+            NetworkCustomManager.singletonManager.GetFriends(new[] { "5F00000000FF", me }, friends => found = friends);
+            game.Do("wait 1");
+            Assert.False(found.Single(f => f.Name == "5F00000000FF").IsOnline);
+            Assert.True(found.Single(f => f.Name == me).IsOnline);
+
+            bool? challenged = null;
+            GameObject.Find("GameMenuManager").GetComponent<GameMenuManager>().ChallengeFriend("5F00000000FF", ok => challenged = ok);
+            game.Do("wait 1");
+            Assert.False(challenged);
+            Assert.Equal(me, PhotonNetwork.room.name);
+            Assert.Empty(Engine.Errors);
+        }
+    }
 }

@@ -168,6 +168,7 @@ public static class Scenes
         }
         BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
         comms.photonView = comms.GetComponent<PhotonView>();
+        TutorialLessons(root);
     }
 
     // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,
@@ -372,6 +373,24 @@ public static class Scenes
     {
         Common();
         Root("PostTutorialManager", "PostTutorialManager");
+    }
+
+    // The tutorial's lesson board in "Battle": a lesson item a tutorial stage, and the play button that starts the next.
+    static void TutorialLessons(GameObject battle)
+    {
+        TutorialLesson lesson = battle.GetComponent<BattleManager>().tutorialLesson;
+        ClickButton play = lesson.playButton.AddComponent<ClickButton>();
+        play.target = battle;
+        play.message = "ClickPlayNextTutorial";
+        lesson.playButton.AddComponent<BoxCollider2D>();
+        foreach (TutorialStage stage in GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>().tutorialStages)
+        {
+            GameObject item = Root("lesson_" + stage.name, "TutorialLessonItem");
+            item.transform.SetParent(lesson.transform, false);
+            Engine.MarkPrefab(item);
+            Engine.FillSerializedReferences(item);
+            lesson.lessonGroups.Add(item.GetComponent<TutorialLessonItem>());
+        }
     }
 
     // What every scene holds: its camera, and the objects that the game keeps across scenes (DontDestroyOnLoad)

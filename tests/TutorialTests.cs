@@ -37,7 +37,7 @@ public class TutorialTests
             Assert.NotNull(Runner.FindObject("BattleManager/tutorialPointer/pointer"));
             PlayStage(game);
             Assert.Contains("\"tutorialCompletedFlag\":false,\"tutorialStageIndex\":1", SavedTips());
-            game.Do("send BattleManager ClickPlayNextTutorial", "wait 20");
+            game.Do("click BattleManager/tutorialLesson/playButton", "wait 20");
             PlayStage(game);
             game.Do("click " + Hero, "wait 3");
             Assert.Contains("Well done!", game.Screen());

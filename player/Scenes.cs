@@ -115,6 +115,19 @@ public static class Scenes
         Engine.FillSerializedReferences(manager);
         menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
         foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
+        // menu2: the inbox's message rows, the balance-changes popup's card slot and OK button, the friends tab
+        menu.settingsPopup.inboxMessageElements = new[] { 0, 1 }.Select(i => Child(menu.settingsPopup.InboxGroup, "inboxMessage" + i, "InboxMessageElement").GetComponent<InboxMessageElement>()).ToList();
+        menu.settingsPopup.inboxMessageElements.ForEach(e => e.manager = menu.settingsPopup);
+        menu.balanceChangesPopup.cardSlots = new[] { Child(menu.balanceChangesPopup.gameObject, "cardSlot0", "RebalancedCardDisplay").GetComponent<RebalancedCardDisplay>() };
+        var balanceButton = menu.balanceChangesPopup.button;
+        balanceButton.buttonText.gameObject.AddComponent<I2.Loc.Localize>();
+        balanceButton.target = menu.balanceChangesPopup.gameObject;
+        balanceButton.message = "OnOkClick";
+        balanceButton.gameObject.AddComponent<BoxCollider2D>();
+        var friendsTab = Child(menu.friendsPopup.gameObject, "friendsTab", "UnityEngine.UI.Toggle", "BoxCollider2D").GetComponent<UnityEngine.UI.Toggle>();
+        friendsTab.onValueChanged.AddListener(on => menu.friendsPopup.DisplayFriends(friendsTab));
+        Child(menu.friendsPopup.transform.Find("newRequestAlert").gameObject, "requestCounter", "TMPro.TextMeshProUGUI");
+        foreach (var c in menu.settingsPopup.inboxMessageElements.Select(e => (Component)e).Concat(menu.balanceChangesPopup.cardSlots)) Engine.FillSerializedReferences(c.gameObject);
     }
 
     static void Battle()

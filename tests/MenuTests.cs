@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,9 +11,9 @@ public class MenuTests
     const string Menu = "GameMenuManager";
 
     // Until Game.NewPlayerAtMainMenu() lands: a new player with the first starter warlord, sent to the main menu.
-    static Game AtMainMenu()
+    static Game AtMainMenu(string folder = null)
     {
-        var game = new Game();
+        var game = new Game(folder);
         var pdm = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
         pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
         game.Runner.RunUntilIdle(5);
@@ -22,15 +24,35 @@ public class MenuTests
         return game;
     }
 
-    static Game Named(string name)
+    static Game Named(string name, string folder = null)
     {
-        return AtMainMenu().Do("type " + Menu + "/chooseNamePopup/inputFieldUsername " + name, "click " + Menu + "/chooseNamePopup/okButton");
+        return AtMainMenu(folder).Do("type " + Menu + "/chooseNamePopup/inputFieldUsername " + name, "click " + Menu + "/chooseNamePopup/okButton");
     }
 
-    static Game Registered(string name)
+    static Game Registered(string name, string folder = null)
     {
-        return Named(name).Do("click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
+        return Named(name, folder).Do("click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
             "type " + Menu + "/registerPopup/inputFieldEmail " + name + "@example.com", "click " + Menu + "/registerPopup/okButton");
+    }
+
+    // Another player on another device, sharing the server (the stand-in's state) of the save folder: registers and
+    // sends a friend request to the named player.
+    static void FriendRequestFromAnotherDevice(string folder, string name, string to)
+    {
+        string other = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
+        string server = PlayFab.PlayFabStandIn.StateFileName;
+        Directory.CreateDirectory(other);
+        File.Copy(Path.Combine(folder, server), Path.Combine(other, server));
+        var device = typeof(SystemInfo).GetField("uniqueId", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        object mine = device.GetValue(null);
+        device.SetValue(null, "device-of-" + name);
+        try
+        {
+            using (Registered(name, other).Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/friendInputField " + to,
+                "send " + Menu + "/friendsPopup InviteFriend")) { }
+        }
+        finally { device.SetValue(null, mine); }
+        File.Copy(Path.Combine(other, server), Path.Combine(folder, server), true);
     }
 
     static PlayerDataManager Data { get { return GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>(); } }
@@ -60,13 +82,13 @@ public class MenuTests
         {
             game.Do("send " + Menu + " ClickQuest");
             string screen = game.Screen();
-            Assert.Contains("questPopup/questSlot2/descText: Quests/quest_open_boosters", screen);
+            Assert.Contains("questPopup/questSlot2/descText: Open 1 booster pack", screen);
             Assert.Contains("questPopup/questSlot2/progressText: 0 / 1", screen);
             game.Do("send " + Menu + " ClickCloseQuestPopup");
             Data.openedBoostersCount++;  // what opening a booster in the shop counts
             SceneManager.LoadScene("GameMenu");
             game.Do("wait 3");
-            Assert.Contains("finishedQuestPopup/descText: Quests/quest_open_boosters", game.Screen());
+            Assert.Contains("finishedQuestPopup/descText: Open 1 booster pack", game.Screen());
             game.Do("send " + Menu + " ClickCloseDisplayQuestPopup");
             Assert.Equal(25, Data.playerGems);  // the reward, paid by the server
             Assert.Empty(Engine.Errors);
@@ -115,6 +137,122 @@ public class MenuTests
             Assert.False(Application.QuitRequested);
             game.Do("key Escape");
             Assert.True(Application.QuitRequested);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void FriendRequestsAreAcceptedOrDeclinedAndAFriendRemoved()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
+        using (Registered("Carol", folder)) { }
+        FriendRequestFromAnotherDevice(folder, "Dave", "Carol");
+        FriendRequestFromAnotherDevice(folder, "Erin", "Carol");
+        using (var game = new Game(folder))  // Carol starts the game again
+        {
+            const string Friends = Menu + "/friendsPopup/friendElementContainer/";
+            game.Do("wait 1", "send " + Menu + " ClickFriends", "click " + Menu + "/friendsPopup/friendsTab");
+            string screen = game.Screen();
+            Assert.Contains(Menu + "/friendsButton/buttonText: 2", screen);
+            Assert.Contains("friendRequestElementPrefab(Clone)/userLabel: Erin", screen);
+            game.Do("send " + Friends + "friendRequestElementPrefab(Clone) OnClick");  // accepts the first request
+            game.Do("send " + Friends + "friendRequestElementPrefab(Clone) OnClickDelete");  // declines the other
+            screen = game.Screen();
+            Assert.DoesNotContain("friendRequestElementPrefab", screen);
+            Assert.Contains("friendElementPrefab(Clone)/userLabel: Erin", screen);
+            Assert.Equal(new[] { "Erin" }, Data.friends.Select(f => f.Username));
+            game.Do("send " + Friends + "friendElementPrefab(Clone) OnClickDelete");
+            Assert.Contains("confirmPopup/messageText: Remove this friend?", game.Screen());
+            game.Do("send " + Menu + "/friendsPopup/confirmPopup OnOkClick");
+            Assert.DoesNotContain("friendElementPrefab(Clone)", game.Screen());
+            Assert.Empty(PlayFab.PlayFabStandIn.Server.Accounts.Single(a => a.Username == "Carol").Friends);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void NewsAndBalanceChangesShowOnceAndStayInTheInbox()
+    {
+        string data = Path.Combine(Path.GetTempPath(), "ffc-data-" + Guid.NewGuid().ToString("N")), original = Engine.DataPath;
+        foreach (string f in Directory.GetFiles(original, "*", SearchOption.AllDirectories))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(original, f))));
+            File.Copy(f, Path.Combine(data, Path.GetRelativePath(original, f)));
+        }
+        File.WriteAllText(Path.Combine(data, "titledata", "news.json"), @"{""NewsGeneral"": [{""MessageId"": ""s2"", ""Timestamp"": 100, ""Messages"": {""English"": ""Season two starts today!""}}],
+            ""NewsBalance"": [{""MessageId"": ""p1"", ""Timestamp"": 200, ""Messages"": {""English"": ""The squire was too strong.""},
+            ""balanceChangeSeries"": [{""balanceChanges"": [{""ChangedCardId"": ""n_squire"", ""statsChanged"": [""attack""]}]}]}]}");
+        Engine.DataPath = data;  // the title's news, published on the server
+        try
+        {
+            using (var game = Registered("Nina"))
+            {
+                Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
+                game.Do("click " + Menu + "/messagePopup/okButton", "wait 1");
+                string screen = game.Screen();
+                Assert.Contains("balanceChangesPopup/messageText: The squire was too strong.", screen);
+                Assert.Contains("balanceChangesPopup/cardSlot0/changesText: Attack changed", screen);
+                Assert.Contains("balanceChangesPopup/cardSlot0/attackText: 2", screen);
+                game.Do("click " + Menu + "/balanceChangesPopup/button", "click " + Menu + "/settingsButton", "send " + Menu + "/settingsPopup ClickInboxTab");
+                screen = game.Screen();
+                Assert.DoesNotContain("balanceChangesPopup", screen);
+                Assert.Contains("inboxMessage0/messageText: The squire was too strong.", screen);
+                Assert.Contains("inboxMessage1/messageText: Season two starts today!", screen);
+                game.Do("send " + Menu + "/settingsPopup/InboxGroup/inboxMessage1 ClickReadMessage", "wait 2");
+                Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
+                Assert.NotNull(PlayFab.PlayFabStandIn.Server.Accounts.Single().ReadOnlyData["LastMessageReadTime"]);
+                Assert.Empty(Engine.Errors);
+            }
+        }
+        finally { Engine.DataPath = original; }
+    }
+
+    [Fact]
+    public void FirstVisitShowsTheMenuTipAfterTheNameAndTheQuestTipOnce()
+    {
+        using (var game = AtMainMenu())
+        {
+            Assert.DoesNotContain("smirkilTip/tipText", game.Screen());  // waits for the name popup
+            game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Tina", "click " + Menu + "/chooseNamePopup/okButton");
+            Assert.Contains("smirkilTip/tipText: Welcome to your camp, warlord!", game.Screen());
+            game.Do("send " + Menu + " ClickQuest", "wait 1");
+            Assert.Contains("smirkilTip/tipText: Finish quests to earn gems.", game.Screen());
+            Assert.True(Data.questsTipSeenFlag);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void LanguageChosenInTheMainMenuTranslatesIt()
+    {
+        using (var game = Named("Lena"))
+        {
+            game.Do("click " + Menu + "/settingsButton", "click " + Menu + "/settingsPopup/SettingsGroup/languageButton");
+            Assert.Contains("langPopupPrefab(Clone)/language1/buttonText: Español", game.Screen());
+            game.Do("click langPopupPrefab(Clone)/language1", "key Escape", "send " + Menu + " ClickQuest");
+            string screen = game.Screen();
+            Assert.DoesNotContain("langPopupPrefab(Clone)", screen);
+            Assert.Contains("questPopup/questSlot2/descText: Abre 1 sobre", screen);
+            Assert.Equal("Spanish", I2.Loc.LocalizationManager.CurrentLanguage);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChallengeFromAFriendIsShownAndRejected()
+    {
+        using (var game = Registered("Olga"))
+        {
+            var menu = GameObject.Find(Menu).GetComponent<GameMenuManager>();
+            menu.photonView.RPC("ReceiveChallenge", PhotonNetwork.player, "Pablo");  // what a friend's challenge sends
+            game.Do("wait 1");
+            string screen = game.Screen();
+            Assert.Contains("challengePopup/messageText: Pablo challenges you to a match!", screen);
+            Assert.True(menu.challengePopup.rejectButton.activeSelf && !menu.challengePopup.cancelButton.activeSelf);
+            game.Do("send " + Menu + " ClickRejectChallenge");
+            Assert.DoesNotContain("challengePopup", game.Screen());
+            Assert.Null(GameMenuManager.challenger);
+            Assert.Equal("GameMenu", game.Scene);
             Assert.Empty(Engine.Errors);
         }
     }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The shop ("ShopMenu"): boosters bought with gems on the PlayFab stand-in, packs opened into the collection,
@@ -12,15 +11,11 @@ public class ShopTests
 {
     const string Slot = "ShopCounterManager/shopItemSlot";   // boosters: 1 = 1 pack (10 gems), 2 = 5 packs (45), 3 = 1 Elves pack (12)
 
-    // A new player at the main menu (warlord granted, name chosen) who opens the shop, at its booster counter.
+    // A new player from the start to the main menu, who chooses a name and opens the shop (at its booster counter).
     static Game AtShop(bool boosterCounter = true)
     {
-        var game = new Game();
-        var player = PlayerDataManager.singletonManager;
-        player.GrantWarlord(player.heroCollection.cardLibrary[0], true, (ok, error) => { });
-        game.Do("wait 3");
-        SceneManager.LoadScene("GameMenu");
-        game.Do("wait 1", "type inputFieldUsername Alice", "click chooseNamePopup/okButton", "send GameMenuManager ClickShop");
+        Game game = Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Alice",
+            "click GameMenuManager/chooseNamePopup/okButton", "send GameMenuManager ClickShop");
         Assert.Equal("ShopMenu", game.Scene);
         Engine.Errors.Clear();
         if (boosterCounter)

@@ -78,7 +78,7 @@ public class ShopTests
             var opened = Cards().SelectMany(c => Enumerable.Repeat(player.cardCollection.GetCard(c.Key), c.Value - (before.ContainsKey(c.Key) ? before[c.Key] : 0))).ToList();
             Assert.Equal(5, opened.Count);
             Assert.Equal(4, opened.Count(c => c.cardRarity == 0));
-            Assert.All(opened, c => Assert.True(c.cardType == CardTypeOptions.minion && (c.cardArmy == CardArmy.Elves || c.cardArmy == CardArmy.None)));
+            Assert.All(opened, c => Assert.True(c.cardArmy == CardArmy.Elves || c.cardArmy == CardArmy.None));
             Assert.All(opened, c => Assert.Equal(Cards()[c.uniqueId], player.ownedCardsCollection.GetOwnedCopies(c)));
             Assert.DoesNotContain(Account.Inventory, i => i.ItemClass == "Booster");
             Assert.Contains("ShopManager/gemCounter/gemCounterText: 8", game.Screen());

@@ -24,6 +24,79 @@ public class LoginTests
     }
 
     [Fact]
+    public void NewPlayerReachesTheMainMenuShowingNameGemsAndRank()
+    {
+        using (var game = Game.NewPlayerAtMainMenu())
+        {
+            string screen = game.Screen();
+            Assert.Contains("GameMenuManager/playerNameText: Guest", screen);
+            Assert.Contains("gemCounterText: 20", screen);
+            Assert.Contains("rankDisplay/rankText: 1000", screen);
+            Assert.Contains("chooseNameInstructionsText: Please choose a name.", screen);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void SecondStartFindsTheAccountAndGoesToTheMainMenu()
+    {
+        string folder;
+        string login;
+        using (var game = Game.NewPlayerAtMainMenu())
+        {
+            folder = game.Folder;
+            login = Regex.Match(game.Output.ToString(), "Logged in to PlayFab as \\w+").Value;
+        }
+        using (var game = new Game(folder))
+        {
+            Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains(login + ", guest", game.Output.ToString());
+            Assert.Contains("gemCounterText: 20", game.Screen());
+        }
+    }
+
+    // Registers the new player's name, password and email in the main menu, then switches account, which leaves
+    // the player in the login menu.
+    static Game RegisteredThenSwitchedOut()
+    {
+        var game = Game.NewPlayerAtMainMenu();
+        game.Do("type inputFieldUsername Alice", "click chooseNamePopup/okButton", "click registerButton",
+            "type inputFieldPassword secret1", "type inputFieldEmail alice@example.com", "click registerPopup/okButton");
+        Assert.Contains("playerNameText: Alice", game.Screen());
+        game.Do("click settingsButton", "click switchAccountButton", "wait 2");
+        Assert.Equal("LoginMenu", game.Scene);
+        return game;
+    }
+
+    [Fact]
+    public void RegisteredPlayerLogsInByNameAndPassword()
+    {
+        using (var game = RegisteredThenSwitchedOut())
+        {
+            game.Do("click playButton");
+            Assert.Contains("messageText: Please fill in all the fields.", game.Screen());
+            game.Do("click messagePopup/okButton", "type inputFieldUsername Alice", "type inputFieldPassword wrong",
+                "click playButton");
+            Assert.Contains("messageText: Wrong name or password.", game.Screen());
+            game.Do("click messagePopup/okButton", "type inputFieldPassword secret1", "click playButton", "wait 3");
+            Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains("playerNameText: Alice", game.Screen());
+        }
+    }
+
+    [Fact]
+    public void ResetPasswordSendsTheRecoveryMail()
+    {
+        using (var game = RegisteredThenSwitchedOut())
+        {
+            game.Do("click resetPasswordButton", "type inputFieldUsername nobody@example.com", "click playButton");
+            Assert.Contains("messageText: Account not found.", game.Screen());
+            game.Do("click messagePopup/okButton", "type inputFieldUsername alice@example.com", "click playButton");
+            Assert.Contains("messageText: We have sent you an email to reset your password.", game.Screen());
+        }
+    }
+
+    [Fact]
     public void WithoutTheServerTheNewPlayerPlaysOfflineAndTheAccountIsMadeAtTheNextStart()
     {
         string folder;

@@ -95,6 +95,11 @@ public static class Scenes
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
         Button(settings, "closeButton", manager, "ClickCloseSettingsPopup");
+        Button(manager, "warlordButton", manager, "ClickChangeHero");
+        GameObject chooseHero = Child(manager, "chooseHeroManager", "ChooseHeroManager");
+        Button(chooseHero, "nextButton", chooseHero, "ClickNextHero");
+        Button(chooseHero, "previousButton", chooseHero, "ClickPreviousHero");
+        Button(chooseHero, "chooseButton", chooseHero, "ClickChosenHero");
         var menu = manager.GetComponent<GameMenuManager>();
         menu.photonView = menu.GetComponent<PhotonView>();
         var offline = new GameObject("offlinePopup");

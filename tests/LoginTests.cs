@@ -24,7 +24,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void NewPlayerReachesTheMainMenuShowingNameGemsAndRank()
+    public void NewPlayerReachesTheMainMenuShowingNameGemsRankWarlordAndLevel()
     {
         using (var game = Game.NewPlayerAtMainMenu())
         {
@@ -33,6 +33,10 @@ public class LoginTests
             Assert.Contains("gemCounterText: 20", screen);
             Assert.Contains("rankDisplay/rankText: 1000", screen);
             Assert.Contains("chooseNameInstructionsText: Please choose a name.", screen);
+            game.Do("click chooseNamePopup/closeButton", "click warlordButton");
+            screen = game.Screen();
+            Assert.Contains("chooseHeroManager/nameText: Aelwyn, Elf Queen", screen);
+            Assert.Contains("chooseHeroManager/levelText: 1", screen);
             Assert.Empty(Engine.Errors);
         }
     }

@@ -85,6 +85,7 @@ public class LoginTests
             game.Do("click messagePopup/okButton", "type inputFieldPassword secret1", "click playButton", "wait 3");
             Assert.Equal("GameMenu", game.Scene);
             Assert.Contains("playerNameText: Alice", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 
@@ -150,6 +151,7 @@ public class LoginTests
             string screen = game.Screen();
             Assert.Contains("playButtonText: Jugar", screen);
             Assert.Contains("descriptionText: El bosque responde a su llamada.", screen);
+            Assert.Empty(Engine.Errors);
         }
     }
 }

@@ -66,7 +66,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void LostStageIsPlayedAgainAndTheMainMenuReplaysTheTutorial()
+    public void LostStageIsPlayedAgain()
     {
         using (var game = AtTutorial())
         {
@@ -74,9 +74,16 @@ public class TutorialTests
             string output = game.Output.ToString();
             Assert.Contains("battleWinner Enemy", output);
             Assert.Equal(2, output.Split("Starting TutorialFirstTipsSequence").Length - 1);
-            game.Do("wait 20", "send BattleManager ClickSkip", "wait 15", "send BattleManager ClickPlayNextTutorial", "wait 20");
-            PlayStage(game);
-            game.Do("click " + Hero, "wait 15", "send GameMenuManager ClickReplayTutorial", "wait 20");
+            Assert.Contains("\"tutorialStageIndex\":0", SavedTips());
+        }
+    }
+
+    [Fact]
+    public void MainMenuReplaysTheTutorialAndItsExitLeadsBack()
+    {
+        using (var game = Game.NewPlayerAtMainMenu())
+        {
+            game.Do("send GameMenuManager ClickReplayTutorial", "wait 20");
             Assert.Equal("Battle", game.Scene);
             Assert.Contains("tutorialTip/tipText: Drag this card to the board.", game.Screen());
             game.Do("send BattleManager ClickExitBattle", "wait 5");

@@ -6,16 +6,10 @@ public class EventTests
 {
     const string Events = "GameMenuManager/eventsPopup";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a new account given its first warlord, in "GameMenu", named.
+    // A new player at the main menu, named.
     static Game AtMainMenu()
     {
-        var game = new Game();
-        var pdm = Player;
-        pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
-        game.Runner.RunUntilIdle(5);
-        return game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Evan", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
+        return Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Evan", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
     }
 
     // No exception was thrown in the code of events, mines, skills, warlords or tournaments (the menu around them has its own).

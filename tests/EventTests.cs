@@ -92,12 +92,17 @@ public class EventTests
     {
         using (var game = AtMainMenu())
         {
+            // Lost: the player leaves the stage's battle; back on the map, one attempt less, the same stage.
             Enter(game, "Forest");
             var record = Record("campaign_orc_raiders");
-            Player.SaveMatchResult(MatchType.EventAI, 0f, null, BattleResult.Forfeit, Player.globalVars, (ok, error, result) => { });
-            game.Do("wait 1");
+            game.Do("send " + Events + " ClickPlay", "wait 20", "send BattleManager ClickExitBattle", "wait 20", "click BattleManager", "wait 10");
+            Assert.Equal("GameMenu", game.Scene);
+            string lost = game.Screen();
+            Assert.Contains(Events + "/attemptsLeftText: 2", lost);
+            Assert.Contains(Events + "/dungeonDifficultyText: The Scouts", lost);
             Assert.Equal(0, record.CurrentStage);
-            Assert.Equal(2, record.AttemptsLeft);
+
+            // Won (the result that the battle saves): the next stage, a prize.
 
             Player.SaveMatchResult(MatchType.EventAI, 1f, null, BattleResult.BattleVictory, Player.globalVars, (ok, error, result) => { });
             game.Do("wait 1");

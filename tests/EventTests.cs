@@ -58,8 +58,9 @@ public class EventTests
             Assert.Contains(Events + "/attemptsLeftText: 2", entered);
             Assert.Equal(2, Record("dungeon_dragon_lair").AttemptsLeft);
 
-            game.Do("send " + Events + " ClickPlay", "wait 2");
+            game.Do("send " + Events + " ClickPlay", "wait 20");
             Assert.Equal("Battle", game.Scene);
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: Grukk, Orc Chief", game.Screen());
             Assert.Equal(PlayModes.Dungeon, GameMenuManager.playMode);
             Assert.Equal("deck_Practice_Orcs", Player.GetEnemyAIDeck(GameMenuManager.eventStageData.EnemyDeckID).name);
             AssertEventCodeClean();

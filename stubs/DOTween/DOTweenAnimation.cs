@@ -12,8 +12,6 @@ namespace DG.Tweening.Core
         None, Move, LocalMove, Rotate, LocalRotate, Scale, Color, Fade, Text, PunchPosition, PunchRotation, PunchScale,
         ShakePosition, ShakeRotation, ShakeScale, CameraAspect, CameraBackgroundColor, CameraFieldOfView, CameraOrthoSize, CameraPixelRect, CameraRect, UIWidthHeight
     }
-
-    public enum TargetType { Unset, Camera, CanvasGroup, Image, Light, RectTransform, Renderer, SpriteRenderer, Rigidbody, Rigidbody2D, Text, Transform, tk2dBaseSprite, tk2dTextMesh, TextMeshPro, TextMeshProUGUI }
 }
 
 namespace DG.Tweening
@@ -24,7 +22,6 @@ namespace DG.Tweening
     {
         public bool targetIsSelf = true;
         public GameObject targetGO;
-        public bool tweenTargetIsTargetGO = true;
         public float delay;
         public float duration = 1f;
         public Ease easeType = Ease.OutQuad;
@@ -38,13 +35,10 @@ namespace DG.Tweening
         public bool autoKill = true;
         public bool isActive = true;
         public bool isValid = true;
-        public Component target;
         public DOTweenAnimationType animationType;
-        public TargetType targetType;
         public bool autoPlay = true;
         public float endValueFloat;
         public Vector3 endValueV3;
-        public Vector2 endValueV2;
         public Color endValueColor = new Color(1, 1, 1, 1);
         public string endValueString = "";
         public bool optionalBool0;
@@ -131,28 +125,6 @@ namespace DG.Tweening
         }
 
         public void DOPlay() { DOTween.Play(gameObject); }
-        public void DOPlayBackwards() { DOTween.Rewind(gameObject); }
-        public void DOPlayForward() { DOTween.Play(gameObject); }
-        public void DOPause() { DOTween.Pause(gameObject); }
-        public void DOTogglePause() { DOTween.TogglePause(gameObject); }
-        public void DORewind() { DOTween.Rewind(gameObject); }
-
-        public void DORestart() { DORestart(false); }
-        public void DORestart(bool fromHere)
-        {
-            if (tween == null || !tween.IsActive())
-            {
-                if (isActive && isValid) CreateTween();
-                if (tween == null) return;
-            }
-            DOTween.Restart(gameObject);
-        }
-
-        public void DOComplete() { DOTween.Complete(gameObject); }
         public void DOKill() { DOTween.Kill(gameObject); tween = null; }
-
-        public void DOPlayById(string id) { DOTween.Play(id); }
-        public void DORestartById(string id) { DOTween.Restart(id); }
-        public void DOPauseAllById(string id) { DOTween.Pause(id); }
     }
 }

@@ -22,14 +22,11 @@ namespace DG.Tweening
     public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }
     public enum UpdateType { Normal, Late, Fixed, Manual }
-    public enum TweenType { Tweener, Sequence, Callback }
     public enum AutoPlay { None, AutoPlaySequences, AutoPlayTweeners, All }
 
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
-    public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
 
     public interface IDOTweenInit
     {
@@ -39,13 +36,11 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public float timeScale = 1f;
-        public bool isBackwards;
         public object id;
         public string stringId;
         public int intId = -1;
         public object target;
         public TweenCallback onPlay, onPause, onRewind, onUpdate, onStepComplete, onComplete, onKill, onStart;
-        public TweenCallback<int> onWaypointChange;
 
         internal float delay;
         internal float duration;
@@ -59,7 +54,6 @@ namespace DG.Tweening
         internal bool autoKill = DOTween.defaultAutoKill;
         internal bool isIndependentUpdate;
         internal UpdateType updateType = UpdateType.Normal;
-        internal bool isSpeedBased;
 
         internal bool active = true;
         internal bool isPlaying = true;
@@ -208,7 +202,6 @@ namespace DG.Tweening
 
     public abstract class Tweener : Tween
     {
-        internal abstract bool ChangeEnd(object newEnd, bool snapStartValue);
     }
 
     public class TweenerCore<T> : Tweener
@@ -253,20 +246,6 @@ namespace DG.Tweening
             }
             else setter(value);
         }
-
-        internal override bool ChangeEnd(object newEnd, bool snapStartValue)
-        {
-            if (!(newEnd is T)) return false;
-            endValue = (T)newEnd;
-            if (started)
-            {
-                if (snapStartValue) startValue = getter();
-                if (sub != null) changeValue = sub(endValue, startValue);
-            }
-            return true;
-        }
-
-        public TweenerCore<T> ChangeEndValue(T newEndValue, bool snapStartValue = false) { ChangeEnd(newEndValue, snapStartValue); return this; }
         public TweenerCore<T> ChangeStartValue(T newStartValue) { startValue = newStartValue; hasStartValue = true; if (started && sub != null) changeValue = sub(endValue, startValue); return this; }
     }
 
@@ -281,61 +260,9 @@ namespace DG.Tweening
         }
 
         private readonly List<Item> items = new List<Item>();
-        private float lastTweenInsertTime;
         private float lastPos;
 
         internal Sequence() { easeType = Ease.Linear; }
-
-        private void Recalc()
-        {
-            float d = 0f;
-            foreach (Item it in items)
-            {
-                float end = it.tween != null ? it.at + it.tween.FullDuration : it.at;
-                if (end > d) d = end;
-            }
-            duration = Math.Max(duration, d);
-        }
-
-        private bool CanAdd(Tween t)
-        {
-            if (started) { Debug.LogError("DOTween: a Sequence can't be changed after it has started"); return false; }
-            if (t == null || !t.active || t.sequenceParent != null || t.loops < 0)
-            {
-                Debug.LogError("DOTween: the tween can't be added to a Sequence (null, killed, nested already or infinitely looped)");
-                return false;
-            }
-            return true;
-        }
-
-        internal void Add(float at, Tween t)
-        {
-            if (!CanAdd(t)) return;
-            DOTween.Detach(t);
-            t.sequenceParent = this;
-            t.isPlaying = true;
-            t.autoKill = false;
-            items.Add(new Item { at = at, tween = t });
-            lastTweenInsertTime = at;
-            Recalc();
-        }
-
-        internal void AddCallback(float at, TweenCallback cb)
-        {
-            if (started) return;
-            items.Add(new Item { at = at, callback = cb });
-            Recalc();
-        }
-
-        internal void ShiftAll(float amount)
-        {
-            foreach (Item it in items) it.at += amount;
-            duration += amount;
-            lastTweenInsertTime += amount;
-        }
-
-        internal float Duration_ { get { return duration; } set { duration = value; } }
-        internal float LastInsert { get { return lastTweenInsertTime; } }
 
         internal override void Startup() { lastPos = -1f; }
 
@@ -400,8 +327,6 @@ namespace DG.Tweening
                 }
             }
         }
-
-        internal IEnumerable<Tween> Children { get { return items.Where(i => i.tween != null).Select(i => i.tween); } }
     }
 
     internal class AnimationCurveEase
@@ -421,13 +346,9 @@ namespace DG.Tweening
 
     public class DOTween
     {
-        public static readonly string Version = "1.2.000-standin";
         public static bool useSafeMode = true;
-        public static bool showUnityEditorReport;
         public static float timeScale = 1f;
-        public static bool useSmoothDeltaTime;
         public static LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly;
-        public static bool drawGizmos = true;
         public static UpdateType defaultUpdateType = UpdateType.Normal;
         public static bool defaultTimeScaleIndependent;
         public static AutoPlay defaultAutoPlay = AutoPlay.All;
@@ -454,12 +375,6 @@ namespace DG.Tweening
             return new DOTweenInitResult();
         }
 
-        public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
-        {
-            DOTween.tweenersCapacity = tweenersCapacity;
-            DOTween.sequencesCapacity = sequencesCapacity;
-        }
-
         private static void Hook()
         {
             Engine.Tick -= OnTick;
@@ -478,8 +393,6 @@ namespace DG.Tweening
             tweens.Add(t);
             return t;
         }
-
-        internal static void Detach(Tween t) { tweens.Remove(t); }
 
         private static bool IsBusy()
         {
@@ -534,64 +447,12 @@ namespace DG.Tweening
             return tweens.Where(t => t.active && Matches(t, targetOrId)).ToList();
         }
 
-        public static Sequence Sequence() { return Register(new Sequence()); }
-
-        public static Sequence Sequence(object target) { Sequence s = Sequence(); s.target = target; return s; }
-
-        public static TweenerCore<float> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-        {
-            return TweenFactory.Float(getter, setter, endValue, duration);
-        }
-
-        public static TweenerCore<int> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-        {
-            TweenerCore<int> t = new TweenerCore<int>();
-            t.getter = getter; t.setter = setter; t.endValue = endValue; t.duration = duration;
-            t.add = (a, b) => a + b; t.sub = (a, b) => a - b; t.scale = (a, f) => (int)Math.Round(a * f);
-            t.owner = setter.Target as UnityEngine.Object;
-            return Register(t);
-        }
-
-        public static TweenerCore<Vector2> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
-        {
-            TweenerCore<Vector2> t = new TweenerCore<Vector2>();
-            t.getter = getter; t.setter = setter; t.endValue = endValue; t.duration = duration;
-            t.add = (a, b) => a + b; t.sub = (a, b) => a - b; t.scale = (a, f) => a * f;
-            t.owner = setter.Target as UnityEngine.Object;
-            return Register(t);
-        }
-
-        public static TweenerCore<Vector3> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return TweenFactory.Vector(getter, setter, endValue, duration);
-        }
-
-        public static TweenerCore<Color> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-        {
-            return TweenFactory.Colour(getter, setter, endValue, duration);
-        }
-
         public static TweenerCore<float> To(DOSetter<float> setter, float startValue, float endValue, float duration)
         {
             float v = startValue;
             TweenerCore<float> t = TweenFactory.Float(() => v, x => { v = x; setter(x); }, endValue, duration);
             t.owner = setter.Target as UnityEngine.Object;
             return t;
-        }
-
-        public static TweenerCore<float> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
-        {
-            return TweenFactory.Alpha(getter, setter, endValue, duration);
-        }
-
-        public static Tweener Punch(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 direction, float duration, int vibrato = 10, float elasticity = 1f)
-        {
-            return TweenFactory.Punch(getter, setter, direction, duration, vibrato, elasticity);
-        }
-
-        public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
-        {
-            return TweenFactory.Shake(getter, setter, duration, strength, vibrato, randomness, fadeOut);
         }
 
         public static int Kill(object targetOrId, bool complete = false)
@@ -601,124 +462,11 @@ namespace DG.Tweening
             return found.Count;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            List<Tween> all = tweens.Where(t => t.active).ToList();
-            foreach (Tween t in all) KillTween(t, complete);
-            return all.Count;
-        }
-
-        public static int KillAll(bool complete, params object[] idsOrTargetsToExclude)
-        {
-            List<Tween> all = tweens.Where(t => t.active && !(idsOrTargetsToExclude ?? new object[0]).Any(x => Matches(t, x))).ToList();
-            foreach (Tween t in all) KillTween(t, complete);
-            return all.Count;
-        }
-
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            List<Tween> found = Filter(targetOrId);
-            foreach (Tween t in found) t.CompleteNow(withCallbacks);
-            return found.Count;
-        }
-
-        public static int CompleteAll(bool withCallbacks = false)
-        {
-            List<Tween> all = tweens.Where(t => t.active).ToList();
-            foreach (Tween t in all) t.CompleteNow(withCallbacks);
-            return all.Count;
-        }
-
         public static int Play(object targetOrId)
         {
             List<Tween> found = Filter(targetOrId).Where(t => !t.isPlaying && !t.isComplete).ToList();
             foreach (Tween t in found) t.isPlaying = true;
             return found.Count;
-        }
-
-        public static int PlayAll()
-        {
-            List<Tween> found = tweens.Where(t => t.active && !t.isPlaying && !t.isComplete).ToList();
-            foreach (Tween t in found) t.isPlaying = true;
-            return found.Count;
-        }
-
-        public static int Pause(object targetOrId)
-        {
-            List<Tween> found = Filter(targetOrId).Where(t => t.isPlaying).ToList();
-            foreach (Tween t in found) { t.isPlaying = false; t.Fire(t.onPause); }
-            return found.Count;
-        }
-
-        public static int PauseAll()
-        {
-            List<Tween> found = tweens.Where(t => t.active && t.isPlaying).ToList();
-            foreach (Tween t in found) { t.isPlaying = false; t.Fire(t.onPause); }
-            return found.Count;
-        }
-
-        public static int TogglePause(object targetOrId)
-        {
-            List<Tween> found = Filter(targetOrId);
-            foreach (Tween t in found) t.isPlaying = !t.isPlaying;
-            return found.Count;
-        }
-
-        public static int Restart(object targetOrId, bool includeDelay = true, float changeDelayTo = -1f)
-        {
-            List<Tween> found = Filter(targetOrId);
-            foreach (Tween t in found)
-            {
-                if (changeDelayTo >= 0f) t.delay = changeDelayTo;
-                TweenExtensions.RestartTween(t, includeDelay);
-            }
-            return found.Count;
-        }
-
-        public static int RestartAll(bool includeDelay = true)
-        {
-            List<Tween> all = tweens.Where(t => t.active).ToList();
-            foreach (Tween t in all) TweenExtensions.RestartTween(t, includeDelay);
-            return all.Count;
-        }
-
-        public static int Rewind(object targetOrId, bool includeDelay = true)
-        {
-            List<Tween> found = Filter(targetOrId);
-            foreach (Tween t in found) TweenExtensions.RewindTween(t, includeDelay);
-            return found.Count;
-        }
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            return Filter(targetOrId).Any(t => !t.isComplete && (!alsoCheckIfIsPlaying || t.isPlaying));
-        }
-
-        public static int TotalPlayingTweens() { return tweens.Count(t => t.active && t.isPlaying); }
-
-        public static List<Tween> PlayingTweens() { List<Tween> l = tweens.Where(t => t.active && t.isPlaying).ToList(); return l.Count > 0 ? l : null; }
-
-        public static List<Tween> PausedTweens() { List<Tween> l = tweens.Where(t => t.active && !t.isPlaying).ToList(); return l.Count > 0 ? l : null; }
-
-        public static List<Tween> TweensById(object id, bool playingOnly = false)
-        {
-            List<Tween> l = tweens.Where(t => t.active && t.id != null && t.id.Equals(id) && (!playingOnly || t.isPlaying)).ToList();
-            return l.Count > 0 ? l : null;
-        }
-
-        public static List<Tween> TweensByTarget(object target, bool playingOnly = false)
-        {
-            List<Tween> l = tweens.Where(t => t.active && t.target != null && t.target.Equals(target) && (!playingOnly || t.isPlaying)).ToList();
-            return l.Count > 0 ? l : null;
-        }
-
-        public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
-        {
-            foreach (Tween t in tweens.ToArray())
-            {
-                if (t.active && t.updateType == UpdateType.Manual) t.Update(t.isIndependentUpdate ? unscaledDeltaTime : deltaTime);
-            }
-            tweens.RemoveAll(x => !x.active);
         }
 
         public static void Clear(bool destroy = false)
@@ -736,9 +484,5 @@ namespace DG.Tweening
                 Engine.BusyChecks.Remove(busyCheck);
             }
         }
-
-        public static void ClearCachedTweens() { }
-
-        public static int Validate() { return tweens.RemoveAll(t => !t.active || t.IsOwnerGone()); }
     }
 }

@@ -27,29 +27,14 @@ namespace DG.Tweening
             return Targeted(TweenFactory.Axis(() => target.position, x => target.position = Snap(x, snapping), 1, endValue, duration), target);
         }
 
-        public static TweenerCore<Vector3> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Targeted(TweenFactory.Axis(() => target.position, x => target.position = Snap(x, snapping), 2, endValue, duration), target);
-        }
-
         public static TweenerCore<Vector3> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return Targeted(TweenFactory.Vector(() => target.localPosition, x => target.localPosition = Snap(x, snapping), endValue, duration), target);
         }
 
-        public static TweenerCore<Vector3> DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Targeted(TweenFactory.Axis(() => target.localPosition, x => target.localPosition = Snap(x, snapping), 0, endValue, duration), target);
-        }
-
         public static TweenerCore<Vector3> DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
             return Targeted(TweenFactory.Axis(() => target.localPosition, x => target.localPosition = Snap(x, snapping), 1, endValue, duration), target);
-        }
-
-        public static TweenerCore<Vector3> DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-        {
-            return Targeted(TweenFactory.Axis(() => target.localPosition, x => target.localPosition = Snap(x, snapping), 2, endValue, duration), target);
         }
 
         public static TweenerCore<Vector3> DOScale(this Transform target, Vector3 endValue, float duration)
@@ -65,16 +50,6 @@ namespace DG.Tweening
         public static TweenerCore<Vector3> DOScaleX(this Transform target, float endValue, float duration)
         {
             return Targeted(TweenFactory.Axis(() => target.localScale, x => target.localScale = x, 0, endValue, duration), target);
-        }
-
-        public static TweenerCore<Vector3> DOScaleY(this Transform target, float endValue, float duration)
-        {
-            return Targeted(TweenFactory.Axis(() => target.localScale, x => target.localScale = x, 1, endValue, duration), target);
-        }
-
-        public static TweenerCore<Vector3> DOScaleZ(this Transform target, float endValue, float duration)
-        {
-            return Targeted(TweenFactory.Axis(() => target.localScale, x => target.localScale = x, 2, endValue, duration), target);
         }
 
         public static TweenerCore<Quaternion> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
@@ -104,29 +79,14 @@ namespace DG.Tweening
             return Targeted(TweenFactory.Punch(() => target.localEulerAngles, x => target.localRotation = Quaternion.Euler(x), punch, duration, vibrato, elasticity), target);
         }
 
-        public static TweenerCore<Vector3> DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
-        {
-            return DOShakePosition(target, duration, new Vector3(strength, strength, strength), vibrato, randomness, snapping, fadeOut);
-        }
-
         public static TweenerCore<Vector3> DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
         {
             return Targeted(TweenFactory.Shake(() => target.localPosition, x => target.localPosition = Snap(x, snapping), duration, strength, vibrato, randomness, fadeOut), target);
         }
 
-        public static TweenerCore<Vector3> DOShakeScale(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
-        {
-            return DOShakeScale(target, duration, new Vector3(strength, strength, strength), vibrato, randomness, fadeOut);
-        }
-
         public static TweenerCore<Vector3> DOShakeScale(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
             return Targeted(TweenFactory.Shake(() => target.localScale, x => target.localScale = x, duration, strength, vibrato, randomness, fadeOut), target);
-        }
-
-        public static TweenerCore<Vector3> DOShakeRotation(this Transform target, float duration, float strength = 90f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
-        {
-            return DOShakeRotation(target, duration, new Vector3(strength, strength, strength), vibrato, randomness, fadeOut);
         }
 
         public static TweenerCore<Vector3> DOShakeRotation(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
@@ -139,11 +99,6 @@ namespace DG.Tweening
             return Targeted(TweenFactory.Path(() => target.position, x => target.position = x, path, duration, pathType), target);
         }
 
-        public static TweenerCore<Vector3> DOLocalPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
-        {
-            return Targeted(TweenFactory.Path(() => target.localPosition, x => target.localPosition = x, path, duration, pathType), target);
-        }
-
         public static TweenerCore<Color> DOColor(this SpriteRenderer target, Color endValue, float duration)
         {
             return Targeted(TweenFactory.Colour(() => target.color, x => target.color = x, endValue, duration), target);
@@ -152,37 +107,6 @@ namespace DG.Tweening
         public static TweenerCore<float> DOFade(this SpriteRenderer target, float endValue, float duration)
         {
             return Targeted(TweenFactory.Alpha(() => target.color, x => target.color = x, endValue, duration), target);
-        }
-
-        public static TweenerCore<Color> DOColor(this Material target, Color endValue, float duration)
-        {
-            return Targeted(TweenFactory.Colour(() => target.color, x => target.color = x, endValue, duration), target);
-        }
-
-        public static TweenerCore<Color> DOColor(this Material target, Color endValue, string property, float duration)
-        {
-            return Targeted(TweenFactory.Colour(() => target.GetColor(property), x => target.SetColor(property, x), endValue, duration), target);
-        }
-
-        public static TweenerCore<float> DOFade(this Material target, float endValue, float duration)
-        {
-            return Targeted(TweenFactory.Alpha(() => target.color, x => target.color = x, endValue, duration), target);
-        }
-
-        public static TweenerCore<float> DOFade(this Material target, float endValue, string property, float duration)
-        {
-            return Targeted(TweenFactory.Alpha(() => target.GetColor(property), x => target.SetColor(property, x), endValue, duration), target);
-        }
-
-        public static TweenerCore<float> DOFade(this AudioSource target, float endValue, float duration)
-        {
-            if (endValue < 0f) endValue = 0f; else if (endValue > 1f) endValue = 1f;
-            return Targeted(TweenFactory.Float(() => target.volume, x => target.volume = x, endValue, duration), target);
-        }
-
-        public static TweenerCore<float> DOPitch(this AudioSource target, float endValue, float duration)
-        {
-            return Targeted(TweenFactory.Float(() => target.pitch, x => target.pitch = x, endValue, duration), target);
         }
 
         public static TweenerCore<float> DOFade(this CanvasGroup target, float endValue, float duration)
@@ -198,12 +122,6 @@ namespace DG.Tweening
         public static TweenerCore<float> DOFade(this Graphic target, float endValue, float duration)
         {
             return Targeted(TweenFactory.Alpha(() => target.color, x => target.color = x, endValue, duration), target);
-        }
-
-        public static TweenerCore<float> DOFillAmount(this Image target, float endValue, float duration)
-        {
-            if (endValue > 1f) endValue = 1f; else if (endValue < 0f) endValue = 0f;
-            return Targeted(TweenFactory.Float(() => target.fillAmount, x => target.fillAmount = x, endValue, duration), target);
         }
 
         public static TweenerCore<string> DOText(this Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
@@ -226,26 +144,6 @@ namespace DG.Tweening
             return Targeted(TweenFactory.Text(() => target.text, x => target.text = x, endValue, duration), target);
         }
 
-        public static TweenerCore<Vector2> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-        {
-            TweenerCore<Vector2> t = DOTween.To(() => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration);
-            t.owner = null;
-            return Targeted(t, target);
-        }
-
-        public static TweenerCore<float> DOOrthoSize(this Camera target, float endValue, float duration)
-        {
-            return Targeted(TweenFactory.Float(() => target.orthographicSize, x => target.orthographicSize = x, endValue, duration), target);
-        }
-
         public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
-        public static int DOKill(this Material target, bool complete = false) { return DOTween.Kill(target, complete); }
-        public static int DOComplete(this Component target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
-        public static int DOComplete(this Material target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
-        public static int DOPause(this Component target) { return DOTween.Pause(target); }
-        public static int DOPlay(this Component target) { return DOTween.Play(target); }
-        public static int DORestart(this Component target, bool includeDelay = true) { return DOTween.Restart(target, includeDelay); }
-        public static int DORewind(this Component target, bool includeDelay = true) { return DOTween.Rewind(target, includeDelay); }
-        public static int DOTogglePause(this Component target) { return DOTween.TogglePause(target); }
     }
 }

@@ -34,18 +34,12 @@ namespace I2.Loc
         public List<TermData> mTerms = new List<TermData>();
         private readonly Dictionary<string, TermData> termsByName = new Dictionary<string, TermData>();
 
-        public List<string> GetLanguages(bool skipDisabled = true) { return mLanguages.Select(l => l.Name).ToList(); }
-
-        public List<string> GetTermsList(string Category = null) { return mTerms.Select(t => t.Term).ToList(); }
-
         public TermData GetTermData(string term, bool allowCategoryMistmatch = false)
         {
             if (string.IsNullOrEmpty(term)) return null;
             TermData data;
             return termsByName.TryGetValue(term, out data) ? data : null;
         }
-
-        public bool ContainsTerm(string term) { return GetTermData(term) != null; }
 
         internal void AddTerm(TermData data)
         {
@@ -157,46 +151,10 @@ namespace I2.Loc
             }
         }
 
-        public static string CurrentLanguageCode
-        {
-            get { InitializeIfNeeded(); return currentCode; }
-            set
-            {
-                InitializeIfNeeded();
-                LanguageData data = Sources.SelectMany(s => s.mLanguages).FirstOrDefault(l => string.Equals(l.Code, value, StringComparison.OrdinalIgnoreCase));
-                if (data != null) CurrentLanguage = data.Name;
-            }
-        }
-
-        public static string CurrentRegionCode
-        {
-            get
-            {
-                string code = CurrentLanguageCode;
-                int dash = code == null ? -1 : code.IndexOf('-');
-                return dash < 0 ? string.Empty : code.Substring(dash + 1);
-            }
-        }
-
-        public static bool IsRight2Left
-        {
-            get
-            {
-                string code = CurrentLanguageCode ?? string.Empty;
-                return code.StartsWith("ar") || code.StartsWith("he") || code.StartsWith("fa") || code.StartsWith("ur");
-            }
-        }
-
         public static List<string> GetAllLanguages(bool SkipDisabled = true)
         {
             InitializeIfNeeded();
             return Sources.SelectMany(s => s.mLanguages).Select(l => l.Name).Distinct().ToList();
-        }
-
-        public static List<string> GetAllLanguagesCode(bool allowRegions = true, bool SkipDisabled = true)
-        {
-            InitializeIfNeeded();
-            return Sources.SelectMany(s => s.mLanguages).Select(l => l.Code).Distinct().ToList();
         }
 
         public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
@@ -218,26 +176,6 @@ namespace I2.Loc
                 return all.FirstOrDefault(l => string.Equals(l, baseName, StringComparison.OrdinalIgnoreCase));
             }
             return null;
-        }
-
-        public static string GetLanguageCode(string Language)
-        {
-            InitializeIfNeeded();
-            LanguageData data = Sources.SelectMany(s => s.mLanguages).FirstOrDefault(l => l.Name == Language);
-            return data != null ? data.Code : null;
-        }
-
-        public static string GetLanguageFromCode(string Code, bool exactMatch = true)
-        {
-            InitializeIfNeeded();
-            LanguageData data = Sources.SelectMany(s => s.mLanguages).FirstOrDefault(l => string.Equals(l.Code, Code, StringComparison.OrdinalIgnoreCase));
-            return data != null ? data.Name : null;
-        }
-
-        public static List<string> GetTermsList(string Category = null)
-        {
-            InitializeIfNeeded();
-            return Sources.SelectMany(s => s.GetTermsList(Category)).Distinct().ToList();
         }
 
         public static TermData GetTermData(string term)
@@ -313,16 +251,10 @@ namespace I2.Loc
         public string mTermSecondary = string.Empty;
         public string FinalTerm;
         public string FinalSecondaryTerm;
-        public bool LocalizeOnAwake = true;
-        public bool IgnoreRTL;
-        public bool AllowLocalizedParameters = true;
         public UnityEngine.Events.UnityEvent LocalizeEvent = new UnityEngine.Events.UnityEvent();
         public static string MainTranslation;
         public static string SecondaryTranslation;
         private string lastLocalizedLanguage;
-
-        public string Term { get { return mTerm; } set { SetTerm(value); } }
-        public string SecondaryTerm { get { return mTermSecondary; } set { mTermSecondary = value; } }
 
         void OnEnable()
         {

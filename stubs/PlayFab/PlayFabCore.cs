@@ -85,13 +85,9 @@ namespace PlayFab
         }
     }
 
-    public delegate void ErrorCallback(PlayFabError error);
-
     public static class PlayFabSettings
     {
         public static string TitleId = "FFC0";
-        public static string DeveloperSecretKey;
-        public static string ProductionEnvironmentUrl = "standin.playfabapi.local";
     }
 }
 
@@ -130,11 +126,6 @@ namespace PlayFab.Json
             return JsonConvert.DeserializeObject<T>(json, settings);
         }
 
-        public static object DeserializeObject(string json)
-        {
-            return ToPlain(Parse(json));
-        }
-
         public static JToken Parse(string json)
         {
             using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
@@ -162,12 +153,5 @@ namespace PlayFab.Json
                 default: return token.ToString();
             }
         }
-    }
-
-    public static class PlayFabSimpleJson
-    {
-        public static string SerializeObject(object obj) { return JsonWrapper.SerializeObject(obj); }
-        public static T DeserializeObject<T>(string json) { return JsonWrapper.DeserializeObject<T>(json); }
-        public static object DeserializeObject(string json) { return JsonWrapper.DeserializeObject(json); }
     }
 }

@@ -39,7 +39,7 @@ namespace PlayFab.ClientModels
     public class UserCustomIdInfo { public string CustomId; }
     public class UserAndroidDeviceInfo { public string AndroidDeviceId; }
     public class UserIosDeviceInfo { public string IosDeviceId; }
-    public class UserGoogleInfo { public string GoogleId; public string GoogleEmail; public string GoogleName; public string GoogleGender; public string GoogleLocale; }
+    public class UserGoogleInfo { public string GoogleId; }
 
     public class UserAccountInfo
     {
@@ -60,7 +60,6 @@ namespace PlayFab.ClientModels
         public string ItemInstanceId;
         public string ItemClass;
         public DateTime? PurchaseDate;
-        public DateTime? Expiration;
         public int? RemainingUses;
         public int? UsesIncrementedBy;
         public string Annotation;
@@ -69,15 +68,11 @@ namespace PlayFab.ClientModels
         public string DisplayName;
         public string UnitCurrency;
         public uint UnitPrice;
-        public List<string> BundleContents;
         public Dictionary<string, string> CustomData;
     }
 
     public class VirtualCurrencyRechargeTime
     {
-        public int SecondsToRecharge;
-        public DateTime RechargeTime;
-        public int RechargeMax;
     }
 
     public class CharacterResult
@@ -98,7 +93,6 @@ namespace PlayFab.ClientModels
     {
         public string StatisticName;
         public int Value;
-        public uint? Version;
     }
 
     public class PlayerProfileModel
@@ -123,15 +117,12 @@ namespace PlayFab.ClientModels
         public string Username;
         public string TitleDisplayName;
         public List<string> Tags;
-        public string CurrentMatchmakerLobbyId;
         public PlayerProfileModel Profile;
     }
 
     public class CatalogItemConsumableInfo
     {
         public uint? UsageCount;
-        public uint? UsagePeriod;
-        public string UsagePeriodGroup;
     }
 
     public class CatalogItemContainerInfo
@@ -145,7 +136,6 @@ namespace PlayFab.ClientModels
     public class CatalogItemBundleInfo
     {
         public List<string> BundledItems;
-        public List<string> BundledResultTables;
         public Dictionary<string, uint> BundledVirtualCurrencies;
     }
 
@@ -155,29 +145,18 @@ namespace PlayFab.ClientModels
         public string ItemClass;
         public string CatalogVersion;
         public string DisplayName;
-        public string Description;
         public Dictionary<string, uint> VirtualCurrencyPrices;
-        public Dictionary<string, uint> RealCurrencyPrices;
-        public List<string> Tags;
         public string CustomData;
         public CatalogItemConsumableInfo Consumable;
         public CatalogItemContainerInfo Container;
         public CatalogItemBundleInfo Bundle;
-        public bool CanBecomeCharacter;
         public bool IsStackable;
-        public bool IsTradable;
-        public string ItemImageUrl;
-        public bool IsLimitedEdition;
-        public int InitialLimitedEditionCount;
     }
 
     public class StoreItem
     {
         public string ItemId;
         public Dictionary<string, uint> VirtualCurrencyPrices;
-        public Dictionary<string, uint> RealCurrencyPrices;
-        public object CustomData;
-        public uint? DisplayPosition;
     }
 
     public class GetPlayerCombinedInfoRequestParams
@@ -233,7 +212,6 @@ namespace PlayFab.ClientModels
 
     public class LoginWithEmailAddressRequest : PlayFabRequestCommon
     {
-        public string TitleId;
         public string Email;
         public string Password;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
@@ -241,7 +219,6 @@ namespace PlayFab.ClientModels
 
     public class LoginWithCustomIDRequest : PlayFabRequestCommon
     {
-        public string TitleId;
         public string CustomId;
         public bool? CreateAccount;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
@@ -251,31 +228,24 @@ namespace PlayFab.ClientModels
     {
         public string TitleId;
         public string AndroidDeviceId;
-        public string OS;
-        public string AndroidDevice;
         public bool? CreateAccount;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     public class LoginWithIOSDeviceIDRequest : PlayFabRequestCommon
     {
-        public string TitleId;
         public string DeviceId;
-        public string OS;
-        public string DeviceModel;
         public bool? CreateAccount;
         public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     public class RegisterPlayFabUserRequest : PlayFabRequestCommon
     {
-        public string TitleId;
         public string Username;
         public string Email;
         public string Password;
         public string DisplayName;
         public bool? RequireBothUsernameAndEmail;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     public class RegisterPlayFabUserResult : PlayFabResultCommon
@@ -288,7 +258,7 @@ namespace PlayFab.ClientModels
     public class AddUsernamePasswordRequest : PlayFabRequestCommon { public string Username; public string Email; public string Password; }
     public class AddUsernamePasswordResult : PlayFabResultCommon { public string Username; }
 
-    public class SendAccountRecoveryEmailRequest : PlayFabRequestCommon { public string Email; public string TitleId; public string EmailTemplateId; }
+    public class SendAccountRecoveryEmailRequest : PlayFabRequestCommon { public string Email; public string TitleId; }
     public class SendAccountRecoveryEmailResult : PlayFabResultCommon { }
 
     public class UpdateUserTitleDisplayNameRequest : PlayFabRequestCommon { public string DisplayName; }
@@ -301,11 +271,11 @@ namespace PlayFab.ClientModels
     public class LinkCustomIDResult : PlayFabResultCommon { }
     public class UnlinkCustomIDRequest : PlayFabRequestCommon { public string CustomId; }
     public class UnlinkCustomIDResult : PlayFabResultCommon { }
-    public class LinkAndroidDeviceIDRequest : PlayFabRequestCommon { public string AndroidDeviceId; public string OS; public string AndroidDevice; public bool? ForceLink; }
+    public class LinkAndroidDeviceIDRequest : PlayFabRequestCommon { public string AndroidDeviceId; public bool? ForceLink; }
     public class LinkAndroidDeviceIDResult : PlayFabResultCommon { }
     public class UnlinkAndroidDeviceIDRequest : PlayFabRequestCommon { public string AndroidDeviceId; }
     public class UnlinkAndroidDeviceIDResult : PlayFabResultCommon { }
-    public class LinkIOSDeviceIDRequest : PlayFabRequestCommon { public string DeviceId; public string OS; public string DeviceModel; public bool? ForceLink; }
+    public class LinkIOSDeviceIDRequest : PlayFabRequestCommon { public string DeviceId; public bool? ForceLink; }
     public class LinkIOSDeviceIDResult : PlayFabResultCommon { }
     public class UnlinkIOSDeviceIDRequest : PlayFabRequestCommon { public string DeviceId; }
     public class UnlinkIOSDeviceIDResult : PlayFabResultCommon { }
@@ -325,7 +295,7 @@ namespace PlayFab.ClientModels
     }
     public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
 
-    public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; public uint? IfChangedFromDataVersion; }
+    public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; }
     public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; public uint DataVersion; }
 
     public class GetTitleDataRequest : PlayFabRequestCommon { public List<string> Keys; }
@@ -343,7 +313,7 @@ namespace PlayFab.ClientModels
     public class SubtractUserVirtualCurrencyRequest : PlayFabRequestCommon { public string VirtualCurrency; public int Amount; }
     public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon { public string PlayFabId; public string VirtualCurrency; public int BalanceChange; public int Balance; }
 
-    public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
+    public class GetCatalogItemsRequest : PlayFabRequestCommon { }
     public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
 
     public class GetStoreItemsRequest : PlayFabRequestCommon { public string CatalogVersion; public string StoreId; }
@@ -356,12 +326,11 @@ namespace PlayFab.ClientModels
         public string VirtualCurrency;
         public string CatalogVersion;
         public string StoreId;
-        public string CharacterId;
     }
     public class PurchaseItemResult : PlayFabResultCommon { public List<ItemInstance> Items; }
 
-    public class UnlockContainerItemRequest : PlayFabRequestCommon { public string ContainerItemId; public string CatalogVersion; public string CharacterId; }
-    public class UnlockContainerInstanceRequest : PlayFabRequestCommon { public string ContainerItemInstanceId; public string KeyItemInstanceId; public string CatalogVersion; public string CharacterId; }
+    public class UnlockContainerItemRequest : PlayFabRequestCommon { public string ContainerItemId; public string CatalogVersion; }
+    public class UnlockContainerInstanceRequest : PlayFabRequestCommon { public string ContainerItemInstanceId; }
     public class UnlockContainerItemResult : PlayFabResultCommon
     {
         public List<ItemInstance> GrantedItems;
@@ -370,7 +339,7 @@ namespace PlayFab.ClientModels
         public Dictionary<string, uint> VirtualCurrency;
     }
 
-    public class ConsumeItemRequest : PlayFabRequestCommon { public string ItemInstanceId; public int ConsumeCount; public string CharacterId; }
+    public class ConsumeItemRequest : PlayFabRequestCommon { public string ItemInstanceId; public int ConsumeCount; }
     public class ConsumeItemResult : PlayFabResultCommon { public string ItemInstanceId; public int RemainingUses; }
 
     public class UpdatePlayerStatisticsRequest : PlayFabRequestCommon { public List<StatisticUpdate> Statistics; }
@@ -379,64 +348,52 @@ namespace PlayFab.ClientModels
     public class GetPlayerStatisticsResult : PlayFabResultCommon { public List<StatisticValue> Statistics; }
 
     public class GetLeaderboardRequest : PlayFabRequestCommon { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
-    public class GetLeaderboardResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; public int Version; }
+    public class GetLeaderboardResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
     public class GetLeaderboardAroundPlayerRequest : PlayFabRequestCommon { public string StatisticName; public string PlayFabId; public int? MaxResultsCount; }
-    public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; public int Version; }
-    public class GetFriendLeaderboardRequest : PlayFabRequestCommon { public string StatisticName; public int StartPosition; public int? MaxResultsCount; public bool? IncludeSteamFriends; public bool? IncludeFacebookFriends; }
+    public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
+    public class GetFriendLeaderboardRequest : PlayFabRequestCommon { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
 
     public class AddFriendRequest : PlayFabRequestCommon { public string FriendPlayFabId; public string FriendUsername; public string FriendEmail; public string FriendTitleDisplayName; }
     public class AddFriendResult : PlayFabResultCommon { public bool Created; }
     public class RemoveFriendRequest : PlayFabRequestCommon { public string FriendPlayFabId; }
     public class RemoveFriendResult : PlayFabResultCommon { }
-    public class GetFriendsListRequest : PlayFabRequestCommon { public bool? IncludeSteamFriends; public bool? IncludeFacebookFriends; }
+    public class GetFriendsListRequest : PlayFabRequestCommon { }
     public class GetFriendsListResult : PlayFabResultCommon { public List<FriendInfo> Friends; }
     public class SetFriendTagsRequest : PlayFabRequestCommon { public string FriendPlayFabId; public List<string> Tags; }
     public class SetFriendTagsResult : PlayFabResultCommon { }
 
     public class ListUsersCharactersRequest : PlayFabRequestCommon { public string PlayFabId; }
     public class ListUsersCharactersResult : PlayFabResultCommon { public List<CharacterResult> Characters; }
-    public class GetCharacterDataRequest : PlayFabRequestCommon { public string PlayFabId; public string CharacterId; public List<string> Keys; public uint? IfChangedFromDataVersion; }
-    public class GetCharacterDataResult : PlayFabResultCommon { public string CharacterId; public Dictionary<string, UserDataRecord> Data; public uint DataVersion; }
-
-    public enum CloudScriptRevisionOption { Live, Latest, Specific }
+    public class GetCharacterDataRequest : PlayFabRequestCommon { public string PlayFabId; public string CharacterId; public List<string> Keys; }
+    public class GetCharacterDataResult : PlayFabResultCommon { public string CharacterId; public Dictionary<string, UserDataRecord> Data; }
 
     public class ExecuteCloudScriptRequest : PlayFabRequestCommon
     {
         public string FunctionName;
         public object FunctionParameter;
         public bool? GeneratePlayStreamEvent;
-        public CloudScriptRevisionOption? RevisionSelection;
-        public int? SpecificRevision;
     }
 
     public class ScriptExecutionError { public string Error; public string Message; public string StackTrace; }
-    public class LogStatement { public string Level; public string Message; public object Data; }
+    public class LogStatement { public string Level; public string Message; }
 
     public class ExecuteCloudScriptResult : PlayFabResultCommon
     {
         public string FunctionName;
         public int Revision;
         public object FunctionResult;
-        public bool? FunctionResultTooLarge;
         public List<LogStatement> Logs;
-        public bool? LogsTooLarge;
         public double ExecutionTimeSeconds;
-        public double ProcessorTimeSeconds;
-        public uint MemoryConsumedBytes;
-        public int APIRequestsIssued;
-        public int HttpRequestsIssued;
         public ScriptExecutionError Error;
     }
 
-    public class WriteClientPlayerEventRequest : PlayFabRequestCommon { public string EventName; public Dictionary<string, object> Body; public DateTime? Timestamp; }
+    public class WriteClientPlayerEventRequest : PlayFabRequestCommon { public string EventName; public Dictionary<string, object> Body; }
     public class WriteEventResponse : PlayFabResultCommon { public string EventId; }
-    public class LogEventRequest : PlayFabRequestCommon { public string EventName; public Dictionary<string, object> Body; public bool ProfileSetEvent; public DateTime? Timestamp; }
+    public class LogEventRequest : PlayFabRequestCommon { public string EventName; public Dictionary<string, object> Body; }
     public class LogEventResult : PlayFabResultCommon { }
 
-    public class ValidateGooglePlayPurchaseRequest : PlayFabRequestCommon { public string ReceiptJson; public string Signature; public string CurrencyCode; public uint? PurchasePrice; }
+    public class ValidateGooglePlayPurchaseRequest : PlayFabRequestCommon { public string ReceiptJson; public string Signature; }
     public class ValidateGooglePlayPurchaseResult : PlayFabResultCommon { }
-    public class ValidateIOSReceiptRequest : PlayFabRequestCommon { public string ReceiptData; public string CurrencyCode; public int PurchasePrice; }
-    public class ValidateIOSReceiptResult : PlayFabResultCommon { }
 }
 
 namespace PlayFab.ServerModels
@@ -445,23 +402,9 @@ namespace PlayFab.ServerModels
 
     public class GrantedItemInstance
     {
-        public string PlayFabId;
-        public string CharacterId;
-        public bool Result;
         public string ItemId;
         public string ItemInstanceId;
         public string ItemClass;
-        public DateTime? PurchaseDate;
-        public DateTime? Expiration;
         public int? RemainingUses;
-        public int? UsesIncrementedBy;
-        public string Annotation;
-        public string CatalogVersion;
-        public string BundleParent;
-        public string DisplayName;
-        public string UnitCurrency;
-        public uint UnitPrice;
-        public List<string> BundleContents;
-        public Dictionary<string, string> CustomData;
     }
 }

@@ -28,18 +28,12 @@ public static class UniAndroidPermission
     {
         RequestPermission(permission, onAllow, onDeny, onDenyAndNeverAskAgain);
     }
-
-    public static void TestReset() { RequestedPermissions.Clear(); }
 }
 
 namespace ArabicSupport
 {
     public static class ArabicFixer
     {
-        public static string Fix(string str) { return str; }
-        public static string Fix(string str, bool rtl) { return str; }
-        public static string Fix(string str, bool showTashkeel, bool useHinduNumbers) { return str; }
-        public static string Fix(string str, bool showTashkeel, bool combineTashkeel, bool useHinduNumbers) { return str; }
     }
 }
 
@@ -47,21 +41,10 @@ namespace Tayx.Graphy.Utils.NumString
 {
     public static class NumString
     {
-        public static string ToStringNonAlloc(this int value) { return value.ToString(CultureInfo.InvariantCulture); }
-        public static string ToStringNonAlloc(this float value) { return value.ToString(CultureInfo.InvariantCulture); }
-        public static string ToStringNonAlloc(this float value, string format) { return value.ToString(format, CultureInfo.InvariantCulture); }
-        public static int ToInt(this float f) { return (int)f; }
-        public static float ToFloat(this int i) { return i; }
     }
 }
 
 public static class GooglePlayDownloader
 {
-    public static int FetchRequests { get; private set; }
-
-    public static bool RunningOnAndroid() { return false; }
-    public static string GetExpansionFilePath() { return null; }
     public static string GetMainOBBPath(string expansionFilePath) { return null; }
-    public static string GetPatchOBBPath(string expansionFilePath) { return null; }
-    public static void FetchOBB() { FetchRequests++; }
 }

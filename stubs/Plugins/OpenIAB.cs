@@ -13,19 +13,11 @@ namespace OnePF
 {
     public enum OptionsVerifyMode { VERIFY_EVERYTHING = 0, VERIFY_SKIP = 1, VERIFY_ONLY_KNOWN = 2 }
 
-    public enum SearchStrategy { INSTALLER = 0, BEST_FIT = 1, INSTALLER_THEN_BEST_FIT = 2 }
-
     public class Options
     {
-        public int discoveryTimeoutMs = 5000;
         public bool checkInventory = true;
-        public int checkInventoryTimeoutMs = 10000;
         public OptionsVerifyMode verifyMode = OptionsVerifyMode.VERIFY_EVERYTHING;
-        public SearchStrategy storeSearchStrategy = SearchStrategy.INSTALLER;
         public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
-        public string[] prefferedStoreNames = new string[] { };
-        public string[] availableStoreNames = new string[] { };
-        public int samsungCertificationRequestCode;
     }
 
     public class SkuDetails
@@ -101,13 +93,6 @@ namespace OnePF
             foreach (SkuDetails d in details) skuMap[d.Sku] = d;
             foreach (Purchase p in purchases) purchaseMap[p.Sku] = p;
         }
-
-        public SkuDetails GetSkuDetails(string sku) { SkuDetails d; skuMap.TryGetValue(sku, out d); return d; }
-        public Purchase GetPurchase(string sku) { Purchase p; purchaseMap.TryGetValue(sku, out p); return p; }
-        public bool HasPurchase(string sku) { return purchaseMap.ContainsKey(sku); }
-        public bool HasDetails(string sku) { return skuMap.ContainsKey(sku); }
-        public void ErasePurchase(string sku) { purchaseMap.Remove(sku); }
-        public List<string> GetAllOwnedSkus() { return purchaseMap.Keys.ToList(); }
         public List<Purchase> GetAllPurchases() { return purchaseMap.Values.ToList(); }
         public List<SkuDetails> GetAllAvailableSkus() { return skuMap.Values.ToList(); }
 
@@ -117,10 +102,6 @@ namespace OnePF
     public static class OpenIAB_Android
     {
         public const string STORE_GOOGLE = "com.google.play";
-        public const string STORE_AMAZON = "com.amazon.apps";
-        public const string STORE_SAMSUNG = "com.samsung.apps";
-        public const string STORE_YANDEX = "com.yandex.store";
-        public const string STORE_NOKIA = "com.nokia.nstore";
     }
 
     public static class OpenIAB
@@ -132,14 +113,8 @@ namespace OnePF
         public static Options InitOptions { get; private set; }
         public static readonly List<string> PurchaseRequests = new List<string>();
         public static readonly List<string> ConsumedSkus = new List<string>();
-        public static bool DebugLogging { get; private set; }
 
         private static bool nextPurchaseSucceeds;
-
-        public static void TestMakeNextPurchaseSucceed() { nextPurchaseSucceeds = true; }
-
-        public static void enableDebugLogging(bool enabled) { DebugLogging = enabled; }
-        public static void enableDebugLogging(bool enabled, string tag) { DebugLogging = enabled; }
 
         public static void mapSku(string sku, string storeName, string storeSku)
         {
@@ -157,12 +132,6 @@ namespace OnePF
                 OpenIABEventManager.RaiseBillingSupported();
             });
         }
-
-        public static void unbindService() { initialized = false; }
-
-        public static bool areSubscriptionsSupported() { return false; }
-
-        public static void queryInventory() { queryInventory(skuMap.Keys.ToArray()); }
 
         public static void queryInventory(string[] skus)
         {
@@ -211,8 +180,6 @@ namespace OnePF
             });
         }
 
-        public static void purchaseSubscription(string sku, string developerPayload = "") { purchaseProduct(sku, developerPayload); }
-
         public static void consumeProduct(Purchase purchase)
         {
             Engine.Post(() =>
@@ -226,15 +193,6 @@ namespace OnePF
                 owned.Remove(held);
                 ConsumedSkus.Add(held.Sku);
                 OpenIABEventManager.RaiseConsumePurchaseSucceeded(held);
-            });
-        }
-
-        public static void restoreTransactions()
-        {
-            Engine.Post(() =>
-            {
-                foreach (Purchase p in owned.ToList()) OpenIABEventManager.RaiseTransactionRestored(p.Sku);
-                OpenIABEventManager.RaiseRestoreSucceeded();
             });
         }
 
@@ -266,16 +224,12 @@ public class OpenIABEventManager : MonoBehaviour
     public static event Action<string> restoreFailedEvent;
 
     internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
-    internal static void RaiseBillingNotSupported(string error) { if (billingNotSupportedEvent != null) billingNotSupportedEvent(error); }
     internal static void RaiseQueryInventorySucceeded(OnePF.Inventory inventory) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(inventory); }
     internal static void RaiseQueryInventoryFailed(string error) { if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(error); }
     internal static void RaisePurchaseSucceeded(OnePF.Purchase purchase) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase); }
     internal static void RaisePurchaseFailed(int code, string error) { if (purchaseFailedEvent != null) purchaseFailedEvent(code, error); }
     internal static void RaiseConsumePurchaseSucceeded(OnePF.Purchase purchase) { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase); }
     internal static void RaiseConsumePurchaseFailed(string error) { if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error); }
-    internal static void RaiseTransactionRestored(string sku) { if (transactionRestoredEvent != null) transactionRestoredEvent(sku); }
-    internal static void RaiseRestoreSucceeded() { if (restoreSucceededEvent != null) restoreSucceededEvent(); }
-    internal static void RaiseRestoreFailed(string error) { if (restoreFailedEvent != null) restoreFailedEvent(error); }
 
     public static void TestClearSubscribers()
     {

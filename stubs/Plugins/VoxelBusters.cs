@@ -26,16 +26,12 @@ namespace VoxelBusters.NativePlugins
         {
             public string AlertAction { get; set; }
             public bool HasAction { get; set; }
-            public int BadgeCount { get; set; }
-            public string LaunchImage { get; set; }
         }
 
         public class AndroidSpecificProperties
         {
             public string ContentTitle { get; set; }
             public string TickerText { get; set; }
-            public string Tag { get; set; }
-            public string CustomSound { get; set; }
             public string LargeIcon { get; set; }
         }
 
@@ -43,14 +39,8 @@ namespace VoxelBusters.NativePlugins
         public DateTime FireDate { get; set; }
         public eNotificationRepeatInterval RepeatInterval { get; set; }
         public IDictionary UserInfo { get; set; }
-        public string SoundName { get; set; }
         public iOSSpecificProperties iOSProperties { get; set; }
         public AndroidSpecificProperties AndroidProperties { get; set; }
-
-        public string GetNotificationID()
-        {
-            return UserInfo != null && UserInfo.Contains("np-notification-identifier") ? UserInfo["np-notification-identifier"] as string : null;
-        }
     }
 
     public class NotificationService
@@ -72,18 +62,11 @@ namespace VoxelBusters.NativePlugins
             return id;
         }
 
-        public void CancelLocalNotification(string _notificationID)
-        {
-            ScheduledNotifications.RemoveAll(n => n.GetNotificationID() == _notificationID);
-        }
-
         public void CancelAllLocalNotification()
         {
             CancelAllCalls++;
             ScheduledNotifications.Clear();
         }
-
-        public void ClearNotifications() { }
     }
 
     public class ShareSheet

@@ -1,16 +1,10 @@
-// Stand-in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): never signed in; records achievement reports.
+// Stand-in for Google Play Games (GooglePlayGames): the game names the namespace and calls nothing in it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace GooglePlayGames.BasicApi
-{
-}
-
 namespace GooglePlayGames
 {
-    using GooglePlayGames.BasicApi;
-
     public class PlayGamesPlatform
     {
     }

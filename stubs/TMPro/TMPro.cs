@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (TMPro): TMP_Text, TextMeshPro, TextMeshProUGUI, TMP_FontAsset and their enums; texts hold what is set.
+// Stand-in for TextMesh Pro (TMPro): TMP_Text, TextMeshPro, TextMeshProUGUI; texts hold what is set.
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine animation and effects: Animation, AnimationState, AnimationClip, Animator, AnimationCurve, Gradient, ParticleSystem.
+// Stand-in for UnityEngine animation and effects: Animation, AnimationState, AnimationClip, AnimationCurve, ParticleSystem.
 using System;
 using System.Collections.Generic;
 

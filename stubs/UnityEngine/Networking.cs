@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine web access: UnityEngine.Networking.UnityWebRequest and WWW. No network here: remote URLs answer with an error; file:// URLs are read.
+// Stand-in for UnityEngine web access: WWW. No network here: remote URLs answer with an error; file:// URLs are read.
 using System;
 using System.Collections.Generic;
 using System.IO;

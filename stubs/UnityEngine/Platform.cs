@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine platform services: Screen, Resolution, SystemInfo, Handheld, TouchScreenKeyboard, Social (+SocialPlatforms), Analytics, Profiling.
+// Stand-in for UnityEngine platform services: Screen, SleepTimeout, SystemInfo, Social (+SocialPlatforms), Analytics, Profiling.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,10 +116,6 @@ namespace UnityEngine.SocialPlatforms.Impl
 
         public void ShowAchievementsUI() { requests.Add("ShowAchievementsUI"); }
     }
-}
-
-namespace UnityEngine.SocialPlatforms.GameCenter
-{
 }
 
 namespace UnityEngine.Analytics

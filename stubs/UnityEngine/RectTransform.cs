@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine UI layout roots: RectTransform, RectTransformUtility, Canvas, CanvasGroup, CanvasRenderer.
+// Stand-in for UnityEngine UI layout roots: RectTransform, RectOffset, Canvas, CanvasGroup, CanvasRenderer.
 using System;
 using System.Collections.Generic;
 

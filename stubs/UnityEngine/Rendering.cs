@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine rendering: Renderer, SpriteRenderer, MeshRenderer, LineRenderer, Sprite, Texture, Material, Shader, Font, TextMesh, SortingLayer.
+// Stand-in for UnityEngine rendering: Renderer, SpriteRenderer, MeshRenderer, Sprite, Texture, Material, Shader, TextMesh, SortingLayer.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI: graphics, selectables (Button, Toggle, InputField, Dropdown, Slider, Scrollbar), ScrollRect, layout, masks, effects.
+// Stand-in for UnityEngine.UI: graphics (Image, Text), selectables (Button, Toggle, InputField, Dropdown), ToggleGroup, ScrollRect, grid layout.
 using System;
 using System.Collections.Generic;
 using System.Text;

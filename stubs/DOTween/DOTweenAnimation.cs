@@ -10,7 +10,7 @@ namespace DG.Tweening.Core
     public enum DOTweenAnimationType
     {
         None, Move, LocalMove, Rotate, LocalRotate, Scale, Color, Fade, Text, PunchPosition, PunchRotation, PunchScale,
-        ShakePosition, ShakeRotation, ShakeScale, CameraAspect, CameraBackgroundColor, CameraFieldOfView, CameraOrthoSize, CameraPixelRect, CameraRect, UIWidthHeight
+        ShakePosition, ShakeRotation, ShakeScale
     }
 }
 

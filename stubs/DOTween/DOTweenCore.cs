@@ -16,12 +16,12 @@ namespace DG.Tweening
     }
 
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum PathType { Linear, CatmullRom, CubicBezier }
-    public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum RotateMode { Fast, WorldAxisAdd, LocalAxisAdd }
+    public enum PathType { Linear, CatmullRom }
+    public enum PathMode { Ignore, Full3D }
+    public enum ScrambleMode { None }
+    public enum LogBehaviour { Default, ErrorsOnly }
+    public enum UpdateType { Normal, Manual }
     public enum AutoPlay { None, AutoPlaySequences, AutoPlayTweeners, All }
 
     public delegate void TweenCallback();

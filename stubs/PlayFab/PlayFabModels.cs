@@ -398,7 +398,7 @@ namespace PlayFab.ClientModels
 
 namespace PlayFab.ServerModels
 {
-    public enum Currency { USD, EUR, GBP, BRL, JPY, CAD, AUD, MXN, RUB, CNY, KRW, INR }
+    public enum Currency { USD }
 
     public class GrantedItemInstance
     {

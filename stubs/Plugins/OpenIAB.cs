@@ -11,7 +11,7 @@ namespace OpenIABEvents
 
 namespace OnePF
 {
-    public enum OptionsVerifyMode { VERIFY_EVERYTHING = 0, VERIFY_SKIP = 1, VERIFY_ONLY_KNOWN = 2 }
+    public enum OptionsVerifyMode { VERIFY_EVERYTHING = 0 }
 
     public class Options
     {

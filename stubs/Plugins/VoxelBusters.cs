@@ -12,9 +12,9 @@ namespace VoxelBusters.Utility
 namespace VoxelBusters.NativePlugins
 {
     [Flags]
-    public enum NotificationType { None = 0, Badge = 1, Sound = 2, Alert = 4 }
+    public enum NotificationType { None = 0, Badge = 1, Alert = 4 }
 
-    public enum eNotificationRepeatInterval { NONE = 0, MINUTE, HOUR, DAY, WEEK, MONTH, YEAR }
+    public enum eNotificationRepeatInterval { NONE = 0 }
 
     public enum eShareResult { CLOSED = 0 }
 

@@ -210,9 +210,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, IPointerClickHandler
     {
-        public enum InputType { Standard, AutoCorrect, Password }
+        public enum InputType { Standard, Password }
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum LineType { SingleLine }
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }

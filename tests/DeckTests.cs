@@ -9,20 +9,11 @@ public class DeckTests
 {
     const string Album = "CardsMenuManager/", List = "CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone)";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the Elves warlord and its starter deck, past
-    // the tutorial and the first main menu tips, at the main menu.
+    // A new player (the Elves warlord and its starter deck) at the main menu, past the name popup.
     static Game AtMainMenu()
     {
-        var game = new Game();
-        var playerData = PlayerData();
-        playerData.GrantWarlord(playerData.heroCollection.cardLibrary[0], true, (ok, error) => { });
-        game.Do("wait 3");
-        playerData.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, error) => { });
-        game.Do("wait 3");
-        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(playerData, true);
-        playerData.mainMenuTipSeenFlag = true;
-        SceneManager.LoadScene("GameMenu");
-        game.Do("wait 1");
+        Game game = Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Tina",
+            "click GameMenuManager/chooseNamePopup/okButton");
         Engine.Errors.Clear();
         return game;
     }
@@ -47,20 +38,20 @@ public class DeckTests
         using (Game game = AtCardsMenu())
         {
             Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
-            Assert.Contains("albumCard0/nameText: Card_Name/e_scout", game.Screen());
+            Assert.Contains("albumCard0/nameText: Elf Scout", game.Screen());
             game.Do("click CardsMenuManager/previousButton");
             Assert.Contains(Album + "pageNumber: 1/2", game.Screen());
-            Assert.Contains("albumCard0/nameText: Card_Name/n_squire", game.Screen());
+            Assert.Contains("albumCard0/nameText: Squire", game.Screen());
             game.Do("click CardsMenuManager/armyListManager/army0");
             Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem 4");
-            Assert.Contains("albumCard0/nameText: Card_Name/e_rider", game.Screen());
+            Assert.Contains("albumCard0/nameText: Stag Rider", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "click CardsMenuManager/filterButton", "send CardsMenuManager/albumFilterPopup ClickRanged");
-            Assert.Contains("albumCard0/nameText: Card_Name/e_ranger", game.Screen());
+            Assert.Contains("albumCard0/nameText: Elf Ranger", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
             game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard1");
-            Assert.Contains("bigCardDisplay/nameText: Card_Name/e_ranger", game.Screen());
+            Assert.Contains("bigCardDisplay/nameText: Elf Ranger", game.Screen());
             game.Do("send CardsMenuManager ClickCloseBigCard");
             Assert.DoesNotContain("bigCardDisplay", game.Screen());
             Assert.Empty(Engine.Errors);
@@ -119,13 +110,12 @@ public class DeckTests
             var owned = PlayerData().ownedCardsCollection.ownedCards;
             owned.Find(c => c.cardScript.uniqueId == "trait_elves").numberOfCopies = 1;
             owned.Find(c => c.cardScript.uniqueId == "e_scout").numberOfCopies = 3;
-            owned.Find(c => c.cardScript.uniqueId == "e_ranger").numberOfCopies = 0;
             game.Do("send CardsMenuManager ClickEditDeck", "drag CardsMenuManager/albumCard0 6 0");
             Assert.Equal(30, PlayerData().currentPlayerDeck.CardCount());
             game.Do("send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
                 "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
                 "drag CardsMenuManager/albumCard1 6 0", "click CardsMenuManager/seeAllCardsButton");
-            Assert.Contains("albumCard2/nameText: Card_Name/e_ranger", game.Screen());
+            Assert.Contains("albumCard2/nameText: Arrow Volley", game.Screen()); // not owned
             game.Do("drag CardsMenuManager/albumCard2 6 0", "drag " + List + " 6 0");
             CardDeck deck = PlayerData().customDecks[1];
             Assert.Equal(new[] { "e_scout", "e_scout", "trait_elves" }, deck.cardLibrary.Select(c => c.uniqueId).OrderBy(id => id));

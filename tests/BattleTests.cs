@@ -168,6 +168,73 @@ public class BattleTests
         }
     }
 
+    static CardScript OnBoard(string side, string name)
+    {
+        return Cards(side).First(c => c.placeholderArt.text == name);
+    }
+
+    // Units summoned by the game's own summon action (as a card's ability summons them), for the player and the enemy.
+    static void Summon(Game game, bool isPlayer, params string[] cards)
+    {
+        foreach (string card in cards)
+            Battle.AddSummonUnit(StandInAssets.Get<RawCardScript>(card), isPlayer, Battle.globalVars.instantPriority);
+        game.Do("wait 3");
+    }
+
+    [Fact]
+    public void AttackRulesDamageAndDeath()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            Summon(game, true, "n_wolf", "n_griffon", "e_ranger");
+            Summon(game, false, "n_guard", "e_warden", "n_dragon");
+            BattleManager bm = Battle;
+            CardScript wolf = OnBoard("playerMinionManager", "Grey Wolf"), griffon = OnBoard("playerMinionManager", "Griffon");
+            CardScript guard = OnBoard("enemyMinionManager", "Town Guard"), warden = OnBoard("enemyMinionManager", "Grove Warden");
+            CardScript dragon = OnBoard("enemyMinionManager", "Young Dragon"), enemyWarlord = bm.GetHero(false);
+            // A blocker must be attacked first, unless the attacker flies; a bodyguard shields the warlord; fear keeps the weaker away.
+            Assert.True(bm.IsValidAttackTarget(wolf, warden, false));
+            Assert.False(bm.IsValidAttackTarget(wolf, guard, false));
+            Assert.True(bm.IsValidAttackTarget(griffon, guard, false));
+            Assert.False(bm.IsValidAttackTarget(griffon, enemyWarlord, false));
+            Assert.False(bm.IsValidAttackTarget(griffon, dragon, false));
+            // A unit summoned this turn can't attack yet, unless it has haste: the wolf attacks, both take the other's
+            // attack; the wolf (2/2) dies, the warden (2/5) is left with 3.
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Griffon] onto enemyMinionManager/cardPrefab(Clone)[Town Guard]");
+            Assert.Equal("4", guard.healthText.text);
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Grey Wolf] onto enemyMinionManager/cardPrefab(Clone)[Grove Warden]", "wait 2");
+            Assert.Equal("3", warden.healthText.text);
+            Assert.DoesNotContain(Cards("playerMinionManager"), c => c.placeholderArt.text == "Grey Wolf");
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void FatigueWhenTheDeckIsEmptyAndTheClockEndsTheTurn()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            for (int i = 0; i < 26; i++)
+                Battle.AddDrawCard(true, Battle.globalVars.instantPriority);
+            game.Do("wait 40");
+            Assert.DoesNotContain("empty deck", game.Output.ToString());
+            Assert.Equal("30", Health("playerManager"));
+            // Two draws from the empty deck: fatigue of one, then two.
+            for (int i = 0; i < 2; i++)
+                Battle.AddDrawCard(true, Battle.globalVars.instantPriority);
+            game.Do("wait 8");
+            Assert.Equal("27", Health("playerManager"));
+            // Left alone, the turn's clock counts down its last seconds and ends the turn.
+            for (int i = 0; i < 70 && Runner.FindObject("BattleManager/clockManager/clockText") == null; i++)
+                game.Do("wait 1");
+            Assert.Matches("^(10|[1-9])$", Shown("BattleManager/clockManager/clockText"));
+            Assert.True(Battle.IsPlayerTurn());
+            game.Do("wait 11");
+            Assert.False(Battle.IsPlayerTurn());
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     [Fact]
     public void Explore()
     {

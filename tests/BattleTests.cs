@@ -120,7 +120,6 @@ public class BattleTests
             Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
             game.Do("send BattleManager ClickExitBattle", "wait 15");
             string result = game.Screen();
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString() + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
             Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
             Assert.Empty(Engine.Errors);
@@ -186,7 +185,7 @@ public class BattleTests
     {
         using (var game = AtFirstTurn(4))
         {
-            Summon(game, true, "n_wolf", "n_griffon", "e_ranger");
+            Summon(game, true, "n_wolf", "n_griffon", "n_archer");
             Summon(game, false, "n_guard", "e_warden", "n_dragon");
             BattleManager bm = Battle;
             CardScript wolf = OnBoard("playerMinionManager", "Grey Wolf"), griffon = OnBoard("playerMinionManager", "Griffon");
@@ -205,6 +204,12 @@ public class BattleTests
             game.Do("drag playerMinionManager/cardPrefab(Clone)[Grey Wolf] onto enemyMinionManager/cardPrefab(Clone)[Grove Warden]", "wait 2");
             Assert.Equal("3", warden.healthText.text);
             Assert.DoesNotContain(Cards("playerMinionManager"), c => c.placeholderArt.text == "Grey Wolf");
+            // Next turn: a ranged unit takes no damage back.
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Hill Archer] onto enemyMinionManager/cardPrefab(Clone)[Grove Warden]", "wait 2");
+            Assert.Equal("1", warden.healthText.text);
+            Assert.Equal("3", OnBoard("playerMinionManager", "Hill Archer").healthText.text);
             Assert.Empty(Engine.Errors);
         }
     }
@@ -232,21 +237,6 @@ public class BattleTests
             game.Do("wait 11");
             Assert.False(Battle.IsPlayerTurn());
             Assert.Empty(Engine.Errors);
-        }
-    }
-
-    [Fact]
-    public void Explore()
-    {
-        using (var game = AtFirstTurn(4))
-        {
-            for (int t = 0; t < 6; t++)
-            {
-                game.Output.WriteLine("TURN mana=" + Shown("BattleManager/playerManager/manaManager/manaText") + " hand=" + string.Join(",", Cards("playerHand").Select(c => c.nameText.text + ":" + c.costText.text)) + " enemyBoard=" + string.Join(",", Cards("enemyMinionManager").Select(c => c.placeholderArt.text)) + " hp=" + Shown("BattleManager/playerManager/cardPrefab(Clone)/healthText") + "/" + Shown("BattleManager/enemyManager/cardPrefab(Clone)/healthText"));
-                game.Do("send clockManager EndTurnClick");
-                UntilPlayerTurn(game);
-            }
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString());
         }
     }
 }

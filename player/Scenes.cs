@@ -39,8 +39,7 @@ public static class Scenes
     static void Intro()
     {
         Common();
-        Root("LoginManager", "LoginManager");
-        Root("MessagePopup", "MessagePopup");
+        MessagePopup(Root("LoginManager", "LoginManager"));
     }
 
     static void LoginMenu()
@@ -115,6 +114,19 @@ public static class Scenes
         Engine.FillSerializedReferences(manager);
         menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
         foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
+        // menu2: the inbox's message rows, the balance-changes popup's card slot and OK button, the friends tab
+        menu.settingsPopup.inboxMessageElements = new[] { 0, 1 }.Select(i => Child(menu.settingsPopup.InboxGroup, "inboxMessage" + i, "InboxMessageElement").GetComponent<InboxMessageElement>()).ToList();
+        menu.settingsPopup.inboxMessageElements.ForEach(e => e.manager = menu.settingsPopup);
+        menu.balanceChangesPopup.cardSlots = new[] { Child(menu.balanceChangesPopup.gameObject, "cardSlot0", "RebalancedCardDisplay").GetComponent<RebalancedCardDisplay>() };
+        var balanceButton = menu.balanceChangesPopup.button;
+        balanceButton.buttonText.gameObject.AddComponent<I2.Loc.Localize>();
+        balanceButton.target = menu.balanceChangesPopup.gameObject;
+        balanceButton.message = "OnOkClick";
+        balanceButton.gameObject.AddComponent<BoxCollider2D>();
+        var friendsTab = Child(menu.friendsPopup.gameObject, "friendsTab", "UnityEngine.UI.Toggle", "BoxCollider2D").GetComponent<UnityEngine.UI.Toggle>();
+        friendsTab.onValueChanged.AddListener(on => menu.friendsPopup.DisplayFriends(friendsTab));
+        Child(menu.friendsPopup.transform.Find("newRequestAlert").gameObject, "requestCounter", "TMPro.TextMeshProUGUI");
+        foreach (var c in menu.settingsPopup.inboxMessageElements.Select(e => (Component)e).Concat(menu.balanceChangesPopup.cardSlots)) Engine.FillSerializedReferences(c.gameObject);
     }
 
     static void Battle()
@@ -202,6 +214,7 @@ public static class Scenes
         }
         BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
         comms.photonView = comms.GetComponent<PhotonView>();
+        TutorialLessons(root);
     }
 
     // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,
@@ -213,7 +226,7 @@ public static class Scenes
         T Child<T>(GameObject parent, string name, float x, float y) where T : Component
         {
             var go = new GameObject(name);
-            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(T) == typeof(ClickButtonNavigation))
+            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)) || typeof(T) == typeof(ClickButton))
                 go.AddComponent<BoxCollider2D>();
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
@@ -239,6 +252,23 @@ public static class Scenes
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
         var decks = Child<DeckListManager>(root, "deckListManager", 6, 0);
         decks.deckSlots = Enumerable.Range(0, 4).Select(i => Child<DeckHeaderScript>(decks.gameObject, "deckSlot" + i, 0, -i)).ToArray();
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            return button;
+        }
+        foreach (string name in new[] { "nextButton", "previousButton" })
+        {
+            var button = Child<ClickButton>(root, name, 0, -4);
+            button.target = root;
+            button.message = name == "nextButton" ? "ClickNextPage" : "ClickPreviousPage";
+            typeof(CardAlbumManager).GetField(name).SetValue(album, button.gameObject);
+        }
+        album.filterButton = Button<ClickButtonSwitchable>(root, "filterButton", root, "ClickOpenFilters");
+        album.seeAllCardsButton = Button<ClickToggleNavigation>(root, "seeAllCardsButton", root, "ToggleOwnedCards");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(holder.gameObject, "deckFullViewButton", holder.gameObject, "ClickDeckFullView");
         var armies = Child<ArmyListManager>(root, "armyListManager", -6, 4);
         armies.armySlots = Enumerable.Range(0, 4).Select(i => Child<ArmyListItem>(armies.gameObject, "army" + i, i, 0)).ToArray();
         foreach (var army in armies.armySlots)
@@ -292,11 +322,23 @@ public static class Scenes
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
-            if (typeof(T) == typeof(CardListItemScript))
+            if (typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)))
                 go.AddComponent<BoxCollider2D>();
             return go.AddComponent<T>();
         }
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            typeof(ClosedDeckManager).GetField(name).SetValue(root.GetComponent<ClosedDeckManager>(), button);
+            return button;
+        }
         var holder = Child<ClosedDeckListHolder>(root, "listHolder", 6, 3);
+        for (int i = 1; i <= 3; i++)
+            Button<ClickButtonNavigation>(root, "closedDeck" + i, root, "ClickDeck" + i);
+        Button<ClickButtonNavigation>(root, "chooseDeckButton", root, "ClickChooseDeck");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(root, "seeDeckButton", holder.gameObject, "ClickDeckInfo");
         holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
         var item = Child<CardListItemScript>(holder.gameObject, "cardListItemPrefab", 0, 0);
         item.yMinThreshold = -100;
@@ -305,6 +347,18 @@ public static class Scenes
         holder.cardListItemPrefab = item.gameObject;
         holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
+        // The warlord cards show the decks; no album here (their manager stays an inactive stand-in).
+        var manager = root.GetComponent<ClosedDeckManager>();
+        var noAlbum = new GameObject("noAlbum");
+        noAlbum.transform.SetParent(root.transform);
+        noAlbum.SetActive(false);
+        var albumManager = noAlbum.AddComponent<CardsMenuManager>();
+        foreach (string name in new[] { "deckWarlordCard1", "deckWarlordCard2", "deckWarlordCard3", "deckWarlordReview" })
+        {
+            var card = Child<AlbumCard>(root, name, 0, 0);
+            card.manager = albumManager;
+            typeof(ClosedDeckManager).GetField(name).SetValue(manager, card);
+        }
     }
 
     static void ShopMenu()
@@ -408,12 +462,32 @@ public static class Scenes
         Root("PostTutorialManager", "PostTutorialManager");
     }
 
+    // The tutorial's lesson board in "Battle": a lesson item a tutorial stage, and the play button that starts the next.
+    static void TutorialLessons(GameObject battle)
+    {
+        TutorialLesson lesson = battle.GetComponent<BattleManager>().tutorialLesson;
+        ClickButton play = lesson.playButton.AddComponent<ClickButton>();
+        play.target = battle;
+        play.message = "ClickPlayNextTutorial";
+        lesson.playButton.AddComponent<BoxCollider2D>();
+        foreach (TutorialStage stage in GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>().tutorialStages)
+        {
+            GameObject item = Root("lesson_" + stage.name, "TutorialLessonItem");
+            item.transform.SetParent(lesson.transform, false);
+            Engine.MarkPrefab(item);
+            Engine.FillSerializedReferences(item);
+            lesson.lessonGroups.Add(item.GetComponent<TutorialLessonItem>());
+        }
+    }
+
     // What every scene holds: its camera, and the objects that the game keeps across scenes (DontDestroyOnLoad)
     // or finds by name, made only where none is left from an earlier scene.
     static void Common()
     {
-        GameObject camera = Root("Main Camera", "Camera", "AudioListener");
+        Root("ResolutionManager", "ResolutionManager");
+        GameObject camera = Root("Main Camera", "Camera", "AudioListener", "CamResAdapter");
         camera.tag = "MainCamera";
+        camera.GetComponent<CamResAdapter>().sceneCams = new[] { camera.GetComponent<Camera>() };
         Shared("PlayerDataManager", "PlayerDataManager");
         Shared("BlockingOverlay", "BlockingOverlay");
     }

@@ -9,15 +9,21 @@ public class DeckTests
 {
     const string Album = "CardsMenuManager/", List = "CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone)";
 
-    // A new player with the Elves warlord and its starter deck, at the main menu.
+    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the Elves warlord and its starter deck, past
+    // the tutorial and the first main menu tips, at the main menu.
     static Game AtMainMenu()
     {
         var game = new Game();
         var playerData = PlayerData();
         playerData.GrantWarlord(playerData.heroCollection.cardLibrary[0], true, (ok, error) => { });
         game.Do("wait 3");
+        playerData.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, error) => { });
+        game.Do("wait 3");
+        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(playerData, true);
+        playerData.mainMenuTipSeenFlag = true;
         SceneManager.LoadScene("GameMenu");
         game.Do("wait 1");
+        Engine.Errors.Clear();
         return game;
     }
 
@@ -25,7 +31,6 @@ public class DeckTests
     {
         Game game = AtMainMenu().Do("send GameMenuManager ClickCards");
         Assert.Equal("CardsMenu", game.Scene);
-        Engine.Errors.Clear();
         return game;
     }
 
@@ -43,7 +48,7 @@ public class DeckTests
         {
             Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
             Assert.Contains("albumCard0/nameText: Card_Name/e_scout", game.Screen());
-            game.Do("send CardsMenuManager ClickPreviousPage");
+            game.Do("click CardsMenuManager/previousButton");
             Assert.Contains(Album + "pageNumber: 1/2", game.Screen());
             Assert.Contains("albumCard0/nameText: Card_Name/n_squire", game.Screen());
             game.Do("click CardsMenuManager/armyListManager/army0");
@@ -51,7 +56,7 @@ public class DeckTests
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem 4");
             Assert.Contains("albumCard0/nameText: Card_Name/e_rider", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
-            game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "send CardsMenuManager ClickOpenFilters", "send CardsMenuManager/albumFilterPopup ClickRanged");
+            game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "click CardsMenuManager/filterButton", "send CardsMenuManager/albumFilterPopup ClickRanged");
             Assert.Contains("albumCard0/nameText: Card_Name/e_ranger", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
             game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard1");
@@ -59,6 +64,8 @@ public class DeckTests
             game.Do("send CardsMenuManager ClickCloseBigCard");
             Assert.DoesNotContain("bigCardDisplay", game.Screen());
             Assert.Empty(Engine.Errors);
+            game.Do("send CardsMenuManager ClickBack");
+            Assert.Equal("GameMenu", game.Scene);
         }
     }
 
@@ -70,7 +77,7 @@ public class DeckTests
             game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
                 "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
                 "drag " + List + " 0 0",
-                "send CardsMenuManager/cardListHolder ClickDeckFullView", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
+                "click CardsMenuManager/cardListHolder/deckFullViewButton", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
                 "send CardsMenuManager ClickDoneEditing");
             string screen = game.Screen();
             Assert.Contains("deckSlot1/deckNameText: Forest Raid", screen);
@@ -90,9 +97,12 @@ public class DeckTests
                 "send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 0");
             Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
             Assert.Contains("\"lastUsedDeck\":0", Saved(game, "PlayerDecks"));
-            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "send CardsMenuManager/cardListHolder ClickDeckFullView",
+            CardDeck deleted = PlayerData().customDecks[1];
+            Assert.Contains(deleted.deckId, Saved(game, "playfab-standin"));
+            game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "click CardsMenuManager/cardListHolder/deckFullViewButton",
                 "click CardsMenuManager/cardListHolder/deckInfoMgr/deleteDeckButton");
             Assert.Contains("deckSlot1/deckNameText: New deck", game.Screen());
+            Assert.DoesNotContain(deleted.deckId, Saved(game, "playfab-standin"));
             Assert.Single(PlayerData().customDecks);
             Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
             Assert.Empty(Engine.Errors);
@@ -114,7 +124,7 @@ public class DeckTests
             Assert.Equal(30, PlayerData().currentPlayerDeck.CardCount());
             game.Do("send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
                 "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
-                "drag CardsMenuManager/albumCard1 6 0", "send CardsMenuManager ToggleOwnedCards");
+                "drag CardsMenuManager/albumCard1 6 0", "click CardsMenuManager/seeAllCardsButton");
             Assert.Contains("albumCard2/nameText: Card_Name/e_ranger", game.Screen());
             game.Do("drag CardsMenuManager/albumCard2 6 0", "drag " + List + " 6 0");
             CardDeck deck = PlayerData().customDecks[1];
@@ -130,15 +140,22 @@ public class DeckTests
         {
             game.Do("send GameMenuManager ClickSelectClosedDeck");
             Assert.Equal("ClosedDeckMenu", game.Scene);
-            Engine.Errors.Clear();
-            game.Do("send ClosedDeckManager ClickDeck2");
+            game.Do("click ClosedDeckManager/closedDeck2");
             string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
             Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());
+            game.Do("click ClosedDeckManager/seeDeckButton");
+            Assert.Contains("listHolder/deckInfoMgr/minionCounter: 30 minions", game.Screen());
             Assert.Empty(Engine.Errors);
-            game.Do("send ClosedDeckManager ClickChooseDeck");
+            game.Do("click ClosedDeckManager/chooseDeckButton");
             Assert.Equal("Battle", game.Scene);
             Assert.Equal(offered, PlayerData().GetPlayerClosedDeck().deckName);
             Assert.Contains("\"[\\\"" + offered + "\\\"]\"", Saved(game, "playfab-standin"));
+            SceneManager.LoadScene("GameMenu"); // back from the battle
+            game.Do("wait 1", "send GameMenuManager ClickReviewDeck");
+            Assert.Contains("chooseDeckInstructions: " + I2.Loc.ScriptLocalization.Get("MenuDeck/SealedDeckName/" + offered), game.Screen());
+            game.Do("send ClosedDeckManager ClickPlay");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Equal(PlayModes.ClosedDeck, GameMenuManager.playMode);
         }
     }
 
@@ -166,14 +183,14 @@ public class DeckTests
             SceneManager.LoadScene("DeckCreation");
             Engine.Errors.Clear();
             game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
-                "send MenuDeckCreation/armyFilter set_value 3", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
+                "type MenuDeckCreation/armyFilter Elves", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
                 "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation SetHero",
                 "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/newDeckInputField Spare", "send MenuDeckCreation CreateDeck",
                 "send MenuDeckCreation SaveDecks", "send MenuDeckCreation Back");
             Assert.Equal("CardsMenu", game.Scene);
             Assert.Contains("\"deckName\":\"Bandits\"", File.ReadAllText(Path.Combine(game.Folder, "customDecks.json")));
             SceneManager.LoadScene("DeckCreation");
-            game.Do("wait 1", "send MenuDeckCreation/existingDecks set_value 1", "send MenuDeckCreation/existingDecks set_value 0");
+            game.Do("wait 1", "type MenuDeckCreation/existingDecks Spare", "type MenuDeckCreation/existingDecks Bandits");
             string screen = game.Screen();
             Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 2", screen);
             Assert.Contains("heroLifeField: 25", screen);

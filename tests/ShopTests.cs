@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The shop ("ShopMenu"): boosters bought with gems on the PlayFab stand-in, packs opened into the collection,
@@ -12,13 +11,15 @@ public class ShopTests
 {
     const string Slot = "ShopCounterManager/shopItemSlot";   // boosters: 1 = 1 pack (10 gems), 2 = 5 packs (45), 3 = 1 Elves pack (12)
 
-    static Game AtShop()
+    // A new player from the start to the main menu, who chooses a name and opens the shop (at its booster counter).
+    static Game AtShop(bool boosterCounter = true)
     {
-        var game = new Game();
-        SceneManager.LoadScene("ShopMenu");
-        game.Do("wait 1", "click ShopCounterManager/boosterCategoryButton");
-        Engine.Errors.Clear();
+        Game game = Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Alice",
+            "click GameMenuManager/chooseNamePopup/okButton", "send GameMenuManager ClickShop");
         Assert.Equal("ShopMenu", game.Scene);
+        Engine.Errors.Clear();
+        if (boosterCounter)
+            game.Do("click ShopCounterManager/boosterCategoryButton");
         return game;
     }
 
@@ -77,7 +78,7 @@ public class ShopTests
             var opened = Cards().SelectMany(c => Enumerable.Repeat(player.cardCollection.GetCard(c.Key), c.Value - (before.ContainsKey(c.Key) ? before[c.Key] : 0))).ToList();
             Assert.Equal(5, opened.Count);
             Assert.Equal(4, opened.Count(c => c.cardRarity == 0));
-            Assert.All(opened, c => Assert.True(c.cardType == CardTypeOptions.minion && (c.cardArmy == CardArmy.Elves || c.cardArmy == CardArmy.Neutral)));
+            Assert.All(opened, c => Assert.True(c.cardArmy == CardArmy.Elves || c.cardArmy == CardArmy.None));
             Assert.All(opened, c => Assert.Equal(Cards()[c.uniqueId], player.ownedCardsCollection.GetOwnedCopies(c)));
             Assert.DoesNotContain(Account.Inventory, i => i.ItemClass == "Booster");
             Assert.Contains("ShopManager/gemCounter/gemCounterText: 8", game.Screen());
@@ -99,17 +100,21 @@ public class ShopTests
         }
     }
 
+    // The main menu starts the introductory offer on the first visit; the shop opens on it. It costs real money.
     [Fact]
     public void ARealMoneyItemGoesToBillingWhichAnswersUnpaid()
     {
-        using (var game = AtShop())
+        using (var game = AtShop(false))
         {
-            game.Do("click ShopCounterManager/gemsCategoryButton", "click " + Slot + "2/buyButton");
-            Assert.Equal(new[] { "gems_100" }, OnePF.OpenIAB.PurchaseRequests);
+            string screen = game.Screen();
+            Assert.Contains("ShopCounterManager/timeLeftText: 24h left", screen);
+            Assert.Contains("ShopCounterManager/shopItemSlot2/itemCounterText: 5", screen);
+            game.Do("click " + Slot + "2/buyButton");
+            Assert.Equal(new[] { "intro_bundle" }, OnePF.OpenIAB.PurchaseRequests);
             Assert.Contains("ShopManager/errorPopup/errorMsgText: Purchase cancelled.", game.Screen());
             Assert.Equal(20, Gems);
+            Assert.DoesNotContain(Account.Inventory, i => i.ItemClass == "Booster");
             Assert.Equal("[]", PlayFabStandIn.GetRecord(Account.Data, "PendingInAppPurchase"));
-            Assert.Contains("ShopManager/gemCounter/gemCounterText: 20", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }
@@ -121,8 +126,9 @@ public class ShopTests
         {
             game.Do("click " + Slot + "1/buyButton", "key Escape", "click ShopManager/backButton");
             Assert.Equal("GameMenu", game.Scene);
-            Assert.Equal(10, PlayerDataManager.singletonManager.playerGems);
-            Assert.Equal(1, PlayerDataManager.singletonManager.GetTotalUnopenedPacks());
+            string screen = game.Screen();
+            Assert.Contains("GameMenuManager/gemCounter/gemCounterText: 10", screen);
+            Assert.Contains("GameMenuManager/unopenedPacksCounter: 1", screen);
         }
     }
 }

@@ -6,19 +6,16 @@ using Xunit;
 // A battle against the AI: from the main menu to the result, the player's moves, the AI's turn, and the rules beneath.
 public class BattleTests
 {
-    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
-    static Game AtMainMenu()
+    // A new player at the main menu who closes the name popup, or chooses a name and registers (ranked asks for it).
+    static Game AtMainMenu(bool registered = false)
     {
-        var game = new Game();
-        var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
-        game.Runner.RunUntilIdle(5);
-        game.Do("send GameMenuManager ClickCloseNamePopup");
+        var game = Game.NewPlayerAtMainMenu();
+        if (registered)
+            game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Tester", "click GameMenuManager/chooseNamePopup/okButton",
+                "click GameMenuManager/registerButton", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+                "type GameMenuManager/registerPopup/inputFieldEmail tester@example.com", "click GameMenuManager/registerPopup/okButton");
+        else
+            game.Do("send GameMenuManager ClickCloseNamePopup");
         Engine.Errors.Clear();
         return game;
     }
@@ -109,7 +106,7 @@ public class BattleTests
     [Fact]
     public void RankedForfeitWithEscapeIsADefeatWithItsRatingAndXp()
     {
-        using (var game = AtMainMenu())
+        using (var game = AtMainMenu(true))
         {
             game.Do("send GameMenuManager ClickPlayRanked");
             for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
@@ -122,6 +119,8 @@ public class BattleTests
             string result = game.Screen();
             Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
+            Assert.Contains("playerPreBattleRatingDif: -25", result);
+            Assert.Contains("enemyPrebattle/playerRank/rankText: 975", result);
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
             Assert.Equal("GameMenu", game.Scene);

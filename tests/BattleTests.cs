@@ -238,4 +238,22 @@ public class BattleTests
             Assert.Empty(Engine.Errors);
         }
     }
+
+    [Fact]
+    public void ManaRefillsAndGrowsEachTurnUpToTen()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            game.Do("drag playerHand/cardPrefab(Clone)[Elf Scout] 0 -1.7");
+            Assert.Equal("0", Mana());
+            Battle.playerManager.ResetMana(9);
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("10", Mana());
+            game.Do("drag playerHand/cardPrefab(Clone)[Ogre Brute] 0 -1.7", "send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("10", Mana());
+            Assert.Empty(Engine.Errors);
+        }
+    }
 }

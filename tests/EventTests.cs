@@ -6,16 +6,10 @@ public class EventTests
 {
     const string Events = "GameMenuManager/eventsPopup";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a new account given its first warlord, in "GameMenu", named.
+    // A new player at the main menu, named.
     static Game AtMainMenu()
     {
-        var game = new Game();
-        var pdm = Player;
-        pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
-        game.Runner.RunUntilIdle(5);
-        return game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Evan", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
+        return Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Evan", "click GameMenuManager/chooseNamePopup/okButton", "wait 2");
     }
 
     // No exception was thrown in the code of events, mines, skills, warlords or tournaments (the menu around them has its own).
@@ -64,8 +58,9 @@ public class EventTests
             Assert.Contains(Events + "/attemptsLeftText: 2", entered);
             Assert.Equal(2, Record("dungeon_dragon_lair").AttemptsLeft);
 
-            game.Do("send " + Events + " ClickPlay", "wait 2");
+            game.Do("send " + Events + " ClickPlay", "wait 20");
             Assert.Equal("Battle", game.Scene);
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: Grukk, Orc Chief", game.Screen());
             Assert.Equal(PlayModes.Dungeon, GameMenuManager.playMode);
             Assert.Equal("deck_Practice_Orcs", Player.GetEnemyAIDeck(GameMenuManager.eventStageData.EnemyDeckID).name);
             AssertEventCodeClean();
@@ -98,12 +93,17 @@ public class EventTests
     {
         using (var game = AtMainMenu())
         {
+            // Lost: the player leaves the stage's battle; back on the map, one attempt less, the same stage.
             Enter(game, "Forest");
             var record = Record("campaign_orc_raiders");
-            Player.SaveMatchResult(MatchType.EventAI, 0f, null, BattleResult.Forfeit, Player.globalVars, (ok, error, result) => { });
-            game.Do("wait 1");
+            game.Do("send " + Events + " ClickPlay", "wait 20", "send BattleManager ClickExitBattle", "wait 20", "click BattleManager", "wait 10");
+            Assert.Equal("GameMenu", game.Scene);
+            string lost = game.Screen();
+            Assert.Contains(Events + "/attemptsLeftText: 2", lost);
+            Assert.Contains(Events + "/dungeonDifficultyText: The Scouts", lost);
             Assert.Equal(0, record.CurrentStage);
-            Assert.Equal(2, record.AttemptsLeft);
+
+            // Won (the result that the battle saves): the next stage, a prize.
 
             Player.SaveMatchResult(MatchType.EventAI, 1f, null, BattleResult.BattleVictory, Player.globalVars, (ok, error, result) => { });
             game.Do("wait 1");

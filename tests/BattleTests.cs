@@ -6,19 +6,16 @@ using Xunit;
 // A battle against the AI: from the main menu to the result, the player's moves, the AI's turn, and the rules beneath.
 public class BattleTests
 {
-    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
-    static Game AtMainMenu()
+    // A new player at the main menu who closes the name popup, or chooses a name and registers (ranked asks for it).
+    static Game AtMainMenu(bool registered = false)
     {
-        var game = new Game();
-        var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
-        game.Runner.RunUntilIdle(5);
-        game.Do("send GameMenuManager ClickCloseNamePopup");
+        var game = Game.NewPlayerAtMainMenu();
+        if (registered)
+            game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername Tester", "click GameMenuManager/chooseNamePopup/okButton",
+                "click GameMenuManager/registerButton", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+                "type GameMenuManager/registerPopup/inputFieldEmail tester@example.com", "click GameMenuManager/registerPopup/okButton");
+        else
+            game.Do("send GameMenuManager ClickCloseNamePopup");
         Engine.Errors.Clear();
         return game;
     }
@@ -109,7 +106,7 @@ public class BattleTests
     [Fact]
     public void RankedForfeitWithEscapeIsADefeatWithItsRatingAndXp()
     {
-        using (var game = AtMainMenu())
+        using (var game = AtMainMenu(true))
         {
             game.Do("send GameMenuManager ClickPlayRanked");
             for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
@@ -120,9 +117,10 @@ public class BattleTests
             Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
             game.Do("send BattleManager ClickExitBattle", "wait 15");
             string result = game.Screen();
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString() + string.Join("\n", Engine.Errors.Select(e => e.ToString())));
             Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
+            Assert.Contains("playerPreBattleRatingDif: -25", result);
+            Assert.Contains("enemyPrebattle/playerRank/rankText: 975", result);
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
             Assert.Equal("GameMenu", game.Scene);
@@ -168,18 +166,94 @@ public class BattleTests
         }
     }
 
+    static CardScript OnBoard(string side, string name)
+    {
+        return Cards(side).First(c => c.placeholderArt.text == name);
+    }
+
+    // Units summoned by the game's own summon action (as a card's ability summons them), for the player and the enemy.
+    static void Summon(Game game, bool isPlayer, params string[] cards)
+    {
+        foreach (string card in cards)
+            Battle.AddSummonUnit(StandInAssets.Get<RawCardScript>(card), isPlayer, Battle.globalVars.instantPriority);
+        game.Do("wait 3");
+    }
+
     [Fact]
-    public void Explore()
+    public void AttackRulesDamageAndDeath()
     {
         using (var game = AtFirstTurn(4))
         {
-            for (int t = 0; t < 6; t++)
-            {
-                game.Output.WriteLine("TURN mana=" + Shown("BattleManager/playerManager/manaManager/manaText") + " hand=" + string.Join(",", Cards("playerHand").Select(c => c.nameText.text + ":" + c.costText.text)) + " enemyBoard=" + string.Join(",", Cards("enemyMinionManager").Select(c => c.placeholderArt.text)) + " hp=" + Shown("BattleManager/playerManager/cardPrefab(Clone)/healthText") + "/" + Shown("BattleManager/enemyManager/cardPrefab(Clone)/healthText"));
-                game.Do("send clockManager EndTurnClick");
-                UntilPlayerTurn(game);
-            }
-            System.IO.File.WriteAllText("/tmp/battle-out.txt", game.Output.ToString());
+            Summon(game, true, "n_wolf", "n_griffon", "n_archer");
+            Summon(game, false, "n_guard", "e_warden", "n_dragon");
+            BattleManager bm = Battle;
+            CardScript wolf = OnBoard("playerMinionManager", "Grey Wolf"), griffon = OnBoard("playerMinionManager", "Griffon");
+            CardScript guard = OnBoard("enemyMinionManager", "Town Guard"), warden = OnBoard("enemyMinionManager", "Grove Warden");
+            CardScript dragon = OnBoard("enemyMinionManager", "Young Dragon"), enemyWarlord = bm.GetHero(false);
+            // A blocker must be attacked first, unless the attacker flies; a bodyguard shields the warlord; fear keeps the weaker away.
+            Assert.True(bm.IsValidAttackTarget(wolf, warden, false));
+            Assert.False(bm.IsValidAttackTarget(wolf, guard, false));
+            Assert.True(bm.IsValidAttackTarget(griffon, guard, false));
+            Assert.False(bm.IsValidAttackTarget(griffon, enemyWarlord, false));
+            Assert.False(bm.IsValidAttackTarget(griffon, dragon, false));
+            // A unit summoned this turn can't attack yet, unless it has haste: the wolf attacks, both take the other's
+            // attack; the wolf (2/2) dies, the warden (2/5) is left with 3.
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Griffon] onto enemyMinionManager/cardPrefab(Clone)[Town Guard]");
+            Assert.Equal("4", guard.healthText.text);
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Grey Wolf] onto enemyMinionManager/cardPrefab(Clone)[Grove Warden]", "wait 2");
+            Assert.Equal("3", warden.healthText.text);
+            Assert.DoesNotContain(Cards("playerMinionManager"), c => c.placeholderArt.text == "Grey Wolf");
+            // Next turn: a ranged unit takes no damage back.
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            game.Do("drag playerMinionManager/cardPrefab(Clone)[Hill Archer] onto enemyMinionManager/cardPrefab(Clone)[Grove Warden]", "wait 2");
+            Assert.Equal("1", warden.healthText.text);
+            Assert.Equal("3", OnBoard("playerMinionManager", "Hill Archer").healthText.text);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void FatigueWhenTheDeckIsEmptyAndTheClockEndsTheTurn()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            for (int i = 0; i < 26; i++)
+                Battle.AddDrawCard(true, Battle.globalVars.instantPriority);
+            game.Do("wait 40");
+            Assert.DoesNotContain("empty deck", game.Output.ToString());
+            Assert.Equal("30", Health("playerManager"));
+            // Two draws from the empty deck: fatigue of one, then two.
+            for (int i = 0; i < 2; i++)
+                Battle.AddDrawCard(true, Battle.globalVars.instantPriority);
+            game.Do("wait 8");
+            Assert.Equal("27", Health("playerManager"));
+            // Left alone, the turn's clock counts down its last seconds and ends the turn.
+            for (int i = 0; i < 70 && Runner.FindObject("BattleManager/clockManager/clockText") == null; i++)
+                game.Do("wait 1");
+            Assert.Matches("^(10|[1-9])$", Shown("BattleManager/clockManager/clockText"));
+            Assert.True(Battle.IsPlayerTurn());
+            game.Do("wait 11");
+            Assert.False(Battle.IsPlayerTurn());
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ManaRefillsAndGrowsEachTurnUpToTen()
+    {
+        using (var game = AtFirstTurn(4))
+        {
+            game.Do("drag playerHand/cardPrefab(Clone)[Elf Scout] 0 -1.7");
+            Assert.Equal("0", Mana());
+            Battle.playerManager.ResetMana(9);
+            game.Do("send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("10", Mana());
+            game.Do("drag playerHand/cardPrefab(Clone)[Ogre Brute] 0 -1.7", "send clockManager EndTurnClick");
+            UntilPlayerTurn(game);
+            Assert.Equal("10", Mana());
+            Assert.Empty(Engine.Errors);
         }
     }
 }

@@ -161,6 +161,8 @@ public class MenuTests
             Assert.DoesNotContain("friendRequestElementPrefab", screen);
             Assert.Contains("friendElementPrefab(Clone)/userLabel: Erin", screen);
             Assert.Equal(new[] { "Erin" }, Data.friends.Select(f => f.Username));
+            game.Do("send " + Friends + "friendElementPrefab(Clone) OnClick");  // a challenge, but Erin is not online
+            Assert.Contains(Menu + "/messagePopup/messageText: The challenge could not be sent.", game.Screen());
             game.Do("send " + Friends + "friendElementPrefab(Clone) OnClickDelete");
             Assert.Contains("confirmPopup/messageText: Remove this friend?", game.Screen());
             game.Do("send " + Menu + "/friendsPopup/confirmPopup OnOkClick");
@@ -253,6 +255,24 @@ public class MenuTests
             Assert.DoesNotContain("challengePopup", game.Screen());
             Assert.Null(GameMenuManager.challenger);
             Assert.Equal("GameMenu", game.Scene);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void TournamentLeaderboardsListTheServersScores()
+    {
+        using (var game = Registered("Lea"))
+        {
+            PlayFab.PlayFabStandIn.Server.Accounts.Single().Statistics["TournamentArena"] = 40123;  // 3 victories, 123 points
+            game.Do("send " + Menu + " ClickDungeons", "send " + Menu + "/eventsPopup/slotArena ClickDungeonItem 0",
+                "send " + Menu + "/eventsPopup ClickShowTournamentLeaderboard");
+            string screen = game.Screen();
+            foreach (string board in new[] { "globalContainer", "friendsContainer", "topContainer" })
+            {
+                Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/userLabel: Lea", screen);
+                Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/rankLabel: 3/10 (123)", screen);
+            }
             Assert.Empty(Engine.Errors);
         }
     }

@@ -39,8 +39,7 @@ public static class Scenes
     static void Intro()
     {
         Common();
-        Root("LoginManager", "LoginManager");
-        Root("MessagePopup", "MessagePopup");
+        MessagePopup(Root("LoginManager", "LoginManager"));
     }
 
     static void LoginMenu()
@@ -143,19 +142,6 @@ public static class Scenes
         card.AddComponent<CardScript>();
         card.AddComponent<BoxCollider2D>();
         manager.cardPrefab = card;
-        // The animations' prefabs that BattleAnims names.
-        var anims = ScriptableObject.CreateInstance<BattleAnims>();
-        foreach (FieldInfo f in typeof(BattleAnims).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-        {
-            var prefab = new GameObject(f.Name);
-            prefab.transform.SetParent(root.transform);
-            Engine.MarkPrefab(prefab);
-            if (f.FieldType != typeof(GameObject))
-                f.SetValue(anims, prefab.AddComponent(f.FieldType));
-            else
-                f.SetValue(anims, prefab);
-        }
-        manager.battleAnims = anims;
         // The scene's objects at every depth, and its slot arrays (mana gems, cemetery slots...) filled.
         var done = new HashSet<object>();
         for (int pass = 0; pass < 4; pass++)
@@ -185,8 +171,50 @@ public static class Scenes
                     }
             }
         }
+        // The prefabs that the battle's assets name (animations, particles), made afresh with each scene.
+        foreach (ScriptableObject asset in new ScriptableObject[] { manager.battleAnims, manager.cardSprites })
+            foreach (FieldInfo f in asset.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (!typeof(GameObject).IsAssignableFrom(f.FieldType) && !typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(asset) as UnityEngine.Object)
+                    continue;
+                var prefab = new GameObject(f.Name);
+                prefab.transform.SetParent(root.transform);
+                Engine.MarkPrefab(prefab);
+                if (f.FieldType == typeof(GameObject))
+                {
+                    prefab.AddComponent<SpriteRenderer>(); // what the battle reads of an effect: its sprite or its particles
+                    prefab.AddComponent<ParticleSystemRenderer>();
+                }
+                f.SetValue(asset, f.FieldType == typeof(GameObject) ? (object)prefab : prefab.AddComponent(f.FieldType));
+            }
+        // No card is in the scene before the battle makes its own (a card field is set when the battle starts).
+        foreach (CardScript unset in root.GetComponentsInChildren<CardScript>(true))
+            if (unset.gameObject != card)
+                unset.gameObject.SetActive(false);
+        // Each side's own objects: the player's below, the opponent's above.
+        manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
+        manager.reconnectPopup.gameObject.SetActive(false);
+        // The settings popup holds its buttons (those of a battle and those of the tutorial), the chat popup its mute.
+        manager.settingsNormalButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.settingsTutorialButtons.transform.SetParent(manager.settingsPopup.transform);
+        manager.musicButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        manager.soundFXButton.transform.SetParent(manager.settingsNormalButtons.transform);
+        foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
+            button.transform.SetParent(manager.settingsTutorialButtons.transform);
+        manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
+        manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
+        manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
+        manager.playerDeck.transform.position = new Vector3(8, -3, 0);
+        manager.enemyDeck.transform.position = new Vector3(8, 3, 0);
+        foreach (var side in new[] { manager.playerMinionManager, manager.enemyMinionManager })
+        {
+            float y = side == manager.playerMinionManager ? -1.7f : 1.7f;
+            side.rightSlotPos = new[] { new Vector2(2.2f, y), new Vector2(4.4f, y), new Vector2(6.6f, y) };
+            side.leftSlotPos = new[] { new Vector2(-2.2f, y), new Vector2(-4.4f, y), new Vector2(-6.6f, y) };
+        }
         BattleCommsManager comms = root.GetComponent<BattleCommsManager>();
         comms.photonView = comms.GetComponent<PhotonView>();
+        TutorialLessons(root);
     }
 
     // The album (a page of card slots on the left), the deck list and the card list of a deck on the right (x >= 3,
@@ -198,7 +226,7 @@ public static class Scenes
         T Child<T>(GameObject parent, string name, float x, float y) where T : Component
         {
             var go = new GameObject(name);
-            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(T) == typeof(ClickButtonNavigation))
+            if (typeof(T) == typeof(AlbumCard) || typeof(T) == typeof(ArmyListItem) || typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)) || typeof(T) == typeof(ClickButton))
                 go.AddComponent<BoxCollider2D>();
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
@@ -224,6 +252,23 @@ public static class Scenes
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
         var decks = Child<DeckListManager>(root, "deckListManager", 6, 0);
         decks.deckSlots = Enumerable.Range(0, 4).Select(i => Child<DeckHeaderScript>(decks.gameObject, "deckSlot" + i, 0, -i)).ToArray();
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            return button;
+        }
+        foreach (string name in new[] { "nextButton", "previousButton" })
+        {
+            var button = Child<ClickButton>(root, name, 0, -4);
+            button.target = root;
+            button.message = name == "nextButton" ? "ClickNextPage" : "ClickPreviousPage";
+            typeof(CardAlbumManager).GetField(name).SetValue(album, button.gameObject);
+        }
+        album.filterButton = Button<ClickButtonSwitchable>(root, "filterButton", root, "ClickOpenFilters");
+        album.seeAllCardsButton = Button<ClickToggleNavigation>(root, "seeAllCardsButton", root, "ToggleOwnedCards");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(holder.gameObject, "deckFullViewButton", holder.gameObject, "ClickDeckFullView");
         var armies = Child<ArmyListManager>(root, "armyListManager", -6, 4);
         armies.armySlots = Enumerable.Range(0, 4).Select(i => Child<ArmyListItem>(armies.gameObject, "army" + i, i, 0)).ToArray();
         foreach (var army in armies.armySlots)
@@ -277,11 +322,23 @@ public static class Scenes
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = new Vector3(x, y, 0);
-            if (typeof(T) == typeof(CardListItemScript))
+            if (typeof(T) == typeof(CardListItemScript) || typeof(ClickButtonNavigation).IsAssignableFrom(typeof(T)))
                 go.AddComponent<BoxCollider2D>();
             return go.AddComponent<T>();
         }
+        B Button<B>(GameObject parent, string name, GameObject target, string message) where B : ClickButtonNavigation
+        {
+            var button = Child<B>(parent, name, 0, -4);
+            button.target = target;
+            button.message = message;
+            typeof(ClosedDeckManager).GetField(name).SetValue(root.GetComponent<ClosedDeckManager>(), button);
+            return button;
+        }
         var holder = Child<ClosedDeckListHolder>(root, "listHolder", 6, 3);
+        for (int i = 1; i <= 3; i++)
+            Button<ClickButtonNavigation>(root, "closedDeck" + i, root, "ClickDeck" + i);
+        Button<ClickButtonNavigation>(root, "chooseDeckButton", root, "ClickChooseDeck");
+        holder.deckFullViewButton = Button<ClickToggleNavigation>(root, "seeDeckButton", holder.gameObject, "ClickDeckInfo");
         holder.cardToDisplay = Child<BasicCardScript>(holder.gameObject, "cardToDisplay", -2, 0);
         var item = Child<CardListItemScript>(holder.gameObject, "cardListItemPrefab", 0, 0);
         item.yMinThreshold = -100;
@@ -290,6 +347,18 @@ public static class Scenes
         holder.cardListItemPrefab = item.gameObject;
         holder.deckInfoMgr = Child<DeckInfoManager>(holder.gameObject, "deckInfoMgr", 0, 0);
         holder.deckInfoMgr.manaCounterArray = Enumerable.Range(0, 7).Select(i => Child<ManaCounter>(holder.deckInfoMgr.gameObject, "manaCounter" + i, i, 0)).ToArray();
+        // The warlord cards show the decks; no album here (their manager stays an inactive stand-in).
+        var manager = root.GetComponent<ClosedDeckManager>();
+        var noAlbum = new GameObject("noAlbum");
+        noAlbum.transform.SetParent(root.transform);
+        noAlbum.SetActive(false);
+        var albumManager = noAlbum.AddComponent<CardsMenuManager>();
+        foreach (string name in new[] { "deckWarlordCard1", "deckWarlordCard2", "deckWarlordCard3", "deckWarlordReview" })
+        {
+            var card = Child<AlbumCard>(root, name, 0, 0);
+            card.manager = albumManager;
+            typeof(ClosedDeckManager).GetField(name).SetValue(manager, card);
+        }
     }
 
     static void ShopMenu()
@@ -393,12 +462,32 @@ public static class Scenes
         Root("PostTutorialManager", "PostTutorialManager");
     }
 
+    // The tutorial's lesson board in "Battle": a lesson item a tutorial stage, and the play button that starts the next.
+    static void TutorialLessons(GameObject battle)
+    {
+        TutorialLesson lesson = battle.GetComponent<BattleManager>().tutorialLesson;
+        ClickButton play = lesson.playButton.AddComponent<ClickButton>();
+        play.target = battle;
+        play.message = "ClickPlayNextTutorial";
+        lesson.playButton.AddComponent<BoxCollider2D>();
+        foreach (TutorialStage stage in GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>().tutorialStages)
+        {
+            GameObject item = Root("lesson_" + stage.name, "TutorialLessonItem");
+            item.transform.SetParent(lesson.transform, false);
+            Engine.MarkPrefab(item);
+            Engine.FillSerializedReferences(item);
+            lesson.lessonGroups.Add(item.GetComponent<TutorialLessonItem>());
+        }
+    }
+
     // What every scene holds: its camera, and the objects that the game keeps across scenes (DontDestroyOnLoad)
     // or finds by name, made only where none is left from an earlier scene.
     static void Common()
     {
-        GameObject camera = Root("Main Camera", "Camera", "AudioListener");
+        Root("ResolutionManager", "ResolutionManager");
+        GameObject camera = Root("Main Camera", "Camera", "AudioListener", "CamResAdapter");
         camera.tag = "MainCamera";
+        camera.GetComponent<CamResAdapter>().sceneCams = new[] { camera.GetComponent<Camera>() };
         Shared("PlayerDataManager", "PlayerDataManager");
         Shared("BlockingOverlay", "BlockingOverlay");
     }

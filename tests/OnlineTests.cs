@@ -5,19 +5,20 @@ using Xunit;
 // Online play on the Photon stand-in: ranked search ending with the bot, a lost connection, the RPC path.
 public class OnlineTests
 {
-    // Until Game.NewPlayerAtMainMenu() lands: a registered player with the first starter warlord, at the main menu.
+    // Until Game.NewPlayerAtMainMenu() lands: a new player with the first starter warlord, at the main menu;
+    // then named and registered there (ranked play asks for a registered account).
     static Game AtMainMenu()
     {
         var game = new Game();
         var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
         pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
         game.Runner.RunUntilIdle(5);
-        pd.RegisterToPlayFab("tester", "secret1", "tester@example.com", (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
         typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
         game.Runner.RunUntilIdle(5);
-        Engine.Errors.Clear();
+        game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername tester", "click GameMenuManager/chooseNamePopup/okButton",
+            "click GameMenuManager/registerButton", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+            "type GameMenuManager/registerPopup/inputFieldEmail tester@example.com", "click GameMenuManager/registerPopup/okButton");
         return game;
     }
 
@@ -25,7 +26,8 @@ public class OnlineTests
     {
         game.Do("send GameMenuManager ClickPlayRanked");
         // The game waits for a human on the wall clock before it takes the bot.
-        for (int i = 0; i < 200 && !game.Output.ToString().Contains("Set matchType to RankedBot"); i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!game.Output.ToString().Contains("Set matchType to RankedBot") && clock.Elapsed.TotalSeconds < 30)
             game.Do("wait 0.1");
         game.Do("wait 3");
     }
@@ -87,12 +89,12 @@ public class OnlineTests
             game.Do("send GameMenuManager ClickAcceptChallenge", "wait 3");
             Assert.Equal("Battle", game.Scene);
             Assert.Contains("Ack Challenge by " + me, game.Output.ToString());
-            Assert.StartsWith("Guest" + me, PhotonNetwork.room.name);
+            Assert.StartsWith("tester" + me, PhotonNetwork.room.name);
             Assert.Contains("enemyPrebattle/statusText: Battle/PreBattle/WaitingFriend", game.Screen());
 
             game.Do("send BattleManager SendStartBattle " + me, "wait 3");
             Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());
-            Assert.Contains("BattleManager/enemyManager/nameInBattle: Guest", game.Screen());
+            Assert.Contains("BattleManager/enemyManager/nameInBattle: tester", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }
@@ -122,6 +124,29 @@ public class OnlineTests
             {
                 Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             }
+        }
+    }
+
+    // A friend who is not on the match server: offline in the friend search, and challenging him fails (no room of
+    // his to join), the player going back to its personal room.
+    [Fact]
+    public void AbsentFriendIsOfflineAndCannotBeChallenged()
+    {
+        using (var game = AtMainMenu())
+        {
+            string me = PhotonNetwork.AuthValues.UserId;
+            System.Collections.Generic.List<FriendInfo> found = null;
+            NetworkCustomManager.singletonManager.GetFriends(new[] { "5F00000000FF", me }, friends => found = friends);
+            game.Do("wait 1");
+            Assert.False(found.Single(f => f.Name == "5F00000000FF").IsOnline);
+            Assert.True(found.Single(f => f.Name == me).IsOnline);
+
+            bool? challenged = null;
+            GameObject.Find("GameMenuManager").GetComponent<GameMenuManager>().ChallengeFriend("5F00000000FF", ok => challenged = ok);
+            game.Do("wait 1");
+            Assert.False(challenged);
+            Assert.Equal(me, PhotonNetwork.room.name);
+            Assert.Empty(Engine.Errors);
         }
     }
 }

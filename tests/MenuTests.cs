@@ -10,9 +10,16 @@ public class MenuTests
 {
     const string Menu = "GameMenuManager";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a new player with the first starter warlord, sent to the main menu.
+    // A new player at the main menu; in a given save folder (another device sharing that folder's server), a new player
+    // given the first starter warlord and sent straight to the main menu, as NewPlayerAtMainMenu takes no folder.
     static Game AtMainMenu(string folder = null)
     {
+        if (folder == null)
+        {
+            var player = Game.NewPlayerAtMainMenu();
+            Engine.Errors.Clear();
+            return player;
+        }
         var game = new Game(folder);
         var pdm = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
         pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
@@ -144,8 +151,8 @@ public class MenuTests
     [Fact]
     public void FriendRequestsAreAcceptedOrDeclinedAndAFriendRemoved()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
-        using (Registered("Carol", folder)) { }
+        string folder;
+        using (var carol = Registered("Carol")) folder = carol.Folder;
         FriendRequestFromAnotherDevice(folder, "Dave", "Carol");
         FriendRequestFromAnotherDevice(folder, "Erin", "Carol");
         using (var game = new Game(folder))  // Carol starts the game again

@@ -42,9 +42,9 @@ public class MenuTests
             "type " + Menu + "/registerPopup/inputFieldEmail " + name + "@example.com", "click " + Menu + "/registerPopup/okButton");
     }
 
-    // Another player on another device, sharing the server (the stand-in's state) of the save folder: registers and
-    // sends a friend request to the named player.
-    static void FriendRequestFromAnotherDevice(string folder, string name, string to)
+    // Another player on another device, sharing the server (the stand-in's state) of the save folder: registers, opens
+    // the friends popup and asks the named player (a friend request, or a referral).
+    static void FromAnotherDevice(string folder, string name, string field, string to, string ask)
     {
         string other = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
         string server = PlayFab.PlayFabStandIn.StateFileName;
@@ -55,8 +55,9 @@ public class MenuTests
         device.SetValue(null, "device-of-" + name);
         try
         {
-            using (Registered(name, other).Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/friendInputField " + to,
-                "send " + Menu + "/friendsPopup InviteFriend")) { }
+            using (var game = Registered(name, other).Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/" + field + " " + to,
+                "send " + Menu + "/friendsPopup " + ask))
+                Assert.Contains("messagePopup/messageText: Friend request sent!", game.Screen());
         }
         finally { device.SetValue(null, mine); }
         File.Copy(Path.Combine(other, server), Path.Combine(folder, server), true);
@@ -153,8 +154,8 @@ public class MenuTests
     {
         string folder;
         using (var carol = Registered("Carol")) folder = carol.Folder;
-        FriendRequestFromAnotherDevice(folder, "Dave", "Carol");
-        FriendRequestFromAnotherDevice(folder, "Erin", "Carol");
+        FromAnotherDevice(folder, "Dave", "friendInputField", "Carol", "InviteFriend");
+        FromAnotherDevice(folder, "Erin", "friendInputField", "Carol", "InviteFriend");
         using (var game = new Game(folder))  // Carol starts the game again
         {
             const string Friends = Menu + "/friendsPopup/friendElementContainer/";
@@ -280,6 +281,28 @@ public class MenuTests
                 Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/userLabel: Lea", screen);
                 Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/rankLabel: 3/10 (123)", screen);
             }
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void AReferralGivesBothPlayersABoosterPack()
+    {
+        string folder;
+        using (var carol = Registered("Rita")) folder = carol.Folder;
+        FromAnotherDevice(folder, "Sam", "sendReferralInputField", "Rita", "SendReferralRequest");
+        var sam = PlayFab.PlayFabStandIn.Server.Accounts.Single(a => a.Username == "Sam");
+        Assert.Equal(1, sam.Inventory.Single(i => i.ItemId == "Booster_PremiumBooster_Neutral").RemainingUses);
+        using (var game = new Game(folder))  // Rita starts the game again
+        {
+            game.Do("wait 1", "send " + Menu + " ClickFriends");
+            const string Gift = Menu + "/friendsPopup/referralElementContainer/referralElementPrefab(Clone)";
+            Assert.Contains(Gift + "/userLabel: Sam", game.Screen());
+            int packs = Data.GetTotalUnopenedPacks();
+            game.Do("send " + Gift + " OnClick");
+            Assert.DoesNotContain(Gift, game.Screen());
+            Assert.Equal(packs + 1, Data.GetTotalUnopenedPacks());
+            Assert.Empty(Data.pendingReferralGifts);
             Assert.Empty(Engine.Errors);
         }
     }

@@ -40,6 +40,8 @@ namespace PlayFab
             { "sendFriendRequest", SendFriendRequest },
             { "updateFriendRequest", UpdateFriendRequest },
             { "onFriendAdded", OnFriendAdded },
+            { "sendReferralRequest", SendReferralRequest },
+            { "collectReferralGift", CollectReferralGift },
             { "rankedGameStarted", RankedGameStarted },
             { "onRankedMatchOver", OnRankedMatchOver },
             { "onMatchCancelled", OnMatchCancelled },
@@ -466,6 +468,37 @@ namespace PlayFab
             sent.Remove(friendId ?? string.Empty);
             SetUD(me, "friendsRequestsSent", sent);
             return true;
+        }
+
+        // Referrals: the one who names a referrer and the referrer (on collecting the gift) each get the title's
+        // "ReferralBooster" item, in its "ReferralBox" pack box.
+        static object SendReferralRequest(Acc me, JToken args)
+        {
+            var target = S.Find(Str(args, "playFabId"));
+            if (target == null || target == me || UD(me, "ReferredPerson") != null) return null;
+            SetUD(me, "ReferredPerson", target.PlayFabId);
+            var gifts = StringList(RO(target, "PendingReferralGifts"));
+            gifts.Add(Str(args, "playerName"));
+            SetRO(target, "PendingReferralGifts", gifts);
+            return ReferralBooster(me);
+        }
+
+        static object CollectReferralGift(Acc me, JToken args)
+        {
+            var gifts = StringList(RO(me, "PendingReferralGifts"));
+            if (!gifts.Remove(Text(args) ?? string.Empty)) Fail("No referral gift from " + Text(args));
+            SetRO(me, "PendingReferralGifts", gifts);
+            return ReferralBooster(me);
+        }
+
+        static object ReferralBooster(Acc me)
+        {
+            string itemId, boxId;
+            S.TitleData.TryGetValue("ReferralBooster", out itemId);
+            S.TitleData.TryGetValue("ReferralBox", out boxId);
+            var box = PackBoxes(me).FirstOrDefault(b => (string)b["itemID"] == boxId);
+            if (itemId == null || box == null) Fail("No referral booster in the title data");
+            return new Dictionary<string, object> { { "boxData", box }, { "grantedBoosters", S.GrantItem(me, itemId) }, { "catalogItemId", itemId } };
         }
 
         // Ranked matches

@@ -225,6 +225,7 @@ public class MenuTests
             Assert.DoesNotContain("smirkilTip/tipText", game.Screen());  // waits for the name popup
             game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Tina", "click " + Menu + "/chooseNamePopup/okButton");
             Assert.Contains("smirkilTip/tipText: Welcome to your camp, warlord!", game.Screen());
+            Assert.True(GameObject.Find(Menu).GetComponent<GameMenuManager>().firstSessionAnim.gameObject.activeSelf);  // after the tip
             game.Do("send " + Menu + " ClickQuest", "wait 1");
             Assert.Contains("smirkilTip/tipText: Finish quests to earn gems.", game.Screen());
             Assert.True(Data.questsTipSeenFlag);
@@ -303,6 +304,27 @@ public class MenuTests
             Assert.DoesNotContain(Gift, game.Screen());
             Assert.Equal(packs + 1, Data.GetTotalUnopenedPacks());
             Assert.Empty(Data.pendingReferralGifts);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChatInAPracticeBattleShowsTheChosenLineInTheWarlordsVoice()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send " + Menu + " ClickCloseNamePopup", "wait 3", "send " + Menu + " ClickPlayPractice", "wait 2", "send BattleManager SetupPracticeBattleRoom");
+            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+                game.Do("wait 0.5");
+            var battle = GameObject.Find("BattleManager").GetComponent<BattleManager>();
+            game.Do("send BattleManager ClickMulliganDone");
+            for (int i = 0; i < 100 && !(battle.IsPlayerTurn() && battle.allowPlayerActionsFlag); i++)
+                game.Do("wait 0.5");
+            game.Do("send BattleManager ClickChat");
+            Assert.Contains("chatPopup/chatButtons1/buttonText: Well played!", game.Screen());
+            game.Do("send BattleManager/chatPopup ClickChat2");
+            Assert.Equal("A fine move.", battle.playerChatMsgText.text);  // Aelwyn's "Well played!", shown for 2.3 s
+            Assert.DoesNotContain("chatPopup/chatButtons", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }

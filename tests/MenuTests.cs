@@ -189,7 +189,8 @@ public class MenuTests
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(original, f))));
             File.Copy(f, Path.Combine(data, Path.GetRelativePath(original, f)));
         }
-        File.WriteAllText(Path.Combine(data, "titledata", "news.json"), @"{""NewsGeneral"": [{""MessageId"": ""s2"", ""Timestamp"": 100, ""Messages"": {""English"": ""Season two starts today!""}}],
+        File.WriteAllText(Path.Combine(data, "titledata", "news.json"), @"{""NewsGeneral"": [{""MessageId"": ""s2"", ""Timestamp"": 100, ""Messages"": {""English"": ""Season two starts today!""}},
+            {""MessageId"": ""v1"", ""Timestamp"": 150, ""Url"": ""https://example.com/vote"", ""Messages"": {""English"": ""Vote for the next card!""}}],
             ""NewsBalance"": [{""MessageId"": ""p1"", ""Timestamp"": 200, ""Messages"": {""English"": ""The squire was too strong.""},
             ""balanceChangeSeries"": [{""balanceChanges"": [{""ChangedCardId"": ""n_squire"", ""statsChanged"": [""attack""]}]}]}]}");
         Engine.DataPath = data;  // the title's news, published on the server
@@ -199,6 +200,9 @@ public class MenuTests
             {
                 Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
                 game.Do("click " + Menu + "/messagePopup/okButton", "wait 1");
+                Assert.Contains("confirmationPopup/messageText: Vote for the next card!", game.Screen());
+                game.Do("send " + Menu + "/confirmationPopup OnOkClick", "wait 1");
+                Assert.Equal(new[] { "https://example.com/vote" }, Application.OpenedUrls);
                 string screen = game.Screen();
                 Assert.Contains("balanceChangesPopup/messageText: The squire was too strong.", screen);
                 Assert.Contains("balanceChangesPopup/cardSlot0/changesText: Attack changed", screen);
@@ -207,9 +211,9 @@ public class MenuTests
                 screen = game.Screen();
                 Assert.DoesNotContain("balanceChangesPopup", screen);
                 Assert.Contains("inboxMessage0/messageText: The squire was too strong.", screen);
-                Assert.Contains("inboxMessage1/messageText: Season two starts today!", screen);
+                Assert.Contains("inboxMessage1/messageText: Vote for the next card!", screen);  // the two newest
                 game.Do("send " + Menu + "/settingsPopup/InboxGroup/inboxMessage1 ClickReadMessage", "wait 2");
-                Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
+                Assert.Contains("confirmationPopup/messageText: Vote for the next card!", game.Screen());
                 Assert.NotNull(PlayFab.PlayFabStandIn.Server.Accounts.Single().ReadOnlyData["LastMessageReadTime"]);
                 Assert.Empty(Engine.Errors);
             }

@@ -254,7 +254,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void ChallengeFromAFriendIsShownAndRejected()
+    public void ChallengeFromAFriendIsRejectedOrRunsOut()
     {
         using (var game = Registered("Olga"))
         {
@@ -265,6 +265,12 @@ public class MenuTests
             Assert.Contains("challengePopup/messageText: Pablo challenges you to a match!", screen);
             Assert.True(menu.challengePopup.rejectButton.activeSelf && !menu.challengePopup.cancelButton.activeSelf);
             game.Do("send " + Menu + " ClickRejectChallenge");
+            Assert.DoesNotContain("challengePopup", game.Screen());
+            Assert.Null(GameMenuManager.challenger);
+            menu.photonView.RPC("ReceiveChallenge", PhotonNetwork.player, "Pablo");  // again, left unanswered
+            game.Do("wait 1");
+            Assert.Contains("challengePopup/countdownText: 0 : ", game.Screen());
+            game.Do("wait 20");  // the countdown rejects it
             Assert.DoesNotContain("challengePopup", game.Screen());
             Assert.Null(GameMenuManager.challenger);
             Assert.Equal("GameMenu", game.Scene);

@@ -259,8 +259,10 @@ public class MenuTests
         using (var game = Registered("Olga"))
         {
             var menu = GameObject.Find(Menu).GetComponent<GameMenuManager>();
+            Assert.True(menu.menuAnimController.elfAnim.activeSelf);  // the elven warlord's menu animation
             menu.photonView.RPC("ReceiveChallenge", PhotonNetwork.player, "Pablo");  // what a friend's challenge sends
             game.Do("wait 1");
+            Assert.False(menu.menuAnimController.elfAnim.activeSelf);
             string screen = game.Screen();
             Assert.Contains("challengePopup/messageText: Pablo challenges you to a match!", screen);
             Assert.True(menu.challengePopup.rejectButton.activeSelf && !menu.challengePopup.cancelButton.activeSelf);

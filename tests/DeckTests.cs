@@ -37,20 +37,20 @@ public class DeckTests
     {
         using (Game game = AtCardsMenu())
         {
-            Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
+            Assert.Contains(Album + "pageNumber: 3/3", game.Screen());
             Assert.Contains("albumCard0/nameText: Elf Scout", game.Screen());
             game.Do("click CardsMenuManager/previousButton");
-            Assert.Contains(Album + "pageNumber: 1/2", game.Screen());
-            Assert.Contains("albumCard0/nameText: Squire", game.Screen());
+            Assert.Contains(Album + "pageNumber: 2/3", game.Screen());
+            Assert.Contains("albumCard0/nameText: Young Dragon", game.Screen());
             game.Do("click CardsMenuManager/armyListManager/army0");
-            Assert.Contains(Album + "pageNumber: 2/2", game.Screen());
+            Assert.Contains(Album + "pageNumber: 3/3", game.Screen());
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem 4");
             Assert.Contains("albumCard0/nameText: Stag Rider", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
             game.Do("send CardsMenuManager/manaPicker ClickedManaItem -1", "click CardsMenuManager/filterButton", "send CardsMenuManager/albumFilterPopup ClickRanged");
             Assert.Contains("albumCard0/nameText: Elf Ranger", game.Screen());
             Assert.DoesNotContain("albumCard1/", game.Screen());
-            game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard1");
+            game.Do("send CardsMenuManager/albumFilterPopup ClickClearFilters", "send CardsMenuManager ClickCloseFilterPopup", "click CardsMenuManager/albumCard2");
             Assert.Contains("bigCardDisplay/nameText: Elf Ranger", game.Screen());
             game.Do("send CardsMenuManager ClickCloseBigCard");
             Assert.DoesNotContain("bigCardDisplay", game.Screen());
@@ -66,7 +66,7 @@ public class DeckTests
         using (Game game = AtCardsMenu())
         {
             game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1",
-                "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard1 6 0", "drag CardsMenuManager/albumCard1 6 0",
+                "drag CardsMenuManager/albumCard0 6 0", "drag CardsMenuManager/albumCard2 6 0", "drag CardsMenuManager/albumCard2 6 0",
                 "drag " + List + " 0 0",
                 "click CardsMenuManager/cardListHolder/deckFullViewButton", "type CardsMenuManager/cardListHolder/deckNameInputField Forest Raid",
                 "send CardsMenuManager ClickDoneEditing");
@@ -110,6 +110,7 @@ public class DeckTests
             var owned = PlayerData().ownedCardsCollection.ownedCards;
             owned.Find(c => c.cardScript.uniqueId == "trait_elves").numberOfCopies = 1;
             owned.Find(c => c.cardScript.uniqueId == "e_scout").numberOfCopies = 3;
+            owned.Find(c => c.cardScript.uniqueId == "e_volley").numberOfCopies = 0;
             game.Do("send CardsMenuManager ClickEditDeck", "drag CardsMenuManager/albumCard0 6 0");
             Assert.Equal(30, PlayerData().currentPlayerDeck.CardCount());
             game.Do("send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 1",

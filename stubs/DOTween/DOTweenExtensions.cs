@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening TweenSettingsExtensions and TweenExtensions): settings, callbacks, sequence building and tween control.
+// Stand-in for DOTween (DG.Tweening TweenSettingsExtensions and TweenExtensions): settings, callbacks and tween control.
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening ShortcutExtensions and modules): DO* shortcuts for Transform, renderers, UI, TextMeshPro, audio, materials.
+// Stand-in for DOTween (DG.Tweening ShortcutExtensions and modules): DO* shortcuts for Transform, sprite renderers, CanvasGroup, UI, TextMeshPro.
 using System;
 using TMPro;
 using UnityEngine;

@@ -49,11 +49,6 @@ namespace PlayFab
             return S.IsLoggedIn;
         }
 
-        public static void ForgetAllCredentials()
-        {
-            S.SetSessionTicket(null);
-        }
-
         // Accounts
 
         static LoginResult Login(Acc acc, bool created, GetPlayerCombinedInfoRequestParams info)
@@ -85,66 +80,12 @@ namespace PlayFab
             });
         }
 
-        public static void LoginWithEmailAddress(LoginWithEmailAddressRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                S.Check(S.ValidEmail(request.Email), PlayFabErrorCode.InvalidEmailAddress, "Email address is not valid", "Email");
-                var acc = S.FindByEmail(request.Email);
-                if (acc == null) throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "User not found");
-                S.Check(acc.Password == request.Password, PlayFabErrorCode.InvalidEmailOrPassword, "Invalid email address or password");
-                return Login(acc, false, request.InfoRequestParameters);
-            });
-        }
-
-        public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                S.Check(!string.IsNullOrEmpty(request.CustomId), PlayFabErrorCode.InvalidParams, "CustomId is required", "CustomId");
-                return LoginById(a => a.CustomId == request.CustomId, request.CreateAccount, a => a.CustomId = request.CustomId, request.InfoRequestParameters);
-            });
-        }
-
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Run(request, resultCallback, errorCallback, customData, true, () =>
             {
                 S.Check(!string.IsNullOrEmpty(request.AndroidDeviceId), PlayFabErrorCode.InvalidParams, "AndroidDeviceId is required", "AndroidDeviceId");
                 return LoginById(a => a.AndroidDeviceId == request.AndroidDeviceId, request.CreateAccount, a => a.AndroidDeviceId = request.AndroidDeviceId, request.InfoRequestParameters);
-            });
-        }
-
-        public static void LoginWithIOSDeviceID(LoginWithIOSDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                S.Check(!string.IsNullOrEmpty(request.DeviceId), PlayFabErrorCode.InvalidParams, "DeviceId is required", "DeviceId");
-                return LoginById(a => a.IOSDeviceId == request.DeviceId, request.CreateAccount, a => a.IOSDeviceId = request.DeviceId, request.InfoRequestParameters);
-            });
-        }
-
-        public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                bool both = request.RequireBothUsernameAndEmail != false;
-                S.Check(!both || !string.IsNullOrEmpty(request.Email), PlayFabErrorCode.InvalidParams, "Email address is required", "Email");
-                S.Check(!both || !string.IsNullOrEmpty(request.Username), PlayFabErrorCode.InvalidParams, "Username is required", "Username");
-                S.Check(!string.IsNullOrEmpty(request.Username) || !string.IsNullOrEmpty(request.Email), PlayFabErrorCode.InvalidParams, "Username or email is required");
-                S.Check(request.Username == null || S.ValidUsername(request.Username), PlayFabErrorCode.InvalidUsername, "Username must be 3 to 20 letters or digits", "Username");
-                S.Check(request.Email == null || S.ValidEmail(request.Email), PlayFabErrorCode.InvalidEmailAddress, "Email address is not valid", "Email");
-                S.Check(S.ValidPassword(request.Password), PlayFabErrorCode.InvalidPassword, "Password must be 6 to 100 characters", "Password");
-                S.Check(S.FindByUsername(request.Username) == null, PlayFabErrorCode.UsernameNotAvailable, "Username not available", "Username");
-                S.Check(S.FindByEmail(request.Email) == null, PlayFabErrorCode.EmailAddressNotAvailable, "Email address not available", "Email");
-                S.Check(request.DisplayName == null || S.FindByDisplayName(request.DisplayName) == null, PlayFabErrorCode.NameNotAvailable, "Display name not available", "DisplayName");
-                var acc = S.NewAccount();
-                acc.Username = request.Username;
-                acc.Email = request.Email;
-                acc.Password = request.Password;
-                acc.DisplayName = request.DisplayName;
-                S.StartSession(acc);
-                return new RegisterPlayFabUserResult { PlayFabId = acc.PlayFabId, SessionTicket = S.SessionTicket, Username = acc.Username };
             });
         }
 
@@ -237,29 +178,9 @@ namespace PlayFab
             Run(request, resultCallback, errorCallback, customData, true, () => { Unlink(a => a.CustomId, (a, v) => a.CustomId = v, request.CustomId, "CustomId"); return new UnlinkCustomIDResult(); });
         }
 
-        public static void LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request, Action<LinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () => { Link(a => a.AndroidDeviceId, (a, v) => a.AndroidDeviceId = v, request.AndroidDeviceId, request.ForceLink, "AndroidDeviceId"); return new LinkAndroidDeviceIDResult(); });
-        }
-
         public static void UnlinkAndroidDeviceID(UnlinkAndroidDeviceIDRequest request, Action<UnlinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Run(request, resultCallback, errorCallback, customData, true, () => { Unlink(a => a.AndroidDeviceId, (a, v) => a.AndroidDeviceId = v, request.AndroidDeviceId, "AndroidDeviceId"); return new UnlinkAndroidDeviceIDResult(); });
-        }
-
-        public static void LinkIOSDeviceID(LinkIOSDeviceIDRequest request, Action<LinkIOSDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () => { Link(a => a.IOSDeviceId, (a, v) => a.IOSDeviceId = v, request.DeviceId, request.ForceLink, "DeviceId"); return new LinkIOSDeviceIDResult(); });
-        }
-
-        public static void UnlinkIOSDeviceID(UnlinkIOSDeviceIDRequest request, Action<UnlinkIOSDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () => { Unlink(a => a.IOSDeviceId, (a, v) => a.IOSDeviceId = v, request.DeviceId, "DeviceId"); return new UnlinkIOSDeviceIDResult(); });
-        }
-
-        public static void LinkGoogleAccount(LinkGoogleAccountRequest request, Action<LinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () => { Link(a => a.GoogleId, (a, v) => a.GoogleId = v, request.ServerAuthCode, request.ForceLink, "ServerAuthCode"); return new LinkGoogleAccountResult(); });
         }
 
         public static void UnlinkGoogleAccount(UnlinkGoogleAccountRequest request, Action<UnlinkGoogleAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -312,11 +233,6 @@ namespace PlayFab
             Run(request, resultCallback, errorCallback, customData, false, () => UserData(request, false));
         }
 
-        public static void GetUserReadOnlyData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, false, () => UserData(request, true));
-        }
-
         public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Run(request, resultCallback, errorCallback, customData, false, () =>
@@ -339,37 +255,6 @@ namespace PlayFab
                     VirtualCurrency = new Dictionary<string, int>(me.Currency),
                     VirtualCurrencyRechargeTimes = new Dictionary<string, VirtualCurrencyRechargeTime>(),
                 };
-            });
-        }
-
-        public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                S.Check(!string.IsNullOrEmpty(request.VirtualCurrency) && request.Amount >= 0, PlayFabErrorCode.InvalidParams, "VirtualCurrency and a positive Amount are required");
-                S.AddCurrency(me, request.VirtualCurrency, request.Amount);
-                return new ModifyUserVirtualCurrencyResult { PlayFabId = me.PlayFabId, VirtualCurrency = request.VirtualCurrency, BalanceChange = request.Amount, Balance = S.Balance(me, request.VirtualCurrency) };
-            });
-        }
-
-        public static void SubtractUserVirtualCurrency(SubtractUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                S.Check(!string.IsNullOrEmpty(request.VirtualCurrency), PlayFabErrorCode.InvalidParams, "VirtualCurrency is required");
-                S.Pay(me, request.VirtualCurrency, request.Amount);
-                return new ModifyUserVirtualCurrencyResult { PlayFabId = me.PlayFabId, VirtualCurrency = request.VirtualCurrency, BalanceChange = -request.Amount, Balance = S.Balance(me, request.VirtualCurrency) };
-            });
-        }
-
-        public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, false, () =>
-            {
-                var me = S.Me;
-                return new GetCatalogItemsResult { Catalog = S.Catalog.Select(c => Json.JsonWrapper.DeserializeObject<CatalogItem>(Json.JsonWrapper.SerializeObject(c))).ToList() };
             });
         }
 
@@ -420,25 +305,6 @@ namespace PlayFab
             });
         }
 
-        public static void UnlockContainerInstance(UnlockContainerInstanceRequest request, Action<UnlockContainerItemResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                return S.UnlockContainer(me, me.Inventory.FirstOrDefault(i => i.ItemInstanceId == request.ContainerItemInstanceId));
-            });
-        }
-
-        public static void ConsumeItem(ConsumeItemRequest request, Action<ConsumeItemResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                int left = S.ConsumeItem(me, me.Inventory.FirstOrDefault(i => i.ItemInstanceId == request.ItemInstanceId), request.ConsumeCount);
-                return new ConsumeItemResult { ItemInstanceId = request.ItemInstanceId, RemainingUses = left };
-            });
-        }
-
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             Run(request, resultCallback, errorCallback, customData, true, () =>
@@ -446,29 +312,6 @@ namespace PlayFab
                 var me = S.Me;
                 S.Check(!string.IsNullOrEmpty(request.ReceiptJson) && !string.IsNullOrEmpty(request.Signature), PlayFabErrorCode.InvalidReceipt, "Receipt or signature missing");
                 throw new PlayFabException(PlayFabErrorCode.InvalidReceipt, "The stand-in has no Google Play store to verify receipts with");
-            });
-        }
-
-        // Statistics and leaderboards
-
-        public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                S.Check(request.Statistics != null && request.Statistics.Count > 0, PlayFabErrorCode.InvalidParams, "Statistics are required");
-                foreach (var st in request.Statistics) me.Statistics[st.StatisticName] = st.Value;
-                return new UpdatePlayerStatisticsResult();
-            });
-        }
-
-        public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, false, () =>
-            {
-                var me = S.Me;
-                var p = new GetPlayerCombinedInfoRequestParams { GetPlayerStatistics = true, PlayerStatisticNames = request.StatisticNames };
-                return new GetPlayerStatisticsResult { Statistics = S.Payload(me, p).PlayerStatistics };
             });
         }
 
@@ -564,18 +407,6 @@ namespace PlayFab
             });
         }
 
-        public static void SetFriendTags(SetFriendTagsRequest request, Action<SetFriendTagsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, true, () =>
-            {
-                var me = S.Me;
-                var f = me.Friends.FirstOrDefault(x => x.PlayFabId == request.FriendPlayFabId);
-                if (f == null) throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "Not a friend");
-                f.Tags = request.Tags != null ? new List<string>(request.Tags) : new List<string>();
-                return new SetFriendTagsResult();
-            });
-        }
-
         // Characters
 
         public static void GetAllUsersCharacters(ListUsersCharactersRequest request, Action<ListUsersCharactersResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -597,11 +428,6 @@ namespace PlayFab
             var ch = acc.Characters.FirstOrDefault(c => c.CharacterId == request.CharacterId);
             if (ch == null) throw new PlayFabException(PlayFabErrorCode.CharacterNotFound, "Character not found");
             return new GetCharacterDataResult { CharacterId = ch.CharacterId, Data = S.Records(readOnly ? ch.ReadOnlyData : ch.Data, request.Keys) };
-        }
-
-        public static void GetCharacterData(GetCharacterDataRequest request, Action<GetCharacterDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
-        {
-            Run(request, resultCallback, errorCallback, customData, false, () => CharacterData(request, false));
         }
 
         public static void GetCharacterReadOnlyData(GetCharacterDataRequest request, Action<GetCharacterDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)

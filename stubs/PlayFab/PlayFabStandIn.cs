@@ -87,7 +87,6 @@ namespace PlayFab
             public long NextId = 1;
             public List<Account> Accounts = new List<Account>();
             public List<RecoveryEmail> RecoveryEmails = new List<RecoveryEmail>();
-            public List<string> UsedReceipts = new List<string>();
         }
 
         public class WrittenEvent

@@ -390,12 +390,6 @@ namespace UnityEngine
             return null;
         }
 
-        internal static IEnumerable<Type> SafeTypes(Assembly asm)
-        {
-            try { return asm.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
-        }
-
         // ---- coroutines ----
         internal static bool RoutineAlive(Routine r)
         {
@@ -410,7 +404,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var r = new Routine { owner = owner, root = routine, methodName = methodName };
+            var r = new Routine { owner = owner, methodName = methodName };
             r.handle = new Coroutine { routine = r };
             r.stack.Push(routine);
             routines.Add(r);
@@ -438,7 +432,6 @@ namespace UnityEngine
                 r.wait = cur;
                 r.waitFrame = Time.frameCount;
                 if (cur is WaitForSeconds) r.waitUntil = Time.time + ((WaitForSeconds)cur).seconds;
-                else if (cur is WaitForSecondsRealtime) r.waitUntil = Time.unscaledTime + ((WaitForSecondsRealtime)cur).waitTime;
                 else if (cur is IEnumerator && !(cur is CustomYieldInstruction)) { r.stack.Push((IEnumerator)cur); continue; }
                 return;
             }
@@ -451,7 +444,6 @@ namespace UnityEngine
             if (w == null) return later;
             if (w is WaitForEndOfFrame) return false;
             if (w is WaitForSeconds) return later && Time.time >= r.waitUntil - 1e-5f;
-            if (w is WaitForSecondsRealtime) return later && Time.unscaledTime >= r.waitUntil - 1e-5f;
             if (w is CustomYieldInstruction) return later && !((CustomYieldInstruction)w).keepWaiting;
             if (w is Coroutine) { var o = ((Coroutine)w).routine; return o == null || o.done; }
             if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
@@ -482,12 +474,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour owner, string name)
         {
             foreach (var i in invokes) if (i.owner == (object)owner && (name == null || i.name == name)) i.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (var i in invokes) if (!i.cancelled && i.owner == (object)owner && (name == null || i.name == name)) return true;
-            return false;
         }
 
         static void RunInvokes()
@@ -837,7 +823,6 @@ namespace UnityEngine
     internal class Routine
     {
         public MonoBehaviour owner;
-        public IEnumerator root;
         public string methodName;
         public Coroutine handle;
         public Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -869,25 +854,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get; set; }
-        float until = -1;
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.unscaledTime + waitTime;
-                if (Time.unscaledTime < until) return true;
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -897,27 +864,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         bool done;
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public bool allowSceneActivation { get; set; }
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         public AsyncOperation() { allowSceneActivation = true; }
         internal void Complete()
@@ -930,26 +881,15 @@ namespace UnityEngine
     public static class Time
     {
         public const float FrameStep = 1f / 30f;
-        static float t, unscaled, levelStart, scale = 1f;
+        static float t;
         static int frames;
 
         public static float time { get { return t; } }
-        public static float deltaTime { get { return FrameStep * scale; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return unscaled; } }
+        public static float deltaTime { get { return FrameStep; } }
         public static float unscaledDeltaTime { get { return FrameStep; } }
-        public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
-        public static float realtimeSinceStartup { get { return unscaled; } }
-        public static float timeSinceLevelLoad { get { return t - levelStart; } }
-        public static float fixedTime { get { return t; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.333f;
         public static int frameCount { get { return frames; } }
-        public static int captureFramerate { get; set; }
 
-        internal static void Advance() { frames++; t += FrameStep * scale; unscaled += FrameStep; }
-        internal static void LevelLoaded() { levelStart = t; }
-        internal static void ResetClock() { t = 0; unscaled = 0; levelStart = 0; frames = 0; scale = 1f; }
+        internal static void Advance() { frames++; t += FrameStep; }
+        internal static void ResetClock() { t = 0; frames = 0; }
     }
 }

@@ -9,12 +9,10 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         static void Write(LogType type, string text)
         {
             string prefix = type == LogType.Log ? "" : type + ": ";
@@ -25,33 +23,9 @@ namespace UnityEngine
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
 
         public static void Log(object message) { Write(LogType.Log, Str(message)); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogFormat(Object context, string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, Str(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, Str(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message)); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 
     public static class PlayerPrefs
@@ -82,19 +56,8 @@ namespace UnityEngine
         internal static void ClearCache() { store = null; }
 
         static void Remove(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
-
-        public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value ?? ""; Save(); }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { int v; return Data.ints.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { float v; return Data.floats.TryGetValue(key, out v) ? v : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return Data.strings.TryGetValue(key, out v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save()
         {
             try
@@ -108,22 +71,10 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-        WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17,
-        WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32
+        OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
     }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-        Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
-    }
-
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -132,8 +83,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
-        public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
-        public static void RegisterLogCallbackThreaded(LogCallback handler) { logMessageReceivedThreaded += handler; }
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             var h = logMessageReceived;
@@ -161,30 +110,11 @@ namespace UnityEngine
             }
         }
         public static void SetPersistentDataPath(string path) { persistent = path; PlayerPrefs.ClearCache(); }
-
-        public static string dataPath { get { return Engine.DataPath; } }
-        public static string streamingAssetsPath { get { return Engine.DataPath; } }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static bool isConsolePlatform { get { return false; } }
         public static bool isWebPlayer { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isFocused { get { return true; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version { get; set; } = "1.0";
-        public static string identifier { get { return "com.funfungus.cards"; } }
-        public static string bundleIdentifier { get { return identifier; } }
-        public static string companyName { get { return "FunFungus"; } }
-        public static string productName { get { return "Fun Fungus Cards"; } }
-        public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static string installerName { get { return "stand-in"; } }
-        public static string cloudProjectId { get { return ""; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
         public static void Quit() { Quit(0); }
         public static void Quit(int exitCode)
@@ -193,16 +123,12 @@ namespace UnityEngine
             if (quitting != null) quitting();
         }
         public static void CaptureScreenshot(string filename) { }
-        public static void CaptureScreenshot(string filename, int superSize) { }
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return UnityEngine.SceneManagement.SceneManager.HasBuilder(levelName); }
-        public static void ExternalCall(string functionName, params object[] args) { }
         internal static void ResetQuit() { QuitRequested = false; }
     }
 
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) return Engine.LoadScriptable(type);
@@ -212,22 +138,7 @@ namespace UnityEngine
             blank.name = Path.GetFileName(path);
             return blank;
         }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        public static Object[] LoadAll(string path) { return new Object[0]; }
-        public static Object[] LoadAll(string path, Type type) { return new Object[0]; }
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { asset = Load(path, type) };
-            r.Complete();
-            return r;
-        }
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
-
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
     public static class JsonUtility
     {
@@ -274,7 +185,6 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             return JsonConvert.DeserializeObject(json, type, settings);
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { Populate(json, objectToOverwrite); }
         internal static void Populate(string json, object target)
         {
             if (string.IsNullOrEmpty(json) || target == null) return;
@@ -285,7 +195,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene
     {
@@ -293,12 +203,6 @@ namespace UnityEngine.SceneManagement
         internal int index;
         internal bool valid;
         public string name { get { return sceneName; } }
-        public int buildIndex { get { return index; } }
-        public string path { get { return valid ? "Assets/Scenes/" + sceneName + ".unity" : ""; } }
-        public bool isLoaded { get { return valid; } }
-        public int rootCount { get { int n = 0; foreach (var g in Engine.AllRoots) n++; return n; } }
-        public bool IsValid() { return valid; }
-        public GameObject[] GetRootGameObjects() { return new List<GameObject>(Engine.AllRoots).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName && a.index == b.index && a.valid == b.valid; }
         public static bool operator !=(Scene a, Scene b) { return !(a == b); }
         public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
@@ -323,28 +227,10 @@ namespace UnityEngine.SceneManagement
             if (!builders.ContainsKey(name)) order.Add(name);
             builders[name] = build;
         }
-        internal static bool HasBuilder(string name) { return builders.ContainsKey(name); }
-
-        public static int sceneCount { get { return active.valid ? 1 : 0; } }
-        public static int sceneCountInBuildSettings { get { return order.Count; } }
         public static Scene GetActiveScene() { return active; }
-        public static bool SetActiveScene(Scene scene) { return scene == active; }
-        public static Scene GetSceneAt(int index) { return active; }
-        public static Scene GetSceneByName(string name) { return active.sceneName == name ? active : new Scene(); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return active.index == buildIndex ? active : new Scene(); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, mode); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
-
-        static string NameOf(int index) { return index >= 0 && index < order.Count ? order[index] : "#" + index; }
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -379,7 +265,6 @@ namespace UnityEngine.SceneManagement
                 Engine.FillRoots(new List<GameObject>(Engine.AllRoots).FindAll(g => !before.Contains(g)));
             }
             finally { Engine.EndDefer(); }
-            Time.LevelLoaded();
             load.op.Complete();
             var scene = new Scene { sceneName = load.name, index = order.IndexOf(load.name), valid = true };
             if (load.mode == LoadSceneMode.Single && activeSceneChanged != null) activeSceneChanged(old, active);

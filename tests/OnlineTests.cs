@@ -5,21 +5,13 @@ using Xunit;
 // Online play on the Photon stand-in: ranked search ending with the bot, a lost connection, the RPC path.
 public class OnlineTests
 {
-    // Until Game.NewPlayerAtMainMenu() lands: a new player with the first starter warlord, at the main menu;
-    // then named and registered there (ranked play asks for a registered account).
+    // A new player at the main menu, named and registered there (ranked play asks for a registered account).
     static Game AtMainMenu()
     {
-        var game = new Game();
-        var pd = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
-        pd.GrantWarlord(pd.GetStarterHeroes()[0], true, (ok, err) => { });
-        game.Runner.RunUntilIdle(5);
-        typeof(PlayerDataManager).GetProperty("tutorialCompletedFlag").SetValue(pd, true);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("GameMenu");
-        game.Runner.RunUntilIdle(5);
-        game.Do("type GameMenuManager/chooseNamePopup/inputFieldUsername tester", "click GameMenuManager/chooseNamePopup/okButton",
-            "click GameMenuManager/registerButton", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+        return Game.NewPlayerAtMainMenu().Do("type GameMenuManager/chooseNamePopup/inputFieldUsername tester",
+            "click GameMenuManager/chooseNamePopup/okButton", "click GameMenuManager/registerButton",
+            "type GameMenuManager/registerPopup/inputFieldPassword secret123",
             "type GameMenuManager/registerPopup/inputFieldEmail tester@example.com", "click GameMenuManager/registerPopup/okButton");
-        return game;
     }
 
     static void PlayRankedUntilTheBot(Game game)

@@ -10,9 +10,16 @@ public class MenuTests
 {
     const string Menu = "GameMenuManager";
 
-    // Until Game.NewPlayerAtMainMenu() lands: a new player with the first starter warlord, sent to the main menu.
+    // A new player at the main menu; in a given save folder (another device sharing that folder's server), a new player
+    // given the first starter warlord and sent straight to the main menu, as NewPlayerAtMainMenu takes no folder.
     static Game AtMainMenu(string folder = null)
     {
+        if (folder == null)
+        {
+            var player = Game.NewPlayerAtMainMenu();
+            Engine.Errors.Clear();
+            return player;
+        }
         var game = new Game(folder);
         var pdm = GameObject.Find("PlayerDataManager").GetComponent<PlayerDataManager>();
         pdm.GrantWarlord(pdm.GetStarterHeroes()[0], true, (ok, err) => { });
@@ -35,9 +42,9 @@ public class MenuTests
             "type " + Menu + "/registerPopup/inputFieldEmail " + name + "@example.com", "click " + Menu + "/registerPopup/okButton");
     }
 
-    // Another player on another device, sharing the server (the stand-in's state) of the save folder: registers and
-    // sends a friend request to the named player.
-    static void FriendRequestFromAnotherDevice(string folder, string name, string to)
+    // Another player on another device, sharing the server (the stand-in's state) of the save folder: registers, opens
+    // the friends popup and asks the named player (a friend request, or a referral).
+    static void FromAnotherDevice(string folder, string name, string field, string to, string ask)
     {
         string other = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
         string server = PlayFab.PlayFabStandIn.StateFileName;
@@ -48,8 +55,9 @@ public class MenuTests
         device.SetValue(null, "device-of-" + name);
         try
         {
-            using (Registered(name, other).Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/friendInputField " + to,
-                "send " + Menu + "/friendsPopup InviteFriend")) { }
+            using (var game = Registered(name, other).Do("send " + Menu + " ClickFriends", "type " + Menu + "/friendsPopup/" + field + " " + to,
+                "send " + Menu + "/friendsPopup " + ask))
+                Assert.Contains("messagePopup/messageText: Friend request sent!", game.Screen());
         }
         finally { device.SetValue(null, mine); }
         File.Copy(Path.Combine(other, server), Path.Combine(folder, server), true);
@@ -144,10 +152,10 @@ public class MenuTests
     [Fact]
     public void FriendRequestsAreAcceptedOrDeclinedAndAFriendRemoved()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
-        using (Registered("Carol", folder)) { }
-        FriendRequestFromAnotherDevice(folder, "Dave", "Carol");
-        FriendRequestFromAnotherDevice(folder, "Erin", "Carol");
+        string folder;
+        using (var carol = Registered("Carol")) folder = carol.Folder;
+        FromAnotherDevice(folder, "Dave", "friendInputField", "Carol", "InviteFriend");
+        FromAnotherDevice(folder, "Erin", "friendInputField", "Carol", "InviteFriend");
         using (var game = new Game(folder))  // Carol starts the game again
         {
             const string Friends = Menu + "/friendsPopup/friendElementContainer/";
@@ -161,6 +169,8 @@ public class MenuTests
             Assert.DoesNotContain("friendRequestElementPrefab", screen);
             Assert.Contains("friendElementPrefab(Clone)/userLabel: Erin", screen);
             Assert.Equal(new[] { "Erin" }, Data.friends.Select(f => f.Username));
+            game.Do("send " + Friends + "friendElementPrefab(Clone) OnClick");  // a challenge, but Erin is not online
+            Assert.Contains(Menu + "/messagePopup/messageText: The challenge could not be sent.", game.Screen());
             game.Do("send " + Friends + "friendElementPrefab(Clone) OnClickDelete");
             Assert.Contains("confirmPopup/messageText: Remove this friend?", game.Screen());
             game.Do("send " + Menu + "/friendsPopup/confirmPopup OnOkClick");
@@ -179,7 +189,8 @@ public class MenuTests
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(original, f))));
             File.Copy(f, Path.Combine(data, Path.GetRelativePath(original, f)));
         }
-        File.WriteAllText(Path.Combine(data, "titledata", "news.json"), @"{""NewsGeneral"": [{""MessageId"": ""s2"", ""Timestamp"": 100, ""Messages"": {""English"": ""Season two starts today!""}}],
+        File.WriteAllText(Path.Combine(data, "titledata", "news.json"), @"{""NewsGeneral"": [{""MessageId"": ""s2"", ""Timestamp"": 100, ""Messages"": {""English"": ""Season two starts today!""}},
+            {""MessageId"": ""v1"", ""Timestamp"": 150, ""Url"": ""https://example.com/vote"", ""Messages"": {""English"": ""Vote for the next card!""}}],
             ""NewsBalance"": [{""MessageId"": ""p1"", ""Timestamp"": 200, ""Messages"": {""English"": ""The squire was too strong.""},
             ""balanceChangeSeries"": [{""balanceChanges"": [{""ChangedCardId"": ""n_squire"", ""statsChanged"": [""attack""]}]}]}]}");
         Engine.DataPath = data;  // the title's news, published on the server
@@ -189,6 +200,9 @@ public class MenuTests
             {
                 Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
                 game.Do("click " + Menu + "/messagePopup/okButton", "wait 1");
+                Assert.Contains("confirmationPopup/messageText: Vote for the next card!", game.Screen());
+                game.Do("send " + Menu + "/confirmationPopup OnOkClick", "wait 1");
+                Assert.Equal(new[] { "https://example.com/vote" }, Application.OpenedUrls);
                 string screen = game.Screen();
                 Assert.Contains("balanceChangesPopup/messageText: The squire was too strong.", screen);
                 Assert.Contains("balanceChangesPopup/cardSlot0/changesText: Attack changed", screen);
@@ -197,9 +211,9 @@ public class MenuTests
                 screen = game.Screen();
                 Assert.DoesNotContain("balanceChangesPopup", screen);
                 Assert.Contains("inboxMessage0/messageText: The squire was too strong.", screen);
-                Assert.Contains("inboxMessage1/messageText: Season two starts today!", screen);
+                Assert.Contains("inboxMessage1/messageText: Vote for the next card!", screen);  // the two newest
                 game.Do("send " + Menu + "/settingsPopup/InboxGroup/inboxMessage1 ClickReadMessage", "wait 2");
-                Assert.Contains("messagePopup/messageText: Season two starts today!", game.Screen());
+                Assert.Contains("confirmationPopup/messageText: Vote for the next card!", game.Screen());
                 Assert.NotNull(PlayFab.PlayFabStandIn.Server.Accounts.Single().ReadOnlyData["LastMessageReadTime"]);
                 Assert.Empty(Engine.Errors);
             }
@@ -215,6 +229,7 @@ public class MenuTests
             Assert.DoesNotContain("smirkilTip/tipText", game.Screen());  // waits for the name popup
             game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Tina", "click " + Menu + "/chooseNamePopup/okButton");
             Assert.Contains("smirkilTip/tipText: Welcome to your camp, warlord!", game.Screen());
+            Assert.True(GameObject.Find(Menu).GetComponent<GameMenuManager>().firstSessionAnim.gameObject.activeSelf);  // after the tip
             game.Do("send " + Menu + " ClickQuest", "wait 1");
             Assert.Contains("smirkilTip/tipText: Finish quests to earn gems.", game.Screen());
             Assert.True(Data.questsTipSeenFlag);
@@ -239,20 +254,89 @@ public class MenuTests
     }
 
     [Fact]
-    public void ChallengeFromAFriendIsShownAndRejected()
+    public void ChallengeFromAFriendIsRejectedOrRunsOut()
     {
         using (var game = Registered("Olga"))
         {
             var menu = GameObject.Find(Menu).GetComponent<GameMenuManager>();
+            Assert.True(menu.menuAnimController.elfAnim.activeSelf);  // the elven warlord's menu animation
             menu.photonView.RPC("ReceiveChallenge", PhotonNetwork.player, "Pablo");  // what a friend's challenge sends
             game.Do("wait 1");
+            Assert.False(menu.menuAnimController.elfAnim.activeSelf);
             string screen = game.Screen();
             Assert.Contains("challengePopup/messageText: Pablo challenges you to a match!", screen);
             Assert.True(menu.challengePopup.rejectButton.activeSelf && !menu.challengePopup.cancelButton.activeSelf);
             game.Do("send " + Menu + " ClickRejectChallenge");
             Assert.DoesNotContain("challengePopup", game.Screen());
             Assert.Null(GameMenuManager.challenger);
+            menu.photonView.RPC("ReceiveChallenge", PhotonNetwork.player, "Pablo");  // again, left unanswered
+            game.Do("wait 1");
+            Assert.Contains("challengePopup/countdownText: 0 : ", game.Screen());
+            game.Do("wait 20");  // the countdown rejects it
+            Assert.DoesNotContain("challengePopup", game.Screen());
+            Assert.Null(GameMenuManager.challenger);
             Assert.Equal("GameMenu", game.Scene);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void TournamentLeaderboardsListTheServersScores()
+    {
+        using (var game = Registered("Lea"))
+        {
+            PlayFab.PlayFabStandIn.Server.Accounts.Single().Statistics["TournamentArena"] = 40123;  // 3 victories, 123 points
+            game.Do("send " + Menu + " ClickDungeons", "send " + Menu + "/eventsPopup/slotArena ClickDungeonItem 0",
+                "send " + Menu + "/eventsPopup ClickShowTournamentLeaderboard");
+            string screen = game.Screen();
+            foreach (string board in new[] { "globalContainer", "friendsContainer", "topContainer" })
+            {
+                Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/userLabel: Lea", screen);
+                Assert.Contains("tournamentLeaderBoard/" + board + "/leaderBoardElementPrefab(Clone)/rankLabel: 3/10 (123)", screen);
+            }
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void AReferralGivesBothPlayersABoosterPack()
+    {
+        string folder;
+        using (var carol = Registered("Rita")) folder = carol.Folder;
+        FromAnotherDevice(folder, "Sam", "sendReferralInputField", "Rita", "SendReferralRequest");
+        var sam = PlayFab.PlayFabStandIn.Server.Accounts.Single(a => a.Username == "Sam");
+        Assert.Equal(1, sam.Inventory.Single(i => i.ItemId == "Booster_PremiumBooster_Neutral").RemainingUses);
+        using (var game = new Game(folder))  // Rita starts the game again
+        {
+            game.Do("wait 1", "send " + Menu + " ClickFriends");
+            const string Gift = Menu + "/friendsPopup/referralElementContainer/referralElementPrefab(Clone)";
+            Assert.Contains(Gift + "/userLabel: Sam", game.Screen());
+            int packs = Data.GetTotalUnopenedPacks();
+            game.Do("send " + Gift + " OnClick");
+            Assert.DoesNotContain(Gift, game.Screen());
+            Assert.Equal(packs + 1, Data.GetTotalUnopenedPacks());
+            Assert.Empty(Data.pendingReferralGifts);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    [Fact]
+    public void ChatInAPracticeBattleShowsTheChosenLineInTheWarlordsVoice()
+    {
+        using (var game = AtMainMenu())
+        {
+            game.Do("send " + Menu + " ClickCloseNamePopup", "wait 3", "send " + Menu + " ClickPlayPractice", "wait 2", "send BattleManager SetupPracticeBattleRoom");
+            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+                game.Do("wait 0.5");
+            var battle = GameObject.Find("BattleManager").GetComponent<BattleManager>();
+            game.Do("send BattleManager ClickMulliganDone");
+            for (int i = 0; i < 100 && !(battle.IsPlayerTurn() && battle.allowPlayerActionsFlag); i++)
+                game.Do("wait 0.5");
+            game.Do("send BattleManager ClickChat");
+            Assert.Contains("chatPopup/chatButtons1/buttonText: Well played!", game.Screen());
+            game.Do("send BattleManager/chatPopup ClickChat2");
+            Assert.Equal("A fine move.", battle.playerChatMsgText.text);  // Aelwyn's "Well played!", shown for 2.3 s
+            Assert.DoesNotContain("chatPopup/chatButtons", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -123,45 +124,70 @@ public class DeckTests
         }
     }
 
+    const string Events = "GameMenuManager/eventsPopup";
+    static PlayFabStandIn.Account Account { get { return PlayFabStandIn.Find(PlayFabStandIn.LoggedInPlayFabId); } }
+
+    // A registered player enters the sealed arena (the event in the City, once the orc pact there is collected),
+    // pays its entrance and plays its first stage: the ClosedDeckMenu, to choose a deck. Extra gems given first.
+    static Game AtSealedArena(int extraGems = 0)
+    {
+        Game game = AtMainMenu();
+        PlayFabStandIn.AddCurrency(Account, "C1", extraGems);
+        PlayerData().playerGems += extraGems;
+        game.Do("click GameMenuManager/registerButton", "type GameMenuManager/registerPopup/inputFieldPassword secret123",
+            "type GameMenuManager/registerPopup/inputFieldEmail tina@example.com", "click GameMenuManager/registerPopup/okButton", "wait 2",
+            "send GameMenuManager ClickDungeons", "send " + Events + "/slotCity ClickDungeonItem 0", "send " + Events + " ClickStartEventWithGems", "wait 4",
+            "send " + Events + " ClickPlay", "wait 3", "send " + Events + " ClickFinishCollectPrize", "send GameMenuManager ClickCloseEventsPopup", "wait 3",
+            "send GameMenuManager/chooseHeroManager ClickChosenHero", "wait 2",
+            "send GameMenuManager ClickDungeons", "send " + Events + "/slotCity ClickDungeonItem 0");
+        Assert.Contains(Events + "/dungeonTitleText: Sealed Arena", game.Screen());
+        game.Do("send " + Events + " ClickStartEventWithGems", "send " + Events + "/purchaseConfirmationPopup ClosePopup", "wait 4",
+            "send " + Events + " ClickPlay", "wait 2");
+        Assert.Equal("ClosedDeckMenu", game.Scene);
+        return game;
+    }
+
     [Fact]
     public void PickASealedDeckAndPlayIt()
     {
-        using (Game game = AtMainMenu())
+        using (Game game = AtSealedArena())
         {
-            game.Do("send GameMenuManager ClickSelectClosedDeck");
-            Assert.Equal("ClosedDeckMenu", game.Scene);
+            Assert.Contains("gemCounterText: 10", game.Screen());
             game.Do("click ClosedDeckManager/closedDeck2");
             string offered = PlayerData().GetClosedDecksToChooseFrom()[1].deckName;
             Assert.Contains("listHolder/listTransform/cardListItemPrefab(Clone)/cardNameText", game.Screen());
             game.Do("click ClosedDeckManager/seeDeckButton");
             Assert.Contains("listHolder/deckInfoMgr/minionCounter: 30 minions", game.Screen());
-            Assert.Empty(Engine.Errors);
-            game.Do("click ClosedDeckManager/chooseDeckButton");
+            game.Do("click ClosedDeckManager/chooseDeckButton", "wait 10");
             Assert.Equal("Battle", game.Scene);
+            Assert.Contains("BattleManager/mulliganText", game.Screen());
             Assert.Equal(offered, PlayerData().GetPlayerClosedDeck().deckName);
-            Assert.Contains("\"[\\\"" + offered + "\\\"]\"", Saved(game, "playfab-standin"));
-            SceneManager.LoadScene("GameMenu"); // back from the battle
-            game.Do("wait 1", "send GameMenuManager ClickReviewDeck");
+            Assert.Equal("[\"" + offered + "\"]", PlayFabStandIn.GetRecord(Account.ReadOnlyData, "currentClosedDeck"));
+            Assert.Equal("arena_sealed", PlayFabStandIn.GetRecord(Account.Data, "CurrentPlayingEvent"));
+            Assert.Empty(Engine.Errors);
+            game.Do("send BattleManager ClickMulliganDone", "wait 10", "key Escape", "send BattleManager ClickExitBattle", "wait 15", "key Escape", "wait 3");
+            Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains(Events + "/attemptsLeftText: 2", game.Screen());
+            game.Do("send GameMenuManager ClickReviewDeck");
             Assert.Contains("chooseDeckInstructions: " + I2.Loc.ScriptLocalization.Get("MenuDeck/SealedDeckName/" + offered), game.Screen());
-            game.Do("send ClosedDeckManager ClickPlay");
-            Assert.Equal("Battle", game.Scene);
-            Assert.Equal(PlayModes.ClosedDeck, GameMenuManager.playMode);
         }
     }
 
     [Fact]
-    public void RefreshingTheOfferedDecksAsksFirstAndNeedsGems()
+    public void RefreshingTheOfferedDecksAsksFirstAndPaysItsGems()
     {
-        using (Game game = AtMainMenu())
+        using (Game game = AtSealedArena(40))
         {
-            game.Do("send GameMenuManager ClickSelectClosedDeck");
             var offered = PlayerData().GetClosedDecksToChooseFrom().Select(d => d.deckName).ToList();
             game.Do("send ClosedDeckManager ClickRefresh");
             Assert.Contains("confirmRefreshDecksPopup/messageText: Get a new choice of decks?", game.Screen());
             game.Do("send ClosedDeckManager/confirmRefreshDecksPopup OnOkClick");
-            Assert.Contains("only 20 available", game.Output.ToString());
-            Assert.Contains("gemCounterText: 20", game.Screen());
-            Assert.Equal(offered, PlayerData().GetClosedDecksToChooseFrom().Select(d => d.deckName));
+            Assert.Contains("gemCounterText: 0", game.Screen());
+            Assert.Empty(PlayerData().GetClosedDecksToChooseFrom().Select(d => d.deckName).Intersect(offered));
+            Assert.Equal(0, PlayFabStandIn.Balance(Account, "C1"));
+            game.Do("send ClosedDeckManager ClickRefresh", "send ClosedDeckManager/confirmRefreshDecksPopup OnOkClick");
+            Assert.Contains("only 0 available", game.Output.ToString());
+            Assert.Empty(Engine.Errors);
         }
     }
 

@@ -169,8 +169,10 @@ public class DeckTests
             game.Do("send BattleManager ClickMulliganDone", "wait 10", "key Escape", "send BattleManager ClickExitBattle", "wait 15", "key Escape", "wait 3");
             Assert.Equal("GameMenu", game.Scene);
             Assert.Contains(Events + "/attemptsLeftText: 2", game.Screen());
-            game.Do("send GameMenuManager ClickReviewDeck");
-            Assert.Contains("chooseDeckInstructions: " + I2.Loc.ScriptLocalization.Get("MenuDeck/SealedDeckName/" + offered), game.Screen());
+            game.Do("send " + Events + " ClickPlay", "wait 10"); // the next stage: ClickPlayClosedDeck, with the chosen deck
+            Assert.Contains("playerManager/cardPrefab(Clone)/placeholderArt: " + PlayerData().GetPlayerClosedDeck().deckHero.cardName, game.Screen());
+            Assert.Contains("BattleManager/mulliganText", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 

@@ -10,33 +10,23 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         Unknown = 1,
-        ConnectionError = 2,
-        JsonParseError = 3,
         Success = 0,
         InvalidParams = 1000,
         AccountNotFound = 1001,
-        AccountBanned = 1002,
         InvalidUsernameOrPassword = 1003,
-        InvalidTitleId = 1004,
         InvalidEmailAddress = 1005,
         EmailAddressNotAvailable = 1006,
         InvalidUsername = 1007,
         InvalidPassword = 1008,
         UsernameNotAvailable = 1009,
-        InvalidSteamTicket = 1010,
         AccountAlreadyLinked = 1011,
-        LinkedAccountAlreadyClaimed = 1012,
-        InvalidFacebookToken = 1013,
         AccountNotLinked = 1014,
-        FailedByPaymentProvider = 1015,
-        CouponCodeNotFound = 1016,
         InvalidContainerItem = 1017,
         ContainerNotOwned = 1018,
         KeyNotOwned = 1019,
         InvalidItemIdInTable = 1020,
         InvalidReceipt = 1021,
         ReceiptAlreadyUsed = 1022,
-        ReceiptCancelled = 1023,
         InsufficientFunds = 1059,
         ItemNotFound = 1047,
         StoreNotFound = 1053,
@@ -51,13 +41,7 @@ namespace PlayFab
         ProfaneDisplayName = 1126,
         AccountDeleted = 1133,
         InvalidMarketplace = 1182,
-        NoUnlockableItem = 1061,
-        CloudScriptNotFound = 1110,
-        CloudScriptFunctionArgumentSizeExceeded = 1293,
-        DuplicateUsername = 1297,
-        StatisticNotFound = 1131,
         CharacterNotFound = 1051,
-        DisplayNameNotAvailable = 1202,
     }
 
     public class PlayFabError
@@ -85,13 +69,9 @@ namespace PlayFab
         }
     }
 
-    public delegate void ErrorCallback(PlayFabError error);
-
     public static class PlayFabSettings
     {
         public static string TitleId = "FFC0";
-        public static string DeveloperSecretKey;
-        public static string ProductionEnvironmentUrl = "standin.playfabapi.local";
     }
 }
 
@@ -130,11 +110,6 @@ namespace PlayFab.Json
             return JsonConvert.DeserializeObject<T>(json, settings);
         }
 
-        public static object DeserializeObject(string json)
-        {
-            return ToPlain(Parse(json));
-        }
-
         public static JToken Parse(string json)
         {
             using (var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
@@ -162,12 +137,5 @@ namespace PlayFab.Json
                 default: return token.ToString();
             }
         }
-    }
-
-    public static class PlayFabSimpleJson
-    {
-        public static string SerializeObject(object obj) { return JsonWrapper.SerializeObject(obj); }
-        public static T DeserializeObject<T>(string json) { return JsonWrapper.DeserializeObject<T>(json); }
-        public static object DeserializeObject(string json) { return JsonWrapper.DeserializeObject(json); }
     }
 }

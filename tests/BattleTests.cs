@@ -127,6 +127,48 @@ public class BattleTests
         }
     }
 
+    // A ranked win one step short of silver (the server's saved rating, 1180): the result shows the victory, the rating
+    // and the gems gained, the new rating, the XP and level; back in the main menu the rank-up popup and the new values.
+    [Fact]
+    public void RankedVictoryRaisesTheRatingAndShowsTheRankUp()
+    {
+        string folder;
+        using (var game = AtMainMenu(true)) folder = game.Folder;
+        string state = System.IO.Path.Combine(folder, PlayFab.PlayFabStandIn.StateFileName);
+        System.IO.File.WriteAllText(state, System.IO.File.ReadAllText(state).Replace("\"RatingA\": 1000", "\"RatingA\": 1180"));
+        using (var game = new Game(folder))
+        {
+            Assert.Equal("GameMenu", game.Scene);
+            UnityEngine.Random.InitState(4);
+            game.Do("send GameMenuManager ClickPlayRanked");
+            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+                game.Do("wait 0.5");
+            game.Do("send BattleManager ClickMulliganDone");
+            UntilPlayerTurn(game);
+            for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
+                PlayTurn(game);
+            game.Do("wait 15");
+            string result = game.Screen();
+            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", result);
+            Assert.Contains("playerPreBattleRatingDif: +25", result);
+            Assert.Contains("playerPreBattleGemsRewardValue: +10", result);
+            Assert.Contains("enemyPrebattle/playerRank/rankText: 1205", result);
+            Assert.Contains("enemyPrebattle/levelText: 2", result);
+            Assert.Contains("enemyPrebattle/xpGainedText: +140 XP", result);
+            float bar = Runner.FindObject("BattleManager/enemyPrebattle/levelBar").transform.localScale.x;
+            Assert.True(bar > 0 && bar < 1, "level bar " + bar);
+            Assert.Empty(Engine.Errors);
+            game.Do("key Escape", "wait 5");
+            Assert.Equal("GameMenu", game.Scene);
+            string menu = game.Screen();
+            Assert.Contains("rankUpPopup/divisionText: New division: Silver", menu);
+            Assert.Contains("rankUpPopup/currentRank: 1205", menu);
+            Assert.Contains("rankDisplay/rankText: 1205", menu);
+            Assert.Contains("gemCounterText: 30", menu);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     static string Health(string side) { return Shown("BattleManager/" + side + "/cardPrefab(Clone)/healthText"); }
     static string Mana() { return Shown("BattleManager/playerManager/manaManager/manaText"); }
     static string HandNames() { return string.Join(",", Cards("playerHand").Select(c => c.nameText.text)); }

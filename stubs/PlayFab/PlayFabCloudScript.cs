@@ -533,8 +533,8 @@ namespace PlayFab
                 opponentEarned = won ? -Math.Min(step, opponentRating) : step;
                 opponent.Statistics[stat] = opponentRating + opponentEarned;
             }
-            int reward = won ? S.TitleJson("RankedWinGold", 0) : 0;
-            S.AddCurrency(me, "C2", reward);
+            int reward = won ? S.TitleJson("RankedWinGems", 0) : 0;
+            S.AddCurrency(me, "C1", reward);
             int season = Int(args, "seasonNumber");
             SetRO(me, "LastSeasonPlayed", season.ToString());
             int maxRating;

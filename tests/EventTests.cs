@@ -199,7 +199,7 @@ public class EventTests
             Assert.Contains("tournamentResultPopup/rankLabel: Position: 1", result);
             Assert.Contains("tournamentResultPopup/reward0/individualCardQuantity: 30", result);
             game.Do("send GameMenuManager/tournamentResultPopup CollectTournamentReward", "wait 2");
-            Assert.Equal(30, Player.playerGems);
+            Assert.Equal(40, Player.playerGems);  // 10 for the won match (title data RankedWinGems), 30 collected
             AssertEventCodeClean();
         }
     }

@@ -46,26 +46,19 @@ public class OnlineTests
     {
         using (var game = AtMainMenu())
         {
-            try
-            {
-                Application.internetReachability = NetworkReachability.NotReachable;
-                PlayFab.PlayFabStandIn.Offline = true;
-                game.Do("wait 1", "send GameMenuManager ClickPlayRanked");
-                Assert.False(PhotonNetwork.connected);
-                Assert.Equal("GameMenu", game.Scene);
-                Assert.Contains("offlinePopup/contentLabelLocalizeComponent: You are not online. Check your connection and try again.", game.Screen());
+            Application.internetReachability = NetworkReachability.NotReachable;
+            PlayFab.PlayFabStandIn.Offline = true;
+            game.Do("wait 1", "send GameMenuManager ClickPlayRanked");
+            Assert.False(PhotonNetwork.connected);
+            Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains("offlinePopup/contentLabelLocalizeComponent: You are not online. Check your connection and try again.", game.Screen());
 
-                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-                PlayFab.PlayFabStandIn.Offline = false;
-                game.Do("send GameMenuManager ClickTryConnect");
-                Assert.True(PhotonNetwork.inRoom);
-                Assert.DoesNotContain("offlinePopup", game.Screen());
-                Assert.Empty(Engine.Errors);
-            }
-            finally
-            {
-                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            }
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            PlayFab.PlayFabStandIn.Offline = false;
+            game.Do("send GameMenuManager ClickTryConnect");
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.DoesNotContain("offlinePopup", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 
@@ -96,26 +89,19 @@ public class OnlineTests
     {
         using (var game = AtMainMenu())
         {
-            try
-            {
-                PlayRankedUntilTheBot(game);
-                Application.internetReachability = NetworkReachability.NotReachable;
-                game.Do("wait 1");
-                Assert.False(PhotonNetwork.connected);
-                Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
-                Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
+            PlayRankedUntilTheBot(game);
+            Application.internetReachability = NetworkReachability.NotReachable;
+            game.Do("wait 1");
+            Assert.False(PhotonNetwork.connected);
+            Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
+            Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
 
-                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-                game.Do("wait 5");
-                Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
-                Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
-                Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));
-                Assert.Empty(Engine.Errors);
-            }
-            finally
-            {
-                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            }
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            game.Do("wait 5");
+            Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
+            Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
+            Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));
+            Assert.Empty(Engine.Errors);
         }
     }
 

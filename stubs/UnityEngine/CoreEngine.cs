@@ -102,7 +102,7 @@ namespace UnityEngine
             hover = null; pressed = null;
             shared = null;
             Application.OpenedUrls.Clear();
-            Application.ResetQuit();
+            Application.ResetState();
             Time.ResetClock();
             Input.ResetState();
             PlayerPrefs.ClearCache();

@@ -123,7 +123,7 @@ namespace UnityEngine
             if (quitting != null) quitting();
         }
         public static void CaptureScreenshot(string filename) { }
-        internal static void ResetQuit() { QuitRequested = false; }
+        internal static void ResetState() { QuitRequested = false; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
     }
 
     public static class Resources

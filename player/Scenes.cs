@@ -102,16 +102,9 @@ public static class Scenes
         Button(chooseHero, "chooseButton", chooseHero, "ClickChosenHero");
         var menu = manager.GetComponent<GameMenuManager>();
         menu.photonView = menu.GetComponent<PhotonView>();
-        var offline = new GameObject("offlinePopup");
-        offline.transform.SetParent(menu.transform);
-        menu.offlinePopup = offline.AddComponent<OfflinePopup>();
+        GameObject offline = Child(manager, "offlinePopup", "OfflinePopup");
         foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
-        {
-            var text = new GameObject(label);
-            text.transform.SetParent(offline.transform);
-            text.AddComponent<TMPro.TextMeshPro>();
-            typeof(OfflinePopup).GetField(label, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu.offlinePopup, text.AddComponent<I2.Loc.Localize>());
-        }
+            Child(offline, label, "TMPro.TextMeshPro", "I2.Loc.Localize");
         EventsScenery.Build(manager);
         // menu: the quest popup's three slots and the finished quest's display, as the scene holds them; every popup starts closed
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");

@@ -244,19 +244,20 @@ public static class PhotonNetwork
                 FailJoin("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
                 return;
             }
-            if (!target.open)
-            {
-                FailJoin("OnPhotonJoinRoomFailed", 32764, "Game closed");
-                return;
-            }
-            if (target.MaxPlayers > 0 && target.players.Count >= target.MaxPlayers)
-            {
-                FailJoin("OnPhotonJoinRoomFailed", 32765, "Game full");
-                return;
-            }
-            EnterRoom(target, false);
+            JoinExisting(target);
         });
         return true;
+    }
+
+    // Enters a room that is on the server, unless it is closed or full.
+    static void JoinExisting(Room target)
+    {
+        if (!target.open)
+            FailJoin("OnPhotonJoinRoomFailed", 32764, "Game closed");
+        else if (target.MaxPlayers > 0 && target.players.Count >= target.MaxPlayers)
+            FailJoin("OnPhotonJoinRoomFailed", 32765, "Game full");
+        else
+            EnterRoom(target, false);
     }
 
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby, string[] expectedUsers = null)
@@ -275,17 +276,7 @@ public static class PhotonNetwork
             Room target;
             if (serverRooms.TryGetValue(name, out target))
             {
-                if (!target.open)
-                {
-                    FailJoin("OnPhotonJoinRoomFailed", 32764, "Game closed");
-                    return;
-                }
-                if (target.MaxPlayers > 0 && target.players.Count >= target.MaxPlayers)
-                {
-                    FailJoin("OnPhotonJoinRoomFailed", 32765, "Game full");
-                    return;
-                }
-                EnterRoom(target, false);
+                JoinExisting(target);
                 return;
             }
             Room newRoom = new Room(name, roomOptions, typedLobby ?? lobby);

@@ -28,7 +28,7 @@ public class Runner
     {
         float end = Time.time + maxSeconds;
         Engine.RunFrame();
-        while (!Engine.IsIdle && Time.time < end)
+        while (!Engine.IsIdle && Time.time < end && !Application.QuitRequested)
         {
             Engine.RunFrame();
         }
@@ -37,7 +37,7 @@ public class Runner
     public void RunFor(float seconds)
     {
         float end = Time.time + seconds;
-        while (Time.time < end)
+        while (Time.time < end && !Application.QuitRequested)
         {
             Engine.RunFrame();
         }
@@ -54,10 +54,11 @@ public class Runner
         switch (words[0])
         {
             case "quit":
+                Application.Quit();
                 return false;
             case "wait":
                 RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
-                return true;
+                return !Application.QuitRequested;
             case "screen":
                 PrintScreen();
                 return true;
@@ -96,7 +97,7 @@ public class Runner
                 return true;
         }
         RunUntilIdle(MaxSecondsPerCommand);
-        return true;
+        return !Application.QuitRequested;
     }
 
     static object ParseArgument(string text)

@@ -154,4 +154,21 @@ public class LoginTests
             Assert.Empty(Engine.Errors);
         }
     }
+
+    // The game's own quit (Escape at the login menu) sends OnApplicationQuit, where the settings are saved, and ends the player.
+    [Fact]
+    public void QuittingSavesTheSettingsAndEndsThePlayer()
+    {
+        string folder;
+        using (var game = new Game())
+        {
+            folder = game.Folder;
+            game.Do("click settingsButton", "click musicButton", "click soundFxButton", "click settingsButton", "key Escape");
+            Assert.False(game.Runner.Execute("key Escape"));
+        }
+        using (var game = new Game(folder))
+        {
+            Assert.False(GameStaticData.musicOn || GameStaticData.soundFxOn);
+        }
+    }
 }

@@ -205,7 +205,7 @@ namespace UnityEngine
             return any;
         }
 
-        static void CallAll(string name)
+        internal static void CallAll(string name)
         {
             foreach (var mb in behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), name, 0) != null) CallLifecycle(mb, name);

@@ -120,6 +120,7 @@ namespace UnityEngine
         public static void Quit(int exitCode)
         {
             QuitRequested = true;
+            Engine.CallAll("OnApplicationQuit");
             if (quitting != null) quitting();
         }
         public static void CaptureScreenshot(string filename) { }

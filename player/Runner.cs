@@ -17,10 +17,14 @@ public class Runner
         this.output = output;
     }
 
-    public void Start()
+    // Builds the first scene, or the named one as Unity plays an opened scene.
+    public void Start(string scene = null)
     {
         Scenes.RegisterAll();
-        Scenes.Start();
+        if (scene == null)
+            Scenes.Start();
+        else
+            UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
         RunUntilIdle(MaxSecondsPerCommand);
     }
 

@@ -96,6 +96,11 @@ public class Runner
             case "type":
                 Type(Require(words), words.Length > 2 ? words[2] : "");
                 break;
+            case "network":
+                // the device loses or regains its network: the match server (reachability) and the game's server alike
+                Application.internetReachability = words[1] == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                PlayFab.PlayFabStandIn.Offline = words[1] != "on";
+                break;
             default:
                 output.WriteLine("unknown command: " + words[0]);
                 return true;

@@ -46,16 +46,12 @@ public class OnlineTests
     {
         using (var game = AtMainMenu())
         {
-            Application.internetReachability = NetworkReachability.NotReachable;
-            PlayFab.PlayFabStandIn.Offline = true;
-            game.Do("wait 1", "send GameMenuManager ClickPlayRanked");
+            game.Do("network off", "wait 1", "send GameMenuManager ClickPlayRanked");
             Assert.False(PhotonNetwork.connected);
             Assert.Equal("GameMenu", game.Scene);
             Assert.Contains("offlinePopup/contentLabelLocalizeComponent: You are not online. Check your connection and try again.", game.Screen());
 
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            PlayFab.PlayFabStandIn.Offline = false;
-            game.Do("send GameMenuManager ClickTryConnect");
+            game.Do("network on", "send GameMenuManager ClickTryConnect");
             Assert.True(PhotonNetwork.inRoom);
             Assert.DoesNotContain("offlinePopup", game.Screen());
             Assert.Empty(Engine.Errors);
@@ -90,14 +86,12 @@ public class OnlineTests
         using (var game = AtMainMenu())
         {
             PlayRankedUntilTheBot(game);
-            Application.internetReachability = NetworkReachability.NotReachable;
-            game.Do("wait 1");
+            game.Do("network off", "wait 1");
             Assert.False(PhotonNetwork.connected);
             Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
             Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
 
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            game.Do("wait 5");
+            game.Do("network on", "wait 5");
             Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
             Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
             Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));

@@ -197,9 +197,8 @@ public class DeckTests
     [Fact]
     public void DeckCreationMakesSavesLoadsAndPlaysADeck()
     {
-        using (var game = new Game())
+        using (var game = new Game(scene: "DeckCreation"))
         {
-            SceneManager.LoadScene("DeckCreation");
             Engine.Errors.Clear();
             game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
                 "type MenuDeckCreation/armyFilter Elves", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",

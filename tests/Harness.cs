@@ -16,7 +16,7 @@ public sealed class Game : IDisposable
     readonly TextWriter console = Console.Out;
     readonly string folder;
 
-    public Game(string persistentFolder = null, bool serverUnreachable = false)
+    public Game(string persistentFolder = null, bool serverUnreachable = false, string scene = null)
     {
         folder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
         Reset();
@@ -24,7 +24,7 @@ public sealed class Game : IDisposable
         Application.SetPersistentDataPath(folder);
         Console.SetOut(Output);
         Runner = new Runner(Output);
-        Runner.Start();
+        Runner.Start(scene);
     }
 
     public string Folder { get { return folder; } }

@@ -103,19 +103,27 @@ public class BattleTests
     }
 
     // Ranked from the main menu: no opponent, so the ranked bot; Escape and the settings' exit forfeit the match.
+    static void RankedForfeit(Game game)
+    {
+        game.Do("send GameMenuManager ClickPlayRanked");
+        for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
+            game.Do("wait 0.5");
+        game.Do("send BattleManager ClickMulliganDone");
+        UntilPlayerTurn(game);
+        game.Do("key Escape");
+        Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
+        game.Do("send BattleManager ClickExitBattle", "wait 15");
+    }
+
+    // A second defeat adds its XP to the warlord's (level 2 in the skills menu); the profile's max rating is the start's.
     [Fact]
     public void RankedForfeitWithEscapeIsADefeatWithItsRatingAndXp()
     {
+        string folder;
         using (var game = AtMainMenu(true))
         {
-            game.Do("send GameMenuManager ClickPlayRanked");
-            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
-                game.Do("wait 0.5");
-            game.Do("send BattleManager ClickMulliganDone");
-            UntilPlayerTurn(game);
-            game.Do("key Escape");
-            Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
-            game.Do("send BattleManager ClickExitBattle", "wait 15");
+            folder = game.Folder;
+            RankedForfeit(game);
             string result = game.Screen();
             Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
@@ -124,7 +132,12 @@ public class BattleTests
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
             Assert.Equal("GameMenu", game.Scene);
+            RankedForfeit(game);
+            game.Do("key Escape", "wait 5", "send GameMenuManager ClickHeroSkills", "wait 2");
+            Assert.Contains("heroSkillsManager/levelText: 2\n", game.Screen());
         }
+        using (var game = new Game(folder))
+            Assert.Contains("maxRatingText: Max rating: 1000", game.Do("wait 3", "send GameMenuManager ClickFriends").Screen());
     }
 
     // A ranked win one step short of silver (the server's saved rating, 1180): the result shows the victory, the rating

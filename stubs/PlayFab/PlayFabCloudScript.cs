@@ -538,12 +538,12 @@ namespace PlayFab
             int season = Int(args, "seasonNumber");
             SetRO(me, "LastSeasonPlayed", season.ToString());
             int maxRating;
-            int.TryParse(RO(me, "MaxRating"), out maxRating);
-            if (me.Statistics[stat] > maxRating) SetRO(me, "MaxRating", me.Statistics[stat].ToString());
+            if (!int.TryParse(RO(me, "MaxRating"), out maxRating)) maxRating = rating;
+            SetRO(me, "MaxRating", Math.Max(maxRating, me.Statistics[stat]).ToString());
             me.ReadOnlyData.Remove("RankedGameOpen");
             return new
             {
-                XP = Int(args, "xpEarn"),
+                XP = AddHeroXp(me, Int(args, "xpEarn")),
                 NewRating = me.Statistics[stat],
                 EarnedRating = earned,
                 NewOpponentRating = opponentRating + opponentEarned,
@@ -729,6 +729,20 @@ namespace PlayFab
             return new { PrizeResult = result };
         }
 
+        // The current warlord's XP, with the XP earned added; its new total.
+        static int AddHeroXp(Acc me, int earned)
+        {
+            var hero = me.Characters.FirstOrDefault(c => S.GetRecord(c.ReadOnlyData, "CardId") == UD(me, "currentHero"));
+            int xp = 0;
+            if (hero != null)
+            {
+                int.TryParse(S.GetRecord(hero.ReadOnlyData, "XP"), out xp);
+                xp += earned;
+                S.SetRecord(hero.ReadOnlyData, "XP", xp.ToString());
+            }
+            return xp;
+        }
+
         static object OnBattleEventStageFinished(Acc me, JToken args)
         {
             var eventId = Str(args, "Item1");
@@ -737,14 +751,7 @@ namespace PlayFab
             var events = ActiveEvents(me);
             JObject def;
             var rec = EnteredEvent(events, eventId, out def);
-            var hero = me.Characters.FirstOrDefault(c => S.GetRecord(c.ReadOnlyData, "CardId") == UD(me, "currentHero"));
-            int xp = 0;
-            if (hero != null)
-            {
-                int.TryParse(S.GetRecord(hero.ReadOnlyData, "XP"), out xp);
-                xp += Int(args, "Item3");
-                S.SetRecord(hero.ReadOnlyData, "XP", xp.ToString());
-            }
+            int xp = AddHeroXp(me, tournament ? 0 : Int(args, "Item3"));  // a tournament match's XP came with onRankedMatchOver
             var lost = rec["StagesLost"] as JArray ?? new JArray();
             int total, best, current;
             int.TryParse(UD(me, "CurrentTournamentTotalVictories"), out total);

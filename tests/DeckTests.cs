@@ -127,6 +127,9 @@ public class DeckTests
 
     const string Events = "GameMenuManager/eventsPopup";
     static PlayFabStandIn.Account Account { get { return PlayFabStandIn.Find(PlayFabStandIn.LoggedInPlayFabId); } }
+    static readonly string[] Entrance = { "send " + Events + " ClickStartEventWithGems", "send " + Events + "/purchaseConfirmationPopup ClosePopup", "wait 4",
+        "send " + Events + " ClickPlay", "wait 2" };
+    static readonly string[] Forfeit = { "send BattleManager ClickMulliganDone", "wait 10", "key Escape", "send BattleManager ClickExitBattle", "wait 15", "key Escape", "wait 3" };
 
     // A registered player enters the sealed arena (the event in the City, once the orc pact there is collected),
     // pays its entrance and plays its first stage: the ClosedDeckMenu, to choose a deck. Extra gems given first.
@@ -142,8 +145,7 @@ public class DeckTests
             "send GameMenuManager/chooseHeroManager ClickChosenHero", "wait 2",
             "send GameMenuManager ClickDungeons", "send " + Events + "/slotCity ClickDungeonItem 0");
         Assert.Contains(Events + "/dungeonTitleText: Sealed Arena", game.Screen());
-        game.Do("send " + Events + " ClickStartEventWithGems", "send " + Events + "/purchaseConfirmationPopup ClosePopup", "wait 4",
-            "send " + Events + " ClickPlay", "wait 2");
+        game.Do(Entrance);
         Assert.Equal("ClosedDeckMenu", game.Scene);
         return game;
     }
@@ -166,12 +168,20 @@ public class DeckTests
             Assert.Equal("[\"" + offered + "\"]", PlayFabStandIn.GetRecord(Account.ReadOnlyData, "currentClosedDeck"));
             Assert.Equal("arena_sealed", PlayFabStandIn.GetRecord(Account.Data, "CurrentPlayingEvent"));
             Assert.Empty(Engine.Errors);
-            game.Do("send BattleManager ClickMulliganDone", "wait 10", "key Escape", "send BattleManager ClickExitBattle", "wait 15", "key Escape", "wait 3");
+            game.Do(Forfeit);
             Assert.Equal("GameMenu", game.Scene);
             Assert.Contains(Events + "/attemptsLeftText: 2", game.Screen());
             game.Do("send " + Events + " ClickPlay", "wait 10"); // the next stage: ClickPlayClosedDeck, with the chosen deck
             Assert.Contains("playerManager/cardPrefab(Clone)/placeholderArt: " + PlayerData().GetPlayerClosedDeck().deckHero.cardName, game.Screen());
             Assert.Contains("BattleManager/mulliganText", game.Screen());
+            Assert.Empty(Engine.Errors);
+            // Three defeats end the run: its collect shows the arena's prize for 0 wins and pays it; the next entrance offers decks again.
+            game.Do(Forfeit).Do("send " + Events + " ClickPlay", "wait 10").Do(Forfeit).Do("send " + Events + " ClickPlay", "wait 5");
+            Assert.Contains("tournamentResultPopup/rankLabel: Victories: 0", game.Screen());
+            int gold = PlayerData().playerGold;
+            game.Do("send GameMenuManager/tournamentResultPopup CollectTournamentReward", "wait 3").Do(Entrance);
+            Assert.Equal(gold + 50, PlayerData().playerGold);
+            Assert.Equal("ClosedDeckMenu", game.Scene);
             Assert.Empty(Engine.Errors);
         }
     }

@@ -811,20 +811,25 @@ namespace PlayFab
             events.Remove(eventId);
             SetUD(me, "ActiveEvents", events);
             // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards").
+            var stat = (string)Field(EventDef(eventId), "eventStatName");
+            int position = stat != null && me.Statistics.ContainsKey(stat) ? S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId) : -1;
+            AddPendingReward(me, "TournamentRewards", eventId, eventId, position, rec);
+            return JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards"));
+        }
+
+        // The reward of a place (a tournament's rank, an arena run's wins) in the event's table of the title data, added to
+        // the player's pending rewards (collected by collectTournamentReward); null when the table gives none.
+        static object AddPendingReward(Acc me, string tableKey, string eventId, string rewardEventId, int position, JObject rec)
+        {
             var def = EventDef(eventId);
-            var table = S.TitleJson<Dictionary<string, JObject>>("TournamentRewards", new Dictionary<string, JObject>());
-            var stat = (string)Field(def, "eventStatName");
+            var table = S.TitleJson<Dictionary<string, JObject>>(tableKey, new Dictionary<string, JObject>());
             var rewards = JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards") ?? "[]") ?? new List<object>();
             JObject data;
-            if (stat != null && me.Statistics.ContainsKey(stat) && table.TryGetValue(eventId, out data))
-            {
-                int position = S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId);
-                var range = ((JArray)data["rewards"]).FirstOrDefault(r => (int)r["startRank"] <= position && position <= (int)r["endRank"]);
-                if (range != null)
-                    rewards.Add(new { tournamentDataId = (string)data["tournamentDataId"], eventId = eventId, prizes = range["prizes"], position = position, startDate = Field(def, "startDate"), endDate = Field(def, "endDate"), eventVersion = (int)rec["EventVersion"], tier = 0 });
-            }
+            var range = table.TryGetValue(eventId, out data) ? ((JArray)data["rewards"]).FirstOrDefault(r => (int)r["startRank"] <= position && position <= (int)r["endRank"]) : null;
+            object reward = range == null ? null : new { tournamentDataId = (string)data["tournamentDataId"], eventId = rewardEventId, prizes = range["prizes"], position = position, startDate = Field(def, "startDate"), endDate = Field(def, "endDate"), eventVersion = (int)rec["EventVersion"], tier = 0 };
+            if (reward != null) rewards.Add(reward);
             SetUD(me, "PendingRewards", rewards);
-            return rewards;
+            return reward;
         }
 
         static object UpdateEndClosedDeck(Acc me, JToken args)
@@ -844,7 +849,9 @@ namespace PlayFab
             SetRO(me, "ArenaRuns", runs.ToString());
             SetRO(me, "ArenaMaxWins", maxWins.ToString());
             me.ReadOnlyData.Remove("currentClosedDeck");
-            return new { Rewards = new List<object>(), WinCount = wins, ArenaMaxWins = maxWins, ArenaRuns = runs };
+            // The arena's prizes for the run's wins (title data "ClosedDeckRewards"), shown as the game shows an "eventId" "ClosedDeck".
+            var reward = AddPendingReward(me, "ClosedDeckRewards", eventId, "ClosedDeck", wins, rec);
+            return new { Rewards = reward == null ? null : new List<object> { reward }, WinCount = wins, ArenaMaxWins = maxWins, ArenaRuns = runs };
         }
 
         // Seasons

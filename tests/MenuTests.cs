@@ -340,4 +340,17 @@ public class MenuTests
             Assert.Empty(Engine.Errors);
         }
     }
+
+    [Fact]
+    public void AReplacedQuestIsFollowedByAnotherFromTheData()
+    {
+        using (var game = Named("Quinn"))
+        {
+            game.Do("send " + Menu + " ClickQuest", "send " + Menu + "/questPopup/questSlot1 CancelQuest", "send " + Menu + "/messagePopup OnOkClick", "wait 3");
+            string screen = game.Screen();
+            Assert.Contains("questPopup/questSlot3/descText: Win 2 ranked matches", screen);
+            Assert.DoesNotContain("Play 3 practice matches", screen);
+            Assert.Empty(Engine.Errors);
+        }
+    }
 }

@@ -349,14 +349,14 @@ namespace PlayFab
 
         static List<JObject> ActiveQuests(Acc me) { return JsonWrapper.DeserializeObject<List<JObject>>(UD(me, "activeQuests") ?? "[]") ?? new List<JObject>(); }
 
-        static void FillQuests(Acc me, List<JObject> active)
+        static void FillQuests(Acc me, List<JObject> active, string except = null)
         {
             int max = S.TitleJson("MaxActiveQuests", 3);
             var done = StringList(RO(me, "CompletedUniqueQuests"));
             foreach (var def in QuestDefs())
             {
                 if (active.Count >= max) break;
-                if (active.Any(q => (string)q["uniqueId"] == def.uniqueId) || (def.isUnique && done.Contains(def.uniqueId))) continue;
+                if (def.uniqueId == except || active.Any(q => (string)q["uniqueId"] == def.uniqueId) || (def.isUnique && done.Contains(def.uniqueId))) continue;
                 active.Add(new JObject { { "uniqueId", def.uniqueId }, { "initialRawValue", 0 }, { "lastRawValueShown", 0 }, { "isUnique", def.isUnique }, { "isNew", true } });
             }
         }
@@ -412,9 +412,7 @@ namespace PlayFab
             var cancelled = StringList(RO(me, "CancelledQuests"));
             cancelled.Add(questId);
             var withReplacement = new List<JObject>(active);
-            int before = withReplacement.Count;
-            FillQuests(me, withReplacement);
-            withReplacement.RemoveAll(q => (bool)q["isNew"] && (string)q["uniqueId"] == questId);
+            FillQuests(me, withReplacement, questId);
             SetUD(me, "activeQuests", active);
             SetRO(me, "LastTimeQuestCancelled", NowMs().ToString());
             return withReplacement;

@@ -88,6 +88,7 @@ public class DeckTests
             game.Do("send CardsMenuManager/deckListManager ClickDeckSelectButton 1", "drag CardsMenuManager/albumCard0 6 0",
                 "send CardsMenuManager ClickDoneEditing", "send CardsMenuManager/deckListManager ClickDeckSelectButton 0");
             Assert.Equal("Elves Starter", PlayerData().currentPlayerDeck.deckName);
+            Assert.DoesNotContain("updateCurrentCharacterDeck error", game.Output.ToString());  // at the start too, before the deck's upload
             Assert.Contains("\"lastUsedDeck\":0", Saved(game, "PlayerDecks"));
             CardDeck deleted = PlayerData().customDecks[1];
             Assert.Contains(deleted.deckId, Saved(game, "playfab-standin"));

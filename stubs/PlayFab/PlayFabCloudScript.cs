@@ -240,8 +240,7 @@ namespace PlayFab
         static object UpdateCurrentCharacterDeck(Acc me, JToken args)
         {
             var ch = Character(me, Str(args, "playFabCharacterId"));
-            var deckId = Str(args, "deckId");
-            if (!Decks(ch).ContainsKey(deckId ?? string.Empty)) Fail("Deck " + deckId + " not found");
+            var deckId = Str(args, "deckId");  // recorded as sent: the game may send it before its upload of that deck arrives
             S.SetRecord(ch.ReadOnlyData, "CurrentDeck", deckId);
             return true;
         }

@@ -121,6 +121,7 @@ public class EventTests
             game.Do("send " + Events + " ClickPlay", "wait 3");
             Assert.Equal(gold + 50, Player.playerGold);
             Assert.Equal(2, record.CurrentStage);
+            Assert.DoesNotContain("updateEndTournament error", game.Output.ToString());  // the arena tournament, never entered, ends with no reward
             AssertEventCodeClean();
         }
     }

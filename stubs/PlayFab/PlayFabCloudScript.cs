@@ -804,14 +804,17 @@ namespace PlayFab
             var eventId = Text(args);
             var events = ActiveEvents(me);
             JObject rec;
-            if (!events.TryGetValue(eventId ?? string.Empty, out rec)) Fail("Event " + eventId + " is not active");
-            events.Remove(eventId);
-            SetUD(me, "ActiveEvents", events);
-            // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards").
-            var stat = (string)Field(EventDef(eventId), "eventStatName");
-            int position = stat != null && me.Statistics.ContainsKey(stat) ? S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId) : -1;
-            AddPendingReward(me, "TournamentRewards", eventId, eventId, position, rec);
-            return JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards"));
+            // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards");
+            // a tournament that the player holds no entry of adds none.
+            if (events.TryGetValue(eventId ?? string.Empty, out rec))
+            {
+                events.Remove(eventId);
+                SetUD(me, "ActiveEvents", events);
+                var stat = (string)Field(EventDef(eventId), "eventStatName");
+                int position = stat != null && me.Statistics.ContainsKey(stat) ? S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId) : -1;
+                AddPendingReward(me, "TournamentRewards", eventId, eventId, position, rec);
+            }
+            return JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards") ?? "[]");
         }
 
         // The reward of a place (a tournament's rank, an arena run's wins) in the event's table of the title data, added to

@@ -109,6 +109,7 @@ public class ShopTests
             string screen = game.Screen();
             Assert.Contains("ShopCounterManager/timeLeftText: 24h left", screen);
             Assert.Contains("ShopCounterManager/shopItemSlot2/itemCounterText: 5", screen);
+            Assert.Contains("ShopCounterManager/shopItemSlot2/buyButton/priceText: 1.99", screen);  // the store's price, from the shop data
             game.Do("click " + Slot + "2/buyButton");
             Assert.Equal(new[] { "intro_bundle" }, OnePF.OpenIAB.PurchaseRequests);
             Assert.Contains("ShopManager/errorPopup/errorMsgText: Purchase cancelled.", game.Screen());

@@ -1,7 +1,9 @@
-// Stand-in for OpenIAB (OnePF billing, OpenIABEventManager; failures carry the store's response codes): billing answers unpaid (purchase cancelled) unless a test hook says otherwise.
+// Stand-in for OpenIAB (OnePF billing, OpenIABEventManager; failures carry the store's response codes): products priced as the shop data holds them; billing answers unpaid (purchase cancelled) unless a test hook says otherwise.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace OpenIABEvents
@@ -144,9 +146,13 @@ namespace OnePF
                     return;
                 }
                 List<SkuDetails> details = new List<SkuDetails>();
+                // The store's price of a product: the shop's data (data/assets/shop.json) holds it, in dollars.
+                JArray shop = JArray.Parse(File.ReadAllText(Path.Combine(Engine.DataPath, "assets", "shop.json")));
                 foreach (string sku in asked.Distinct())
                 {
-                    if (skuMap.ContainsKey(sku)) details.Add(new SkuDetails(sku, sku, sku, string.Empty, string.Empty, string.Empty));
+                    JToken item = shop.FirstOrDefault(i => (string)i["inAppPurchaseId"] == sku);
+                    string price = item == null ? string.Empty : (string)item["moneyPrice"];
+                    if (skuMap.ContainsKey(sku)) details.Add(new SkuDetails(sku, sku, sku, price, item == null ? string.Empty : "USD", price));
                 }
                 OpenIABEventManager.RaiseQueryInventorySucceeded(new Inventory(details, owned));
             });

@@ -240,8 +240,7 @@ namespace PlayFab
         static object UpdateCurrentCharacterDeck(Acc me, JToken args)
         {
             var ch = Character(me, Str(args, "playFabCharacterId"));
-            var deckId = Str(args, "deckId");
-            if (!Decks(ch).ContainsKey(deckId ?? string.Empty)) Fail("Deck " + deckId + " not found");
+            var deckId = Str(args, "deckId");  // recorded as sent: the game may send it before its upload of that deck arrives
             S.SetRecord(ch.ReadOnlyData, "CurrentDeck", deckId);
             return true;
         }
@@ -349,14 +348,14 @@ namespace PlayFab
 
         static List<JObject> ActiveQuests(Acc me) { return JsonWrapper.DeserializeObject<List<JObject>>(UD(me, "activeQuests") ?? "[]") ?? new List<JObject>(); }
 
-        static void FillQuests(Acc me, List<JObject> active)
+        static void FillQuests(Acc me, List<JObject> active, string except = null)
         {
             int max = S.TitleJson("MaxActiveQuests", 3);
             var done = StringList(RO(me, "CompletedUniqueQuests"));
             foreach (var def in QuestDefs())
             {
                 if (active.Count >= max) break;
-                if (active.Any(q => (string)q["uniqueId"] == def.uniqueId) || (def.isUnique && done.Contains(def.uniqueId))) continue;
+                if (def.uniqueId == except || active.Any(q => (string)q["uniqueId"] == def.uniqueId) || (def.isUnique && done.Contains(def.uniqueId))) continue;
                 active.Add(new JObject { { "uniqueId", def.uniqueId }, { "initialRawValue", 0 }, { "lastRawValueShown", 0 }, { "isUnique", def.isUnique }, { "isNew", true } });
             }
         }
@@ -412,9 +411,7 @@ namespace PlayFab
             var cancelled = StringList(RO(me, "CancelledQuests"));
             cancelled.Add(questId);
             var withReplacement = new List<JObject>(active);
-            int before = withReplacement.Count;
-            FillQuests(me, withReplacement);
-            withReplacement.RemoveAll(q => (bool)q["isNew"] && (string)q["uniqueId"] == questId);
+            FillQuests(me, withReplacement, questId);
             SetUD(me, "activeQuests", active);
             SetRO(me, "LastTimeQuestCancelled", NowMs().ToString());
             return withReplacement;
@@ -538,12 +535,12 @@ namespace PlayFab
             int season = Int(args, "seasonNumber");
             SetRO(me, "LastSeasonPlayed", season.ToString());
             int maxRating;
-            int.TryParse(RO(me, "MaxRating"), out maxRating);
-            if (me.Statistics[stat] > maxRating) SetRO(me, "MaxRating", me.Statistics[stat].ToString());
+            if (!int.TryParse(RO(me, "MaxRating"), out maxRating)) maxRating = rating;
+            SetRO(me, "MaxRating", Math.Max(maxRating, me.Statistics[stat]).ToString());
             me.ReadOnlyData.Remove("RankedGameOpen");
             return new
             {
-                XP = Int(args, "xpEarn"),
+                XP = AddHeroXp(me, Int(args, "xpEarn")),
                 NewRating = me.Statistics[stat],
                 EarnedRating = earned,
                 NewOpponentRating = opponentRating + opponentEarned,
@@ -729,6 +726,20 @@ namespace PlayFab
             return new { PrizeResult = result };
         }
 
+        // The current warlord's XP, with the XP earned added; its new total.
+        static int AddHeroXp(Acc me, int earned)
+        {
+            var hero = me.Characters.FirstOrDefault(c => S.GetRecord(c.ReadOnlyData, "CardId") == UD(me, "currentHero"));
+            int xp = 0;
+            if (hero != null)
+            {
+                int.TryParse(S.GetRecord(hero.ReadOnlyData, "XP"), out xp);
+                xp += earned;
+                S.SetRecord(hero.ReadOnlyData, "XP", xp.ToString());
+            }
+            return xp;
+        }
+
         static object OnBattleEventStageFinished(Acc me, JToken args)
         {
             var eventId = Str(args, "Item1");
@@ -737,14 +748,7 @@ namespace PlayFab
             var events = ActiveEvents(me);
             JObject def;
             var rec = EnteredEvent(events, eventId, out def);
-            var hero = me.Characters.FirstOrDefault(c => S.GetRecord(c.ReadOnlyData, "CardId") == UD(me, "currentHero"));
-            int xp = 0;
-            if (hero != null)
-            {
-                int.TryParse(S.GetRecord(hero.ReadOnlyData, "XP"), out xp);
-                xp += Int(args, "Item3");
-                S.SetRecord(hero.ReadOnlyData, "XP", xp.ToString());
-            }
+            int xp = AddHeroXp(me, tournament ? 0 : Int(args, "Item3"));  // a tournament match's XP came with onRankedMatchOver
             var lost = rec["StagesLost"] as JArray ?? new JArray();
             int total, best, current;
             int.TryParse(UD(me, "CurrentTournamentTotalVictories"), out total);
@@ -800,24 +804,32 @@ namespace PlayFab
             var eventId = Text(args);
             var events = ActiveEvents(me);
             JObject rec;
-            if (!events.TryGetValue(eventId ?? string.Empty, out rec)) Fail("Event " + eventId + " is not active");
-            events.Remove(eventId);
-            SetUD(me, "ActiveEvents", events);
-            // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards").
+            // The pending rewards, with the prizes of the player's place in this tournament's statistic (title data "TournamentRewards");
+            // a tournament that the player holds no entry of adds none.
+            if (events.TryGetValue(eventId ?? string.Empty, out rec))
+            {
+                events.Remove(eventId);
+                SetUD(me, "ActiveEvents", events);
+                var stat = (string)Field(EventDef(eventId), "eventStatName");
+                int position = stat != null && me.Statistics.ContainsKey(stat) ? S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId) : -1;
+                AddPendingReward(me, "TournamentRewards", eventId, eventId, position, rec);
+            }
+            return JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards") ?? "[]");
+        }
+
+        // The reward of a place (a tournament's rank, an arena run's wins) in the event's table of the title data, added to
+        // the player's pending rewards (collected by collectTournamentReward); null when the table gives none.
+        static object AddPendingReward(Acc me, string tableKey, string eventId, string rewardEventId, int position, JObject rec)
+        {
             var def = EventDef(eventId);
-            var table = S.TitleJson<Dictionary<string, JObject>>("TournamentRewards", new Dictionary<string, JObject>());
-            var stat = (string)Field(def, "eventStatName");
+            var table = S.TitleJson<Dictionary<string, JObject>>(tableKey, new Dictionary<string, JObject>());
             var rewards = JsonWrapper.DeserializeObject<List<object>>(UD(me, "PendingRewards") ?? "[]") ?? new List<object>();
             JObject data;
-            if (stat != null && me.Statistics.ContainsKey(stat) && table.TryGetValue(eventId, out data))
-            {
-                int position = S.Ranking(stat, S.Server.Accounts).FindIndex(e => e.PlayFabId == me.PlayFabId);
-                var range = ((JArray)data["rewards"]).FirstOrDefault(r => (int)r["startRank"] <= position && position <= (int)r["endRank"]);
-                if (range != null)
-                    rewards.Add(new { tournamentDataId = (string)data["tournamentDataId"], eventId = eventId, prizes = range["prizes"], position = position, startDate = Field(def, "startDate"), endDate = Field(def, "endDate"), eventVersion = (int)rec["EventVersion"], tier = 0 });
-            }
+            var range = table.TryGetValue(eventId, out data) ? ((JArray)data["rewards"]).FirstOrDefault(r => (int)r["startRank"] <= position && position <= (int)r["endRank"]) : null;
+            object reward = range == null ? null : new { tournamentDataId = (string)data["tournamentDataId"], eventId = rewardEventId, prizes = range["prizes"], position = position, startDate = Field(def, "startDate"), endDate = Field(def, "endDate"), eventVersion = (int)rec["EventVersion"], tier = 0 };
+            if (reward != null) rewards.Add(reward);
             SetUD(me, "PendingRewards", rewards);
-            return rewards;
+            return reward;
         }
 
         static object UpdateEndClosedDeck(Acc me, JToken args)
@@ -837,7 +849,9 @@ namespace PlayFab
             SetRO(me, "ArenaRuns", runs.ToString());
             SetRO(me, "ArenaMaxWins", maxWins.ToString());
             me.ReadOnlyData.Remove("currentClosedDeck");
-            return new { Rewards = new List<object>(), WinCount = wins, ArenaMaxWins = maxWins, ArenaRuns = runs };
+            // The arena's prizes for the run's wins (title data "ClosedDeckRewards"), shown as the game shows an "eventId" "ClosedDeck".
+            var reward = AddPendingReward(me, "ClosedDeckRewards", eventId, "ClosedDeck", wins, rec);
+            return new { Rewards = reward == null ? null : new List<object> { reward }, WinCount = wins, ArenaMaxWins = maxWins, ArenaRuns = runs };
         }
 
         // Seasons

@@ -93,7 +93,7 @@ public class BattleTests
             for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
                 PlayTurn(game);
             game.Do("wait 15");
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", game.Screen());
+            Assert.Contains("enemyPrebattle/statusText: Victory!", game.Screen());
             Assert.Contains("\"practiceMatchesPlayed\":1,\"practiceMatchesWon\":1", game.Output.ToString());
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
@@ -117,7 +117,7 @@ public class BattleTests
             Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
             game.Do("send BattleManager ClickExitBattle", "wait 15");
             string result = game.Screen();
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
+            Assert.Contains("enemyPrebattle/statusText: Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
             Assert.Contains("playerPreBattleRatingDif: -25", result);
             Assert.Contains("enemyPrebattle/playerRank/rankText: 975", result);
@@ -149,7 +149,7 @@ public class BattleTests
                 PlayTurn(game);
             game.Do("wait 15");
             string result = game.Screen();
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", result);
+            Assert.Contains("enemyPrebattle/statusText: Victory!", result);
             Assert.Contains("playerPreBattleRatingDif: +25", result);
             Assert.Contains("playerPreBattleGemsRewardValue: +10", result);
             Assert.Contains("enemyPrebattle/playerRank/rankText: 1205", result);

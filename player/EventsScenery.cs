@@ -5,15 +5,13 @@ using UnityEngine.UI;
 
 // The parts of the "GameMenu" scene that a Unity scene holds as lists of objects (the map's event slots, the stage
 // tracker's slots, the skill slots, the mine slots, the tournament reward elements). The GameMenu builder calls it
-// last: it fills the menu's references, gives those popups their own buttons, then adds the listed objects and fills theirs.
+// once its own objects are made: it fills the menu's references, then adds the listed objects and fills theirs.
 public static class EventsScenery
 {
     public static void Build(GameObject menu)
     {
         Engine.FillSerializedReferences(menu);
         var manager = menu.GetComponent<GameMenuManager>();
-        foreach (Component popup in new Component[] { manager.eventsPopup, manager.heroSkillsManager, manager.chooseHeroManager, manager.mineManager, manager.tournamentResultPopup })
-            OwnButtons(popup.gameObject);
 
         var events = manager.eventsPopup;
         var slots = new List<EventButtonSlot>();
@@ -48,24 +46,6 @@ public static class EventsScenery
 
         typeof(TournamentResultPopup).GetField("rewards", BindingFlags.Instance | BindingFlags.NonPublic)
             .SetValue(manager.tournamentResultPopup, Many<TournamentRewardElement>(manager.tournamentResultPopup.gameObject, "reward", 3));
-    }
-
-    // A popup's buttons are its own: a button field that the fill pointed at a button elsewhere in the scene (one of
-    // the same type made earlier) gets its own child button.
-    static void OwnButtons(GameObject popup)
-    {
-        foreach (var c in popup.GetComponentsInChildren<MonoBehaviour>(true))
-            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var button = f.GetValue(c) as Component;
-                    if (button == null || !(button is ClickButtonNavigation || button is ClickButton) || button.transform.IsChildOf(popup.transform))
-                        continue;
-                    var go = new GameObject(f.Name);
-                    go.transform.SetParent(c.transform, false);
-                    f.SetValue(c, go.AddComponent(f.FieldType));
-                    Engine.FillSerializedReferences(go);
-                }
     }
 
     static T Child<T>(GameObject parent, string name) where T : Component

@@ -61,6 +61,7 @@ public static class Scenes
         Button(settings, "languageButton", manager, "ClickChangeLanguage");
         LanguagesPopup(manager);
         MessagePopup(manager);
+        Unset(manager.GetComponent<LoginMenuManager>(), "langPopup");  // made from langPopupPrefab by the language button
     }
 
     static void GameMenu()
@@ -88,9 +89,13 @@ public static class Scenes
         Button(registerPopup, "okButton", manager, "ClickRegister");
         Button(registerPopup, "closeButton", manager, "ClickCloseRegisterPopup");
         Button(manager, "settingsButton", manager, "ClickSettings");
-        GameObject settings = Child(Child(manager, "settingsPopup", "SettingsPopup"), "SettingsGroup");
+        GameObject settingsPopup = Child(manager, "settingsPopup", "SettingsPopup");
+        Button(settingsPopup, "settingsTab", settingsPopup, "ClickSettingsTab", "ClickButtonNavigation");
+        Button(settingsPopup, "inboxTab", settingsPopup, "ClickInboxTab", "ClickButtonNavigation");
+        GameObject settings = Child(settingsPopup, "SettingsGroup");
         Button(settings, "musicButton", manager, "ClickMusic", "ClickButtonNavigation");
         Button(settings, "soundFxButton", manager, "ClickSoundFx", "ClickButtonNavigation");
+        Button(settings, "notificationsButton", manager, "ClickNotifications", "ClickButtonNavigation");
         Button(settings, "languageButton", manager, "ClickChangeLanguage");
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
@@ -105,11 +110,10 @@ public static class Scenes
         GameObject offline = Child(manager, "offlinePopup", "OfflinePopup");
         foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
             Child(offline, label, "TMPro.TextMeshPro", "I2.Loc.Localize");
-        EventsScenery.Build(manager);
         // menu: the quest popup's three slots and the finished quest's display, as the scene holds them; every popup starts closed
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
         Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
-        Engine.FillSerializedReferences(manager);
+        EventsScenery.Build(manager);
         menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
         foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
         // menu2: the inbox's message rows, the balance-changes popup's card slot and OK button, the friends tab

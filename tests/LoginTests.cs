@@ -8,6 +8,23 @@ using Xunit;
 // language) and the main menu.
 public class LoginTests
 {
+    // The language popup is made by the language button only: the first Escape closes the settings, the next the popup.
+    [Fact]
+    public void EscapeClosesTheSettingsAndThenTheLanguagePopupThatItsButtonMade()
+    {
+        using (var game = new Game())
+        {
+            game.Do("click settingsButton", "key Escape");
+            Assert.DoesNotContain("musicButton", game.Screen());
+            Assert.DoesNotContain("Found 2 languages", game.Output.ToString());
+            game.Do("click settingsButton", "click languageButton", "key Escape");
+            string screen = game.Screen();
+            Assert.DoesNotContain("langPopupPrefab(Clone)", screen);
+            Assert.Contains("musicButton/buttonText: On", screen);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     [Fact]
     public void NewPlayerChoosesAWarlordAndPlaysIntoTheTutorial()
     {

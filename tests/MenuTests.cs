@@ -74,7 +74,7 @@ public class MenuTests
             game.Do("click " + Menu + "/chooseNamePopup/okButton");
             Assert.Contains("chooseNameInstructionsText: That name is not valid.", game.Screen());
             game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Bobby", "click " + Menu + "/chooseNamePopup/okButton",
-                "click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
+                "click " + Menu + "/settingsButton", "key Escape", "click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
                 "type " + Menu + "/registerPopup/inputFieldEmail bob@example.com", "click " + Menu + "/registerPopup/okButton");
             string screen = game.Screen();
             Assert.Contains(Menu + "/playerNameText: Bobby", screen);
@@ -135,11 +135,17 @@ public class MenuTests
     {
         using (var game = Named("Dave"))
         {
-            game.Do("click " + Menu + "/settingsButton",
-                "click " + Menu + "/settingsPopup/SettingsGroup/musicButton", "click " + Menu + "/settingsPopup/SettingsGroup/soundFxButton", "send " + Menu + " ClickNotifications");
+            const string Settings = Menu + "/settingsPopup/";
+            game.Do("click " + Menu + "/settingsButton", "click " + Settings + "SettingsGroup/musicButton", "click " + Settings + "SettingsGroup/soundFxButton",
+                "click " + Settings + "SettingsGroup/notificationsButton");
             Assert.False(GameStaticData.musicOn || GameStaticData.soundFxOn || GameStaticData.notificationsOn);
-            var settings = GameObject.Find(Menu).GetComponent<GameMenuManager>().settingsPopup.gameObject;
-            Assert.True(settings.activeSelf);
+            Assert.Contains("SettingsGroup/notificationsButton/buttonText: Off", game.Screen());
+            var popup = GameObject.Find(Menu).GetComponent<GameMenuManager>().settingsPopup;
+            game.Do("click " + Settings + "inboxTab");
+            Assert.True(popup.InboxGroup.activeSelf && !popup.SettingsGroup.activeSelf);
+            game.Do("click " + Settings + "settingsTab");
+            Assert.True(popup.SettingsGroup.activeSelf && !popup.InboxGroup.activeSelf);
+            var settings = popup.gameObject;
             game.Do("key Escape");
             Assert.False(settings.activeSelf);
             Assert.False(Application.QuitRequested);

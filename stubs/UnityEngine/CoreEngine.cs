@@ -710,6 +710,16 @@ namespace UnityEngine
 
         static bool Shareable(Type t) { return typeof(MonoBehaviour).IsAssignableFrom(t) && !IsStubType(t) || t == typeof(Camera); }
 
+        // A component that the scene holds for every field that names it: a root's (a manager), one of the owner's own or
+        // its parents', or the one named after the field (the popups' shade); any other belongs to a field of its own.
+        static bool SharedWith(Component c, GameObject owner, string fieldName)
+        {
+            var parent = c.go.transformComponent.parentTransform;
+            for (var t = owner.transformComponent; t != null; t = t.parentTransform)
+                if (t.go == c.go || t == parent && c.go.objectName == fieldName) return true;
+            return parent == null;
+        }
+
         static bool InPrefab(GameObject g)
         {
             for (var t = g.transformComponent; t != null; t = t.parentTransform) if (t.go.fillPrefab) return true;
@@ -757,7 +767,7 @@ namespace UnityEngine
                 }
                 if (!prefab && shared != null && Shareable(ft))
                     foreach (var c in shared)
-                        if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0) return inPrefab ? null : c;
+                        if (ft.IsInstanceOfType(c) && !c.destroyed && used.IndexOf(c) < 0 && SharedWith(c, owner, fieldName)) return inPrefab ? null : c;
                 if (depth > 2 && !IsStubType(ft)) return null;  // past depth 2 only engine parts (a shade's sprite)
                 var child = NewChild(owner, fieldName, prefab);
                 var comp = child.AddComponent(ft);

@@ -110,11 +110,16 @@ public static class Scenes
         GameObject offline = Child(manager, "offlinePopup", "OfflinePopup");
         foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
             Child(offline, label, "TMPro.TextMeshPro", "I2.Loc.Localize");
-        // menu: the quest popup's three slots and the finished quest's display, as the scene holds them; every popup starts closed
+        // menu: the quest popup and the finished quest's display, as the scene holds them; every popup starts closed
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
         Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
         EventsScenery.Build(manager);
-        menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
+        // the quest popup's slots, and the slots that show a quest's progress (for 5 s) on the return from a match
+        QuestSlot[] QuestSlots(GameObject parent, string name) => Enumerable.Range(1, GameStaticData.maxActiveQuests).Select(i => Child(parent, name + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
+        menu.questManager.questSlots = QuestSlots(questPopup, "questSlot");
+        menu.questProgressManager.questProgressSlots = QuestSlots(menu.questProgressManager.gameObject, "questProgressSlot");
+        menu.questProgressManager.timeToOpen = 0.5f;
+        menu.questProgressManager.timeToShow = 5;
         foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
         // menu2: the inbox's message rows, the balance-changes popup's card slot and OK button, the friends tab
         menu.settingsPopup.inboxMessageElements = new[] { 0, 1 }.Select(i => Child(menu.settingsPopup.InboxGroup, "inboxMessage" + i, "InboxMessageElement").GetComponent<InboxMessageElement>()).ToList();

@@ -98,6 +98,8 @@ public class BattleTests
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
             Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains("questProgressSlot1/progressText: 1 / 3", game.Screen());  // the practice quest's progress
+            Assert.Empty(Engine.Errors);
         }
     
     }

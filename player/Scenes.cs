@@ -110,13 +110,15 @@ public static class Scenes
         GameObject offline = Child(manager, "offlinePopup", "OfflinePopup");
         foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
             Child(offline, label, "TMPro.TextMeshPro", "I2.Loc.Localize");
+        Button(manager, "toggleAIBattle", manager, "ToggleAIBattle", "ClickButtonSwitchable");
         // menu: the quest popup and the finished quest's display, as the scene holds them; every popup starts closed
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
         Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
         EventsScenery.Build(manager);
-        // the quest popup's slots, and the slots that show a quest's progress (for 5 s) on the return from a match
+        // the quest popup's slots with their cancel buttons, and the slots that show a quest's progress (for 5 s) on the return from a match
         QuestSlot[] QuestSlots(GameObject parent, string name) => Enumerable.Range(1, GameStaticData.maxActiveQuests).Select(i => Child(parent, name + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
         menu.questManager.questSlots = QuestSlots(questPopup, "questSlot");
+        foreach (QuestSlot slot in menu.questManager.questSlots) Button(slot.gameObject, "cancelQuestButton", slot.gameObject, "CancelQuest");
         menu.questProgressManager.questProgressSlots = QuestSlots(menu.questProgressManager.gameObject, "questProgressSlot");
         menu.questProgressManager.timeToOpen = 0.5f;
         menu.questProgressManager.timeToShow = 5;
@@ -132,6 +134,9 @@ public static class Scenes
         balanceButton.gameObject.AddComponent<BoxCollider2D>();
         var friendsTab = Child(menu.friendsPopup.gameObject, "friendsTab", "UnityEngine.UI.Toggle", "BoxCollider2D").GetComponent<UnityEngine.UI.Toggle>();
         friendsTab.onValueChanged.AddListener(on => menu.friendsPopup.DisplayFriends(friendsTab));
+        UnityEngine.UI.Toggle Tab(string field) => (UnityEngine.UI.Toggle)typeof(AchievementsPopup).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.achievementsPopup);
+        Tab("leaderboardToggle").onValueChanged.AddListener(on => menu.achievementsPopup.ToogleLeaderboardsTab(Tab("leaderboardToggle")));
+        Tab("previousLeaderboardToggle").onValueChanged.AddListener(on => menu.achievementsPopup.TooglePreviousLeaderboardsTab(Tab("previousLeaderboardToggle")));
         Child(menu.friendsPopup.transform.Find("newRequestAlert").gameObject, "requestCounter", "TMPro.TextMeshProUGUI");
         foreach (var c in menu.settingsPopup.inboxMessageElements.Select(e => (Component)e).Concat(menu.balanceChangesPopup.cardSlots)) Engine.FillSerializedReferences(c.gameObject);
     }
@@ -209,6 +214,7 @@ public static class Scenes
         foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
             button.transform.SetParent(manager.settingsTutorialButtons.transform);
         manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
+        Button(manager.settingsNormalButtons, "exitButton", root, "ClickExitBattle");
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
         manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
         manager.playerDeck.transform.position = new Vector3(8, -3, 0);

@@ -117,7 +117,7 @@ public class BattleTests
             UntilPlayerTurn(game);
             game.Do("key Escape");
             Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
-            game.Do("send BattleManager ClickExitBattle", "wait 15");
+            game.Do("click BattleManager/settingsPopup/settingsNormalButtons/exitButton", "wait 15");
             string result = game.Screen();
             Assert.Contains("enemyPrebattle/statusText: Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);

@@ -103,6 +103,28 @@ public class MenuTests
         }
     }
 
+    // The buttons that the scene wires: a quest's cancel button, the season and previous season leaderboard tabs, the AI toggle.
+    [Fact]
+    public void QuestCancelLeaderboardTabsAndAIToggleButtonsCallTheirHandlers()
+    {
+        using (var game = Registered("Quinn"))
+        {
+            PlayFab.PlayFabStandIn.Server.Accounts.Single().Statistics["RatingB"] = 1150;  // last season's rating
+            game.Do("send " + Menu + " ClickQuest", "click " + Menu + "/questPopup/questSlot1/cancelQuestButton");
+            Assert.Contains("questManager/confirmationPopup/messageText: Replace this quest with a new one?", game.Screen());
+            game.Do("send " + Menu + "/questManager/confirmationPopup OnOkClick");
+            Assert.DoesNotContain("questSlot1/descText: Play 3 practice matches", game.Screen());
+            game.Do("send " + Menu + " ClickCloseQuestPopup", "send " + Menu + " ClickAchievements", "click " + Menu + "/achievementsPopup/leaderboardToggle",
+                "click " + Menu + "/achievementsPopup/previousLeaderboardToggle");
+            string screen = game.Screen();
+            Assert.Contains("leaderboardContainer/leaderBoardElementPrefab(Clone)/rankLabel: 1000", screen);
+            Assert.Contains("previousLeaderboardContainer/leaderBoardElementPrefab(Clone)/rankLabel: 1150", screen);
+            game.Do("key Escape", "click " + Menu + "/toggleAIBattle");
+            Assert.True(GameMenuManager.AIBattle && GameObject.Find(Menu).GetComponent<GameMenuManager>().toggleAIBattle.GetComponent<ClickButtonSwitchable>().switchedState);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     [Fact]
     public void AchievementsListAndRegisterOneIsClaimed()
     {

@@ -61,6 +61,7 @@ public static class Scenes
         Button(settings, "languageButton", manager, "ClickChangeLanguage");
         LanguagesPopup(manager);
         MessagePopup(manager);
+        Unset(manager.GetComponent<LoginMenuManager>(), "langPopup");  // made from langPopupPrefab by the language button
     }
 
     static void GameMenu()
@@ -88,9 +89,13 @@ public static class Scenes
         Button(registerPopup, "okButton", manager, "ClickRegister");
         Button(registerPopup, "closeButton", manager, "ClickCloseRegisterPopup");
         Button(manager, "settingsButton", manager, "ClickSettings");
-        GameObject settings = Child(Child(manager, "settingsPopup", "SettingsPopup"), "SettingsGroup");
+        GameObject settingsPopup = Child(manager, "settingsPopup", "SettingsPopup");
+        Button(settingsPopup, "settingsTab", settingsPopup, "ClickSettingsTab", "ClickButtonNavigation");
+        Button(settingsPopup, "inboxTab", settingsPopup, "ClickInboxTab", "ClickButtonNavigation");
+        GameObject settings = Child(settingsPopup, "SettingsGroup");
         Button(settings, "musicButton", manager, "ClickMusic", "ClickButtonNavigation");
         Button(settings, "soundFxButton", manager, "ClickSoundFx", "ClickButtonNavigation");
+        Button(settings, "notificationsButton", manager, "ClickNotifications", "ClickButtonNavigation");
         Button(settings, "languageButton", manager, "ClickChangeLanguage");
         Button(settings, "switchAccountButton", manager, "ClickRestart");
         LanguagesPopup(manager);
@@ -105,12 +110,18 @@ public static class Scenes
         GameObject offline = Child(manager, "offlinePopup", "OfflinePopup");
         foreach (string label in new[] { "buttonLocalizeComponent", "contentLabelLocalizeComponent" })
             Child(offline, label, "TMPro.TextMeshPro", "I2.Loc.Localize");
-        EventsScenery.Build(manager);
-        // menu: the quest popup's three slots and the finished quest's display, as the scene holds them; every popup starts closed
+        Button(manager, "toggleAIBattle", manager, "ToggleAIBattle", "ClickButtonSwitchable");
+        // menu: the quest popup and the finished quest's display, as the scene holds them; every popup starts closed
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
         Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
-        Engine.FillSerializedReferences(manager);
-        menu.questManager.questSlots = new[] { 1, 2, 3 }.Select(i => Child(questPopup, "questSlot" + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
+        EventsScenery.Build(manager);
+        // the quest popup's slots with their cancel buttons, and the slots that show a quest's progress (for 5 s) on the return from a match
+        QuestSlot[] QuestSlots(GameObject parent, string name) => Enumerable.Range(1, GameStaticData.maxActiveQuests).Select(i => Child(parent, name + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
+        menu.questManager.questSlots = QuestSlots(questPopup, "questSlot");
+        foreach (QuestSlot slot in menu.questManager.questSlots) Button(slot.gameObject, "cancelQuestButton", slot.gameObject, "CancelQuest");
+        menu.questProgressManager.questProgressSlots = QuestSlots(menu.questProgressManager.gameObject, "questProgressSlot");
+        menu.questProgressManager.timeToOpen = 0.5f;
+        menu.questProgressManager.timeToShow = 5;
         foreach (var popup in manager.GetComponentsInChildren<PopupMenu>()) popup.gameObject.SetActive(false);
         // menu2: the inbox's message rows, the balance-changes popup's card slot and OK button, the friends tab
         menu.settingsPopup.inboxMessageElements = new[] { 0, 1 }.Select(i => Child(menu.settingsPopup.InboxGroup, "inboxMessage" + i, "InboxMessageElement").GetComponent<InboxMessageElement>()).ToList();
@@ -123,6 +134,9 @@ public static class Scenes
         balanceButton.gameObject.AddComponent<BoxCollider2D>();
         var friendsTab = Child(menu.friendsPopup.gameObject, "friendsTab", "UnityEngine.UI.Toggle", "BoxCollider2D").GetComponent<UnityEngine.UI.Toggle>();
         friendsTab.onValueChanged.AddListener(on => menu.friendsPopup.DisplayFriends(friendsTab));
+        UnityEngine.UI.Toggle Tab(string field) => (UnityEngine.UI.Toggle)typeof(AchievementsPopup).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.achievementsPopup);
+        Tab("leaderboardToggle").onValueChanged.AddListener(on => menu.achievementsPopup.ToogleLeaderboardsTab(Tab("leaderboardToggle")));
+        Tab("previousLeaderboardToggle").onValueChanged.AddListener(on => menu.achievementsPopup.TooglePreviousLeaderboardsTab(Tab("previousLeaderboardToggle")));
         Child(menu.friendsPopup.transform.Find("newRequestAlert").gameObject, "requestCounter", "TMPro.TextMeshProUGUI");
         foreach (var c in menu.settingsPopup.inboxMessageElements.Select(e => (Component)e).Concat(menu.balanceChangesPopup.cardSlots)) Engine.FillSerializedReferences(c.gameObject);
     }
@@ -200,6 +214,7 @@ public static class Scenes
         foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
             button.transform.SetParent(manager.settingsTutorialButtons.transform);
         manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
+        Button(manager.settingsNormalButtons, "exitButton", root, "ClickExitBattle");
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
         manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);
         manager.playerDeck.transform.position = new Vector3(8, -3, 0);

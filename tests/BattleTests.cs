@@ -93,11 +93,13 @@ public class BattleTests
             for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
                 PlayTurn(game);
             game.Do("wait 15");
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", game.Screen());
+            Assert.Contains("enemyPrebattle/statusText: Victory!", game.Screen());
             Assert.Contains("\"practiceMatchesPlayed\":1,\"practiceMatchesWon\":1", game.Output.ToString());
             Assert.Empty(Engine.Errors);
             game.Do("key Escape");
             Assert.Equal("GameMenu", game.Scene);
+            Assert.Contains("questProgressSlot1/progressText: 1 / 3", game.Screen());  // the practice quest's progress
+            Assert.Empty(Engine.Errors);
         }
     
     }
@@ -112,7 +114,7 @@ public class BattleTests
         UntilPlayerTurn(game);
         game.Do("key Escape");
         Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
-        game.Do("send BattleManager ClickExitBattle", "wait 15");
+        game.Do("click BattleManager/settingsPopup/settingsNormalButtons/exitButton", "wait 15");
     }
 
     // A second defeat adds its XP to the warlord's (level 2 in the skills menu); the profile's max rating is the start's.
@@ -125,7 +127,7 @@ public class BattleTests
             folder = game.Folder;
             RankedForfeit(game);
             string result = game.Screen();
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Defeat", result);
+            Assert.Contains("enemyPrebattle/statusText: Defeat", result);
             Assert.Contains("xpGainedText: +70 XP", result);
             Assert.Contains("playerPreBattleRatingDif: -25", result);
             Assert.Contains("enemyPrebattle/playerRank/rankText: 975", result);
@@ -162,7 +164,7 @@ public class BattleTests
                 PlayTurn(game);
             game.Do("wait 15");
             string result = game.Screen();
-            Assert.Contains("enemyPrebattle/statusText: Battle/PostBattle/Victory", result);
+            Assert.Contains("enemyPrebattle/statusText: Victory!", result);
             Assert.Contains("playerPreBattleRatingDif: +25", result);
             Assert.Contains("playerPreBattleGemsRewardValue: +10", result);
             Assert.Contains("enemyPrebattle/playerRank/rankText: 1205", result);

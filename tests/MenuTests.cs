@@ -74,7 +74,7 @@ public class MenuTests
             game.Do("click " + Menu + "/chooseNamePopup/okButton");
             Assert.Contains("chooseNameInstructionsText: That name is not valid.", game.Screen());
             game.Do("type " + Menu + "/chooseNamePopup/inputFieldUsername Bobby", "click " + Menu + "/chooseNamePopup/okButton",
-                "click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
+                "click " + Menu + "/settingsButton", "key Escape", "click " + Menu + "/registerButton", "type " + Menu + "/registerPopup/inputFieldPassword secret123",
                 "type " + Menu + "/registerPopup/inputFieldEmail bob@example.com", "click " + Menu + "/registerPopup/okButton");
             string screen = game.Screen();
             Assert.Contains(Menu + "/playerNameText: Bobby", screen);
@@ -99,6 +99,28 @@ public class MenuTests
             Assert.Contains("finishedQuestPopup/descText: Open 1 booster pack", game.Screen());
             game.Do("send " + Menu + " ClickCloseDisplayQuestPopup");
             Assert.Equal(25, Data.playerGems);  // the reward, paid by the server
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
+    // The buttons that the scene wires: a quest's cancel button, the season and previous season leaderboard tabs, the AI toggle.
+    [Fact]
+    public void QuestCancelLeaderboardTabsAndAIToggleButtonsCallTheirHandlers()
+    {
+        using (var game = Registered("Quinn"))
+        {
+            PlayFab.PlayFabStandIn.Server.Accounts.Single().Statistics["RatingB"] = 1150;  // last season's rating
+            game.Do("send " + Menu + " ClickQuest", "click " + Menu + "/questPopup/questSlot1/cancelQuestButton");
+            Assert.Contains("questManager/confirmationPopup/messageText: Replace this quest with a new one?", game.Screen());
+            game.Do("send " + Menu + "/questManager/confirmationPopup OnOkClick");
+            Assert.DoesNotContain("questSlot1/descText: Play 3 practice matches", game.Screen());
+            game.Do("send " + Menu + " ClickCloseQuestPopup", "send " + Menu + " ClickAchievements", "click " + Menu + "/achievementsPopup/leaderboardToggle",
+                "click " + Menu + "/achievementsPopup/previousLeaderboardToggle");
+            string screen = game.Screen();
+            Assert.Contains("leaderboardContainer/leaderBoardElementPrefab(Clone)/rankLabel: 1000", screen);
+            Assert.Contains("previousLeaderboardContainer/leaderBoardElementPrefab(Clone)/rankLabel: 1150", screen);
+            game.Do("key Escape", "click " + Menu + "/toggleAIBattle");
+            Assert.True(GameMenuManager.AIBattle && GameObject.Find(Menu).GetComponent<GameMenuManager>().toggleAIBattle.GetComponent<ClickButtonSwitchable>().switchedState);
             Assert.Empty(Engine.Errors);
         }
     }
@@ -135,11 +157,17 @@ public class MenuTests
     {
         using (var game = Named("Dave"))
         {
-            game.Do("click " + Menu + "/settingsButton",
-                "click " + Menu + "/settingsPopup/SettingsGroup/musicButton", "click " + Menu + "/settingsPopup/SettingsGroup/soundFxButton", "send " + Menu + " ClickNotifications");
+            const string Settings = Menu + "/settingsPopup/";
+            game.Do("click " + Menu + "/settingsButton", "click " + Settings + "SettingsGroup/musicButton", "click " + Settings + "SettingsGroup/soundFxButton",
+                "click " + Settings + "SettingsGroup/notificationsButton");
             Assert.False(GameStaticData.musicOn || GameStaticData.soundFxOn || GameStaticData.notificationsOn);
-            var settings = GameObject.Find(Menu).GetComponent<GameMenuManager>().settingsPopup.gameObject;
-            Assert.True(settings.activeSelf);
+            Assert.Contains("SettingsGroup/notificationsButton/buttonText: Off", game.Screen());
+            var popup = GameObject.Find(Menu).GetComponent<GameMenuManager>().settingsPopup;
+            game.Do("click " + Settings + "inboxTab");
+            Assert.True(popup.InboxGroup.activeSelf && !popup.SettingsGroup.activeSelf);
+            game.Do("click " + Settings + "settingsTab");
+            Assert.True(popup.SettingsGroup.activeSelf && !popup.InboxGroup.activeSelf);
+            var settings = popup.gameObject;
             game.Do("key Escape");
             Assert.False(settings.activeSelf);
             Assert.False(Application.QuitRequested);

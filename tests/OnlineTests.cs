@@ -71,7 +71,7 @@ public class OnlineTests
             Assert.Equal("Battle", game.Scene);
             Assert.Contains("Ack Challenge by " + me, game.Output.ToString());
             Assert.StartsWith("tester" + me, PhotonNetwork.room.name);
-            Assert.Contains("enemyPrebattle/statusText: Battle/PreBattle/WaitingFriend", game.Screen());
+            Assert.Contains("enemyPrebattle/statusText: Waiting for your friend...", game.Screen());
 
             game.Do("send BattleManager SendStartBattle " + me, "wait 3");
             Assert.Contains("ReceiveDeckData with opponentName " + me + " from sender " + me, game.Output.ToString());

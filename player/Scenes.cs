@@ -115,6 +115,8 @@ public static class Scenes
         GameObject questPopup = Child(manager, "questPopup", "PopupMenu");
         Child(manager, "finishedQuestPopup", "PopupMenu", "QuestCompleted");
         EventsScenery.Build(manager);
+        foreach (var popup in manager.GetComponentsInChildren<MessagePopup>(true).Where(p => p.transform.Find("okButton") == null))
+            Button(popup.gameObject, "okButton", popup.gameObject, "OnOkClick");  // each message popup's OK, as the main menu's own
         // the quest popup's slots with their cancel buttons, and the slots that show a quest's progress (for 5 s) on the return from a match
         QuestSlot[] QuestSlots(GameObject parent, string name) => Enumerable.Range(1, GameStaticData.maxActiveQuests).Select(i => Child(parent, name + i, "QuestSlot").GetComponent<QuestSlot>()).ToArray();
         menu.questManager.questSlots = QuestSlots(questPopup, "questSlot");

@@ -112,8 +112,9 @@ public class MenuTests
             PlayFab.PlayFabStandIn.Server.Accounts.Single().Statistics["RatingB"] = 1150;  // last season's rating
             game.Do("send " + Menu + " ClickQuest", "click " + Menu + "/questPopup/questSlot1/cancelQuestButton");
             Assert.Contains("questManager/confirmationPopup/messageText: Replace this quest with a new one?", game.Screen());
-            game.Do("send " + Menu + "/questManager/confirmationPopup OnOkClick");
-            Assert.DoesNotContain("questSlot1/descText: Play 3 practice matches", game.Screen());
+            game.Do("click " + Menu + "/questManager/confirmationPopup/okButton", "wait 3");  // another quest of the data replaces it
+            Assert.Contains("questPopup/questSlot3/descText: Win 2 ranked matches", game.Screen());
+            Assert.DoesNotContain("Play 3 practice matches", game.Screen());
             game.Do("send " + Menu + " ClickCloseQuestPopup", "send " + Menu + " ClickAchievements", "click " + Menu + "/achievementsPopup/leaderboardToggle",
                 "click " + Menu + "/achievementsPopup/previousLeaderboardToggle");
             string screen = game.Screen();
@@ -365,19 +366,6 @@ public class MenuTests
             game.Do("send BattleManager/chatPopup ClickChat2");
             Assert.Equal("A fine move.", battle.playerChatMsgText.text);  // Aelwyn's "Well played!", shown for 2.3 s
             Assert.DoesNotContain("chatPopup/chatButtons", game.Screen());
-            Assert.Empty(Engine.Errors);
-        }
-    }
-
-    [Fact]
-    public void AReplacedQuestIsFollowedByAnotherFromTheData()
-    {
-        using (var game = Named("Quinn"))
-        {
-            game.Do("send " + Menu + " ClickQuest", "send " + Menu + "/questPopup/questSlot1 CancelQuest", "send " + Menu + "/messagePopup OnOkClick", "wait 3");
-            string screen = game.Screen();
-            Assert.Contains("questPopup/questSlot3/descText: Win 2 ranked matches", screen);
-            Assert.DoesNotContain("Play 3 practice matches", screen);
             Assert.Empty(Engine.Errors);
         }
     }

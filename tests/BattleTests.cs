@@ -104,14 +104,20 @@ public class BattleTests
     
     }
 
-    // Ranked from the main menu: no opponent, so the ranked bot; Escape and the settings' exit forfeit the match.
-    static void RankedForfeit(Game game)
+    // Ranked from the main menu: no opponent, so the ranked bot; the mulligan kept, up to the player's first turn.
+    static void RankedFirstTurn(Game game)
     {
         game.Do("send GameMenuManager ClickPlayRanked");
         for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
             game.Do("wait 0.5");
         game.Do("send BattleManager ClickMulliganDone");
         UntilPlayerTurn(game);
+    }
+
+    // Escape and the settings' exit forfeit the ranked match.
+    static void RankedForfeit(Game game)
+    {
+        RankedFirstTurn(game);
         game.Do("key Escape");
         Assert.NotNull(Runner.FindObject("BattleManager/settingsPopup"));
         game.Do("click BattleManager/settingsPopup/settingsNormalButtons/exitButton", "wait 15");
@@ -155,11 +161,7 @@ public class BattleTests
         {
             Assert.Equal("GameMenu", game.Scene);
             UnityEngine.Random.InitState(4);
-            game.Do("send GameMenuManager ClickPlayRanked");
-            for (int i = 0; i < 100 && Runner.FindObject("BattleManager/mulliganText") == null; i++)
-                game.Do("wait 0.5");
-            game.Do("send BattleManager ClickMulliganDone");
-            UntilPlayerTurn(game);
+            RankedFirstTurn(game);
             for (int turn = 0; turn < 40 && !Battle.battleFinishedFlag && Engine.Errors.Count == 0; turn++)
                 PlayTurn(game);
             game.Do("wait 15");

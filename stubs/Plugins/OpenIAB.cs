@@ -1,9 +1,8 @@
 // Stand-in for OpenIAB (OnePF billing, OpenIABEventManager; failures carry the store's response codes): products priced as the shop data holds them; billing answers unpaid (purchase cancelled) unless a test hook says otherwise.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Globalization;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace OpenIABEvents
@@ -146,12 +145,11 @@ namespace OnePF
                     return;
                 }
                 List<SkuDetails> details = new List<SkuDetails>();
-                // The store's price of a product: the shop's data (data/assets/shop.json) holds it, in dollars.
-                JArray shop = JArray.Parse(File.ReadAllText(Path.Combine(Engine.DataPath, "assets", "shop.json")));
                 foreach (string sku in asked.Distinct())
                 {
-                    JToken item = shop.FirstOrDefault(i => (string)i["inAppPurchaseId"] == sku);
-                    string price = item == null ? string.Empty : (string)item["moneyPrice"];
+                    // The store's price of a product: the shop's item assets (data/assets/shop.json) hold it, in dollars.
+                    UnityEngine.Object item = StandInAssets.All.FirstOrDefault(a => a.GetType().GetField("inAppPurchaseId")?.GetValue(a) as string == sku);
+                    string price = item == null ? string.Empty : ((float)item.GetType().GetField("moneyPrice").GetValue(item)).ToString(CultureInfo.InvariantCulture);
                     if (skuMap.ContainsKey(sku)) details.Add(new SkuDetails(sku, sku, sku, price, item == null ? string.Empty : "USD", price));
                 }
                 OpenIABEventManager.RaiseQueryInventorySucceeded(new Inventory(details, owned));

@@ -411,6 +411,12 @@ public partial class BattleManager : MonoBehaviour
                 break;
             case MatchType.Practice:
             case MatchType.PracticeOffline:
+                if (GameStaticData.customDeckCreationDeckIndex >= 0)
+                {
+                    enemyPrebattle.SetupDungeonBattle();
+                    StartCoroutine(LoadAIOpponent());
+                    break;
+                }
                 Debug.Log("Let player choose practice opponent");
                 battleStage = BattleStage.ChooseMode;
                 UIstate = UIstateOptions.waitForOpponent;
@@ -500,6 +506,10 @@ public partial class BattleManager : MonoBehaviour
                 break;
             case MatchType.Practice:
             case MatchType.PracticeOffline:
+                if (GameStaticData.customDeckCreationDeckIndex >= 0)
+                {
+                    SetEnemyPrebuiltDeckData(playerData.customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex]);
+                }
                 break;
             default:
                 Debug.LogError("Unhandled matchType in SetEnemyRawPlayerData: " + matchType);

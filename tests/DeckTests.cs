@@ -205,29 +205,51 @@ public class DeckTests
         }
     }
 
+    // The deck maker, on the save of a player past the tutorial (the player's own deck): the custom enemy deck is made,
+    // saved, loaded after a new start and played by the AI offline, with no opponent search; the result leads back.
     [Fact]
     public void DeckCreationMakesSavesLoadsAndPlaysADeck()
     {
-        using (var game = new Game(scene: "DeckCreation"))
+        string folder;
+        using (Game player = Game.NewPlayerAtMainMenu())
+            folder = player.Folder;
+        using (var game = new Game(folder, scene: "DeckCreation"))
         {
             Engine.Errors.Clear();
+            const string Item = "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)";
             game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
-                "type MenuDeckCreation/armyFilter Elves", "click MenuDeckCreation/cardListContainer/cardListItemPrefab(Clone)",
-                "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation SetHero",
-                "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/newDeckInputField Spare", "send MenuDeckCreation CreateDeck",
-                "send MenuDeckCreation SaveDecks", "send MenuDeckCreation Back");
-            Assert.Equal("CardsMenu", game.Scene);
+                "type MenuDeckCreation/armyFilter Orcs", Item + "[Grukk, Orc Chief]", "send MenuDeckCreation SetHero", Item + "[Orc Raider]",
+                "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck",
+                "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/heroAttackField 2", "type MenuDeckCreation/newDeckInputField Spare",
+                "send MenuDeckCreation CreateDeck", "send MenuDeckCreation SaveDecks");
             Assert.Contains("\"deckName\":\"Bandits\"", File.ReadAllText(Path.Combine(game.Folder, "customDecks.json")));
-            SceneManager.LoadScene("DeckCreation");
+        }
+        using (var game = new Game(folder, scene: "DeckCreation"))
+        {
             game.Do("wait 1", "type MenuDeckCreation/existingDecks Spare", "type MenuDeckCreation/existingDecks Bandits");
             string screen = game.Screen();
-            Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 2", screen);
+            Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 3", screen);
             Assert.Contains("heroLifeField: 25", screen);
             Assert.Contains("renameDeckInputField: Bandits", screen);
             Assert.Empty(Engine.Errors);
-            game.Do("send MenuDeckCreation PlayCurrentDeck");
-            Assert.Contains("Starting battleManager", game.Output.ToString());
+            game.Do("send MenuDeckCreation PlayCurrentDeck", "wait 10");
             Assert.Equal("Bandits", PlayerData().customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex].deckName);
+            screen = game.Screen();
+            Assert.Contains("enemyManager/cardPrefab(Clone)/healthText: 25", screen);
+            Assert.Contains("enemyManager/cardPrefab(Clone)/attackText: 2", screen);
+            Assert.Contains("mulliganText: Choose the cards you want to replace.", screen);
+            var battle = GameObject.Find("BattleManager").GetComponent<BattleManager>();
+            Assert.Equal("hero_orcs", battle.enemyRawBattleData.deckWarlord.name.Replace("(Clone)", ""));
+            game.Do("send BattleManager ClickMulliganDone");
+            for (int turn = 0; turn < 40 && !battle.battleFinishedFlag; turn++)
+                game.Do("wait 10", "send clockManager EndTurnClick");
+            Assert.Contains("enemyMinionManager/cardPrefab(Clone)/nameText: Orc Raider", game.Screen());
+            game.Do("wait 15");
+            Assert.Contains("enemyPrebattle/statusText: Defeat", game.Screen());
+            game.Do("click BattleManager/enemyPrebattle/statusText");
+            Assert.Equal("DeckCreation", game.Scene);
+            Assert.Contains("renameDeckInputField: Bandits", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 }

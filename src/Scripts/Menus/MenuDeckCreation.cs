@@ -460,6 +460,7 @@ public class MenuDeckCreation : MonoBehaviour
         prebuiltDeck.deckHero.cardType = CardTypeOptions.hero;
         prebuiltDeck.deckHero.uniqueId = string.Empty;
         prebuiltDeck.deckHero.activeAbilities = new List<ActiveAbility>();
+        prebuiltDeck.deckHero.hasActiveAbility = false;
         if (currentDeck.ability != null)
         {
             prebuiltDeck.deckHero.activeAbilities.Add(currentDeck.ability);

@@ -21,6 +21,8 @@ public class Runner
     public void Start(string scene = null)
     {
         Scenes.RegisterAll();
+        if (Environment.GetEnvironmentVariable("GAME_NETWORK") == "off")
+            SetNetwork(false);
         if (scene == null)
             Scenes.Start();
         else
@@ -97,9 +99,7 @@ public class Runner
                 Type(Require(words), words.Length > 2 ? words[2] : "");
                 break;
             case "network":
-                // the device loses or regains its network: the match server (reachability) and the game's server alike
-                Application.internetReachability = words[1] == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-                PlayFab.PlayFabStandIn.Offline = words[1] != "on";
+                SetNetwork(words[1] == "on");
                 break;
             default:
                 output.WriteLine("unknown command: " + words[0]);
@@ -107,6 +107,13 @@ public class Runner
         }
         RunUntilIdle(MaxSecondsPerCommand);
         return !Application.QuitRequested;
+    }
+
+    // The device loses or regains its network: the match server (reachability) and the game's server alike.
+    static void SetNetwork(bool on)
+    {
+        Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        PlayFab.PlayFabStandIn.Offline = !on;
     }
 
     static object ParseArgument(string text)

@@ -208,7 +208,8 @@ public static class Scenes
         // Each side's own objects: the player's below, the opponent's above.
         manager.playerManager.isPlayer = manager.playerHand.isPlayer = manager.playerDeck.isPlayer = true;
         manager.reconnectPopup.gameObject.SetActive(false);
-        // The settings popup holds its buttons (those of a battle and those of the tutorial), the chat popup its mute.
+        // The settings popup holds its buttons (those of a battle and those of the tutorial), the chat popup its mute, the
+        // disconnect popup its texts.
         manager.settingsNormalButtons.transform.SetParent(manager.settingsPopup.transform);
         manager.settingsTutorialButtons.transform.SetParent(manager.settingsPopup.transform);
         manager.musicButton.transform.SetParent(manager.settingsNormalButtons.transform);
@@ -216,6 +217,8 @@ public static class Scenes
         foreach (var button in new Component[] { manager.musicButtonTutorial, manager.soundFXButtonTutorial, manager.skipTutorialButton, manager.loginTutorialButton })
             button.transform.SetParent(manager.settingsTutorialButtons.transform);
         manager.muteChatButton.transform.SetParent(manager.chatPopup.transform);
+        manager.disconnectText.transform.SetParent(manager.disconnectPopup.transform);
+        manager.disconnectTimerText.transform.SetParent(manager.disconnectPopup.transform);
         Button(manager.settingsNormalButtons, "exitButton", root, "ClickExitBattle");
         manager.playerHand.transform.position = new Vector3(0, -6.5f, 0);
         manager.enemyHand.transform.position = new Vector3(0, 6.5f, 0);

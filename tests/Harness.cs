@@ -16,15 +16,16 @@ public sealed class Game : IDisposable
     readonly TextWriter console = Console.Out;
     readonly string folder;
 
-    public Game(string persistentFolder = null, bool serverUnreachable = false, string scene = null)
+    public Game(string persistentFolder = null, bool networkOff = false, string scene = null)
     {
         folder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "ffc-test-" + Guid.NewGuid().ToString("N"));
         Reset();
-        PlayFab.PlayFabStandIn.Offline = serverUnreachable;
         Application.SetPersistentDataPath(folder);
         Console.SetOut(Output);
         Runner = new Runner(Output);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", networkOff ? "off" : null);  // as GAME_NETWORK=off before the start
         Runner.Start(scene);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", null);
     }
 
     public string Folder { get { return folder; } }

@@ -122,7 +122,7 @@ public class LoginTests
     public void WithoutTheServerTheNewPlayerPlaysOfflineAndTheAccountIsMadeAtTheNextStart()
     {
         string folder;
-        using (var game = new Game(serverUnreachable: true))
+        using (var game = new Game(networkOff: true))
         {
             folder = game.Folder;
             Assert.Equal("LoginMenu", game.Scene);

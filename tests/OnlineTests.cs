@@ -88,13 +88,15 @@ public class OnlineTests
             PlayRankedUntilTheBot(game);
             game.Do("network off", "wait 1");
             Assert.False(PhotonNetwork.connected);
-            Assert.Contains("BattleManager/disconnectText: Connection lost. Reconnecting...", game.Screen());
+            Assert.Contains("BattleManager/disconnectPopup/disconnectText: Connection lost. Reconnecting...", game.Screen());
             Assert.NotNull(Runner.FindObject("BattleManager/disconnectPopup"));
 
             game.Do("network on", "wait 5");
             Assert.Contains("SuccessfulReconnection with online bot opponent", game.Output.ToString());
             Assert.StartsWith("BattleRoom_", PhotonNetwork.room.name);
             Assert.Null(Runner.FindObject("BattleManager/disconnectPopup"));
+            Assert.DoesNotContain("disconnectText", game.Screen());
+            Assert.DoesNotContain("disconnectTimerText", game.Screen());
             Assert.Empty(Engine.Errors);
         }
     }

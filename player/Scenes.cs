@@ -21,6 +21,8 @@ public static class Scenes
         SceneManager.RegisterBuilder("Battle", Battle);
         SceneManager.RegisterBuilder("CardsMenu", CardsMenu);
         SceneManager.RegisterBuilder("DeckCreation", DeckCreation);
+        SceneManager.RegisterBuilder("PreTutorial", PreTutorial);
+        SceneManager.RegisterBuilder("CardTexts", CardTexts);
         SceneManager.RegisterBuilder("ClosedDeckMenu", ClosedDeckMenu);
         SceneManager.RegisterBuilder("ShopMenu", ShopMenu);
         SceneManager.RegisterBuilder("PostTutorial", PostTutorial);
@@ -324,6 +326,19 @@ public static class Scenes
         Field<UnityEngine.UI.InputField>("heroAttackField").onEndEdit.AddListener(text => manager.ChangeHeroAttack());
         Field<UnityEngine.UI.InputField>("heroLifeField").onEndEdit.AddListener(text => manager.ChangeHeroLife());
         Field<UnityEngine.UI.InputField>("heroManaField").onEndEdit.AddListener(text => manager.ChangeHeroMana());
+    }
+
+    // Scenes played by opening them, as DeckCreation: the cut scene before the tutorial (its shade, music, two
+    // characters and their texts filled by the engine), and the writer of the card texts for translation.
+    static void PreTutorial()
+    {
+        Common();
+        Root("PreTutorialManager", "PreTutorialManager");
+    }
+
+    static void CardTexts()
+    {
+        Root("GetCardTexts", "GetCardTexts");
     }
 
     // The three offered sealed decks (their warlord cards), the card list of the chosen one from its prefab, the

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The card album and the decks: "CardsMenu", "ClosedDeckMenu", "DeckCreation".
+// The card album and the decks: "CardsMenu", "ClosedDeckMenu", "DeckCreation"; the card texts: "CardTexts".
 public class DeckTests
 {
     const string Album = "CardsMenuManager/", List = "CardsMenuManager/cardListHolder/listTransform/cardListItemPrefab(Clone)";
@@ -251,5 +251,28 @@ public class DeckTests
             Assert.Contains("renameDeckInputField: Bandits", game.Screen());
             Assert.Empty(Engine.Errors);
         }
+    }
+
+    // The card texts for translation, written in the documents folder of a HOME that has one: a line for each card.
+    [Fact]
+    public void CardTextsWritesALineForEachCard()
+    {
+        string home = System.Environment.GetEnvironmentVariable("HOME"), temp = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(temp, "Documents"));
+        System.Environment.SetEnvironmentVariable("HOME", temp);
+        try
+        {
+            using (var game = new Game(scene: "CardTexts").Do("wait 5"))
+            {
+                string day = System.DateTime.Now.ToString("yy-MM-dd");
+                string[] lines = File.ReadAllLines(Path.Combine(temp, "Documents", day + " Drakendor Card Texts", "CardsTexts-" + day + ".txt"));
+                foreach (RawCardScript card in StandInAssets.Get<CardsCollection>("AllCards").cardLibrary)
+                    Assert.Contains(card.uniqueId + ";" + card.cardName + ";" + card.cardName, lines);
+                Assert.Contains("hero_orcs;Flavor text coming soon;Grukk, Orc Chief", lines);
+                Assert.Contains("/Ability_Namehero_elves-0;Thorn Shot;Thorn Shot", lines);
+                Assert.Empty(Engine.Errors);
+            }
+        }
+        finally { System.Environment.SetEnvironmentVariable("HOME", home); }
     }
 }

@@ -91,4 +91,26 @@ public class TutorialTests
             Assert.Contains("\"tutorialCompletedFlag\":true", SavedTips());
         }
     }
+
+    // The cut scene before the tutorial, opened on the save of a new player who chose a warlord: its three texts in
+    // turn (a click shortens a wait), then the tutorial's first stage.
+    [Fact]
+    public void PreTutorialShowsItsTextsThenTheTutorial()
+    {
+        string folder;
+        using (var first = new Game().Do("click LoginMenuManager/playButton", "quit"))
+            folder = first.Folder;
+        using (var game = new Game(folder, scene: "PreTutorial"))
+        {
+            Assert.Contains("PreTutorialManager/textFar: A dark army marches on the realm...", game.Screen());
+            game.Do("click PreTutorialManager");
+            Assert.Contains("PreTutorialManager/textNear: My lady, the enemy is at our gates!", game.Screen());
+            game.Do("click PreTutorialManager");
+            Assert.Contains("PreTutorialManager/textNear: Lead us into battle, my lady!", game.Screen());
+            game.Do("wait 30");
+            Assert.Equal("Battle", game.Scene);
+            Assert.Contains("tutorialTip/tipText: Drag this card to the board.", game.Screen());
+            Assert.Empty(Engine.Errors);
+        }
+    }
 }

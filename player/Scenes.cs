@@ -21,6 +21,8 @@ public static class Scenes
         SceneManager.RegisterBuilder("Battle", Battle);
         SceneManager.RegisterBuilder("CardsMenu", CardsMenu);
         SceneManager.RegisterBuilder("DeckCreation", DeckCreation);
+        SceneManager.RegisterBuilder("PrintCards", () => CardPages("PrintManager"));
+        SceneManager.RegisterBuilder("CheckCemetery", () => CardPages("CheckCemeteryManager"));
         SceneManager.RegisterBuilder("ClosedDeckMenu", ClosedDeckMenu);
         SceneManager.RegisterBuilder("ShopMenu", ShopMenu);
         SceneManager.RegisterBuilder("PostTutorial", PostTutorial);
@@ -324,6 +326,24 @@ public static class Scenes
         Field<UnityEngine.UI.InputField>("heroAttackField").onEndEdit.AddListener(text => manager.ChangeHeroAttack());
         Field<UnityEngine.UI.InputField>("heroLifeField").onEndEdit.AddListener(text => manager.ChangeHeroLife());
         Field<UnityEngine.UI.InputField>("heroManaField").onEndEdit.AddListener(text => manager.ChangeHeroMana());
+    }
+
+    // The scenes that page through the whole card collection on the album's card slots and capture each page
+    // (PrintManager, CheckCemeteryManager): a page of card slots with no album manager behind them, and for
+    // CheckCemetery the cemetery image of each slot's card.
+    static void CardPages(string managerType)
+    {
+        GameObject root = Root(managerType, managerType);
+        var slots = Enumerable.Range(0, 8).Select(i => Child(root, "albumCard" + i, "AlbumCard").GetComponent<AlbumCard>()).ToArray();
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i].transform.localPosition = new Vector3(-6 + 2 * (i % 4), 2 - 3 * (i / 4), 0);
+            Unset(slots[i], "manager");
+        }
+        Component manager = root.GetComponent(managerType);
+        manager.GetType().GetField("cardSlots").SetValue(manager, slots);
+        if (manager is CheckCemeteryManager cemetery)
+            cemetery.cardCemeteryImages = slots.Select(s => Child(s.gameObject, "cemeteryImage", "SpriteRenderer").GetComponent<SpriteRenderer>()).ToArray();
     }
 
     // The three offered sealed decks (their warlord cards), the card list of the chosen one from its prefab, the

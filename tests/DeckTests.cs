@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PlayFab;
@@ -59,6 +61,61 @@ public class DeckTests
             game.Do("send CardsMenuManager ClickBack");
             Assert.Equal("GameMenu", game.Scene);
         }
+    }
+
+    // "PrintCards" and "CheckCemetery" page through the whole collection on the album's card slots during the start,
+    // capturing each page into a folder of the user's documents or desktop (made first, in a temporary HOME): the
+    // screen at each capture.
+    static List<string> CapturedPages(string scene, string userFolder)
+    {
+        string home = Environment.GetEnvironmentVariable("HOME"), temp = Path.Combine(Path.GetTempPath(), "ffc-home-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(temp, userFolder));
+        var pages = new List<string>();
+        Application.LogCallback capture = (text, trace, type) =>
+        {
+            if (!text.StartsWith("CaptureScreenshot "))
+                return;
+            var screen = new StringWriter();
+            new Runner(screen).Execute("screen");
+            pages.Add(text + "\n" + screen);
+        };
+        Environment.SetEnvironmentVariable("HOME", temp);
+        Application.logMessageReceived += capture;
+        try
+        {
+            using (new Game(scene: scene))
+                Assert.Empty(Engine.Errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= capture;
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+        string folder = Path.Combine(temp, userFolder, DateTime.Now.ToString("yy-MM-dd") + " Drakendor Cards");
+        Assert.True(Directory.Exists(folder));
+        Directory.Delete(temp, true);
+        Assert.Equal(3, pages.Count);  // the 21 cards of AllCards, 8 a page
+        for (int i = 0; i < pages.Count; i++)
+            Assert.StartsWith("CaptureScreenshot " + folder + "/page" + (i + 1) + ".png", pages[i]);
+        return pages;
+    }
+
+    [Fact]
+    public void PrintCardsCapturesEachPageOfTheCollection()
+    {
+        List<string> pages = CapturedPages("PrintCards", "Documents");
+        Assert.Contains("PrintManager/albumCard0/nameText: Village Militia", pages[0]);
+        Assert.Contains("PrintManager/albumCard7/nameText: War Cry", pages[1]);
+        Assert.Contains("PrintManager/albumCard4/nameText: Orc Berserker", pages[2]);
+        Assert.DoesNotContain("albumCard5", pages[2]);
+    }
+
+    [Fact]
+    public void CheckCemeteryCapturesEachPageOfTheCollection()
+    {
+        List<string> pages = CapturedPages("CheckCemetery", "Desktop");
+        Assert.Contains("CheckCemeteryManager/albumCard0/nameText: Village Militia", pages[0]);
+        Assert.Contains("CheckCemeteryManager/albumCard0/nameText: Orc Grunt", pages[2]);
     }
 
     [Fact]

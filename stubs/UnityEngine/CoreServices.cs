@@ -123,7 +123,7 @@ namespace UnityEngine
             Engine.CallAll("OnApplicationQuit");
             if (quitting != null) quitting();
         }
-        public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename) { Debug.Log("CaptureScreenshot " + filename); }  // no renderer: records the file asked for
         internal static void ResetState() { QuitRequested = false; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
     }
 

@@ -413,6 +413,7 @@ public partial class BattleManager : MonoBehaviour
             case MatchType.PracticeOffline:
                 if (GameStaticData.customDeckCreationDeckIndex >= 0)
                 {
+                    SetEnemyPrebuiltDeckData(playerData.customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex]);
                     enemyPrebattle.SetupDungeonBattle();
                     StartCoroutine(LoadAIOpponent());
                     break;
@@ -506,10 +507,6 @@ public partial class BattleManager : MonoBehaviour
                 break;
             case MatchType.Practice:
             case MatchType.PracticeOffline:
-                if (GameStaticData.customDeckCreationDeckIndex >= 0)
-                {
-                    SetEnemyPrebuiltDeckData(playerData.customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex]);
-                }
                 break;
             default:
                 Debug.LogError("Unhandled matchType in SetEnemyRawPlayerData: " + matchType);

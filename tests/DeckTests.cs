@@ -63,13 +63,28 @@ public class DeckTests
         }
     }
 
+    // Runs the test's part in a temporary HOME holding the user's folder (Documents, Desktop), which .NET names only
+    // when it exists; HOME is put back and the temporary one removed after.
+    static void InTemporaryHome(string userFolder, Action<string> run)
+    {
+        string home = Environment.GetEnvironmentVariable("HOME"), temp = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(temp, userFolder));
+        Environment.SetEnvironmentVariable("HOME", temp);
+        try
+        {
+            run(Path.Combine(temp, userFolder));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+            Directory.Delete(temp, true);
+        }
+    }
+
     // "PrintCards" and "CheckCemetery" page through the whole collection on the album's card slots during the start,
-    // capturing each page into a folder of the user's documents or desktop (made first, in a temporary HOME): the
-    // screen at each capture.
+    // capturing each page into a folder of the user's documents or desktop: the screen at each capture.
     static List<string> CapturedPages(string scene, string userFolder)
     {
-        string home = Environment.GetEnvironmentVariable("HOME"), temp = Path.Combine(Path.GetTempPath(), "ffc-home-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(temp, userFolder));
         var pages = new List<string>();
         Application.LogCallback capture = (text, trace, type) =>
         {
@@ -79,24 +94,24 @@ public class DeckTests
             new Runner(screen).Execute("screen");
             pages.Add(text + "\n" + screen);
         };
-        Environment.SetEnvironmentVariable("HOME", temp);
         Application.logMessageReceived += capture;
         try
         {
-            using (new Game(scene: scene))
-                Assert.Empty(Engine.Errors);
+            InTemporaryHome(userFolder, userPath =>
+            {
+                using (new Game(scene: scene))
+                    Assert.Empty(Engine.Errors);
+                string folder = Path.Combine(userPath, DateTime.Now.ToString("yy-MM-dd") + " Drakendor Cards");
+                Assert.True(Directory.Exists(folder));
+                Assert.Equal(3, pages.Count);  // the 21 cards of AllCards, 8 a page
+                for (int i = 0; i < pages.Count; i++)
+                    Assert.StartsWith("CaptureScreenshot " + folder + "/page" + (i + 1) + ".png", pages[i]);
+            });
         }
         finally
         {
             Application.logMessageReceived -= capture;
-            Environment.SetEnvironmentVariable("HOME", home);
         }
-        string folder = Path.Combine(temp, userFolder, DateTime.Now.ToString("yy-MM-dd") + " Drakendor Cards");
-        Assert.True(Directory.Exists(folder));
-        Directory.Delete(temp, true);
-        Assert.Equal(3, pages.Count);  // the 21 cards of AllCards, 8 a page
-        for (int i = 0; i < pages.Count; i++)
-            Assert.StartsWith("CaptureScreenshot " + folder + "/page" + (i + 1) + ".png", pages[i]);
         return pages;
     }
 
@@ -314,22 +329,18 @@ public class DeckTests
     [Fact]
     public void CardTextsWritesALineForEachCard()
     {
-        string home = System.Environment.GetEnvironmentVariable("HOME"), temp = Directory.CreateTempSubdirectory().FullName;
-        Directory.CreateDirectory(Path.Combine(temp, "Documents"));
-        System.Environment.SetEnvironmentVariable("HOME", temp);
-        try
+        InTemporaryHome("Documents", documents =>
         {
             using (var game = new Game(scene: "CardTexts").Do("wait 5"))
             {
-                string day = System.DateTime.Now.ToString("yy-MM-dd");
-                string[] lines = File.ReadAllLines(Path.Combine(temp, "Documents", day + " Drakendor Card Texts", "CardsTexts-" + day + ".txt"));
+                string day = DateTime.Now.ToString("yy-MM-dd");
+                string[] lines = File.ReadAllLines(Path.Combine(documents, day + " Drakendor Card Texts", "CardsTexts-" + day + ".txt"));
                 foreach (RawCardScript card in StandInAssets.Get<CardsCollection>("AllCards").cardLibrary)
                     Assert.Contains(card.uniqueId + ";" + card.cardName + ";" + card.cardName, lines);
                 Assert.Contains("hero_orcs;Flavor text coming soon;Grukk, Orc Chief", lines);
                 Assert.Contains("/Ability_Namehero_elves-0;Thorn Shot;Thorn Shot", lines);
                 Assert.Empty(Engine.Errors);
             }
-        }
-        finally { System.Environment.SetEnvironmentVariable("HOME", home); }
+        });
     }
 }

@@ -292,7 +292,8 @@ public class DeckTests
             game.Do("wait 1", "type MenuDeckCreation/newDeckInputField Bandits", "send MenuDeckCreation CreateDeck",
                 "type MenuDeckCreation/armyFilter Orcs", Item + "[Grukk, Orc Chief]", "send MenuDeckCreation SetHero", Item + "[Orc Raider]",
                 "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck", "send MenuDeckCreation AddCardToDeck",
-                "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/heroAttackField 2", "type MenuDeckCreation/newDeckInputField Spare",
+                "type MenuDeckCreation/heroLifeField 25", "type MenuDeckCreation/heroAttackField 2",
+                "type MenuDeckCreation/abilities Deal 1 damage to every enemy.", "type MenuDeckCreation/newDeckInputField Spare",
                 "send MenuDeckCreation CreateDeck", "send MenuDeckCreation SaveDecks");
             Assert.Contains("\"deckName\":\"Bandits\"", File.ReadAllText(Path.Combine(game.Folder, "customDecks.json")));
         }
@@ -312,6 +313,7 @@ public class DeckTests
             Assert.Contains("mulliganText: Choose the cards you want to replace.", screen);
             var battle = GameObject.Find("BattleManager").GetComponent<BattleManager>();
             Assert.Equal("hero_orcs", battle.enemyRawBattleData.deckWarlord.name.Replace("(Clone)", ""));
+            Assert.Equal("War Drums", battle.enemyRawBattleData.deckWarlord.activeAbilities.Single().abilityName);
             game.Do("send BattleManager ClickMulliganDone");
             for (int turn = 0; turn < 40 && !battle.battleFinishedFlag; turn++)
                 game.Do("wait 10", "send clockManager EndTurnClick");
@@ -337,7 +339,7 @@ public class DeckTests
                 string[] lines = File.ReadAllLines(Path.Combine(documents, day + " Drakendor Card Texts", "CardsTexts-" + day + ".txt"));
                 foreach (RawCardScript card in StandInAssets.Get<CardsCollection>("AllCards").cardLibrary)
                     Assert.Contains(card.uniqueId + ";" + card.cardName + ";" + card.cardName, lines);
-                Assert.Contains("hero_orcs;Flavor text coming soon;Grukk, Orc Chief", lines);
+                Assert.Contains("n_militia;Guards the village.;Guards the village.", lines);
                 Assert.Contains("/Ability_Namehero_elves-0;Thorn Shot;Thorn Shot", lines);
                 Assert.Empty(Engine.Errors);
             }

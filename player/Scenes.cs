@@ -301,8 +301,8 @@ public static class Scenes
         }
     }
 
-    // The editor's deck maker: card and deck lists of toggles (from their prefabs), dropdowns and input fields wired
-    // to the manager as the scene's events were.
+    // The editor's deck maker: card and deck lists of toggles (from their prefabs), dropdowns (showing the chosen
+    // option in their caption text) and input fields wired to the manager as the scene's events were.
     static void DeckCreation()
     {
         Common();
@@ -314,6 +314,8 @@ public static class Scenes
             go.transform.SetParent(root.transform);
             var c = go.AddComponent<T>();
             typeof(MenuDeckCreation).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, c);
+            if (c is UnityEngine.UI.Dropdown)
+                Child(go, "m_CaptionText", "UI.Text");
             return c;
         }
         var cardGroup = Field<UnityEngine.UI.ToggleGroup>("cardListToggleGroup");

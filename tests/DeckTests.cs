@@ -303,6 +303,7 @@ public class DeckTests
             string screen = game.Screen();
             Assert.Contains("deckItemPrefab(Clone)/cardQuantity: x 3", screen);
             Assert.Contains("heroLifeField: 25", screen);
+            Assert.Contains("abilities/m_CaptionText: Deal 1 damage to every enemy.", screen);
             Assert.Contains("renameDeckInputField: Bandits", screen);
             Assert.Empty(Engine.Errors);
             game.Do("send MenuDeckCreation PlayCurrentDeck", "wait 10");

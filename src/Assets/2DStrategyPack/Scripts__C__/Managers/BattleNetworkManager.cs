@@ -112,6 +112,7 @@ public class BattleNetworkManager : MonoBehaviour
 				networkManager.DoJoinCasualGameRoom();
 				break;
 			case MatchType.EventAI:
+			case MatchType.Tutorial:
 				networkManager.DoJoinIndividualRoom();
 				break;
 			default:

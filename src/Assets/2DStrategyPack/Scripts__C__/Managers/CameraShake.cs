@@ -48,6 +48,7 @@ public class CameraShake : MonoBehaviour {
 		this.shakeOption = shakeOption;
 		decreaseStep = baseShakeDist * (int) shakeOption * baseShakeTime / shakeTime;
 		decreaseIntensity = true;
+		stepCounter = 0;
 		InvokeRepeating("ShakeCam", 0, baseShakeTime);
 		Invoke("StopShake", shakeTime);
 	}

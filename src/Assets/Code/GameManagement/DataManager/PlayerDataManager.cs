@@ -618,6 +618,11 @@ public partial class PlayerDataManager : MonoBehaviour
 				Debug.Log("Download " + characterId);
 				DownloadHeroData(characterId, (characterResult, error) =>
 				{
+					if (error != null)
+					{
+						callback(error);
+						return;
+					}
 					if (characterResult != null)
 					{
 						heroes.heroesData[characterResult.CharacterId] = characterResult.Data;

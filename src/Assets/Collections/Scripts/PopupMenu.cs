@@ -47,7 +47,7 @@ public class PopupMenu : MonoBehaviour
 
         if (startPos != null)
         {
-            this.startPosition = this.startPos.position;
+            this.startPosition = this.transform.parent != null ? this.transform.parent.InverseTransformPoint(this.startPos.position) : this.startPos.position;
         }
         else
         {
@@ -129,7 +129,7 @@ public class PopupMenu : MonoBehaviour
         this.gameObject.SetActive(true);
         this._isOpen = true;
         this.transform.localScale = openScale;
-        this.transform.position = openPos;
+        this.transform.localPosition = openPos;
         if (this.shade != null)
         {
             this.shade.gameObject.SetActive(true);

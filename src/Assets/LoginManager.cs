@@ -274,6 +274,8 @@ public class LoginManager : MonoBehaviour {
                 StartCoroutine(messagePopup.OpenPopup());
                 messagePopup.ShowMessage(errorHero.ErrorMessage, (result) => {
                     StartCoroutine(messagePopup.ClosePopup());
+                    playerData.LogoutPlayfab();
+                    StartCoroutine(MoveToNextScene());
                 });
             }
 

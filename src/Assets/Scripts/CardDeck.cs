@@ -29,7 +29,7 @@ public class CardDeck
         deckId = System.Guid.NewGuid().ToString();
         deckName = prebuiltDeck.deckName;
         deckHero = prebuiltDeck.deckHero;
-        cardLibrary = prebuiltDeck.cardLibrary;
+        cardLibrary = new List<RawCardScript>(prebuiltDeck.cardLibrary);
         deckIndexForHero = 0;
     }
 
@@ -38,7 +38,7 @@ public class CardDeck
         deckId = System.Guid.NewGuid().ToString();
         deckName = prebuiltDeck.deckName;
         deckHero = prebuiltDeck.deckHero;
-        cardLibrary = prebuiltDeck.cardLibrary;
+        cardLibrary = new List<RawCardScript>(prebuiltDeck.cardLibrary);
         deckIndexForHero = pDeckIndexForHero;
         lastEditTime = DateTime.Now;
     }

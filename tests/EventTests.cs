@@ -136,7 +136,9 @@ public class EventTests
             Assert.Single(Player.availableMines);
 
             Assert.Contains("GameMenuManager/mineManager/mine0/timeText: 0m", game.Screen());
-            game.Do("send GameMenuManager/mineManager/mine0 OnPointerClick", "send GameMenuManager/mineManager DigMine", "wait 2");
+            game.Do("send GameMenuManager/mineManager/mine0 OnPointerClick", "network off", "send GameMenuManager/mineManager DigMine", "wait 2");
+            Assert.NotNull(Runner.FindObject("GameMenuManager/mineManager/digButton"));  // the server was not reached: nothing is dug
+            game.Do("network on", "send GameMenuManager/mineManager DigMine", "wait 2");
             Assert.NotNull(Runner.FindObject("GameMenuManager/mineManager/collectButton"));
             game.Do("send GameMenuManager/mineManager CollectMineReward");
             Assert.Equal(25, Player.playerGems);

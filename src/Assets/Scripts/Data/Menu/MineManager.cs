@@ -116,6 +116,11 @@ public class MineManager : MonoBehaviour
 
         playerMgr.StartDigMine(mineData, delegate(PlayFabErrorCode result)
         {
+            if (result != PlayFabErrorCode.Success)
+            {
+                manager.blockingOverlay.StopSpinning();
+                return;
+            }
             manager.PlaySound(MenuSounds.StartMine);
             mineTimer.gameObject.SetActive(true);
             digButton.SetActive(false);

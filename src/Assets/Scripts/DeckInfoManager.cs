@@ -41,6 +41,9 @@ public class DeckInfoManager : MonoBehaviour {
 		//Display the gold value of the deck.
 		int value = 0;
 		for (int i = 0; i < cardList.Count; i++) {
+			if (cardList[i] == null) {
+				continue;
+			}
 			int rarity = cardList[i].cardRarity;
 			if (rarity < 0 || rarity >= GameStaticData.cardBuyValue.Length) {
 				UnityEngine.Debug.LogError("Trying to count gold value of card with rarity outside expected range, card "+cardList[i]+", rarity "+rarity);

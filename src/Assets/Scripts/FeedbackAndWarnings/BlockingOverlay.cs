@@ -23,9 +23,10 @@ public class BlockingOverlay : MonoBehaviour
         {
             if (singletonOverlay != null)
             {
-                if (!dontDestroy)
+                if (singletonOverlay != this)
                 {
                     DestroyImmediate(gameObject);
+                    return;
                 }
             }
             else

@@ -303,6 +303,7 @@ public class FriendsPopup : PopupMenu
 			if (result == PlayFabErrorCode.Success)
 			{
 				Destroy(referralGiftsElements[uiElement.playFabId].gameObject);
+				referralGiftsElements.Remove(uiElement.playFabId);
 				UpdateGiftAlertCounter();
 				manager.UpdateFriendButtonCounter();
 				manager.UpdateUnopenedPacksCounter();
@@ -312,7 +313,7 @@ public class FriendsPopup : PopupMenu
 
 	private void UpdateGiftAlertCounter()
 	{
-		TextMeshProUGUI counter = newGiftsAlert.GetComponentInChildren<TextMeshProUGUI>();
+		TextMeshProUGUI counter = newGiftsAlert.GetComponentInChildren<TextMeshProUGUI>(true);
 		
 		if (counter!= null)
 		{
@@ -420,10 +421,10 @@ public class FriendsPopup : PopupMenu
 			 	manager.UpdateFriendButtonCounter();
 				// Add friend panel
 				playerData.GetFriends (delegate(List<PlayFab.ClientModels.FriendInfo> newFriends) {
-					if (friends != null) {
+					if (newFriends != null) {
 						UpdateFriends (newFriends);
-						manager.blockingOverlay.StopSpinning();
 					}
+					manager.blockingOverlay.StopSpinning();
 				});
 
 			}

@@ -338,8 +338,8 @@ public class CardAlbumManager : MonoBehaviour {
 	public void UpdateCollectionArrowButtons()
 	{
 		Debug.Log("UpdateCollectionArrowButtons");
-		nextButton.SetActive(filteredArmies.Count > 1 && ((currentGroupDisplayed != pagesPerFilteredArmy[currentArmyDisplayedIndex] - 1) || currentArmyDisplayedIndex != filteredArmies.Count - 1) && !cardListHolder.showDeckInfo);
-		previousButton.SetActive(filteredArmies.Count > 1 && (currentGroupDisplayed != 0 || currentArmyDisplayedIndex != 0) && !cardListHolder.showDeckInfo);
+		nextButton.SetActive(filteredArmies.Count > 0 && ((currentGroupDisplayed != pagesPerFilteredArmy[currentArmyDisplayedIndex] - 1) || currentArmyDisplayedIndex != filteredArmies.Count - 1) && !cardListHolder.showDeckInfo);
+		previousButton.SetActive(filteredArmies.Count > 0 && (currentGroupDisplayed != 0 || currentArmyDisplayedIndex != 0) && !cardListHolder.showDeckInfo);
 	}
 
 	public void HideArrowButtons()

@@ -183,6 +183,7 @@ public class GameMenuManager : MonoBehaviour
                 Destroy(playerData.gameObject);
                 Destroy(blockingOverlay.gameObject);
                 SceneManager.LoadScene("Intro");
+                return;
             }
         }
 

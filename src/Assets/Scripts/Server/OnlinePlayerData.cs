@@ -411,7 +411,7 @@ public class FullOwnedCardCollection
 		OwnedCard existingCopies = ownedCards.Where(x => x.cardScript.uniqueId == cardId).FirstOrDefault();
 
 		Debug.Log("Removing card " + cardId + ", numCopies " + (existingCopies != null ? existingCopies.numberOfCopies : 0));
-		if (existingCopies != null && existingCopies.numberOfCopies > numCards)
+		if (existingCopies != null && existingCopies.numberOfCopies >= numCards)
 		{
 			existingCopies.numberOfCopies -= numCards;
 		}
@@ -811,6 +811,10 @@ public class PlayerRank
 		if(otherRank.wholeRank > this.wholeRank)
 		{
 			return true;
+		}
+		else if(otherRank.wholeRank < this.wholeRank)
+		{
+			return false;
 		}
 		else
 		{

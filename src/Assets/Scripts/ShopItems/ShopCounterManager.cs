@@ -74,7 +74,8 @@ public class ShopCounterManager : MonoBehaviour {
         specialDeal1Button.gameObject.SetActive(currentOffer != null);
 
         if (currentOffer != null) {
-            timeLeftText.text = GetTimeString(currentOffer.minutesLeft);
+            if (this.lastCategory == CounterCategory.special1) timeLeftText.text = GetTimeString(currentOffer.minutesLeft);
+            else timeLeftSpecialDeal1Text.text = GetTimeString(currentOffer.minutesLeft);
         }
     }
 
@@ -296,6 +297,10 @@ public class ShopCounterManager : MonoBehaviour {
                 break;
 
             case CounterCategory.special1:
+                if (currentOffer == null) {
+                    UpdateCounter(CounterCategory.boosters);
+                    return;
+                }
                 if (currentOffer.filterByArmy) {
                     SetupCounterItems(currentOffer.items.FindAll(x => x.localItem.itemData.itemArmy == this.manager.playerData.initialArmy));
                 } else {

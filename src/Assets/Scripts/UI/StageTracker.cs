@@ -75,7 +75,7 @@ public class StageTracker : MonoBehaviour
 				stageSlots [i].stageSprite.sprite = manager.eventSprites.GetStageSprite (eventData.eventMainData.stageData [stageToDisplay].GetStageType ());
 
 				if (stageToDisplay < stageIndex) {
-					if ((eventData.eventPlayerData.StagesLost != null) && eventData.eventPlayerData.StagesLost.Contains (i)) {
+					if ((eventData.eventPlayerData.StagesLost != null) && eventData.eventPlayerData.StagesLost.Contains (stageToDisplay)) {
 						stageSlots [i].stageStatusSprite.sprite = manager.eventSprites.stageFailedSprite;
 					} else {
 						stageSlots [i].stageStatusSprite.sprite = manager.eventSprites.stageFinishedSprite;

@@ -243,12 +243,14 @@ public class CardScript : EntityScript
         canAttackAnim.gameObject.SetActive(CanAttackNow());
         if (canAttackAnim.gameObject.activeSelf)
         {
+            canAttackAnim.transform.DOKill();
             canAttackAnim.transform.DORotate(new Vector3(0, 0, 360), manager.globalVars.attackAnimRotTime, RotateMode.LocalAxisAdd).SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear);
         }
 
         canAbilityAnim.gameObject.SetActive(CanUseAbilityNow());
         if (canAbilityAnim.gameObject.activeSelf)
         {
+            canAbilityAnim.transform.DOKill();
             canAbilityAnim.transform.DORotate(new Vector3(0, 0, 360), manager.globalVars.attackAnimRotTime, RotateMode.LocalAxisAdd).SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear);
         }
     }
@@ -2341,6 +2343,7 @@ public class CardScript : EntityScript
         else if (cardType == CardTypeOptions.hero)
         {
             DisplayWarlordAbilityIcon();
+            abilityIcon.DOFade(1, manager.globalVars.timeDisplayAbility).OnComplete(FinishedAnim);
         }
 
         while (animFlag)

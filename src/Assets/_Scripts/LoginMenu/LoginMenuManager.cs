@@ -375,6 +375,7 @@ public class LoginMenuManager : MonoBehaviour {
 
   private void ProcessPlayerAfterDataProcessed(bool downloadSuccess, PlayFabError downloadError, bool versionValid) {
     Debug.Log("ProcessPlayerAfterDataProcessed, IsLoggedIn: " + playerData.IsLoggedIn + ", downloadSuccess " + downloadSuccess);
+    blockingOverlay.StopSpinning();
     if (!downloadSuccess) {
       DisplayError(LoginError.PlayfabError, downloadError as PlayFabError, PlayFabErrorCode.Unknown);
     } else if (!versionValid) {

@@ -165,7 +165,8 @@ public partial class BattleManager : MonoBehaviour {
 
 			if( IsNetworkedGame() && !battleAction.isPlayer ) {
 				CancelMatchResult( true, "Need to cancel active ability " + battleAction.actingCard.cardName + 
-				                   " due to invalid target " + battleAction.targetCard.cardName + ", matchType " + matchType );
+				                   " due to invalid target " + ( battleAction.targetCard != null ? battleAction.targetCard.cardName : "null" ) + ", matchType " + matchType );
+				yield break;
 			}
 			else {
 

@@ -458,6 +458,11 @@ public partial class PlayerDataManager : MonoBehaviour
                     SupportMethods.DisplayCloudScriptLogs(result);
                     if(result != null && result.Error != null) Debug.LogError("onRankedMatchOver error " + result.Error.Message + "\n" + result.Error.StackTrace);
                     var matchResult = PlayFab.Json.JsonWrapper.DeserializeObject<OnlineRankedMatchResult>(PlayFab.Json.JsonWrapper.SerializeObject(result.FunctionResult));
+                    if(matchResult == null)
+                    {
+                        callback(false, new PlayFab.PlayFabError() { Error = PlayFab.PlayFabErrorCode.Unknown, ErrorMessage = "No match result received from server" }, null);
+                        return;
+                    }
                     
                     currentHero.expPoints = matchResult.XP;
                     CheckAndAddSkillNotification(initialLevel);

@@ -65,6 +65,8 @@ public partial class PlayerDataManager : MonoBehaviour {
       SupportMethods.DisplayCloudScriptLogs(validationResponse);
       if (validationResponse != null && validationResponse.Error != null) {
         Debug.LogError("validateDeck error " + validationResponse.Error.Message + "\n" + validationResponse.Error.StackTrace);
+        callback(false, null);
+        return;
       }
       callback(Boolean.Parse(JsonWrapper.SerializeObject(validationResponse.FunctionResult)), null);
     }, error => {
@@ -98,6 +100,7 @@ public partial class PlayerDataManager : MonoBehaviour {
       callback(true, null);
     }, error => {
       Debug.LogError(error.ErrorMessage);
+      callback(false, error);
     });
   }
 
@@ -252,6 +255,8 @@ public partial class PlayerDataManager : MonoBehaviour {
       SupportMethods.DisplayCloudScriptLogs(uploadResult);
       if (uploadResult != null && uploadResult.Error != null) {
         Debug.LogError("updateDecks error " + uploadResult.Error.Message + "\n" + uploadResult.Error.StackTrace);
+        callback(false, null);
+        return;
       }
       deckData.syncedToServer = true;
       callback(true, null);
@@ -398,6 +403,8 @@ public partial class PlayerDataManager : MonoBehaviour {
         SupportMethods.DisplayCloudScriptLogs(sendFriendResponse);
         if (sendFriendResponse != null && sendFriendResponse.Error != null) {
           Debug.LogError("sendFriendRequest error " + sendFriendResponse.Error.Message + "\n" + sendFriendResponse.Error.StackTrace);
+          callback(PlayFabErrorCode.Unknown);
+          return;
         }
         bool requestFailed = !Boolean.Parse(JsonWrapper.SerializeObject(sendFriendResponse.FunctionResult));
         if (!requestFailed) {

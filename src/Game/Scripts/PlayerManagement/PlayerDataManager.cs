@@ -176,10 +176,10 @@ public partial class PlayerDataManager : MonoBehaviour
                             });
                             updatedActiveQuests.Add(new
                             {
-                                uniqueId = activeQuests[i].questScript.uniqueId,
-                                lastRawValueShown = activeQuests[i].lastRawValueShown,
-                                initialRawValue = activeQuests[i].initialRawValue,
-                                isUnique = activeQuests[i].isUnique
+                                uniqueId = activeQuests[activeQuests.Count - 1].questScript.uniqueId,
+                                lastRawValueShown = activeQuests[activeQuests.Count - 1].lastRawValueShown,
+                                initialRawValue = activeQuests[activeQuests.Count - 1].initialRawValue,
+                                isUnique = activeQuests[activeQuests.Count - 1].isUnique
                             });
                         }
                         else
@@ -294,13 +294,13 @@ public partial class PlayerDataManager : MonoBehaviour
                         });
                         onlineQuest.Add(new
                         {
-                            uniqueId = activeQuests[i].questScript.uniqueId,
-                            lastRawValueShown = activeQuests[i].lastRawValueShown,
-                            initialRawValue = activeQuests[i].initialRawValue,
-                            isUnique = activeQuests[i].isUnique
+                            uniqueId = activeQuests[activeQuests.Count - 1].questScript.uniqueId,
+                            lastRawValueShown = activeQuests[activeQuests.Count - 1].lastRawValueShown,
+                            initialRawValue = activeQuests[activeQuests.Count - 1].initialRawValue,
+                            isUnique = activeQuests[activeQuests.Count - 1].isUnique
                         });
 
-                        GameAnalytics.SendQuestEvent(activeQuests[i].questScript.uniqueId, QuestEventType.Created);
+                        GameAnalytics.SendQuestEvent(activeQuests[activeQuests.Count - 1].questScript.uniqueId, QuestEventType.Created);
                     }
                     else
                     {

@@ -545,7 +545,7 @@ public class NetworkCustomManager : MonoBehaviour
             return;
         }
 
-        if (GameMenuManager.challenger != null && GameMenuManager.challenger != newPlayer)
+        if (GameMenuManager.challenger != null && GameMenuManager.challenger == newPlayer)
         {
             Debug.Log("challenger disconnected, cancelling challenge");
             GameMenuManager.challenger = null;

@@ -487,6 +487,7 @@ public partial class PlayerDataManager : MonoBehaviour
 
 		if(singletonManager != null) {
 			DestroyImmediate(this.gameObject);
+			return;
 		}
 		else {
 			singletonManager = this;

@@ -18,6 +18,7 @@ public class ClockManager : MonoBehaviour {
     float nextStep;
     bool clockRunningFlag;
     bool clockPausedFlag;
+    float pauseStartTime;
     private enum PeriodCode { oClock, quarterPast, halfPast, quarterTo, inactive }
     PeriodCode currentPeriod;
 
@@ -115,10 +116,17 @@ public class ClockManager : MonoBehaviour {
     }
 
     public void PauseClock() {
+        if (!clockPausedFlag)
+            pauseStartTime = Time.time;
         clockPausedFlag = true;
     }
 
     public void UnpauseClock() {
+        if (clockPausedFlag) {
+            float pausedDuration = Time.time - pauseStartTime;
+            startTime += pausedDuration;
+            nextStep += pausedDuration;
+        }
         clockPausedFlag = false;
     }
 

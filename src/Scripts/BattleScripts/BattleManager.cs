@@ -216,6 +216,8 @@ public partial class BattleManager : MonoBehaviour
 
 		if (enemyRawBattleData.deckWarlord == null) {
 			Debug.LogError("Can't find enemyWarlord ID " + enemyCardID + " for enemyName " + enemyName);
+			ErrorValidatingEnemyDeck();
+			return;
 		}
 
 		SetupFullHero(enemyRawBattleData, false);

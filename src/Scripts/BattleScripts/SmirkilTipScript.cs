@@ -86,6 +86,7 @@ public class SmirkilTipScript : TutorialTipScript {
 
 		for(int i = 0; i < tips.Length; i++) {
 			waitingForClickFlag = true;
+			StopCoroutine("StopTip");
 			StartCoroutine("StopTip", fadeDuration + tips[i].tipDuration);
 			yield return new WaitForSeconds(textDelay);
 			DisplayTipText(tips[i].GetLocalizedText());

@@ -196,7 +196,15 @@ public partial class PlayerDataManager : MonoBehaviour
 						{
 							UploadHeroSkills(callback);
 						}
+						else
+						{
+							callback(false, errorCreateDeck);
+						}
 					});
+				}
+				else
+				{
+					callback(false, errorGrantWarlord);
 				}
 			});
 		},
@@ -641,12 +649,14 @@ public partial class PlayerDataManager : MonoBehaviour
 		while (queueFlag)
 		{
 			queueFlag = false;
+			var pending = true;
 			var request = new UpdateUserDataRequest { Data = values };
 			if (keysToRemove != null) request.KeysToRemove = keysToRemove;
 
 			PlayFabClientAPI.UpdateUserData(request,
 				result =>
 				{
+					pending = false;
 					if (fullUserInfo == null || fullUserInfo.InfoResultPayload == null || fullUserInfo.InfoResultPayload.UserData == null) return;
 					foreach (var key in values.Keys)
 					{
@@ -668,6 +678,7 @@ public partial class PlayerDataManager : MonoBehaviour
 				},
 				error =>
 				{
+					pending = false;
 					Debug.LogError(error.Error);
 					if (error.Error == PlayFabErrorCode.AccountDeleted)
 					{
@@ -677,6 +688,9 @@ public partial class PlayerDataManager : MonoBehaviour
 						queueFlag = true;
 					}
 				});
+
+			while (pending)
+				yield return null;
 
 			if (queueFlag)
 				yield return null;

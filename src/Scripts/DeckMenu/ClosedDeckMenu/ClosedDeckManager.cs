@@ -274,6 +274,7 @@ public class ClosedDeckManager : MonoBehaviour
         this.playerData.ChooseClosedDeck(chosenDeckIndex, (bool success, PlayFabError error) => {
             blockingOverlay.StopSpinning();
             if (success) {
+                GameMenuManager.playMode = PlayModes.ClosedDeck;
                 StartCoroutine(ChangeScene("Battle"));
             }
         });

@@ -7,8 +7,12 @@ using DG.Tweening;
 public class EnemySkillsDisplay : MonoBehaviour {
     public PowerToDisplay firstPower;
     public PowerToDisplay secondPower;
+    private Vector2 firstPowerInitialPos;
+    private Vector2 secondPowerInitialPos;
 
     public void Awake() {
+        firstPowerInitialPos = firstPower.transform.localPosition;
+        secondPowerInitialPos = secondPower.transform.localPosition;
         firstPower.gameObject.SetActive(false);
         secondPower.gameObject.SetActive(false);
     }
@@ -19,8 +23,8 @@ public class EnemySkillsDisplay : MonoBehaviour {
     public bool DisplaySkills( DeckAndWarlordData warlord, int warlordLevel, float timeToMove, CardSprites cardSprites, VarsGlobal globalVars ) {
         DisplaySkills( warlord.deckWarlord, (int)warlord.chosenHeroTrait, (int)warlord.chosenHeroPower, warlordLevel, cardSprites );
 
-        Vector2 firstPowerDestinationPos = firstPower.transform.localPosition;
-        Vector2 secondPowerDestinationPos = secondPower.transform.localPosition;
+        Vector2 firstPowerDestinationPos = firstPowerInitialPos;
+        Vector2 secondPowerDestinationPos = secondPowerInitialPos;
         Vector3 sizeOfPowerToDisplay = firstPower.transform.localScale;
 
         if ( firstPower.gameObject.activeSelf && !secondPower.gameObject.activeSelf ) {

@@ -392,7 +392,7 @@ public class GameAnalytics
 			{"arenaRuns", arenaRuns },
 			{"buildEnv", GameStaticData.buildEnv}
 		};
-		LogCustomEvent("eventStarted", eventData);
+		LogCustomEvent("closedDeckCompleted", eventData);
 	} 
 
 	public void SendEnterStore(int bostersLeft, int gemsLeft)

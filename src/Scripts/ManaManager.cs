@@ -46,11 +46,11 @@ public class ManaManager : MonoBehaviour {
     /// Creates a new mana at the given slot
     /// </summary>
     public void CreateNewMana( int manaNum, bool filled ) {
-        if ( manaNum >= manaSlots.Length ) {
+        if ( manaNum > manaSlots.Length ) {
             return;
         }
         manaSlots[ manaNum - 1 ].gameObject.SetActive( true );
-        SupportMethods.SetSpriteAlpha( manaSlots[ manaNum - 1 ].manaIcon, filled ? 0 : 1 );
+        SupportMethods.SetSpriteAlpha( manaSlots[ manaNum - 1 ].manaIcon, filled ? 1 : 0 );
     }
 
     private void RefillManaSlot( int slot ) {

@@ -325,6 +325,10 @@ public class DeckTests
             Assert.Equal("DeckCreation", game.Scene);
             Assert.Contains("renameDeckInputField: Bandits", game.Screen());
             Assert.Empty(Engine.Errors);
+            // deleting the deck last in the list loads the one left
+            game.Do("type MenuDeckCreation/existingDecks Spare", "send MenuDeckCreation DeleteCurrentDeck");
+            Assert.Contains("renameDeckInputField: Bandits", game.Screen());
+            Assert.Empty(Engine.Errors);
         }
     }
 

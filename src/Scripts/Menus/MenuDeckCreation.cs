@@ -69,7 +69,8 @@ public class MenuDeckCreation : MonoBehaviour
                 {
                     if (rawCard.activeAbilities != null && rawCard.activeAbilities.Count > 0)
                     {
-                        ability = rawCard.activeAbilities.Find(x => x.abilityDesc == abilityName);
+                        ActiveAbility found = rawCard.activeAbilities.Find(x => x.abilityDesc == abilityName);
+                        ability = found != null ? found.ShallowCopy() : null;
                     }
                 }
             }
@@ -179,8 +180,11 @@ public class MenuDeckCreation : MonoBehaviour
             {
                 PrebuiltDeck prebuiltDeck = PlayerDataManager.singletonManager.customCreationDecks.deckCollection[GameStaticData.customDeckCreationDeckIndex];
                 currentDeck = enemyDecks.Find(x => x.deckName == prebuiltDeck.deckName);
-                currentDeckRoot.SetActive(true);
-                LoadCurrentDeck();
+                if (currentDeck != null)
+                {
+                    currentDeckRoot.SetActive(true);
+                    LoadCurrentDeck();
+                }
             }
             else
             {
@@ -424,7 +428,10 @@ public class MenuDeckCreation : MonoBehaviour
 
         if (existingDecks.options.Count > 0)
         {
-            OnExistingDeckSelected(existingDecks.value);
+            int selectedIndex = Mathf.Min(existingDecks.value, existingDecks.options.Count - 1);
+            existingDecks.value = selectedIndex;
+            existingDecks.RefreshShownValue();
+            OnExistingDeckSelected(selectedIndex);
         }
     }
 
@@ -447,6 +454,9 @@ public class MenuDeckCreation : MonoBehaviour
 
     public void PlayCurrentDeck()
     {
+        if (currentDeck.hero == null)
+            return;
+
         var prebuiltDeck = PlayerDataManager.singletonManager.customCreationDecks.deckCollection.Find(x => x.deckName == currentDeck.deckName);
         if (prebuiltDeck == null)
         {

@@ -79,7 +79,7 @@ public class NewCardsManager : MonoBehaviour {
 		Debug.Log("Wait for user to reveal cards");
 		
 		// Wait for user to reveal cards
-		while (cardsRevealed < newCards.Count) {
+		while (cardsRevealed < newCardSlots.Length) {
 			yield return new WaitForSeconds(0.2f);
 		}
 	}

@@ -211,6 +211,8 @@ public partial class PlayerDataManager : MonoBehaviour
             if(response != null && response.Error != null)
             {
                 Debug.LogError("digMine error " + response.Error.Message + "\n" + response.Error.StackTrace);
+                callback(PlayFabErrorCode.Unknown);
+                return;
             }
 
             JsonObject jsonResult = (JsonObject)response.FunctionResult;
@@ -342,6 +344,7 @@ public partial class PlayerDataManager : MonoBehaviour
         error =>
         {
             Debug.LogError(error.ErrorMessage);
+            callback(error.Error);
         });
     }
 
@@ -404,9 +407,13 @@ public partial class PlayerDataManager : MonoBehaviour
                 } 
 
                 this.GameAnalytics.SendCollectTournamentReward(_pendingTournamentRewards[0].eventId, _pendingTournamentRewards[0].eventVersion, _pendingTournamentRewards[0].position, _pendingTournamentRewards[0].tournamentDataId);
+                _pendingTournamentRewards.RemoveAt(0);
             }
-
-            _pendingTournamentRewards.RemoveAt(0);
+            else
+            {
+                callback(PlayFabErrorCode.Unknown);
+                return;
+            }
             
             callback(PlayFabErrorCode.Success);
         }, error =>
@@ -507,15 +514,19 @@ public partial class PlayerDataManager : MonoBehaviour
                 Debug.LogError("collectReferralGift error " + collectReferralResponse.Error.Message + "\n" + collectReferralResponse.Error.StackTrace);
             }
 
-            pendingReferralGifts.Remove(user);
-
             if (collectReferralResponse.FunctionResult != null)
             {
+                pendingReferralGifts.Remove(user);
                 OnlineBoosterData boosterData = PlayFab.Json.JsonWrapper.DeserializeObject<OnlineBoosterData>(PlayFab.Json.JsonWrapper.SerializeObject(collectReferralResponse.FunctionResult));
 
                 GrantBooster(boosterData);
 
                 this.GameAnalytics.SendReferralReceivedEvent(user);
+            }
+            else
+            {
+                callback(PlayFabErrorCode.Unknown);
+                return;
             }
 
             callback(PlayFabErrorCode.Success);

@@ -180,13 +180,15 @@ public class ShopManager : MonoBehaviour
 		boxesToShow = playerData.GetShownBoxesData();
 
 		int numBoxesOpened = 0;
+		int numBoxesToOpen = 0;
 		for (int i = 0; i < boxesToShow.Count; i++){
 			if(SupportMethods.CountAvailablePacks(boxesToShow[i].emptySlots) <= 0){
+				numBoxesToOpen++;
 				playerData.OpenNewBox(boxesToShow[i].itemID, (success, error) =>
 					{
 						if(success){
 							numBoxesOpened++;
-							if(numBoxesOpened == boxesToShow.Count){
+							if(numBoxesOpened == numBoxesToOpen){
 								UpdateOpenPacksData();
 							}
 						}else if(error != null){

@@ -323,9 +323,12 @@ public partial class BattleManager : MonoBehaviour
 				if (failedToLoadRankedResult) {
 					Debug.LogWarning ("failedToLoadRankedResult = true!!");
 					failedToLoadRankedResult = false;
+					break;
 				}
 				yield return null;
 			}
+		}
+		if (IsGameAlteringELO () && _rankedMatchResult != null) {
 			enemyPrebattle.playerRank.gameObject.SetActive (true);
 			var newEnemyRank = Mathf.Max (_rankedMatchResult.NewOpponentRating, 0);
 			enemyPrebattle.enemyRank.SetupRankDisplay (newEnemyRank.ToString (), playerData.GetRankSprite (newEnemyRank));

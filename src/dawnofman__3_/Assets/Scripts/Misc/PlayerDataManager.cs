@@ -274,7 +274,7 @@ public partial class PlayerDataManager : MonoBehaviour
 		if (playerData.Data.ContainsKey("currentClosedDeck"))
 		{
 			currentClosedDeck = JsonWrapper.DeserializeObject<List<string>>(playerData.Data["currentClosedDeck"]);
-			Debug.LogWarning("currentClosedDeck set to " + currentClosedDeck[0] + ", items " + currentClosedDeck.Count);
+			Debug.LogWarning("currentClosedDeck set to " + (currentClosedDeck.Count > 0 ? currentClosedDeck[0] : "") + ", items " + currentClosedDeck.Count);
 		}
 		
 		#endregion
@@ -606,6 +606,7 @@ public partial class PlayerDataManager : MonoBehaviour
 		if (!IsLoggedIn)
 		{
 			Debug.LogWarning("Trying to RefreshTournamentFinished when !IsLoggedIn");
+			onComplete();
 			return;
 		}
 

@@ -146,7 +146,7 @@ public partial class PlayerDataManager : MonoBehaviour {
 
   public List<PrebuiltDeck> GetClosedDecksToChooseFrom(List<string> decksToExclude = null) {
     List<PrebuiltDeck> decks = new List<PrebuiltDeck>();
-    bool processingReceivedDeckId = false;
+    bool mustCreateNewDecks = false;
     //We don't have the deck stored yet! We need to create 3 random decks, saving them for this player
     if (currentClosedDeck != null && currentClosedDeck.Count == 3) {
       for (int i = 0; i < currentClosedDeck.Count; i++) {
@@ -154,14 +154,14 @@ public partial class PlayerDataManager : MonoBehaviour {
         if (deck != null) {
           decks.Add(deck);
         } else {
-          processingReceivedDeckId = true;
+          mustCreateNewDecks = true;
         }
       }
     } else {
-      processingReceivedDeckId = true;
+      mustCreateNewDecks = true;
     }
 
-    if (processingReceivedDeckId) {
+    if (mustCreateNewDecks) {
       currentClosedDeck = new List<string>();
       //First, we need a random starter deck from one of the available warlords.
       PrebuiltDeck warlordDeck = GetRandomDeck(closedDeckSettings.starterWarlordDecks, decksToExclude);

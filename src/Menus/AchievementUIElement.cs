@@ -25,8 +25,8 @@ public class AchievementUIElement : MonoBehaviour
         Debug.Log("Initialize achievementProgress " + achievementProgress.achievement + ", progress " + achievementProgress.currentProgress + ", target " + achievementProgress.currentTarget + ", showProgress " + achievementProgress.showProgress);
 
         nameLabel.text = ScriptLocalization.Get("Achievements/" + achievementProgress.achievement.ToString() + "/name");
-        int smathRank = Mathf.Min(achievementProgress.currentRank, 2);
-        descriptionLabel.text = ScriptLocalization.Get("Achievements/" + achievementProgress.achievement.ToString() + "/desc_" + smathRank);
+        int descRank = Mathf.Min(achievementProgress.currentRank, 2);
+        descriptionLabel.text = ScriptLocalization.Get("Achievements/" + achievementProgress.achievement.ToString() + "/desc_" + descRank);
         ShowRank(achievementProgress.currentRank);
 
         bool canClaimAchievement = Achievements.CanClaimAchievement(achievementProgress);

@@ -334,9 +334,9 @@ public partial class PlayerDataManager : MonoBehaviour
         PlayFabClientAPI.GetUserInventory(request,
         result =>
         {
-            ItemInstance minedata = result.Inventory.Find(x => x.ItemInstanceId == mine.mineData.id);
+            ItemInstance mineItem = result.Inventory.Find(x => x.ItemInstanceId == mine.mineData.id);
 
-            mine.startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(long.Parse(minedata.CustomData["StartTime"])).ToUniversalTime();
+            mine.startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(long.Parse(mineItem.CustomData["StartTime"])).ToUniversalTime();
             
             mine.UpdateCounter();
             callback(PlayFabErrorCode.Success);

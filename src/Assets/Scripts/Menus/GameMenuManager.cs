@@ -1019,8 +1019,8 @@ public class GameMenuManager : MonoBehaviour
 
     private void StartRankedBattle()
     {
-        bool isUltimateLeague = playerData.GetCurrentTier() == 5;
-        if (!IsCurrentlyOnlineAndRegistered(isUltimateLeague))
+        bool isLowestLeague = playerData.GetCurrentTier() == 5;
+        if (!IsCurrentlyOnlineAndRegistered(isLowestLeague))
         {
             StartCoroutine(OpenOfflinePopup(delegate (bool success)
             {
@@ -1028,7 +1028,7 @@ public class GameMenuManager : MonoBehaviour
                 {
                     StartRankedBattle();
                 }
-            }, !isUltimateLeague));
+            }, !isLowestLeague));
             return;
         }
         StartCoroutine(StartBattle());

@@ -371,9 +371,9 @@ public class ShopCounterManager : MonoBehaviour {
     string GetTimeString(int minutes) {
         if (minutes <= 0) return string.Empty;
 
-        int days = Mathf.FloorToInt(minutes / 60.0f);
+        int hours = Mathf.FloorToInt(minutes / 60.0f);
         string timeText;
-        if (days > 0) timeText = days + "h";
+        if (hours > 0) timeText = hours + "h";
         else          timeText = minutes + "m";
         timeText += " " + ScriptLocalization.Get("MenuShop/HUD/TimeLeft");
 

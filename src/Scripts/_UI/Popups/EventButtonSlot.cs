@@ -44,9 +44,9 @@ public class EventButtonSlot : MonoBehaviour {
 	}
 
 	private string intToStringTimeLeft ( double minsLeft ) {
-		int daySeconds = 1440;
-		if (minsLeft > daySeconds) {
-			int days = Mathf.FloorToInt ((float)minsLeft / daySeconds);
+		int minutesPerDay = 1440;
+		if (minsLeft > minutesPerDay) {
+			int days = Mathf.FloorToInt ((float)minsLeft / minutesPerDay);
 			days = Mathf.Min (days, 999);
 			return days + "d " + ScriptLocalization.Get ("MainMenu/Events/TimeLeft");
 		} else if (minsLeft < 60) {

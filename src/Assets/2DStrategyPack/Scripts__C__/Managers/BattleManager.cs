@@ -23,12 +23,12 @@ public partial class BattleManager : MonoBehaviour
 	private int[] GetRandomOrder(int numElements)
 	{
 		int[] randomOrder = new int[numElements];
-		bool[] success = new bool[numElements];
+		bool[] slotTaken = new bool[numElements];
 
-		for (int n = 0; n < success.Length; ++n)
+		for (int n = 0; n < slotTaken.Length; ++n)
 		{
 			randomOrder[n] = -1;
-			success[n] = false;
+			slotTaken[n] = false;
 		}
 
 		for (int n = 0; n < numElements; n++)
@@ -40,11 +40,11 @@ public partial class BattleManager : MonoBehaviour
 			while (!newSlot)
 			{
 				slot++;
-				if (!success[slot]) { index++; }
+				if (!slotTaken[slot]) { index++; }
 				if (index == randomSlot) { newSlot = true; }
 			}
 			randomOrder[n] = slot;
-			success[slot] = true;
+			slotTaken[slot] = true;
 		}
 
 		return randomOrder;

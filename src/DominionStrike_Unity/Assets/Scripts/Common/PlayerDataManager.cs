@@ -358,8 +358,8 @@ public partial class PlayerDataManager : MonoBehaviour
                 {
                     Debug.Log(resultUnlock.GrantedItems[i].ItemId);
                     var card = cardCollection.GetCard(resultUnlock.GrantedItems[i].ItemId);
-                    int neededCopies = ownedCardsCollection.GetOwnedCopies(card);
-                    for(int j = 0; j < resultUnlock.GrantedItems[i].RemainingUses - neededCopies; j++)
+                    int ownedCopies = ownedCardsCollection.GetOwnedCopies(card);
+                    for(int j = 0; j < resultUnlock.GrantedItems[i].RemainingUses - ownedCopies; j++)
                     {
                         ownedCardsCollection.AddCard(card, true);
                         cards.Add(card);

@@ -173,8 +173,8 @@ public partial class BattleManager : MonoBehaviour
 		TimeSpan timeSpan = System.DateTime.Now.Subtract (matchStartTime);
 		float matchDurationMin = (float) timeSpan.TotalMinutes;
 		var battleWinner = (isPlayerY) ? BattleWinner.Enemy : BattleWinner.Player;
-		var loser = GetHero (! isPlayerY);
-		if (loser.cardState == CardStateOptions.waitingToDie || loser.cardState == CardStateOptions.inCemetery || battleResult == BattleResult.DrawButton) battleWinner = BattleWinner.Draw;
+		var winner = GetHero (! isPlayerY);
+		if (winner.cardState == CardStateOptions.waitingToDie || winner.cardState == CardStateOptions.inCemetery || battleResult == BattleResult.DrawButton) battleWinner = BattleWinner.Draw;
 		if (matchType == MatchType.Tutorial) playerData.GameAnalytics.SendTutorialFinished (turnCounter, ! isPlayerY, playerData.tutorialStageIndex);
 		Debug.Log ("Saving match result");
 		_battleResult = battleResult;

@@ -66,11 +66,11 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     private void Awake()
     {
         cardToDisplay.gameObject.SetActive(false);
-        if ((UnityEngine.Object) this.deckNameInputField != (UnityEngine.Object) null)
+        if (this.deckNameInputField != null)
             this.deckNameInputField.gameObject.SetActive(false);
-        if ((UnityEngine.Object) this.dragCardsText != (UnityEngine.Object) null)
+        if (this.dragCardsText != null)
             this.dragCardsText.gameObject.SetActive(false);
-        if ((UnityEngine.Object) this.deckNameInputField == (UnityEngine.Object) null)
+        if (this.deckNameInputField == null)
             return;
         this.deckNameInputField.onEndEdit.AddListener(value => this.StopDeckNameEditInput(value));
     }
@@ -104,20 +104,20 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     if (this.itemDeckList != null && this.itemDeckList.Count > 0)
     {
       for (int index = 0; index < this.itemDeckList.Count; ++index)
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.itemDeckList[index]);
+        UnityEngine.Object.DestroyImmediate(this.itemDeckList[index]);
     }
     this.itemDeckList = new List<GameObject>();
     List<CardListItemData> cardListItemDataList = this.CreateItemDataList(this.cardDeck.cardLibrary, this.cardDeck.deckHero.cardArmy);
     for (int index = 0; index < cardListItemDataList.Count; ++index)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.cardListItemDeckPrefab);
-      gameObject.SetActive(true);
-      gameObject.transform.SetParent(this.cardListDeckContainer);
-      gameObject.transform.localScale = Vector3.one;
-      this.itemDeckList.Add(gameObject);
-      CardListItemScript component = gameObject.GetComponent<CardListItemScript>();
+      GameObject newListItem = UnityEngine.Object.Instantiate<GameObject>(this.cardListItemDeckPrefab);
+      newListItem.SetActive(true);
+      newListItem.transform.SetParent(this.cardListDeckContainer);
+      newListItem.transform.localScale = Vector3.one;
+      this.itemDeckList.Add(newListItem);
+      CardListItemScript newListScript = newListItem.GetComponent<CardListItemScript>();
       bool secondArmy = cardListItemDataList[index].rawCard.cardArmy != CardArmy.None && cardListItemDataList[index].rawCard.cardArmy != this.cardDeck.deckHero.cardArmy;
-      component.SetupCard(cardListItemDataList[index].rawCard, cardListItemDataList[index].numberOfCopies, secondArmy, this.manager.cardSprites);
+      newListScript.SetupCard(cardListItemDataList[index].rawCard, cardListItemDataList[index].numberOfCopies, secondArmy, this.manager.cardSprites);
     }
   }
 
@@ -128,27 +128,27 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     this.scrollerTransform.gameObject.SetActive(true);
     this.albumManager.ShowFilterOptions(true);
     this.cardListDeckContainer.gameObject.SetActive(false);
-    Debug.Log("DisplayCardList for deck " + cardDeck.deckName + ", primary army " + (object) cardDeck.deckHero.cardArmy);
+    Debug.Log("DisplayCardList for deck " + cardDeck.deckName + ", primary army " + cardDeck.deckHero.cardArmy);
     this.ClearList();
     List<CardListItemData> cardListItemDataList = this.CreateItemDataList(cardDeck.cardLibrary, cardDeck.deckHero.cardArmy);
     float x = this.listTransform.sizeDelta.x;
-    float y = (float) (cardListItemDataList.Count + 1) * this.ySeparation;
+    float y = (cardListItemDataList.Count + 1) * this.ySeparation;
     this.listTransform.sizeDelta = new Vector2(x, y);
-    CardListItemScript itemToHighlight = (CardListItemScript) null;
+    CardListItemScript itemToHighlight = null;
     for (int index = 0; index < cardListItemDataList.Count; ++index)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.cardListItemPrefab);
-      gameObject.transform.parent = (Transform) this.listTransform;
-      gameObject.transform.localPosition = new Vector3(0.0f, this.yOffset - this.ySeparation * (float) index);
-      CardListItemScript component = gameObject.GetComponent<CardListItemScript>();
+      GameObject newListItem = UnityEngine.Object.Instantiate<GameObject>(this.cardListItemPrefab);
+      newListItem.transform.parent = this.listTransform;
+      newListItem.transform.localPosition = new Vector3(0.0f, this.yOffset - this.ySeparation * index);
+      CardListItemScript newListScript = newListItem.GetComponent<CardListItemScript>();
       bool secondArmy = cardListItemDataList[index].rawCard.cardArmy != CardArmy.None && cardListItemDataList[index].rawCard.cardArmy != cardDeck.deckHero.cardArmy;
-      component.SetupCard(cardListItemDataList[index].rawCard, cardListItemDataList[index].numberOfCopies, secondArmy, this.manager.cardSprites);
-      component.cardListHolder = (CardListHolderBase) this;
-      this.itemList.Add(gameObject);
-      if ((UnityEngine.Object) cardListItemDataList[index].rawCard == (UnityEngine.Object) newCard)
-        itemToHighlight = component;
+      newListScript.SetupCard(cardListItemDataList[index].rawCard, cardListItemDataList[index].numberOfCopies, secondArmy, this.manager.cardSprites);
+      newListScript.cardListHolder = this;
+      this.itemList.Add(newListItem);
+      if (cardListItemDataList[index].rawCard == newCard)
+        itemToHighlight = newListScript;
     }
-    if ((UnityEngine.Object) newCard != (UnityEngine.Object) null && (UnityEngine.Object) itemToHighlight != (UnityEngine.Object) null)
+    if (newCard != null && itemToHighlight != null)
             this.StartCoroutine(this.HighlightItem(itemToHighlight));
     this.dragCardsText.gameObject.SetActive(cardDeck.cardLibrary.Count == 0);
   }
@@ -156,21 +156,21 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
   private IEnumerator HighlightItem(CardListItemScript itemToHighlight)
   {
     int indexOfItemToHighlight = this.itemList.IndexOf(itemToHighlight.gameObject);
-    Debug.Log((object) ("highlighting item " + indexOfItemToHighlight.ToString()));
-    float minHeight = (float) Mathf.Max(0, indexOfItemToHighlight - 6) * this.ySeparation;
-    float maxHeight = (float) Mathf.Max(0, indexOfItemToHighlight - 1) * this.ySeparation;
-    Vector2 scrollerLocalPos = (Vector2) this.listTransform.transform.localPosition;
-    Debug.Log((object) ("scrollerLocalPos: " + scrollerLocalPos.ToString() + ", minHeight " + minHeight.ToString() + ", maxHeight " + maxHeight.ToString()));
+    Debug.Log("highlighting item " + indexOfItemToHighlight.ToString());
+    float minHeight = Mathf.Max(0, indexOfItemToHighlight - 6) * this.ySeparation;
+    float maxHeight = Mathf.Max(0, indexOfItemToHighlight - 1) * this.ySeparation;
+    Vector2 scrollerLocalPos = this.listTransform.transform.localPosition;
+    Debug.Log("scrollerLocalPos: " + scrollerLocalPos.ToString() + ", minHeight " + minHeight.ToString() + ", maxHeight " + maxHeight.ToString());
     float timeToMove = 0.3f;
-    if ((double) scrollerLocalPos.y < (double) minHeight)
+    if (scrollerLocalPos.y < minHeight)
     {
       this.listTransform.DOLocalMoveY(minHeight, timeToMove);
-      yield return (object) new WaitForSeconds(timeToMove);
+      yield return new WaitForSeconds(timeToMove);
     }
-    if ((double) scrollerLocalPos.y > (double) maxHeight)
+    if (scrollerLocalPos.y > maxHeight)
     {
       this.listTransform.DOLocalMoveY(maxHeight, timeToMove);
-      yield return (object) new WaitForSeconds(timeToMove);
+      yield return new WaitForSeconds(timeToMove);
     }
     itemToHighlight.HighlightItem();
     yield return 0;
@@ -178,9 +178,9 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
 
     public void DisplayCard(RawCardScript card, bool displayY, float yPos)
   {
-    if (displayY == this.cardToDisplay.gameObject.activeSelf && (UnityEngine.Object) this.cardToDisplay.rawCardData == (UnityEngine.Object) card)
+    if (displayY == this.cardToDisplay.gameObject.activeSelf && this.cardToDisplay.rawCardData == card)
       return;
-        if (((displayY ? 0 : (!this.cardToDisplay.gameObject.activeSelf ? 1 : 0)) & ((UnityEngine.Object) this.cardToDisplay.rawCardData != (UnityEngine.Object) null ? 1 : 0) & ((UnityEngine.Object) this.cardToDisplay.rawCardData == (UnityEngine.Object) card ? 1 : 0)) != 0)
+        if (((displayY ? 0 : (!this.cardToDisplay.gameObject.activeSelf ? 1 : 0)) & (this.cardToDisplay.rawCardData != null ? 1 : 0) & (this.cardToDisplay.rawCardData == card ? 1 : 0)) != 0)
             return;
         this.cardToDisplay.gameObject.SetActive(displayY);
         this.manager.menuShade.SwitchShade(displayY, displayY);
@@ -188,16 +188,13 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
             return;
         this.cardToDisplay.SetRawCardData(card, this.cardSprites, 0);
         this.cardToDisplay.cardLight.gameObject.SetActive(true);
-        float x = this.cardToDisplay.transform.position.x;
-        float y1 = Mathf.Max(yPos, -2f);
-        float y2 = Mathf.Min(y1, 2f);
-        this.cardToDisplay.transform.position = (Vector3) new Vector2(x, y2);
+        this.cardToDisplay.transform.position = new Vector2(this.cardToDisplay.transform.position.x, Mathf.Min(Mathf.Max(yPos, -2f), 2f));
   }
 
     public void EnableListScroll(bool enableScroll)
     {
         this.scrollerTransform.vertical = enableScroll;
-        Debug.Log((object) "scrollerTransform asked to stop moving");
+        Debug.Log("scrollerTransform asked to stop moving");
     }
 
     public void ShowDeckEditView()
@@ -210,7 +207,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
 
   public void ClickDeckFullView()
   {
-    Debug.Log((object) ("ClickDeckFullView, showDeckInfo " + this.showDeckInfo));
+    Debug.Log("ClickDeckFullView, showDeckInfo " + this.showDeckInfo);
     this.showDeckInfo = !this.showDeckInfo;
     if (this.showDeckInfo)
     {
@@ -223,7 +220,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     else
     {
       this.deckNameInputField.gameObject.SetActive(false);
-      this.DisplayCardList(this.cardDeck, (RawCardScript) null);
+      this.DisplayCardList(this.cardDeck, null);
       this.albumManager.UpdateCollectionArrowButtons();
     }
   }
@@ -233,7 +230,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     if (this.itemList != null && this.itemList.Count > 0)
     {
       for (int index = 0; index < this.itemList.Count; ++index)
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.itemList[index]);
+        UnityEngine.Object.DestroyImmediate(this.itemList[index]);
     }
     this.itemList = new List<GameObject>();
     this.dragCardsText.gameObject.SetActive(false);
@@ -243,16 +240,16 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     List<RawCardScript> cardList,
     CardArmy mainArmy)
   {
-    List<RawCardScript> list1 = cardList.Where<RawCardScript>((Func<RawCardScript, bool>) (x => (UnityEngine.Object) x != (UnityEngine.Object) null)).ToList<RawCardScript>();
-    List<RawCardScript> list2 = list1.OrderBy<RawCardScript, string>((Func<RawCardScript, string>) (x => x.cardName)).Distinct<RawCardScript>().ToList<RawCardScript>();
-    List<CardListItemData> source = new List<CardListItemData>();
-    for (int index = 0; index < list2.Count; ++index)
+    List<RawCardScript> listOfNonEmptyCards = cardList.Where(x => x != null).ToList();
+    List<RawCardScript> sortedRawDataList = listOfNonEmptyCards.OrderBy(x => x.cardName).Distinct().ToList();
+    List<CardListItemData> listItemList = new List<CardListItemData>();
+    for (int index = 0; index < sortedRawDataList.Count; ++index)
     {
-      int copies = cardList.Count<RawCardScript>((Func<RawCardScript, bool>) (n => (UnityEngine.Object) n == (UnityEngine.Object) list2[index]));
-      bool secondArmy = list2[index].cardArmy != CardArmy.None && list2[index].cardArmy != mainArmy;
-      source.Add(new CardListItemData(list2[index], copies, secondArmy));
+      int copies = cardList.Count(n => n == sortedRawDataList[index]);
+      bool secondArmy = sortedRawDataList[index].cardArmy != CardArmy.None && sortedRawDataList[index].cardArmy != mainArmy;
+      listItemList.Add(new CardListItemData(sortedRawDataList[index], copies, secondArmy));
     }
-    return source.OrderBy<CardListItemData, int>((Func<CardListItemData, int>) (x => x.adjustedManaCost)).ToList<CardListItemData>();
+    return listItemList.OrderBy(x => x.adjustedManaCost).ToList();
   }
 
     public void StopDeckNameEditInput(string newDeckName)
@@ -320,7 +317,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
       this.beingDraggedFlag = false;
       this.bgLight.gameObject.SetActive(false);
       this.SetItemAlpha(1f, Color.white);
-      if ((UnityEngine.Object) this.cardIcon != (UnityEngine.Object) null)
+      if (this.cardIcon != null)
         this.cardIcon.sprite = card.cemeterySprite;
       if (copies == 1)
         this.multipleCopiesBg.enabled = false;
@@ -335,8 +332,8 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
       color.a = 0.0f;
       this.bgLight.color = color;
       this.bgLight.gameObject.SetActive(true);
-      this.highlightAnim1 = (Tweener) this.bgLight.DOFade(1f, 0.1f).SetEase<Tweener>(Ease.OutBounce);
-      this.highlightAnim2 = (Tweener) this.bgLight.DOFade(1f, 0.2f).OnComplete<Tweener>(new TweenCallback(this.CancelAnims)).SetDelay<Tweener>(1f);
+      this.highlightAnim1 = this.bgLight.DOFade(1f, 0.1f).SetEase<Tweener>(Ease.OutBounce);
+      this.highlightAnim2 = this.bgLight.DOFade(1f, 0.2f).OnComplete<Tweener>(new TweenCallback(this.CancelAnims)).SetDelay<Tweener>(1f);
     }
 
     public void BeingDeleted(Color newColor)
@@ -374,9 +371,9 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     CardSprites cardSprites)
   {
     this.cardNameText.text = card.GetLocalizedCardName();
-    int num = secondArmy ? card.manaCost + GameStaticData.secondArmyExtraCost : card.manaCost;
-    this.manaCostText.text = num.ToString();
-    if ((UnityEngine.Object) cardSprites.manaFontMaterial != (UnityEngine.Object) null)
+    int adjustedManaCost = secondArmy ? card.manaCost + GameStaticData.secondArmyExtraCost : card.manaCost;
+    this.manaCostText.text = adjustedManaCost.ToString();
+    if (cardSprites.manaFontMaterial != null)
       this.manaCostText.fontMaterial = secondArmy ? cardSprites.manaAltFontMaterial : cardSprites.manaFontMaterial;
     if (copies > 1)
     {
@@ -440,7 +437,7 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
     {
         if (this.clickedFlag && (double) Time.time - (double) this.clickedTime > 0.30000001192092896)
         {
-            if ((double) Mathf.Abs(this.clickedHeight - this.transform.position.y) > (double) this.heightThreshold)
+            if (Mathf.Abs(this.clickedHeight - this.transform.position.y) > this.heightThreshold)
                 this.clickedFlag = false;
             else
             {
@@ -455,9 +452,9 @@ public class CardListHolder : MonoBehaviour, CardListHolderBase
             this.cardListHolder.DisplayCard(this.rawCard, false, 0.0f);
             this.bgLight.gameObject.SetActive(false);
         }
-        if (this.itemCollider.enabled && ((double) this.transform.position.y < (double) this.yMinThreshold || (double) this.transform.position.y > (double) this.yMaxThreshold))
+        if (this.itemCollider.enabled && (this.transform.position.y < this.yMinThreshold || this.transform.position.y > this.yMaxThreshold))
             this.itemCollider.enabled = false;
-        if (this.itemCollider.enabled || (double) this.transform.position.y <= (double) this.yMinThreshold || (double) this.transform.position.y >= (double) this.yMaxThreshold)
+        if (this.itemCollider.enabled || this.transform.position.y <= this.yMinThreshold || this.transform.position.y >= this.yMaxThreshold)
             return;
         this.itemCollider.enabled = true;
     }

@@ -310,7 +310,7 @@ public class LoginMenuManager : MonoBehaviour {
     this.playerData.ResetPassword(inputFieldUsername.text, delegate(bool success, PlayFabError error) {
       this.blockingOverlay.StopSpinning();
       if (!success) {
-        DisplayError(LoginError.PlayfabError, error as PlayFabError, PlayFabErrorCode.Unknown);
+        DisplayError(LoginError.PlayfabError, error, PlayFabErrorCode.Unknown);
       } else {
         StartCoroutine(messagePopup.OpenPopup(0.3f, false));
         messagePopup.ShowMessage(ScriptLocalization.Get("MenuLogin/Login/EmailSent"), delegate(bool result) {
@@ -337,7 +337,7 @@ public class LoginMenuManager : MonoBehaviour {
         if (!success) {
           Debug.LogWarning("Failed LoginToPlayFab from StartLogin");
           blockingOverlay.StopSpinning();
-          DisplayError(LoginError.PlayfabError, error as PlayFabError, PlayFabErrorCode.Unknown);
+          DisplayError(LoginError.PlayfabError, error, PlayFabErrorCode.Unknown);
           loggedOutOfDeviceAccount = true;
         } else {
           Debug.Log ("Successful LoginToPlayFab from StartLogin, IsLoggedIn: " + playerData.IsLoggedIn);
@@ -361,7 +361,7 @@ public class LoginMenuManager : MonoBehaviour {
         playerData.DownloadUserInfo(delegate (bool userInfoResult, PlayFabError userInfoError) {
           if (userInfoError != null) {
             blockingOverlay.StopSpinning();
-            DisplayError(LoginError.PlayfabError, userInfoError as PlayFabError, PlayFabErrorCode.Unknown);
+            DisplayError(LoginError.PlayfabError, userInfoError, PlayFabErrorCode.Unknown);
           } else {
             Debug.Log ("Successful DownloadUserInfo from StartLogin, IsLoggedIn: " + playerData.IsLoggedIn);
             playerData.ProcessUserInfo(delegate (bool downloadSuccess, PlayFabError downloadError, bool versionValid) {
@@ -377,7 +377,7 @@ public class LoginMenuManager : MonoBehaviour {
     Debug.Log("ProcessPlayerAfterDataProcessed, IsLoggedIn: " + playerData.IsLoggedIn + ", downloadSuccess " + downloadSuccess);
     blockingOverlay.StopSpinning();
     if (!downloadSuccess) {
-      DisplayError(LoginError.PlayfabError, downloadError as PlayFabError, PlayFabErrorCode.Unknown);
+      DisplayError(LoginError.PlayfabError, downloadError, PlayFabErrorCode.Unknown);
     } else if (!versionValid) {
       DisplayError(LoginError.InvalidAccountVersion, null, PlayFabErrorCode.Unknown);
     }  else if (playerData.currentHero == null) {

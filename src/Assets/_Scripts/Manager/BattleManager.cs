@@ -523,7 +523,7 @@ public partial class BattleManager : MonoBehaviour
                         else
                         {
                             Debug.Log("Cancelling attack from BattleManager");
-                            StartCoroutine(((CardScript)cardTracked).CancelAttack());
+                            StartCoroutine(cardTracked.CancelAttack());
                         }
 
                         StopTracking();

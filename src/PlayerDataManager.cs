@@ -539,22 +539,22 @@ public partial class PlayerDataManager : MonoBehaviour
 		Debug.Log("Running tests");
 
 		for(int i = 0; i < highRankDecks.deckCollection.Count; i++) {
-			if(highRankDecks.deckCollection[i].cardLibrary.Count != 30) {
+			if(highRankDecks.deckCollection[i].cardLibrary.Count != GameStaticData.deckSize) {
 				Debug.LogError("highRankDecks deck " + highRankDecks.deckCollection[i].deckName + " only has cards " + highRankDecks.deckCollection[i].cardLibrary.Count);
 			}
 		}
 		for(int i = 0; i < midRankDecks.deckCollection.Count; i++) {
-			if(midRankDecks.deckCollection[i].cardLibrary.Count != 30) {
+			if(midRankDecks.deckCollection[i].cardLibrary.Count != GameStaticData.deckSize) {
 				Debug.LogError("midRankDecks deck " + midRankDecks.deckCollection[i].deckName + " only has cards " + midRankDecks.deckCollection[i].cardLibrary.Count);
 			}
 		}
 		for(int i = 0; i < lowRankDecks.deckCollection.Count; i++) {
-			if(lowRankDecks.deckCollection[i].cardLibrary.Count != 30) {
+			if(lowRankDecks.deckCollection[i].cardLibrary.Count != GameStaticData.deckSize) {
 				Debug.LogError("lowRankDecks deck " + lowRankDecks.deckCollection[i].deckName + " only has cards " + lowRankDecks.deckCollection[i].cardLibrary.Count);
 			}
 		}
 		for(int i = 0; i < woodDivisionDecks.deckCollection.Count; i++) {
-			if(woodDivisionDecks.deckCollection[i].cardLibrary.Count != 30) {
+			if(woodDivisionDecks.deckCollection[i].cardLibrary.Count != GameStaticData.deckSize) {
 				Debug.LogError("woodDivisionDecks deck " + woodDivisionDecks.deckCollection[i].deckName + " only has cards " + woodDivisionDecks.deckCollection[i].cardLibrary.Count);
 			}
 		}

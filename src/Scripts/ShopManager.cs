@@ -662,7 +662,7 @@ public class ShopManager : MonoBehaviour
 	// Changes button layer to improve views. If true, the button is above others
 	private void SetShareButtonAboveShader(bool setAboveY)
 	{
-		int layerIndex = setAboveY ? 20 : 0;
+		int layerIndex = setAboveY ? GameStaticData.AboveShaderElementLayer : GameStaticData.DefaultLayer;
 
 		if(shareButton.buttonSprite != null)
 			shareButton.buttonSprite.gameObject.layer = layerIndex;

@@ -11,12 +11,12 @@ public class ManaPicker : MonoBehaviour {
 	public ClickButtonSwitchableInt manaPickerAll;
 	public ClickButtonSwitchableInt[] manaPickerItems;
 	// the index of the currenly selected mana beam, -1 we select all cards
-	private int currentManaFilter = -1;
+	private int currentManaFilter = ALL_MANA_INDEX;
 
 	public void Init() {
 
 		//  reset mana filter
-		currentManaFilter = -1;
+		currentManaFilter = ALL_MANA_INDEX;
 
 		//  unselect all mana pickers
 		manaPickerAll.switchedState = true;

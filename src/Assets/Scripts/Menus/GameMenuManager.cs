@@ -177,7 +177,7 @@ public class GameMenuManager : MonoBehaviour
         if (playerData.IsLoggedIn)
         {
             double hoursSinceLogin = (DateTime.Now - playerData.loginTime).TotalHours;
-            if (hoursSinceLogin >= 16)
+            if (hoursSinceLogin >= GameStaticData.maxHoursLoggedIn)
             {
                 GameStaticData.firstLaunch = true;
                 Destroy(playerData.gameObject);

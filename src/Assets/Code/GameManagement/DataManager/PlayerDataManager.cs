@@ -564,7 +564,7 @@ public partial class PlayerDataManager : MonoBehaviour
 							{
 								deck.syncedToServer = true;
 								customDecks.Remove(removeDeck);
-								if (deck.CardCount() < 30)
+								if (deck.CardCount() < GameStaticData.deckSize)
 								{
 									Debug.LogWarning("$$ Incomplete deck downloaded, with cards " + deck.CardCount());
 									CompleteUnfinishedDeck(ref deck);
@@ -599,7 +599,7 @@ public partial class PlayerDataManager : MonoBehaviour
 		else
 		{
 			Debug.Log("commonDeck cards " + commonDeck.cardLibrary.Count + ", deck.CardCount " + deck.CardCount());
-			var count = Mathf.Min(30 - deck.CardCount(), commonDeck.cardLibrary.Count);
+			var count = Mathf.Min(GameStaticData.deckSize - deck.CardCount(), commonDeck.cardLibrary.Count);
 			for(var i = 0; i < count; i++)
 			{
 				deck.AddCard(commonDeck.cardLibrary[i]);

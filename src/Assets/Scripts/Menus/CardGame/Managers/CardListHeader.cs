@@ -17,8 +17,8 @@ public class CardListHeader : MonoBehaviour {
 		} set {
 			_deckData = value;
 			int deckCount = _deckData.CardCount();
-			deckCardCountText.text = deckCount + "/" + 30;
-			bool deckFull = deckCount == 30;
+			deckCardCountText.text = deckCount + "/" + GameStaticData.deckSize;
+			bool deckFull = deckCount == GameStaticData.deckSize;
 			deckCardCountText.fontMaterial = deckFull ? cardCountTextMatFull : cardCountTextMatNormal;
 			bgLight.gameObject.SetActive(false);
 		}
@@ -35,7 +35,7 @@ public class CardListHeader : MonoBehaviour {
 	public void ActivateDeckLight()
 	{
 		bgLight.SetSpriteAlpha(1f);
-		bgLight.gameObject.SetActive(deckData.CardCount() == 30);
+		bgLight.gameObject.SetActive(deckData.CardCount() == GameStaticData.deckSize);
 		bgLight.DOFade(0f, 1.5f).SetEase(Ease.InCubic);
 	}
 }

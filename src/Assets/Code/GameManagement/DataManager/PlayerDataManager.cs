@@ -110,7 +110,7 @@ public partial class PlayerDataManager : MonoBehaviour
 		Debug.Log("Finished checking ProfileVersion");
 
 		CustomExecuteCloudScriptRequest req = new CustomExecuteCloudScriptRequest("onPlayerConnected");
-		req.SetParams(new { clientTimeZone = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Minutes, tutorialCompleted = tutorialCompletedFlag });
+		req.SetParams(new { clientTimeZone = (int)TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalMinutes, tutorialCompleted = tutorialCompletedFlag });
 		req.GeneratePlayStreamEvent = true;
 
 		if (hasDownloadUserData)
